@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Data;
+using Obrotro.Console.CommonControls.Text;
+
+namespace Obrotro.Console.CommonControls.Converters
+{
+    /// <summary>
+    /// Maps a ObrotroTextStyle to its font size in device-independent pixels.
+    /// </summary>
+    public class TextStyleToFontSizeConverter : IValueConverter
+    {
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Null or non-style input falls back to Base. A style with no table entry throws
+            // KeyNotFoundException.
+            var cValue = value as ObrotroTextStyle?;
+            ObrotroTextStyle style = cValue ?? ObrotroTextStyle.Base;
+
+            return TextStyleDefinition.StyleToStyleDef[style].Size;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

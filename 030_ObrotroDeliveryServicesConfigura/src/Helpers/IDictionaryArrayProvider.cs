@@ -1,0 +1,7 @@
+namespace Obrotro.DeliveryServices.Configuration.Helpers
+{
+    public interface IDictionaryArrayProvider
+    {
+        string[] ToArray();
+    }
+}

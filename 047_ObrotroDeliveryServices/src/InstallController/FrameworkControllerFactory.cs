@@ -1,0 +1,4 @@
+namespace Obrotro.DeliveryServices.InstallController
+{
+    public delegate void ProgressChangedEventHandler(object sender, ProgressArgs e);
+}

@@ -1,0 +1,18 @@
+using Obrotro.StoreFrontConfiguration.Interfaces;
+
+namespace Obrotro.StoreFront.ConfigurationManager.Interfaces
+{
+    /// <summary>
+    /// Framework Management Factory.
+    /// </summary>
+    public interface IFrameworkManagementFactory
+    {
+        /// <summary>
+        /// Creates this instance.
+        /// </summary>
+        /// <returns>
+        /// Framework Management.
+        /// </returns>
+        IFrameworkManagement Create();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obrotro.RalveVan.Cloud.DataStore.Client
+{
+    public class StoreFrontState
+    {
+        public bool Enabled { get; set; }
+    }
+}

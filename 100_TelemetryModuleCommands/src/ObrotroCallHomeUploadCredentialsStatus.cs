@@ -1,0 +1,9 @@
+namespace TelemetryModule.Commands
+{
+	public enum ObrotroCallHomeUploadCredentialsStatus
+	{
+		Valid,
+		Invalid,
+		Incomplete
+	}
+}

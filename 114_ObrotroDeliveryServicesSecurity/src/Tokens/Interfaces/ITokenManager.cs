@@ -1,0 +1,10 @@
+namespace Obrotro.DeliveryServices.Security.Tokens.Interfaces
+{
+    public interface ITokenManager
+    {
+        /// <summary>
+        /// Token services keyed by their id.
+        /// </summary>
+        ITokenServices Services { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Obrotro.StoreFrontConfiguration.Interfaces
+{
+    /// <summary>
+    ///     Represents a config object holding authentication settings
+    /// </summary>
+    public interface IAuthenticationSettingsObject : IConfigObject
+    {
+        /// <summary>
+        /// Implementers return their copy typed as this interface.
+        /// </summary>
+        IAuthenticationSettingsObject Clone();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Obrotro.StoreFrontConfiguration.Interfaces
+{
+    public interface IValidatedConfigObject
+    {
+        /// <summary>
+        /// Checks this object against the given root feature.
+        /// </summary>
+        void Validate(IConfigBasedFeature rootFeature);
+    }
+}

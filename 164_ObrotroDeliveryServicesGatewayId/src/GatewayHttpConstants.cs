@@ -1,0 +1,11 @@
+namespace Obrotro.DeliveryServices.GatewayIdentification
+{
+    public static class GatewayHttpConstants
+    {
+        public static readonly string XObrotroViaHeaderName = "X-Obrotro-Via";
+        public static readonly string XObrotroViaVipHeaderName = "X-Obrotro-Via-VIP";
+        public static readonly string XObrotroGatewayHeaderName = "X-Obrotro-Gateway";
+        public static readonly string XForwardedForHeaderName = CoreUtilities.HttpRequestBaseExtensions.XForwardedForHeaderName;
+        public static readonly string XObrotroTrustCertRef = "X-Obrotro-TrustCertRef";
+    }
+}

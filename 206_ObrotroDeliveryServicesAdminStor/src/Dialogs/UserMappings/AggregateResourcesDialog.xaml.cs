@@ -1,0 +1,15 @@
+using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
+
+
+namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings
+{
+    public partial class AggregateResourcesDialog : MMCOkCancelDialog<AggregateResourcesDialogViewModel>
+    {
+        public AggregateResourcesDialog()
+        {
+            InitializeComponent();
+            // The view model is set up after the XAML has been loaded.
+            InitializeViewModel();
+        }
+    }
+}

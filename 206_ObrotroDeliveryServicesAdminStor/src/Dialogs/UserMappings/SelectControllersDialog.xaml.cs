@@ -1,0 +1,16 @@
+using System.Windows;
+using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
+
+
+namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings
+{
+    public partial class SelectControllersDialog : MMCOkCancelDialog<SelectControllersDialogViewModel>
+    {
+        public SelectControllersDialog()
+        {
+            InitializeComponent();
+            // The view model is set up after the XAML has been loaded.
+            InitializeViewModel();
+        }
+    }
+}

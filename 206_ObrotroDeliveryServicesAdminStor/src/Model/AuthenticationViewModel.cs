@@ -1,0 +1,6 @@
+namespace Obrotro.DeliveryServices.Admin.Stores.Model {
+    internal class AuthenticationViewModel {
+        public AuthenticationViewModel() {
+        }
+    }
+}

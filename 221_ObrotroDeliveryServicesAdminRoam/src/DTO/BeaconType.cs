@@ -1,0 +1,11 @@
+namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
+{
+  /// <summary>
+  /// Reordering the members changes their numeric values.
+  /// </summary>
+  public enum BeaconType
+  {
+    Internal,
+    External,
+  }
+}

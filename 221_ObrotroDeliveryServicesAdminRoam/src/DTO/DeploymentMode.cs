@@ -1,0 +1,12 @@
+namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
+{
+	/// <summary>
+	/// Reordering the members changes their numeric values.
+	/// </summary>
+	public enum DeploymentMode
+	{
+		Appliance,
+		
+		AccessController
+	}
+}

@@ -1,0 +1,14 @@
+namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
+{
+  /// <summary>
+  /// Reordering the members changes their numeric values.
+  /// </summary>
+  public enum RewriteMode
+	{
+		NONE,
+
+  	SG_RW,
+
+  	ENTCVPN_RW
+	}
+}

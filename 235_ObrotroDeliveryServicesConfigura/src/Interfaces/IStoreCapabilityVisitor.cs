@@ -1,0 +1,20 @@
+using Obrotro.DeliveryServices.ConfigurationApi.Data.Common;
+using Obrotro.StoreFront.Model.Store;
+using Obrotro.StoreFrontConfiguration.Interfaces;
+
+namespace Obrotro.DeliveryServices.ConfigurationApi.Provider.Interfaces
+{
+    /// <summary>
+    ///     Interface defining the contract for a store visitor interface.
+    /// </summary>
+    public interface IStoreCapabilityVisitor
+    {
+        /// <summary>
+        ///     Gets the capability.
+        /// </summary>
+        /// <param name="management">The management.</param>
+        /// <param name="store">The store.</param>
+        /// <returns>The capability for the service given.</returns>
+        DeploymentCapability GetCapability(IFrameworkManagement management, StoreService store);
+    }
+}

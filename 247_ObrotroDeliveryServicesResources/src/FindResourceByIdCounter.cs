@@ -1,0 +1,21 @@
+using Obrotro.DeliveryServices.PerformanceCounters;
+using System.Diagnostics;
+
+namespace Obrotro.DeliveryServices.ResourcesCommon.PerformanceCounters
+{
+    public class FindResourceByIdCounter : AveragingRateTotalCounter
+    {
+        public FindResourceByIdCounter() : base("Obrotro Resources Common", "Find resource by id")
+        {
+        }
+
+        /// <summary>
+        /// Hides the base static so this counter's creation data can be fetched without a name.
+        /// That name must match the constructor's.
+        /// </summary>
+        new public static CounterCreationData[] CreateCounterCreationData()
+        {
+            return AveragingRateTotalCounter.CreateCounterCreationData("Find resource by id");
+        }
+    }
+}

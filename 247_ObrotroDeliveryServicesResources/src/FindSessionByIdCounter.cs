@@ -1,0 +1,21 @@
+using Obrotro.DeliveryServices.PerformanceCounters;
+using System.Diagnostics;
+
+namespace Obrotro.DeliveryServices.ResourcesCommon.PerformanceCounters
+{
+    public class FindSessionByIdCounter : AveragingRateTotalCounter
+    {
+        public FindSessionByIdCounter() : base("Obrotro Resources Common", "Find session by id")
+        {
+        }
+
+        /// <summary>
+        /// Hides the base static so this counter's creation data can be fetched without a name.
+        /// That name must match the constructor's.
+        /// </summary>
+        new public static CounterCreationData[] CreateCounterCreationData()
+        {
+            return AveragingRateTotalCounter.CreateCounterCreationData("Find session by id");
+        }
+    }
+}

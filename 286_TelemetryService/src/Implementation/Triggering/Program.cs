@@ -1,0 +1,4 @@
+namespace TelemetryService.Implementation.Triggering
+{
+    public delegate void RegistryNameValueChangeDelegate();
+}

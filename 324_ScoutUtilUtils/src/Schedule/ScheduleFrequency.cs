@@ -1,0 +1,12 @@
+namespace ScoutUtil.Utils.Schedule
+{
+    /// <summary>
+    /// How often a scheduled collection runs.
+    /// </summary>
+    public enum ScheduleFrequency
+    {
+        Weekly,
+        Daily,
+        Off
+    }
+}
