@@ -50,6 +50,7 @@ namespace Obrotro.Console.Common
             if (elapsed > _maxDelay)
             {
                 string message = string.Format(CultureInfo.InvariantCulture, "UI Operation '{0}' took took longer than {1}ms ({2}ms)", _uiName, _maxDelay, elapsed);
+                Debug.WriteLine(message);
             }
         }
     }
