@@ -14,7 +14,7 @@ namespace Obrotro.SmartChecks.ResultTransform
     /// Writes one mock result file per check for the chosen machine type into a Mock folder two
     /// levels above the assembly.
     /// </summary>
-    [Cmdlet(VerbsData.Invoke, "GenerateIntermediateJson")]
+    [Cmdlet(VerbsLifecycle.Invoke, "GenerateIntermediateJson")]
     public class GenerateIntermediateJson : Cmdlet
     {
         
@@ -31,7 +31,7 @@ namespace Obrotro.SmartChecks.ResultTransform
         private readonly int MAX_ALERT_SIZE_VDA_HEALTH_CHECK = 14;
         private readonly int MAX_ALERT_SIZE_SITE_HEALTH_CHECK = 469;
         private readonly int MAX_ALERT_SIZE_STOREFRONT_CHECK = 13;
-        private readonly int MAX_ALERT_SIZE_LICENSESERVER_CHECK = 13;
+        private readonly int MAX_ALERT_SIZE_LICENSESERVER_CHECK = 6;
         private string jsonStorePath;
         private int _alertSize;
        
@@ -271,7 +271,7 @@ namespace Obrotro.SmartChecks.ResultTransform
         {
             var jsonString = Encoding.UTF8.GetString(CheckResultTransform.Properties.Resources.alert_details);
             alertDetails = JsonConvert.DeserializeObject<AlertDetails>(jsonString);
-            jsonStorePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),@"..\..\Data", "Mock");
+            jsonStorePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "..", "..", "Data", "Mock");
         }
     }
 }
