@@ -16,6 +16,11 @@ namespace Obrotro.Diagnostics.Tracing
         None        = 0,
 
         /// <summary>
+        /// Critical: the bit that SourceLevels.Critical uses.
+        /// </summary>
+        Critical    = 0x00001,
+
+        /// <summary>
         /// Level 1 - Error.
         /// </summary>
         Error       = 0x00001 << 1,

@@ -120,7 +120,7 @@ namespace Obrotro.Diagnostics.Tracing
                 traceRecord.m_time.ToLocalTime(), // localTime
                 traceRecord.m_cpu,
                 traceRecord.m_threadId,
-                traceRecord.m_processId.ToString(null), // processId
+                traceRecord.m_processId.ToString((IFormatProvider)null), // processId
                 traceRecord.m_sessionId,
                 traceRecord.m_moduleName,
                 traceRecord.m_level,

@@ -35,12 +35,12 @@ namespace Obrotro.Diagnostics.Tracing
         {
             get
             {
-                // The first GalretiaTraceListener found supplies the module Guid, so listener order
+                // The first CtxTraceListener found supplies the module Guid, so listener order
                 // decides which one wins when there are several.
                 foreach (var listener in Listeners)
                 {
-                    if (listener is GalretiaTraceListener)
-                        return ((GalretiaTraceListener)listener).ModuleGuid;
+                    if (listener is CtxTraceListener)
+                        return ((CtxTraceListener)listener).ModuleGuid;
                 }
 
                 // With no such listener, a name-based Guid is derived from the source name, so the
@@ -84,12 +84,12 @@ namespace Obrotro.Diagnostics.Tracing
             // must keep matching values for this cast to mean anything.
             m_categoryFilter = (TraceCategoryIds)Switch.Level;
 
-            // Only GalretiaTraceListener instances get the callback, so other listeners can never
+            // Only CtxTraceListener instances get the callback, so other listeners can never
             // change this source's filter.
             foreach (var listener in Listeners)
             {
-                if (listener is GalretiaTraceListener)
-                    ((GalretiaTraceListener)listener).SetChangeCategoryFilterCallback(ChangeCategoryFilter);
+                if (listener is CtxTraceListener)
+                    ((CtxTraceListener)listener).SetChangeCategoryFilterCallback(ChangeCategoryFilter);
             }
         }
 

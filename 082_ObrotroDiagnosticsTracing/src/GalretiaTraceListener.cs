@@ -10,7 +10,7 @@ using System.Diagnostics.Contracts;
 
 namespace Obrotro.Diagnostics.Tracing
 {
-    public abstract class GalretiaTraceListener : TraceListener, ITraceProviderInfo
+    public abstract class CtxTraceListener : TraceListener, ITraceProviderInfo
     {
         protected const string EnabledAttribute = "enabled";
         protected internal const string ModuleGuidAttribute = "moduleGuid";
@@ -46,8 +46,8 @@ namespace Obrotro.Diagnostics.Tracing
             }
         }
 
-        protected GalretiaTraceListener() { }
-        protected GalretiaTraceListener(string name) : base(name)
+        protected CtxTraceListener() { }
+        protected CtxTraceListener(string name) : base(name)
         {
             SetModuleName(name);
         }
@@ -62,7 +62,7 @@ namespace Obrotro.Diagnostics.Tracing
             return GetSupportedAttributes();
         }
 
-        protected internal virtual GalretiaTraceListener InitializeProvider(SettingGetter settingGetter, bool isListener)
+        protected internal virtual CtxTraceListener InitializeProvider(SettingGetter settingGetter, bool isListener)
         {
             if(settingGetter == null)
             {
@@ -167,7 +167,7 @@ namespace Obrotro.Diagnostics.Tracing
         /// The finalizer passes false, so the registry entry is not touched from the finalizer
         /// thread.
         /// </summary>
-        ~GalretiaTraceListener()
+        ~CtxTraceListener()
         {
             Dispose( false );
         }
@@ -231,7 +231,7 @@ namespace Obrotro.Diagnostics.Tracing
                 try
                 {
                     var listenerType = GetType();
-                    GalretiaTraceListener previousListener;
+                    CtxTraceListener previousListener;
                     // A registered listener of the same concrete type under this name is cloned
                     // field by field, so a second instance created for the same name shares its
                     // settings instead of reading them again; it also copies m_initialized as
@@ -529,13 +529,13 @@ namespace Obrotro.Diagnostics.Tracing
             }
         }
 
-        internal static void ReplaceInstance(GalretiaTraceListener galretiaListener)
+        internal static void ReplaceInstance(CtxTraceListener galretiaListener)
         {
             lock (s_instances)
                 s_instances[galretiaListener.m_moduleName] = new WeakReference(galretiaListener, true);
         }
 
-        internal static bool LookupInstance(string moduleName, out GalretiaTraceListener galretiaListener)
+        internal static bool LookupInstance(string moduleName, out CtxTraceListener galretiaListener)
         {
             lock (s_instances)
             {
@@ -544,7 +544,7 @@ namespace Obrotro.Diagnostics.Tracing
                 // Dispose or ReplaceInstance removes it.
                 if (s_instances.TryGetValue(moduleName, out instance) && instance.IsAlive)
                 {
-                    galretiaListener = (GalretiaTraceListener)instance.Target;
+                    galretiaListener = (CtxTraceListener)instance.Target;
                     return true;
                 }
 

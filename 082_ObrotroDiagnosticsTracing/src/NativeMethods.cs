@@ -199,7 +199,7 @@ namespace Obrotro.Diagnostics.Tracing
         /// properties buffer starts with all counts and offsets at zero. The size is in bytes.
         /// </summary>
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern SafeLocalAllocHandle LocalAlloc(
+        public static extern CdfProvider.SafeLocalAllocHandle LocalAlloc(
             [In] UInt32 uFlags,
             [In] UIntPtr sizetDwBytes
         );

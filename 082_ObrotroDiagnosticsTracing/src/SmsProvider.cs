@@ -138,8 +138,8 @@ namespace Obrotro.Diagnostics.Tracing
                     if (BaseFilenameAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return baseFileName;
                     // bool.ToString gives "True" or "False".
                     if (AppendModeAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return appendMode == null ? (string)null : appendMode.Value.ToString();
-                    if (SizeLimitAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return sizeLimit == null ? (string)null : sizeLimit.Value.ToString(null);
-                    if (TrailCountAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return trailCount == null ? (string)null : trailCount.Value.ToString(null);
+                    if (SizeLimitAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return sizeLimit == null ? (string)null : sizeLimit.Value.ToString((IFormatProvider)null);
+                    if (TrailCountAttribute.Equals(key, StringComparison.OrdinalIgnoreCase)) return trailCount == null ? (string)null : trailCount.Value.ToString((IFormatProvider)null);
                     return null;
                 }, false);
                 return provider;

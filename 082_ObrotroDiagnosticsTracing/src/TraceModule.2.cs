@@ -28,7 +28,7 @@ namespace Obrotro.Diagnostics.Tracing
         /// Fires when the category filter is changed by a Control Panel action.
         /// </summary>
         /// <remarks>
-        /// A <see cref="GalretiaTraceListener"/> provider fires this event by way of its change
+        /// A <see cref="CtxTraceListener"/> provider fires this event by way of its change
         /// category filter callback. If the current provider does not report changes, this event
         /// will not fire and the only way to observe a category filter change is to read the
         /// <see cref="CategoryFilter"/> property repeatedly.
@@ -113,7 +113,7 @@ namespace Obrotro.Diagnostics.Tracing
                 else
                 {
                     // Remove any event being generated from the current provider before replacing.
-                    if (s_provider is GalretiaTraceListener current)
+                    if (s_provider is CtxTraceListener current)
                     {
                         // The outgoing provider is detached first so it can no longer overwrite
                         // s_categoryFilter or raise CategoryFilterChanged once it stops being the
@@ -122,7 +122,7 @@ namespace Obrotro.Diagnostics.Tracing
                     }
 
                     // Establish any event being generated from the new provider before assigning.
-                    if (value is GalretiaTraceListener replacement)
+                    if (value is CtxTraceListener replacement)
                     {
                         // The callback is attached before the assignment below, so a filter change
                         // reported by the new provider between these two steps is not lost.

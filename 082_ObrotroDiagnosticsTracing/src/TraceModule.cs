@@ -68,7 +68,7 @@ namespace Obrotro.Diagnostics.Tracing
             get { return m_provider; }
             set
             {
-                // Let's not lock(this) as we may deadlock during Obrotro.Diagnostics.Tracing.GalretiaTraceListener.SetChangeCategoryFilterCallback
+                // Let's not lock(this) as we may deadlock during Obrotro.Diagnostics.Tracing.CtxTraceListener.SetChangeCategoryFilterCallback
                 if (value == null)
                 {
                     // A null value asks for a fresh provider built from the stored name, unique id
@@ -85,14 +85,14 @@ namespace Obrotro.Diagnostics.Tracing
                     // change this module's filter after being replaced.
                     if (m_provider != null)
                     {
-                        var galretiaListener = m_provider as GalretiaTraceListener;
+                        var galretiaListener = m_provider as CtxTraceListener;
                         if (galretiaListener != null)
                         {
                             galretiaListener.SetChangeCategoryFilterCallback(null);
                         }
                     }
 
-                    var galretiaNewListener = value as GalretiaTraceListener;
+                    var galretiaNewListener = value as CtxTraceListener;
                     if (galretiaNewListener != null)
                     {
                         // Attaches the callback before the field is assigned, so a filter change

@@ -350,7 +350,7 @@ namespace Obrotro.Diagnostics.Tracing
         /// <param name="configuration">Optional configuration to be read as AppSettings, default is <code>null</code></param>
         /// <param name="settingInterceptor">Optional setting interceptor (could be a Lambda expression), otherwise <see cref="TraceProviderFactory.SettingInterceptor"/> is used</param>
         /// <param name="providerTypeName">Optional fully qualified trace provider type name of the <see cref="ITraceProvider"/> to be instantiated, default is <code>null</code></param>
-        /// <returns>A new provider instance or the instance already available for the module of type <see cref="GalretiaTraceListener"/></returns>
+        /// <returns>A new provider instance or the instance already available for the module of type <see cref="CtxTraceListener"/></returns>
         /// <exception cref="System.ArgumentNullException">The parameter <code>traceModuleInstallerType</code> is <code>null</code></exception>
         /// <exception cref="System.InvalidOperationException">Custom attribute with module tracing information such as ModuleName is not available</exception>
         /// <exception cref="System.Configuration.ConfigurationErrorsException">If proper config setting does not exist</exception>
@@ -491,11 +491,11 @@ namespace Obrotro.Diagnostics.Tracing
             //
             // Reuse the trace listener instance already registered for this module
             //
-            GalretiaTraceListener existingListener;
+            CtxTraceListener existingListener;
             // If a listener is already registered under this module name, it is returned as is.
             // Nothing below runs for it: no settings are read, no category filter is initialized
             // and no callback is set.
-            if (GalretiaTraceListener.LookupInstance(moduleName, out existingListener))
+            if (CtxTraceListener.LookupInstance(moduleName, out existingListener))
             {
                 return (ITraceProvider)existingListener;
             }
@@ -527,7 +527,7 @@ namespace Obrotro.Diagnostics.Tracing
                             provider = traceSourceProvider;
                             foreach (System.Diagnostics.TraceListener listener in traceSourceProvider.Listeners)
                             {
-                                GalretiaTraceListener galretiaListener = listener as GalretiaTraceListener;
+                                CtxTraceListener galretiaListener = listener as CtxTraceListener;
                                 if (galretiaListener != null)
                                 {
                                     galretiaListener.SetChangeCategoryFilterCallback(changeCategoryFilter);
@@ -632,21 +632,21 @@ namespace Obrotro.Diagnostics.Tracing
                     context.Provider = provider;
                 }
 
-                GalretiaTraceListener galretiaProvider = provider as GalretiaTraceListener;
+                CtxTraceListener galretiaProvider = provider as CtxTraceListener;
                 if (galretiaProvider != null)
                 {
                     galretiaProvider.SetChangeCategoryFilterCallback(changeCategoryFilter);
                     // InitializeProvider can return a different listener. In that case the
                     // replacement gets the callback, is initialized with the same settings, and
                     // becomes the returned provider.
-                    GalretiaTraceListener initializedProvider = galretiaProvider.InitializeProvider(settingGetter, false);
+                    CtxTraceListener initializedProvider = galretiaProvider.InitializeProvider(settingGetter, false);
                     if (!object.ReferenceEquals(initializedProvider, galretiaProvider))
                     {
                         initializedProvider.SetChangeCategoryFilterCallback(changeCategoryFilter);
                         initializedProvider.InitializeProvider(settingGetter, false);
                         provider = (ITraceProvider)initializedProvider;
                     }
-                    // Only providers derived from GalretiaTraceListener are registered with
+                    // Only providers derived from CtxTraceListener are registered with
                     // InMemoryTracing.
                     InMemoryTracing.InitTraceProvider(provider);
                 }

@@ -24,18 +24,18 @@ namespace Obrotro.Diagnostics.Tracing
         }
 
         /// <summary>
-        /// Returns GUID of the module (if bound to a Obrotro-style <code>GalretiaTraceListener</code>) or a generated GUID from
+        /// Returns GUID of the module (if bound to a Obrotro-style <code>CtxTraceListener</code>) or a generated GUID from
         /// the module name.
         /// </summary>
         public string ModuleGuid
         {
             get
             {
-                // The GUID comes from the first GalretiaTraceListener attached. Without one, a
+                // The GUID comes from the first CtxTraceListener attached. Without one, a
                 // name-derived GUID is computed on every call.
                 foreach (TraceListener listener in Listeners)
                 {
-                    GalretiaTraceListener galretiaListener = listener as GalretiaTraceListener;
+                    CtxTraceListener galretiaListener = listener as CtxTraceListener;
                     if (galretiaListener != null)
                     {
                         return galretiaListener.ModuleGuid;
@@ -72,7 +72,7 @@ namespace Obrotro.Diagnostics.Tracing
             m_categoryFilter = (TraceCategoryIds)Switch.Level;
             foreach (TraceListener listener in Listeners)
             {
-                GalretiaTraceListener galretiaListener = listener as GalretiaTraceListener;
+                CtxTraceListener galretiaListener = listener as CtxTraceListener;
                 if (galretiaListener != null)
                 {
                     // Only listeners attached at construction receive the callback. Listeners

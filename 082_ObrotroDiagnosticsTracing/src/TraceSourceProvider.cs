@@ -30,8 +30,8 @@ namespace Obrotro.Diagnostics.Tracing
             {
                 foreach (var listener in Listeners)
                 {
-                    if (listener is GalretiaTraceListener)
-                        return ((GalretiaTraceListener)listener).ModuleGuid;
+                    if (listener is CtxTraceListener)
+                        return ((CtxTraceListener)listener).ModuleGuid;
                 }
 
                 return Rfc4122.GenerateGuidFromName(Name).ToString();

@@ -24,12 +24,12 @@ namespace Telemetry.Collection
         }
 
         /// <summary>
-        /// For CollectType All, the sysinfo, VdaCEIP and storefront collectors are never enabled;
+        /// For CollectType CallHome, the sysinfo, VdaCEIP and storefront collectors are never enabled;
         /// they only run under Ceip and only when IsCollector agrees.
         /// </summary>
         public static bool IsCollectorEnabled(string collectorId, PackageContext context)
         {
-            if (context.CollectType == CollectTypeEnum.All && !IsVdaCeipCollector(collectorId) && !IsStoreFrontCeipCollector(collectorId))
+            if (context.CollectType == CollectTypeEnum.CallHome && !IsVdaCeipCollector(collectorId) && !IsStoreFrontCeipCollector(collectorId))
             {
                 // With no "Collect" entry every collector is on except the sfb one, which needs
                 // named accounts to have anything to do.

@@ -115,7 +115,7 @@ namespace Telemetry.Collection
         {
             var utils = new ScoutUtils(context);
             //In this case we are calling GetRegistryValue to make an Export of the registedit file for MetaInstall without need of if{Version}.
-            utils.GetRegistryValue(MetaInstallRegKey, writer, fromRegedit:true);
+            utils.GetRegistryValue(MetaInstallRegKey, writer, recurse: true);
         }
 
         public bool HaveDataAvailable(PackageContext context)
@@ -342,9 +342,9 @@ namespace Telemetry.Collection
             try
             {
                 // Delete explicitly since this registry entry value can contain more than 32767 characters which is causing issue with RegistryHelpers.SafeRegistryDelete
-                RegistryHelpers.DeleteValue(MetaInstallerFailedLogsPathKey, isLocalSystemKey: false);
+                RegistryHelpers.DeleteValue(MetaInstallerFailedLogsPathKey, throwOnMissingValue: false);
                 // Clearing this flag marks that the last delete succeeded.
-                RegistryHelpers.DeleteValue(FailedToDeleteMsiLogsRegistriesPathKey, isLocalSystemKey: false);
+                RegistryHelpers.DeleteValue(FailedToDeleteMsiLogsRegistriesPathKey, throwOnMissingValue: false);
             }
             catch (Exception e)
             {

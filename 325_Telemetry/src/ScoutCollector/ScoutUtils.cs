@@ -933,20 +933,23 @@ namespace Telemetry.ScoutCollector
         {
             try
             {
-                RunspaceConfiguration rsConfig = RunspaceConfiguration.Create();
-                PSSnapInException warning2 = null;
-                foreach (string snapin in ConstantStrings.psSnapinList)
-                {
-                    rsConfig.AddPSSnapIn(snapin, out warning2);
-                }
-
                 // Replaces the runspace with one that has the snap-ins loaded. Later posh calls
                 // run in the new runspace.
                 psRunspace.Close();
                 psRunspace.Dispose();
-                psRunspace = RunspaceFactory.CreateRunspace(rsConfig);
+                psRunspace = RunspaceFactory.CreateRunspace();
                 psRunspace.Open();
                 posh.Runspace = psRunspace;
+                lock (this.posh)
+                {
+                    foreach (string snapin in ConstantStrings.psSnapinList)
+                    {
+                        this.posh.Commands.Clear();
+                        this.posh.AddCommand("Add-PSSnapin").AddParameter("Name", snapin).AddParameter("ErrorAction", "Stop");
+                        this.posh.Invoke();
+                    }
+                    this.posh.Commands.Clear();
+                }
             }
             catch (Exception e)
             {
