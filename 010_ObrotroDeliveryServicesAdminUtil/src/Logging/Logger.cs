@@ -85,6 +85,11 @@ namespace Obrotro.DeliveryServices.Admin.Utils.Logging
         /// <param name="e"> The exception from which the message was generated.
         /// It is used to obtain the stack trace. </param>
         /// <param name="message"> A descriptive message of the error </param>
+        public static void TraceException(Exception e)
+        {
+            TraceException(e, e.Message);
+        }
+
         public static void TraceException(Exception e, [Localizable(false)]string message)
         {
             loggingComponent.TraceException(e, message);

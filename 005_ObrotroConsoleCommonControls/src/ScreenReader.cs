@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Obrotro.Console.CommonControls
+{
+    /// <summary>
+    /// Tells whether Windows reports a screen reader running. Where the Windows call is not there,
+    /// no screen reader is reported.
+    /// </summary>
+    public static class ScreenReader
+    {
+        private const uint SPI_GETSCREENREADER = 0x0046;
+
+        public static bool Enabled
+        {
+            get
+            {
+                try
+                {
+                    bool running = false;
+                    return SystemParametersInfo(SPI_GETSCREENREADER, 0, ref running, 0) && running;
+                }
+                catch (DllNotFoundException)
+                {
+                    return false;
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    return false;
+                }
+            }
+        }
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool SystemParametersInfo(uint uiAction, uint uiParam, [MarshalAs(UnmanagedType.Bool)] ref bool pvParam, uint fWinIni);
+    }
+}
