@@ -21,6 +21,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.PerformanceCounters
             performanceCounterCategory.Counters.AddRange(FindResourceByIdCounter.CreateCounterCreationData());
             performanceCounterCategory.Counters.AddRange(IcaLaunchCounter.CreateCounterCreationData());
             performanceCounterCategory.Counters.AddRange(RadeLaunchCounter.CreateCounterCreationData());
+            performanceCounterCategory.Counters.AddRange(FindSessionByIdCounter.CreateCounterCreationData());
 
             this.Installers.Add(performanceCounterCategory);
         }

@@ -4,6 +4,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
 	public class LaunchStatusPerformanceCounter : AveragingRateTotalCounter
 	{
+		private const string ThisCounterName = "Get launch status";
+
 		/// <summary>
 		/// The category literal must match PerformanceCountersInstaller.Category, or this counter
 		/// will not be found in the installed category.

@@ -13,6 +13,8 @@ namespace WingPerformanceCounters
     /// </remarks>
     public partial class WingNetworkPerformanceCounter : AveragingRateTotalCounter
     {
+        private const string ThisCounterName = "Network Traffic";
+
         /// <summary>
         /// Gets the category of the wing performance counters
         /// </summary>

@@ -5,6 +5,8 @@ namespace Obrotro.DeliveryServices.Authentication.GallaVik.PerformanceCounters
 {
     public class AGCallbackCounter : AverageRateTotalCounterStopWatch
     {
+        public const string AGCallbackName = "AG Callback";
+
         /// <summary>
         /// The category string must equal the installer's CategoryName, since the counters are
         /// registered there.

@@ -89,6 +89,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.PerformanceCounters
             counterInstaller.Counters.AddRange(ListSessionsBodyCounter.CreateCounterCreationData());
             counterInstaller.Counters.AddRange(GetImageWholeBodyCounter.CreateCounterCreationData());
             counterInstaller.Counters.AddRange(UpdateResourcesImageCacheCounter.CreateCounterCreationData());
+            counterInstaller.Counters.AddRange(ConvertResourcesCounter.CreateCounterCreationData());
 
             Installers.Add(counterInstaller);
         }
