@@ -358,9 +358,7 @@ namespace Obrotro.Authentication.UserCredentialServices
 
         public override string ToString()
         {
-            // This prints the other message's name, so log lines for this type look like
-            // RequestSmartcardHandleMessage.
-            return "[" + "RequestSmartcardHandleMessage: " +
+            return "[" + "InitializeSmartcardSessionMessage: " +
                    "CertificateThumbprint: " + CertificateThumbprint + ", " +
                    "ProcessId: " + ProcessId + ", " +
                    "ProcessName: " + ProcessName + ", " +
