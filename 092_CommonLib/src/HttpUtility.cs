@@ -42,6 +42,12 @@ namespace CommonLib
                     }
                 }
             }
+            catch (WebException ex) when (ex.Response is HttpWebResponse errorResponse)
+            {
+                text = "";
+                errorString = ex.Message;
+                return (int)errorResponse.StatusCode;
+            }
             catch (Exception ex)
             {
                 text = "";
