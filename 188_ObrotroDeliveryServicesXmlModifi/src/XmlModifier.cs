@@ -665,7 +665,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                 if (expression == null)
                 {
                     //createNode
-                    expression = currentNode.OwnerDocument.CreateElement(node);
+                    expression = sourceRoot.OwnerDocument.CreateElement(node);
                     currentNode.AppendChild(expression);
                 }
                 currentNode = expression;
