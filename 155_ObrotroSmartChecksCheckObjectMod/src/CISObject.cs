@@ -228,7 +228,7 @@ namespace Obrotro.SmartChecks.CheckObjectModel
 
         IDictionaryEnumerator IDictionary.GetEnumerator()
         {
-            return mStore.GetEnumerator();
+            return ((IDictionary)mStore).GetEnumerator();
         }
 
         void IDictionary.Remove(object key)
@@ -238,7 +238,7 @@ namespace Obrotro.SmartChecks.CheckObjectModel
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return mStore.GetEnumerator();
+            return ((IDictionary)mStore).GetEnumerator();
         }
 
         protected CISObject()

@@ -127,9 +127,9 @@ namespace Obrotro.SmartChecks.Reporting
             var referenceForest = PlantReferenceForest(result, referenceDictionary);
 
             var alertDataDictionary = new Dictionary<string, AlertData>(StringComparer.InvariantCultureIgnoreCase);
-            // The result must hold "alerts" as a sequence of dictionaries; a missing key or
-            // another shape throws here.
-            var alerts = (IEnumerable<IDictionary>) result["alerts"];
+            // "alerts" may be a sequence of dictionaries or a single one, as a Result stores a
+            // lone alert bare; a missing key or another shape throws here.
+            var alerts = result["alerts"] as IEnumerable<IDictionary> ?? new[] { (IDictionary) result["alerts"] };
             foreach (var alert in alerts)
             {
                 var keysEnumerator = alert.Keys.GetEnumerator();
