@@ -195,6 +195,26 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Models
         /// <summary>
         /// Return the data only.
         /// </summary>
-        OnlyData = 2
+        OnlyData = 2,
+        /// <summary>
+        /// The standard output of the operation (the client's default).
+        /// </summary>
+        Standard = 3,
+        /// <summary>
+        /// Return the values of the key.
+        /// </summary>
+        Values = 4,
+        /// <summary>
+        /// Return each key individually.
+        /// </summary>
+        Individual = 5,
+        /// <summary>
+        /// Return keys with their path relative to the root.
+        /// </summary>
+        RelativePath = 6,
+        /// <summary>
+        /// Leave the output format to the server.
+        /// </summary>
+        Default = 7
     }
 }
