@@ -20,7 +20,12 @@ namespace Obrotro.Web.JsonDataContract
         /// Full sits after Default, so reordering the members or assigning explicit values would
         /// change which one an uninitialised value means.
         /// </summary>
-        Full
+        Full,
+        /// <summary>
+        /// The name the store proxy checks for detailed data; it stands for Full, so a client
+        /// that asks for Full gets the icons and other extra info.
+        /// </summary>
+        Icons = Full
     }
 
     /// <summary>
