@@ -152,9 +152,8 @@ namespace Obrotro.DeliveryServices.Diagnostics
         private long GetMaxFileSize()
         {
             var maxFileSizeKB = GetIntegerAttribute(CustomTracingParameters.MaxFileSizeAttributeName);
-            // Converts KB to bytes, e.g. 5000 becomes 5,120,000. The int result is widened to long
-            // by the return type.
-            return CircularTraceListener.GetValidMaxFileSizeKb(maxFileSizeKB) * 1024;
+            // Converts KB to bytes, e.g. 5000 becomes 5,120,000.
+            return CircularTraceListener.GetValidMaxFileSizeKb(maxFileSizeKB) * 1024L;
         }
 
         private int GetFileCount()

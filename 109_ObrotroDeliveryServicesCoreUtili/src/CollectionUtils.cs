@@ -41,17 +41,17 @@ if (current == compareWith)
             return value.OfType<object>().IsEqualTo(compareList.OfType<object>());
         }
 
-        public static bool IsNullOrEmpty<T>(T[] array)
+        public static bool IsNullOrEmpty<T>(this T[] array)
         {
             return (array == null) || (array.Length == 0);
         }
 
-        public static bool IsNullOrEmpty<T>(IList<T> list)
+        public static bool IsNullOrEmpty<T>(this IList<T> list)
         {
             return (list == null) || (list.Count == 0);
         }
 
-        public static bool IsNullOrEmpty<T>(IEnumerable<T> values)
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> values)
         {
             return (values == null) || (values.Count() == 0);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Obrotro.DeliveryServices.CoreUtilities
 {
@@ -33,6 +34,96 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                     yield return result;
                 }
             }
+        }
+
+        /// <summary>
+        /// The items' strings joined with the separator (a null item gives an empty string); "" for null.
+        /// </summary>
+        public static string ToArrayString<T>(this IEnumerable<T> items, string separator = ",")
+        {
+            if (items == null)
+            {
+                return "";
+            }
+            return string.Join(separator, items.Select(item => item == null ? "" : item.ToString()));
+        }
+
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> source) where T : class
+        {
+            return source.Where(item => item != null);
+        }
+
+        /// <summary>
+        /// Drops repeated items, keeping the first occurrence of each in the original order.
+        /// </summary>
+        public static IEnumerable<T> DistinctPreservingOrder<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null)
+        {
+            if (source == null)
+            {
+                throw new ArgumentNullException("source");
+            }
+            var seen = new HashSet<T>(comparer ?? EqualityComparer<T>.Default);
+            foreach (var item in source)
+            {
+                if (seen.Add(item))
+                {
+                    yield return item;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Splits the sequence into arrays of at most <paramref name="chunkSize"/> items, in order.
+        /// </summary>
+        public static List<T[]> ChunkToArrays<T>(this IEnumerable<T> source, int chunkSize)
+        {
+            if (source == null)
+            {
+                throw new ArgumentNullException("source");
+            }
+            if (chunkSize <= 0)
+            {
+                throw new ArgumentOutOfRangeException("chunkSize");
+            }
+            var chunks = new List<T[]>();
+            var chunk = new List<T>(chunkSize);
+            foreach (var item in source)
+            {
+                chunk.Add(item);
+                if (chunk.Count == chunkSize)
+                {
+                    chunks.Add(chunk.ToArray());
+                    chunk.Clear();
+                }
+            }
+            if (chunk.Count > 0)
+            {
+                chunks.Add(chunk.ToArray());
+            }
+            return chunks;
+        }
+
+        /// <summary>
+        /// Yields items up to and including the first one that matches the predicate.
+        /// </summary>
+        public static IEnumerable<T> TakeUntil<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            foreach (var item in source)
+            {
+                yield return item;
+                if (predicate(item))
+                {
+                    yield break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies the function to the value, or gives the result type's default when the value is null.
+        /// </summary>
+        public static TResult IfNotNull<T, TResult>(this T value, Func<T, TResult> func) where T : class
+        {
+            return value == null ? default(TResult) : func(value);
         }
     }
 }

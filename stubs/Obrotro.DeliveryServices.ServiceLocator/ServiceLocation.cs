@@ -29,8 +29,9 @@ namespace Obrotro.DeliveryServices.ServiceLocator
             {
                 return ServiceLocator.Current.GetInstance<T>();
             }
-            catch (ActivationException)
+            catch (System.Exception e) when (e is ActivationException || e.GetType().Name == "ComponentNotFoundException")
             {
+                // Windsor's locator lets its not-found exception through unwrapped.
                 return default(T);
             }
         }

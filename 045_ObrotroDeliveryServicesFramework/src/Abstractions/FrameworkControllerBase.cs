@@ -29,7 +29,7 @@ using Obrotro.DeliveryServices.Framework.Tenant;
 using Obrotro.DeliveryServices.Framework.Tenant.Exceptions;
 using Obrotro.DeliveryServices.Framework.Utilities;
 using Obrotro.DeliveryServices.Framework.Utilities.Exceptions;
-using Obrotro.DeliveryServices.Framework.Utilities.ServiceUtilities;
+using static Obrotro.DeliveryServices.Framework.Utilities.ServiceUtilities;
 
 namespace Obrotro.DeliveryServices.Framework.Abstractions
 {
@@ -1300,7 +1300,7 @@ namespace Obrotro.DeliveryServices.Framework.Abstractions
 
             //Windows service and IIS instances that DeleteInstance will try to stop that are needed for safe action when this action is running.
             ServiceTemporaryStopper.StopServiceSettings[] blockerAndSafeServices =
-                new[] { W3CLoggingServiceName, WWWPublishingServiceName, WindowsProcessActivationServiceName }.Select(svc => new ServiceTemporaryStopper.StopServiceSettings(svc, blockIISRestoreInWhenDisposing: true))
+                new[] { W3CLoggingServiceName, WWWPublishingServiceName, WindowsProcessActivationServiceName }.Select(svc => new ServiceTemporaryStopper.StopServiceSettings(svc, disable: true))
                     .Concat(ServiceTemporaryStopper.BlockingServicesSafeForXd).ToArray();
 
             // The deletion order is computed before any service is stopped. The stopper is

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Obrotro.DeliveryServices.Framework.Configuration;
 using Obrotro.DeliveryServices.Framework.Feature;
 using Obrotro.DeliveryServices.Framework.Feature.Data;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;

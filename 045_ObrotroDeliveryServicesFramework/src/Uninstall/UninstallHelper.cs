@@ -6,7 +6,7 @@ using System.Reflection;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 using Obrotro.DeliveryServices.Framework.Install;
 using Obrotro.DeliveryServices.Framework.Interfaces;
-using Obrotro.DeliveryServices.Framework.Utilities.ServiceUtilities;
+using static Obrotro.DeliveryServices.Framework.Utilities.ServiceUtilities;
 using Obrotro.DeliveryServices.Framework.Properties;
 using System.IO;
 using System.Diagnostics;

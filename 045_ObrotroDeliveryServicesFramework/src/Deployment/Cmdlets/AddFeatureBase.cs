@@ -59,12 +59,14 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Cmdlets
 						// subclass in the module's assembly, which is instantiated only to get its
 						// Name.
 						Assembly asm = Assembly.LoadFrom(path);
-						Type type = asm.GetTypes().FirstOrDefault(typ => (typ.BaseType != null) && (typ.BaseType == typeof(PSSnapIn)));
+						// PSSnapIn is Windows PowerShell's own type, absent from PowerShell Standard,
+						// so it is matched and read by name.
+						Type type = asm.GetTypes().FirstOrDefault(typ => (typ.BaseType != null) && (typ.BaseType.FullName == "System.Management.Automation.PSSnapIn"));
 						if (type != null)
 						{
-							PSSnapIn psSnapIn = (PSSnapIn)Activator.CreateInstance(type);
+							object psSnapIn = Activator.CreateInstance(type);
 
-							snapInName = psSnapIn.Name;
+							snapInName = (string)type.GetProperty("Name").GetValue(psSnapIn, null);
 						}
 					}
 					else

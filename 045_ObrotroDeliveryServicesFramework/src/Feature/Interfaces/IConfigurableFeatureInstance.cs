@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Framework.Configuration.Data;
 
 namespace Obrotro.DeliveryServices.Framework.Feature.Interfaces
 {

@@ -1,0 +1,15 @@
+using System.Security.Principal;
+
+namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
+{
+    /// <summary>
+    /// Well-known accounts, by SID so that they resolve whatever the system's language.
+    /// </summary>
+    public static class NTAccountExtensions
+    {
+        public static IdentityReference LocalAdministratorsGroup
+        {
+            get { return new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null); }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Obrotro.DeliveryServices.Framework.Tenant
+{
+    /// <summary>
+    /// A certificate owned by a tenant, named by its thumbprint.
+    /// </summary>
+    [Serializable]
+    public class FrameworkTenantCertificate
+    {
+        [XmlAttribute("thumbprint")]
+        public string Thumbprint { get; set; }
+
+        /// <summary>
+        /// A thumbprint is the SHA-1 hash of the certificate: 40 hexadecimal digits, upper case.
+        /// </summary>
+        public static bool IsWellFormedCertificateThumbprint(string thumbprint)
+        {
+            return thumbprint != null && thumbprint.Length == 40 &&
+                   thumbprint.All(c => (c >= '0' && c <= '9') || (c >= 'A' && c <= 'F'));
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace Obrotro.DeliveryServices.CoreUtilities
+{
+    public static class DictionaryExtensions
+    {
+        /// <summary>
+        /// The value stored under the key, or <paramref name="defaultValue"/> when there is none.
+        /// </summary>
+        public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue))
+        {
+            TValue value;
+            return dictionary.TryGetValue(key, out value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// The value stored under the key; when there is none, the creator's value is stored and returned.
+        /// </summary>
+        public static TValue GetOrCreate<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, Func<TValue> creator)
+        {
+            TValue value;
+            if (!dictionary.TryGetValue(key, out value))
+            {
+                value = creator();
+                dictionary[key] = value;
+            }
+            return value;
+        }
+    }
+}
