@@ -27,8 +27,8 @@ namespace TelemetryModule.Commands
                 pipeClient.Connect(5000);
                 using (var tokenSig = new TokenSignature())
                 {
-                    var msgPayload = new UpdatePersistedUploadTokenReq(tokenSig.Token, TokenTypeEnum.NONE, TokenTypeEnum.NONE);
-                    var rsp = pipeClient.SendRequest<UpdatePersistedUploadTokenReq>(TelemetryServiceMessageTypes.UpdatePersistedUploadTokenReq, msgPayload);
+                    var msgPayload = new UpdatePersistedUploadTokenReq(tokenSig.Token, TokenTypeEnum.None, TokenTypeEnum.None);
+                    var rsp = pipeClient.SendRequest<UpdatePersistedUploadTokenReq>(TelemetryServiceMessageTypes.MsgTypeUpdatePersistedUploadTokenReq, msgPayload);
 
                     HanldeResponse(rsp.MsgType, rsp.Payload);
                 }

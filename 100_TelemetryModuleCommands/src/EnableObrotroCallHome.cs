@@ -63,17 +63,17 @@ namespace TelemetryModule.Commands
             if (Credential != null)
             {
                 authToken.userToken = RequestUserToken(Credential);
-                authToken.sourceTokenType = TokenTypeEnum.CUSTOMERSUPPLIEDCREDENTIALS;
+                authToken.sourceTokenType = TokenTypeEnum.Identity;
             }
             else if (!String.IsNullOrEmpty(UploadToken))
             {
                 authToken.userToken = UploadToken;
-                authToken.sourceTokenType = TokenTypeEnum.UPLOADTOKEN;
+                authToken.sourceTokenType = TokenTypeEnum.Upload;
             }
             else if (!String.IsNullOrEmpty(UploadGrantToken))
             {
                 authToken.userToken = UploadGrantToken;
-                authToken.sourceTokenType = TokenTypeEnum.UPLOADGRANTTOKEN;
+                authToken.sourceTokenType = TokenTypeEnum.UploadGrant;
             }
 
             return authToken;
@@ -87,7 +87,7 @@ namespace TelemetryModule.Commands
             {
                 // MasterImage stores a grant token so that images cloned from this machine can
                 // mint their own upload tokens.
-                TokenTypeEnum dstTokenType = MasterImage ? TokenTypeEnum.UPLOADGRANTTOKEN : TokenTypeEnum.UPLOADTOKEN;
+                TokenTypeEnum dstTokenType = MasterImage ? TokenTypeEnum.UploadGrant : TokenTypeEnum.Upload;
 
                 // A credential is exchanged with the service before Collect is validated, so a bad
                 // credential terminates before any registry write.
@@ -115,7 +115,7 @@ namespace TelemetryModule.Commands
                             {
                                 pipeClient.Connect(5000);
                                 var msgPayload = new UpdatePersistedUploadTokenReq(tokenSig.Token, authToken.sourceTokenType, dstTokenType);
-                                var rsp = pipeClient.SendRequest<UpdatePersistedUploadTokenReq>(TelemetryServiceMessageTypes.UpdatePersistedUploadTokenReq, msgPayload);
+                                var rsp = pipeClient.SendRequest<UpdatePersistedUploadTokenReq>(TelemetryServiceMessageTypes.MsgTypeUpdatePersistedUploadTokenReq, msgPayload);
 
                                 HandleUpdateResponse(rsp.MsgType, rsp.Payload);
                             }

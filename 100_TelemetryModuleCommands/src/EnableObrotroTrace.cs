@@ -47,7 +47,7 @@ namespace TelemetryModule.Commands
                 var msgPayload = new SendInterruptReq();
 
                 var rsp = pipeClient.SendRequest<SendInterruptReq>(
-                    TelemetryServiceMessageTypes.SendInterruptReq,
+                    TelemetryServiceMessageTypes.MsgTypeSendInterruptReq,
                     msgPayload);
 
                 HandleInterruptResp(rsp.MsgType, rsp.Payload);

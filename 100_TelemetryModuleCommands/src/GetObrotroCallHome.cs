@@ -25,7 +25,7 @@ namespace TelemetryModule.Commands
             {
                 pipeClient.Connect(5000);
                 var req = new GetPersistedUploadTokenTypeReq();
-                var rsp = pipeClient.SendRequest<GetPersistedUploadTokenTypeReq>(TelemetryServiceMessageTypes.GetPersistedUploadTokenTypeReq, req);
+                var rsp = pipeClient.SendRequest<GetPersistedUploadTokenTypeReq>(TelemetryServiceMessageTypes.MsgTypeGetPersistedUploadTokenTypeReq, req);
 
                 HanldeResponse(rsp.MsgType, rsp.Payload);
             }
@@ -34,14 +34,14 @@ namespace TelemetryModule.Commands
         private void HanldeResponse(TelemetryServiceMessageTypes msgType, byte[] payload)
         {
             // Any other response type produces no output and no error.
-            if (TelemetryServiceMessageTypes.GetPersistedUploadTokenTypeRsp == msgType)
+            if (TelemetryServiceMessageTypes.MsgTypeGetPersistedUploadTokenTypeRsp == msgType)
             {
                 var rsp = MessageReceivedEventArgs<TelemetryServiceMessageTypes>.Deserialize<GetPersistedUploadTokenTypeRsp>(payload);
                 // Any non-NONE token type counts as enabled; a persisted upload grant token marks
                 // a master image.
                 var obrotroCallHome = new ObrotroCallHome {
                     IsEnabled = (uint)rsp.tokenType != 0,
-                    IsMasterImage = (rsp.tokenType == TokenTypeEnum.UPLOADGRANTTOKEN)
+                    IsMasterImage = (rsp.tokenType == TokenTypeEnum.UploadGrant)
                 };
                 
                 WriteObject(obrotroCallHome);

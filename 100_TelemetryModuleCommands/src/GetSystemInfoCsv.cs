@@ -31,7 +31,7 @@ namespace TelemetryModule.Commands
             {
                 pipeClient.Connect(5000);
                 var req = new GetSystemInfoReq(IsStart, OutputPath);
-                var rsp = pipeClient.SendRequest<GetSystemInfoReq>(TelemetryServiceMessageTypes.GetSystemInfoReq, req);
+                var rsp = pipeClient.SendRequest<GetSystemInfoReq>(TelemetryServiceMessageTypes.MsgTypeGetSystemInfoReq, req);
 
                 HandleResponse(rsp.MsgType, rsp.Payload);
             }

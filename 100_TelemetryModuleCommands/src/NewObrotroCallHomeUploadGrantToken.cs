@@ -50,7 +50,7 @@ namespace TelemetryModule.Commands
             try
             {
                 // An expiration of 0 means ValidUntil was not given.
-                string grantToken = TelemetryCoordinator.NewCISToken(userToken, TokenTypeEnum.CUSTOMERSUPPLIEDCREDENTIALS, TokenTypeEnum.UPLOADGRANTTOKEN, expiration);
+                string grantToken = TelemetryCoordinator.NewCISToken(userToken, TokenTypeEnum.Identity, TokenTypeEnum.UploadGrant, expiration);
                 WriteObject(grantToken);
             }
             catch (Exception e)

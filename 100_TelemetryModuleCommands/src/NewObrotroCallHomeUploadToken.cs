@@ -37,7 +37,7 @@ namespace TelemetryModule.Commands
             {
                 // Exchanges the grant token for an upload token; 0 expiration means ValidUntil was
                 // not given.
-                string token = TelemetryCoordinator.NewCISToken(UploadGrantToken, TokenTypeEnum.UPLOADGRANTTOKEN, TokenTypeEnum.UPLOADTOKEN, expiration);
+                string token = TelemetryCoordinator.NewCISToken(UploadGrantToken, TokenTypeEnum.UploadGrant, TokenTypeEnum.Upload, expiration);
                 WriteObject(token);
             }
             catch (Exception e)

@@ -14,7 +14,7 @@ namespace TelemetryModule.Commands
     /// <summary>
     /// Revokes any token passed in; no check of its type is made here.
     /// </summary>
-    [Cmdlet(VerbsLifecycle.Revoke, "ObrotroCallHomeToken")]
+    [Cmdlet(VerbsSecurity.Revoke, "ObrotroCallHomeToken")]
     public class RevokeObrotroCallHomeToken : PSCmdlet
     {
         [Parameter(

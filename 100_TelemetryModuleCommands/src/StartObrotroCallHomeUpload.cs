@@ -558,7 +558,7 @@ namespace TelemetryModule.Commands
                 string userName = account;
                 if (account.StartsWith("."))
                 {
-                    userName = account.Replace(".", System.Net.Dns.GetHostName());
+                    userName = System.Net.Dns.GetHostName() + account.Substring(1);
                 }
 
                 if (!sysAccounts.Any(x => x.Equals(userName, StringComparison.OrdinalIgnoreCase)))

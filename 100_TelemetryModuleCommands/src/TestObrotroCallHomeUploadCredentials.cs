@@ -48,10 +48,10 @@ namespace TelemetryModule.Commands
 
             if (result == ObrotroCallHomeUploadCredentialsStatus.Valid && identityToken != null)
             {
-                result = VerifyRTTFToken(identityToken, TokenTypeEnum.CIS_TOKEN, TokenTypeEnum.CIS_RTTF_TOKEN, ref rttfToken, ref incompleteMessage);
+                result = VerifyRTTFToken(identityToken, TokenTypeEnum.Identity, TokenTypeEnum.UploadGrant, ref rttfToken, ref incompleteMessage);
                 if (result == ObrotroCallHomeUploadCredentialsStatus.Valid && rttfToken != null)
                 {
-                    result = VerifyRTTFToken(rttfToken, TokenTypeEnum.CIS_RTTF_TOKEN, TokenTypeEnum.CIS_MBA_TOKEN, ref mbaToken, ref incompleteMessage);
+                    result = VerifyRTTFToken(rttfToken, TokenTypeEnum.UploadGrant, TokenTypeEnum.Upload, ref mbaToken, ref incompleteMessage);
                 }
             }
 

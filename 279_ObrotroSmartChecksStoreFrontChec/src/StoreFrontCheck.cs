@@ -1111,10 +1111,13 @@ namespace Obrotro.SmartChecks.StoreFrontCheck
 			Logger.TraceInformation("Run PS:" + dllPath + psscript);
 			// A new runspace is made for every script and closed in the finally block, so no state
 			// is carried from one script to the next.
-			Runspace runSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+			// The default runspace and a PowerShell pipeline on it: PowerShell Standard has neither
+			// RunspaceConfiguration (gone in PowerShell 7 too) nor Pipeline.
+			Runspace runSpace = RunspaceFactory.CreateRunspace();
 			runSpace.Open();
 
-			Pipeline pipeLine = runSpace.CreatePipeline();
+			PowerShell pipeLine = PowerShell.Create();
+			pipeLine.Runspace = runSpace;
 			// Scripts are looked up next to this assembly, because dllPath ends in a backslash.
 			Command command = new Command(dllPath + psscript);
 			
@@ -1128,7 +1131,7 @@ namespace Obrotro.SmartChecks.StoreFrontCheck
 				}
 			}
 
-			pipeLine.Commands.Add(command);
+			pipeLine.Commands.AddCommand(command);
 			Collection<PSObject> psResults = null;
 
 			try

@@ -5,7 +5,6 @@ using System.Text;
 using Obrotro.SmartChecks.Core;
 using Microsoft.Web.Administration;
 using Obrotro.SmartChecks.CheckObjectModel;
-using Obrotro.SmartChecks.CheckObjectModel.Outputs;
 
 namespace Obrotro.SmartChecks.StoreFrontCheck
 {
@@ -13,7 +12,7 @@ namespace Obrotro.SmartChecks.StoreFrontCheck
     /// Exposed to PowerShell as Invoke-StoreFrontCheck; takes no parameters and writes the result
     /// of one check run to the pipeline.
     /// </summary>
-    [Cmdlet(VerbsCommon.Invoke,"StoreFrontCheck")]
+    [Cmdlet(VerbsLifecycle.Invoke,"StoreFrontCheck")]
     public class InvokeStoreFrontCheckCommand : PSCmdlet
     {
         protected override void ProcessRecord()
