@@ -669,9 +669,12 @@ namespace Obrotro.SmartChecks.LicenseServerCheck
         public virtual Collection<PSObject> runPS(string psscript, Dictionary<string, string> dictParams = null)
         {
             Logger.TraceInformation("Run PS:" + dllPath + psscript);
-            Runspace runspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+            // The default runspace and a PowerShell pipeline on it: RunspaceConfiguration and
+            // Pipeline are in neither PowerShell Standard nor PowerShell 7.
+            Runspace runspace = RunspaceFactory.CreateRunspace();
             runspace.Open();
-            Pipeline pipeline = runspace.CreatePipeline();
+            PowerShell pipeline = PowerShell.Create();
+            pipeline.Runspace = runspace;
             Command command = new Command(dllPath + psscript);
 
             if (dictParams != null)
@@ -684,7 +687,7 @@ namespace Obrotro.SmartChecks.LicenseServerCheck
                 }
             }
 
-            pipeline.Commands.Add(command);
+            pipeline.Commands.AddCommand(command);
             Collection<PSObject> Results = null;
             try
             {
