@@ -51,9 +51,9 @@ namespace com.obrotro.sslsdk.dotnet
 
     private const int MINIMUM_KEY_LENGTH = 512;
 
-    private static string basicConstraintsExtensionOid = new X509BasicConstraintsExtension ().Oid.FriendlyName;
-    private static string keyUsageExtensionOid = new X509KeyUsageExtension ().Oid.FriendlyName;
-    private static string enchancedKeyUsageExtensionOid = new X509EnhancedKeyUsageExtension ().Oid.FriendlyName;
+    private static string basicConstraintsExtensionOid = new X509BasicConstraintsExtension ().Oid.Value;
+    private static string keyUsageExtensionOid = new X509KeyUsageExtension ().Oid.Value;
+    private static string enchancedKeyUsageExtensionOid = new X509EnhancedKeyUsageExtension ().Oid.Value;
 
     public static readonly IEqualityComparer<Certificate> EqualityComparer = new EqualityComparerImpl ();
 

@@ -557,10 +557,10 @@ namespace com.obrotro.sslsdk.dotnet
             try
             {
                 // assume it's an intermediate
-                Certificate.SSLcerttype certType = (positionInChain == 0) ? Certificate.SSLcerttype.CertLeaf : Certificate.SSLcerttype.CertIntermediateCA;
+                Certificate.SSLcerttype certType = (positionInChain == 0) ? Certificate.SSLcerttype.SSLcerttype_ident : Certificate.SSLcerttype.SSLcerttype_intermediate;
                 certificate.CheckCertificateUsage(policy, certType, positionInChain);
 
-                Certificate.SSLcerttype issuerType = issuerIsRoot ? Certificate.SSLcerttype.CertRootCA : Certificate.SSLcerttype.CertIntermediateCA;
+                Certificate.SSLcerttype issuerType = issuerIsRoot ? Certificate.SSLcerttype.SSLcerttype_ca : Certificate.SSLcerttype.SSLcerttype_intermediate;
                 issuer.CheckCertificateUsage(policy, issuerType, positionInChain + 1);
             }
             catch (ObrotroCertificateException ce)
@@ -888,8 +888,8 @@ namespace com.obrotro.sslsdk.dotnet
             }
 
             /* Check Certificate Extensions unmodified */
-            X509Extension oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509BasicConstraintsExtension().Oid.FriendlyName];
-            X509Extension oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509BasicConstraintsExtension().Oid.FriendlyName];
+            X509Extension oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509BasicConstraintsExtension().Oid.Value];
+            X509Extension oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509BasicConstraintsExtension().Oid.Value];
             if (oX509Extension_old == null || oX509Extension_new == null || !oX509Extension_old.RawData.SequenceEqual(oX509Extension_new.RawData))
             {
                 Obrotro.TrustFabric.ClientSDK.TraceModules.Core.TraceError("checkUpdateCertificateTrustByLink {0} and {1} basicConstraints mismatch", newCertificate.X509Certificate2.GetNameInfo(X509NameType.DnsName, false), oldCertificate.X509Certificate2.GetNameInfo(X509NameType.DnsName, false));
@@ -897,8 +897,8 @@ namespace com.obrotro.sslsdk.dotnet
                 return error;
             }
 
-            oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509KeyUsageExtension().Oid.FriendlyName];
-            oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509KeyUsageExtension().Oid.FriendlyName];
+            oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509KeyUsageExtension().Oid.Value];
+            oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509KeyUsageExtension().Oid.Value];
 
             // Key usage may be absent from both, but if either has it, both must carry identical
             // bytes. EKU below follows the same rule.
@@ -912,8 +912,8 @@ namespace com.obrotro.sslsdk.dotnet
                 }
             }
 
-            oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509EnhancedKeyUsageExtension().Oid.FriendlyName];
-            oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509EnhancedKeyUsageExtension().Oid.FriendlyName];
+            oX509Extension_old = oldCertificate.X509Certificate2.Extensions[new X509EnhancedKeyUsageExtension().Oid.Value];
+            oX509Extension_new = newCertificate.X509Certificate2.Extensions[new X509EnhancedKeyUsageExtension().Oid.Value];
 
             if (oX509Extension_old != null || oX509Extension_new != null)
             {
