@@ -125,5 +125,16 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         {
             return value == null ? default(TResult) : func(value);
         }
+
+        /// <summary>
+        /// Runs the action on each item of the sequence, in order.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+            }
+        }
     }
 }

@@ -49,36 +49,36 @@ namespace TelemetryService.Implementation.Triggering
         {
             switch (evtArg.MessageType)
             {
-                case TelemetryServiceMessageTypes.UpdatePersistedUploadTokenReq:
+                case TelemetryServiceMessageTypes.MsgTypeUpdatePersistedUploadTokenReq:
                     {
                         UpdatePersistedUploadTokenReq req = MessageReceivedEventArgs<TelemetryServiceMessageTypes>.Deserialize<UpdatePersistedUploadTokenReq>(evtArg.GetMessage());
                         UpdatePersistedUploadToken(req.userToken, req.sourceTokenType, req.targetTokenType).Wait();
 
                         UpdatePersistedUploadTokenRsp rsp = new UpdatePersistedUploadTokenRsp();
-                        _PipeServer.Send(TelemetryServiceMessageTypes.UpdatePersistedUploadTokenRsp, rsp);
+                        _PipeServer.Send(TelemetryServiceMessageTypes.MsgTypeUpdatePersistedUploadTokenRsp, rsp);
                     }
                     break;
 
-                case TelemetryServiceMessageTypes.GetPersistedUploadTokenTypeReq:
+                case TelemetryServiceMessageTypes.MsgTypeGetPersistedUploadTokenTypeReq:
                     {
                         TokenTypeEnum type = GetPersistedUploadTokenType();
                         GetPersistedUploadTokenTypeRsp rsp = new GetPersistedUploadTokenTypeRsp(type);
-                        _PipeServer.Send(TelemetryServiceMessageTypes.GetPersistedUploadTokenTypeRsp, rsp);
+                        _PipeServer.Send(TelemetryServiceMessageTypes.MsgTypeGetPersistedUploadTokenTypeRsp, rsp);
                     }
                     break;
-                case TelemetryServiceMessageTypes.InterruptReq:
+                case TelemetryServiceMessageTypes.MsgTypeSendInterruptReq:
                     {
                         SendInterrupt();
                         SendInterruptRsp rsp = new SendInterruptRsp();
-                        _PipeServer.Send(TelemetryServiceMessageTypes.InterruptRsp, rsp);
+                        _PipeServer.Send(TelemetryServiceMessageTypes.MsgTypeSendInterruptRsp, rsp);
                     }
                     break;
-                case TelemetryServiceMessageTypes.GetSystemInfoReq:
+                case TelemetryServiceMessageTypes.MsgTypeGetSystemInfoReq:
                     {
                         GetSystemInfoReq GetSystemInfoReq = MessageReceivedEventArgs<TelemetryServiceMessageTypes>.Deserialize<GetSystemInfoReq>(evtArg.GetMessage());
                         GetSystemInfo(GetSystemInfoReq.IsStart, GetSystemInfoReq.OutputPath);
                         GetSystemInfoRsp GetSystemInfoRsp = new GetSystemInfoRsp();
-                        _PipeServer.Send(TelemetryServiceMessageTypes.GetSystemInfoRsp, GetSystemInfoRsp);
+                        _PipeServer.Send(TelemetryServiceMessageTypes.MsgTypeGetSystemInfoRsp, GetSystemInfoRsp);
                     }
                     break;
                 default:
@@ -128,14 +128,14 @@ namespace TelemetryService.Implementation.Triggering
                     t = token;
                 }
                 // convert a user token to UploadGrantToken or UploadToken
-                else if (sourceType == TokenTypeEnum.UserToken)
+                else if (sourceType == TokenTypeEnum.Identity)
                 {
                     CisClient cis = new CisClient(null, null, false);
-                    if (targetType == TokenTypeEnum.UploadGrantToken)
+                    if (targetType == TokenTypeEnum.UploadGrant)
                     {
                         t = await cis.GetUploadGrantTokenAsync(token, 0);
                     }
-                    else if (targetType == TokenTypeEnum.UploadToken)
+                    else if (targetType == TokenTypeEnum.Upload)
                     {
                         string grant = await cis.GetUploadGrantTokenAsync(token, 0);
                         t = await cis.GetUploadTokenAsync(grant);
@@ -143,12 +143,12 @@ namespace TelemetryService.Implementation.Triggering
                 }
 
                 // Write
-                if (targetType == TokenTypeEnum.UploadGrantToken)
+                if (targetType == TokenTypeEnum.UploadGrant)
                 {
                     TokenStore.DeleteUploadToken();
                     TokenStore.UploadGrantToken = t;
                 }
-                else if (targetType == TokenTypeEnum.UploadToken)
+                else if (targetType == TokenTypeEnum.Upload)
                 {
                     TokenStore.DeleteUploadGrantToken();
                     TokenStore.UploadToken = t;
@@ -165,8 +165,8 @@ namespace TelemetryService.Implementation.Triggering
         // get an existed Token
         private TokenTypeEnum GetPersistedUploadTokenType()
         {
-            return (TokenStore.UploadGrantTokenExists ? TokenTypeEnum.UploadGrantToken : TokenTypeEnum.None) |
-                   (TokenStore.UploadTokenExists ? TokenTypeEnum.UploadToken : TokenTypeEnum.None);
+            return (TokenStore.UploadGrantTokenExists ? TokenTypeEnum.UploadGrant : TokenTypeEnum.None) |
+                   (TokenStore.UploadTokenExists ? TokenTypeEnum.Upload : TokenTypeEnum.None);
         }
 
         // to send a manual upload interrupt.

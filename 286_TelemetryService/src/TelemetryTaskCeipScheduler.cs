@@ -190,10 +190,10 @@ namespace TelemetryService
                 {
                     TriggerEventArgs arg = new TriggerEventArgs
                     {
-                        CollectType = Telemetry.CollectTypeEnum.Collect,
+                        CollectType = Telemetry.CollectTypeEnum.Ceip,
                         Streaming = Telemetry.CeipConfiguration.IsStreamingEnabled,
                         ParallelCollection = Telemetry.CeipConfiguration.IsParallelCollection,
-                        Reason = Telemetry.UploadReasonEnum.Ceip
+                        Reason = Telemetry.UploadReasonEnum.Scheduled
                     };
                     var packageSummary = _coordinator.DoWork(arg);
                     // A null summary leaves the stored VDA CEIP time unchanged.

@@ -46,33 +46,37 @@ namespace Obrotro.StoreFrontConfiguration.Manager
             }
 
             // Groups are walked before top-level sections, and nested groups recurse depth-first.
-            this.ManageObjects(config.SectionGroups, objectToManage, isSaveOperation);
-            this.ManageObjects(config.Sections, objectToManage, isSaveOperation);
+            this.ManageObjects(config.SectionGroups, string.Empty, objectToManage, isSaveOperation);
+            this.ManageObjects(config.Sections, string.Empty, objectToManage, isSaveOperation);
         }
         
-        private void ManageObjects(ConfigurationSectionGroupCollection groups, object objectToManage, bool isSaveOperation)
+        private void ManageObjects(ConfigurationSectionGroupCollection groups, string parentPath, object objectToManage, bool isSaveOperation)
         {
-            foreach (ConfigurationSectionGroup group in groups)
+            // Walked by name, with the path built here: Mono enumerates a group collection's names
+            // and gives groups and sections no full names.
+            foreach (string groupName in groups.Keys)
             {
-                // A group is skipped by its name or by SectionGroupName. Skipping it also skips
+                string groupPath = parentPath + groupName;
+                // A group is skipped by its name or by its path. Skipping it also skips
                 // everything nested under it.
-                if (this.sectionMap.IgnoreSectionGroups.Contains(group.Name) || sectionMap.IgnorePath.Contains(group.SectionGroupName))
+                if (this.sectionMap.IgnoreSectionGroups.Contains(groupName) || sectionMap.IgnorePath.Contains(groupPath))
                 {
                     continue;
                 }
-                this.ManageObjects(group.SectionGroups, objectToManage, isSaveOperation);
-                this.ManageObjects(group.Sections, objectToManage, isSaveOperation);
+                ConfigurationSectionGroup group = groups[groupName];
+                this.ManageObjects(group.SectionGroups, groupPath + "/", objectToManage, isSaveOperation);
+                this.ManageObjects(group.Sections, groupPath + "/", objectToManage, isSaveOperation);
             }
         }
 
-        private void ManageObjects(ConfigurationSectionCollection sections, object objectToManage, bool isSaveOperation)
+        private void ManageObjects(ConfigurationSectionCollection sections, string parentPath, object objectToManage, bool isSaveOperation)
         {
             // Only sections implementing IConfigManagementSection are handled. Others are passed
             // over silently.
             foreach (var section in sections.OfType<IConfigManagementSection>())
             {
-                // A section is skipped by SectionName or by SectionInformation.SectionName.
-                if (this.sectionMap.IgnoreSections.Contains(section.SectionName) || sectionMap.IgnorePath.Contains(((ConfigurationSection)section).SectionInformation.SectionName))
+                // A section is skipped by SectionName or by its path.
+                if (this.sectionMap.IgnoreSections.Contains(section.SectionName) || sectionMap.IgnorePath.Contains(parentPath + ((ConfigurationSection)section).SectionInformation.Name))
                 {
                     continue;
                 }

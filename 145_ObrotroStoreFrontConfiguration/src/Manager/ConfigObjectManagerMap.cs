@@ -43,6 +43,8 @@ namespace Obrotro.StoreFrontConfiguration.Manager
             // system.web groups and container sections are always ignored, whatever is passed.
             // HashSet.Add ignores duplicates.
             this.IgnoreSectionGroups.Add("system.web");
+            // Framework groups hold no managed sections; Mono cannot load all of system.net's.
+            this.IgnoreSectionGroups.Add("system.net");
 
             this.IgnoreSections.Add("container");
         }

@@ -37,19 +37,19 @@ namespace ScoutUtil.Utils.Common
         }
 
         /// <summary>
-        /// Caller info is filled in by the compiler at each call site. The ex argument is accepted
-        /// but not written to the log.
+        /// Caller info is filled in by the compiler at each call site unless methodName is given.
+        /// The ex argument is written to the log only when no message is given.
         /// </summary>
         public static void Error(
-            string message,
+            string message = null,
             Exception ex = null,
-            [CallerMemberName] string sourceMember = "",
+            [CallerMemberName] string methodName = "",
             [CallerFilePath] string sourceFilePath = "",
             [CallerLineNumber] int sourceLineNumber = 0)
         {
             Trace.WriteLineIf(globalTraceSwitch.TraceError,
                 string.Format("{0} ERROR: {1} \r\n\tIn:{2} \r\n\tSource file: {3}\r\n\tLine: {4}",
-                    DateTime.Now.ToString(logTimeFormat), message, sourceMember, sourceFilePath, sourceLineNumber));
+                    DateTime.Now.ToString(logTimeFormat), message ?? ex?.Message, methodName, sourceFilePath, sourceLineNumber));
         }
 
         public static void Info(string message)

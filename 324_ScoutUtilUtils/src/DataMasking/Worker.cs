@@ -1,7 +1,5 @@
 using ScoutUtil.Utils.Common;
 using ScoutUtil.Utils.DataMasking.Business;
-using ScoutUtil.Utils.DataMasking.Database;
-using ScoutUtil.Utils.DataMasking.MessageHandlers;
 using ScoutUtil.Utils.DataMasking.Mergers;
 using ScoutUtil.Utils.DataMasking.Parsers;
 using System;
@@ -73,7 +71,11 @@ namespace ScoutUtil.Utils.DataMasking
                 return "Invalid Arguments!";
             }
 
-            return Mask(new DataContext(arguments, null));          
+            var context = new DataContext(arguments, null);
+            var error = Mask(context);
+            // The results are saved into the output directory, named after the source zip.
+            return error != string.Empty ? error
+                : context.Bundle.SaveBundle(Path.Combine(arguments.OutputDirectory, Path.GetFileName(arguments.ZipFilePath)));
         }
 
         public static string Mask(DataContext context)

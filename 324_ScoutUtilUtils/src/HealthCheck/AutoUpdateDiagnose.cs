@@ -306,7 +306,7 @@ namespace ScoutUtil.Utils.HealthCheck
                 Logging.Debug("Download diagnose package.");
 
                 // Extract everything into temp folder
-                ZipFile.ExtractToDirectory(fileName, tmpPath);
+                System.IO.Compression.ZipFile.ExtractToDirectory(fileName, tmpPath);
                 Logging.Debug("Extract diagnose package.");
 
                 // Move CHECKS.zip into a folder with version name

@@ -1,4 +1,4 @@
-using CliUtil;
+using static ScoutUtil.Utils.CliUtil;
 using System;
 using System.Collections.Generic;
 using System.Linq;

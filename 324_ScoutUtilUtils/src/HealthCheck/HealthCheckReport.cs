@@ -1,10 +1,7 @@
-using Obrotro.ScoutHealthCheck.Sdk;
-using Healthcheck.Telemetry;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ScoutUtil.Properties;
 using ScoutUtil.Utils.Common;
-using ScoutUtil.Utils.CVAD;
 using ScoutUtil.Utils.HealthCheck;
 using System;
 using System.Collections.Generic;

@@ -161,7 +161,7 @@ namespace ScoutUtil.Utils.TelemetryService
 
                 //reset journal log
                 context.Journal = new CollectionJournal();
-                context.CollectType = CollectTypeEnum.UserInitiated;
+                context.CollectType = CollectTypeEnum.CallHome;
                 context.Header = new Header();
                 foreach (var pair in UploadHeader.GetUploadHeader())
                 {

@@ -2,12 +2,14 @@ using Telemetry;
 using Microsoft.Win32;
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Composition;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace TelemetryService.Implementation.Triggering
 {
+    [Export(typeof(IRunnable))]
     internal class RegistryWatcherTriggerSource : IRunnable
     {
         private readonly string _registryKey = @"Software\Obrotro\Telemetry\Trigger";

@@ -80,7 +80,7 @@ namespace TelemetryService.Implementation.Triggering
             var args = new TriggerEventArgs
             {
                 UploadToken = TokenStore.UploadToken,
-                Reason = UploadReasonEnum.Periodic,
+                Reason = UploadReasonEnum.Scheduled,
                 AppendHeaders = Configuration.Current.AppendHeaders,
                 Streaming = Configuration.Current.IsStreamingEnabled,
                 Collect = Configuration.Current.DefaultCollect,

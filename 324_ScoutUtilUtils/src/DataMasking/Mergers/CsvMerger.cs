@@ -1,5 +1,4 @@
 using ScoutUtil.Utils.Common;
-using ScoutUtil.Utils.DataMasking.MessageHandlers;
 using System;
 using System.IO;
 using System.Text;

@@ -296,7 +296,6 @@ namespace ScoutUtil.lvdaService {
         System.Threading.Tasks.Task<invokeXDCollectScriptResponse> invokeXDCollectScriptAsync(invokeXDCollectScript request);
     }
 
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface TelemetryServiceChannel : ScoutUtil.lvdaService.TelemetryService, System.ServiceModel.IClientChannel {
     }
