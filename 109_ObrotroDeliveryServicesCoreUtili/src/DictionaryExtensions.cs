@@ -27,5 +27,16 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             }
             return value;
         }
+
+        /// <summary>
+        /// Adds every pair of <paramref name="source"/>; a key already present throws, as Add does.
+        /// </summary>
+        public static void AddAll<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> source)
+        {
+            foreach (var pair in source)
+            {
+                dictionary.Add(pair.Key, pair.Value);
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace Obrotro.DeliveryServices.ServiceLocator
 {
     using CommonServiceLocator;
 
-    public static class ServiceLocation
+    public static partial class ServiceLocation
     {
         /// <summary>
         /// True once the host has set a locator provider.
