@@ -52,7 +52,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template
                 foreach (var compilerError in errors) 
                 {
                     // Reports the line in the generated source, not in the template.
-                    errorMessageBuilder.AppendFormat("{0} {1}:{2}{3}", compilerError.ErrorText, Resources.AtLine, compilerError.Line, Environment.NewLine);
+                    errorMessageBuilder.AppendFormat("{0} {1}{2}", compilerError.ErrorText, string.Format(Resources.AtLine, compilerError.Line), Environment.NewLine);
                 }
 
                 errorMessage = errorMessageBuilder.ToString();

@@ -203,7 +203,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template
                 // Invalid markup is logged and wrapped with the generated text, so the full output
                 // appears in the exception message.
                 LogHelper.LogTemplateGeneratedInvalidXmlError(generatedXml, ex);
-                throw new TemplateException(string.Format(Resources.InvalidXmlGeneratedFormat, generatedXml), ex);
+                throw new TemplateException(string.Format(Resources.InvalidXmlGeneratedFormat, ex.Message, generatedXml), ex);
             }
 
             return xmlDocument;

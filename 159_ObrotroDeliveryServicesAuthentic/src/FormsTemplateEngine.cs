@@ -567,7 +567,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template
             // The only reference is the assembly holding FormsTemplateBase, turned from a file URI
             // into a local path, so templates can use only types reachable from it and the
             // framework.
-            return new CompilerParameters(new[] { typeof(FormsTemplateBase).Assembly.CodeBase.Replace("file:///", "").Replace("/", @"\\") })
+            return new CompilerParameters(new[] { new Uri(typeof(FormsTemplateBase).Assembly.CodeBase).LocalPath })
                 {
                     // Local compiles stay in memory and are rebuilt on every load or reload.
                     GenerateExecutable = false,
@@ -588,7 +588,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template
                 Directory.CreateDirectory(compileLocation);
             }
 
-            return new CompilerParameters(new[] { typeof(FormsTemplateBase).Assembly.CodeBase.Replace("file:///", "").Replace("/", @"\\") })
+            return new CompilerParameters(new[] { new Uri(typeof(FormsTemplateBase).Assembly.CodeBase).LocalPath })
             {
                 // The output file name matches the path CreateFormsTemplateFactory looks for,
                 // templateName.dll, so the next cloud start finds it.

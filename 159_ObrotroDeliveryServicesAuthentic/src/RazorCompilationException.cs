@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template
                 {
                     // One line per error: message, the localised "at line" text, then the
                     // location, each ending with a newline.
-                    errorMessageBuilder.AppendFormat("{0} {1}:{2}{3}", razorError.Message, Resources.AtLine, razorError.Location, Environment.NewLine);
+                    errorMessageBuilder.AppendFormat("{0} {1}{2}", razorError.Message, string.Format(Resources.AtLine, razorError.Location), Environment.NewLine);
                 }
 
                 errorMessage = errorMessageBuilder.ToString();

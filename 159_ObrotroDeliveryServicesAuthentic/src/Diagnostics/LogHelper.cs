@@ -79,7 +79,7 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Template.Diagnostics
         public static void LogTemplateGeneratedInvalidXmlError(string xml, XmlException xmlException)
         {
             TraceHelper.Tracer.WriteError("The Forms template generated invalid Xml:\r\n{0}", xml);
-            Logger.LogMessage(InvalidXmlGeneratedFromTemplateErrorCode, FormsTemplateEngineCategory, MessageType.Error, xmlException, string.Format(Properties.Resources.InvalidXmlGeneratedFormat, xml));
+            Logger.LogMessage(InvalidXmlGeneratedFromTemplateErrorCode, FormsTemplateEngineCategory, MessageType.Error, xmlException, string.Format(Properties.Resources.InvalidXmlGeneratedFormat, xmlException.Message, xml));
         }
 
         /// <summary>
