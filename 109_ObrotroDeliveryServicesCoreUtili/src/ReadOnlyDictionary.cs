@@ -13,8 +13,11 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         {
         }
 
+        /// <summary>
+        /// A null source gives an empty dictionary, as for a stored instance with no items.
+        /// </summary>
         public ReadOnlyDictionary(IDictionary<TKey, TValue> dictionary)
-            : base(new Dictionary<TKey, TValue>(dictionary, ComparerOf(dictionary)))
+            : base(dictionary == null ? new Dictionary<TKey, TValue>() : new Dictionary<TKey, TValue>(dictionary, ComparerOf(dictionary)))
         {
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Framework.Diagnostics;
+using Obrotro.DeliveryServices.Framework.Feature.Data;
 using Obrotro.DeliveryServices.Framework.FileBased.DataObjects;
 using Obrotro.DeliveryServices.Framework.FileBased.Properties;
 using Obrotro.DeliveryServices.Framework.Install;

@@ -10,6 +10,18 @@ namespace Obrotro.DeliveryServices.Framework.Tenant
     [Serializable]
     public class FrameworkTenantCertificate
     {
+        public FrameworkTenantCertificate()
+        {
+        }
+
+        /// <summary>
+        /// A copy of <paramref name="certificate"/>, sharing no object with it.
+        /// </summary>
+        public FrameworkTenantCertificate(FrameworkTenantCertificate certificate)
+        {
+            Thumbprint = certificate.Thumbprint;
+        }
+
         [XmlAttribute("thumbprint")]
         public string Thumbprint { get; set; }
 
@@ -20,6 +32,17 @@ namespace Obrotro.DeliveryServices.Framework.Tenant
         {
             return thumbprint != null && thumbprint.Length == 40 &&
                    thumbprint.All(c => (c >= '0' && c <= '9') || (c >= 'A' && c <= 'F'));
+        }
+
+        /// <summary>
+        /// Throws unless the stored certificate has a well-formed thumbprint.
+        /// </summary>
+        public static void ValidateTenantCertificate(FrameworkTenantCertificate certificate)
+        {
+            if (certificate == null || !IsWellFormedCertificateThumbprint(certificate.Thumbprint))
+            {
+                throw new ArgumentOutOfRangeException("FrameworkTenantCertificate.Thumbprint");
+            }
         }
     }
 }

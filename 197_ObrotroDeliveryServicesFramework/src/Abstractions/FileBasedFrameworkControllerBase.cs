@@ -24,7 +24,7 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.Abstractions
     /// <summary>
     /// This class is a started for creating an IFrameworkController class based on file storage
     /// </summary>
-    public class FileBasedFrameworkControllerBase : Framework.Abstractions.FrameworkControllerBase
+    public abstract class FileBasedFrameworkControllerBase : Framework.Abstractions.FrameworkControllerBase
     {
         /// <summary>
         /// The directory path key
