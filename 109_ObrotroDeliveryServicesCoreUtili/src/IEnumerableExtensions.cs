@@ -136,5 +136,13 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 action(item);
             }
         }
+
+        /// <summary>
+        /// Each item that occurs more than once, listed once, in the order of first occurrence.
+        /// </summary>
+        public static IEnumerable<T> Duplicates<T>(this IEnumerable<T> source)
+        {
+            return source.GroupBy(item => item).Where(group => group.Skip(1).Any()).Select(group => group.Key);
+        }
     }
 }

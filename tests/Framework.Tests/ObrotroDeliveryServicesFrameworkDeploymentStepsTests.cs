@@ -289,6 +289,10 @@ namespace Framework.Tests.DeploymentSteps
         {
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(folder, "log"));
+
+            // The log is there before the steps run: this event log cannot resize a log that a step
+            // would create.
+            EventLog.CreateEventSource("Seed", EventLoggerConstants.DefaultEventLog);
         }
 
         public void Dispose()

@@ -14,6 +14,14 @@ namespace Obrotro.DeliveryServices.Framework.Deployment
         {
         }
 
+        /// <summary>
+        /// Checked for every step before any step runs, with the deployment's property bag.
+        /// </summary>
+        public virtual void CheckPrerequisites(IDictionary<string, object> propertyBag)
+        {
+            CheckPrerequisites();
+        }
+
         public abstract void Execute(IDictionary<string, object> propertyBag);
 
         /// <summary>

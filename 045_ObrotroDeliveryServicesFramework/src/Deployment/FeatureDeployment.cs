@@ -22,7 +22,7 @@ namespace Obrotro.DeliveryServices.Framework.Deployment
 
         public void Execute()
         {
-            Steps.ForEach(step => step.CheckPrerequisites());
+            Steps.ForEach(step => step.CheckPrerequisites(PropertyBag));
 
             var started = new List<DeploymentStep>();
             try

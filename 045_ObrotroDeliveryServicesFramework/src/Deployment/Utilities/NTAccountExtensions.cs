@@ -11,5 +11,13 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
         {
             get { return new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null); }
         }
+
+        /// <summary>
+        /// Throws IdentityNotMappedException when the account does not resolve to a SID.
+        /// </summary>
+        public static void Verify(this NTAccount account)
+        {
+            account.Translate(typeof(SecurityIdentifier));
+        }
     }
 }

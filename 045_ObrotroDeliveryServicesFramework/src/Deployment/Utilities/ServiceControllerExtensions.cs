@@ -37,7 +37,7 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
             }
             catch (System.ServiceProcess.TimeoutException e)
             {
-                throw new ServiceOperationTimeOutException(string.Format("Service {0} did not reach {1}", service.ServiceName, status), e);
+                throw new ServiceOperationTimeOutException(string.Format("Service {0} did not reach {1}", service.ServiceName, status), e) { Timeout = timeout };
             }
         }
     }

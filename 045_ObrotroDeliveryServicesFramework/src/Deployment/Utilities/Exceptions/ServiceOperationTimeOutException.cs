@@ -13,5 +13,10 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities.Exceptions
         public ServiceOperationTimeOutException(string message) : base(message) { }
 
         public ServiceOperationTimeOutException(string message, Exception innerException) : base(message, innerException) { }
+
+        /// <summary>
+        /// How long the operation was waited for.
+        /// </summary>
+        public TimeSpan Timeout { get; set; }
     }
 }

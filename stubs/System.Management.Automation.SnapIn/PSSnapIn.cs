@@ -1,0 +1,28 @@
+// Stand-in for Windows PowerShell 5.1's PSSnapIn (System.Management.Automation), which no served
+// package carries and pwsh 7 no longer has: only the members the parts' snap-ins override. pwsh
+// loads the parts as modules; AddFeatureBase finds a part's snap-in by this type's full name.
+namespace System.Management.Automation
+{
+    /// <summary>
+    /// Describes a PowerShell snap-in: the name users pass to Add-PSSnapin, its vendor and
+    /// description, and the "base name,resource id" strings that localise the last two.
+    /// </summary>
+    public abstract class PSSnapIn
+    {
+        public abstract string Name { get; }
+
+        public abstract string Vendor { get; }
+
+        public virtual string VendorResource
+        {
+            get { return null; }
+        }
+
+        public abstract string Description { get; }
+
+        public virtual string DescriptionResource
+        {
+            get { return null; }
+        }
+    }
+}
