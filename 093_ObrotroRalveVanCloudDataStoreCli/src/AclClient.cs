@@ -3,8 +3,6 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using Obrotro.RalveVan.Cloud.Profiles.Cwc;
-    using Utilities;
-    using Utilities.Diagnostics;
     using RestSharp;
 
     /// <summary>

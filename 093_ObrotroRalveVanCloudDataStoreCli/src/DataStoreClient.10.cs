@@ -1,4 +1,3 @@
-using Obrotro.CloudServices.Utilities;
 using Obrotro.RalveVan.Cloud.DataStore.Models;
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
     public sealed partial class DataStoreClient : IDataStoreClient
     {
 
-        public HierarchicalKeyMultiValueClient HkmvClient { get; set; }
 
         #region Customer Features
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
-using Obrotro.CloudServices.Utilities;
 using Obrotro.RalveVan.Cloud.DataStore.Models;
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
 using Newtonsoft.Json.Linq;

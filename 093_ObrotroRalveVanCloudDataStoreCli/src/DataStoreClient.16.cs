@@ -10,8 +10,6 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
 
     public sealed partial class DataStoreClient : IDataStoreClient
     {
-        public HierarchicalKeyMultiValueClient HkmvClient { get; set; }
-
         /// <summary>
         /// Set raw feature of a given edition.
         /// Raw feature means feature data corresponding to the non-service element.

@@ -155,7 +155,7 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
 
                 public XdState GetXdState(string customerId, string[] fields = null)
         {
-            dynamic hkvmSite = HkmvClient.GetAsync(String.Format("controlplanes/{0}/customers/{1}/xdstate", GetControlPlaneId(customerId), customerId), 100, skip: 0, inPlaceLevelDepth: 1, fields: fields).Result;
+            dynamic hkvmSite = HkmvClient.GetAsync(String.Format("controlplanes/{0}/customers/{1}/xdstate", GetControlPlaneId(customerId), customerId), 100, skip: 0, depth: 1, valuesToReturn: fields).Result;
             // Null when the store returns nothing for this customer.
             var site = hkvmSite == null ? null : ((dynamic)hkvmSite).Values.ToObject<XdState>();
             return site;
@@ -174,7 +174,7 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
                 public async Task<XdState> GetXdStateAsync(string customerId, string[] fields= null)
         {
             // Same request as GetXdState, awaited instead of blocking the caller's thread.
-            dynamic hkvmSite = await HkmvClient.GetAsync(String.Format("controlplanes/{0}/customers/{1}/xdstate", await GetControlPlaneIdAsync(customerId), customerId), 100, skip: 0, inPlaceLevelDepth: 1, fields: fields);
+            dynamic hkvmSite = await HkmvClient.GetAsync(String.Format("controlplanes/{0}/customers/{1}/xdstate", await GetControlPlaneIdAsync(customerId), customerId), 100, skip: 0, depth: 1, valuesToReturn: fields);
             var site = hkvmSite == null ? null : ((dynamic)hkvmSite).Values.ToObject<XdState>();
              
             return site;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Newtonsoft.Json;
 using Obrotro.RalveVan.Cloud.DataStore.Models;
-using Obrotro.CloudServices.Utilities;
 using Obrotro.RalveVan.Cloud.Profiles;
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
 using RestSharp;

@@ -37,9 +37,10 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
 
             if (bulkResponse != null)
             {
+                string routingTemplateUri = null;
                 // Depth 0 fetches only the values stored at the key itself. The template must hold
                 // a "routingTemplateUri" value, otherwise no addresses or tenant are added.
-                if (bulkResponse[0].Result.Values?.ToObject<Dictionary<string, string>>().TryGetValue("routingTemplateUri", out string routingTemplateUri))
+                if (bulkResponse[0].Result.Values?.ToObject<Dictionary<string, string>>().TryGetValue("routingTemplateUri", out routingTemplateUri))
                 {
                     cwcIdentity.Add("RoutingTemplateUri", routingTemplateUri);
                     cwcIdentity.Add("TicketingUri", routingTemplateUri.Replace("[service]", "ticketing").Replace("[customer]", HkmvClient.CustomerId));

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Obrotro.RalveVan.Cloud.DataStore.Models;
 
-using Obrotro.RalveVan.Cloud.DataStore.Client.Contracts;
 // Required for default CWCCredentials specification.
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
-using Obrotro.CloudServices.Utilities.Logging;
 
 
 namespace Obrotro.RalveVan.Cloud.DataStore.Client
@@ -59,13 +57,13 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
         {
             // Only the key-value client's serializer is read, and the getter returns null when
             // that client is unset.
-            get { return HkmvClient?.Serializer; }
+            get { return HkmvClient?.Serializer?.Inner; }
             // The value is assigned to both clients so they serialize with the same settings. Both
             // clients must be non-null when this setter runs.
             set
             {
-                AclClient.Serializer = value;
-                HkmvClient.Serializer = value;
+                AclClient.Serializer = new JsonSerializer(value);
+                HkmvClient.Serializer = new JsonSerializer(value);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using Obrotro.CloudServices.Utilities;
 using Obrotro.RalveVan.Cloud.DataStore.Models;
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
 using Newtonsoft.Json.Linq;
@@ -674,7 +673,7 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
         /// <param name="arrayHandling">The behavior the server should carry out when merging arrays.</param>
         /// <param name="outputFormat">The output format for the key</param>
         /// <returns>The partial updated data.</returns>
-        public Task<dynamic> PatchAsync(string keyPath, PatchValueAndConditionsParams valueAndConditions, MergeArrayHandling arrayHandling,
+        public Task<dynamic> PatchAsync(string keyPath, PatchValueAndConditionsParams valueAndConditions, MergeArrayHandling arrayHandling = MergeArrayHandling.Merge,
             HierarchicalKeyMultiValueKeyOutputFormat outputFormat = HierarchicalKeyMultiValueKeyOutputFormat.Standard)
         {
             var request = KeyPrefix + keyPath.Trim(new[] { '/' });
@@ -712,7 +711,7 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
         /// <param name="conditions">The conditions that need to be met for the values to be deleted.</param>
         /// <param name="outputFormat">The output format for the key</param>
         /// <returns>The partial data remaining after deleting the values.</returns>
-        public Task<dynamic> DeleteValuesAsync(string keyPath, string[] valuesToDelete, string conditions,
+        public Task<dynamic> DeleteValuesAsync(string keyPath, string[] valuesToDelete, string conditions = null,
             HierarchicalKeyMultiValueKeyOutputFormat outputFormat = HierarchicalKeyMultiValueKeyOutputFormat.Standard)
         {
             var request = KeyPrefix + keyPath.Trim(new[] { '/' });

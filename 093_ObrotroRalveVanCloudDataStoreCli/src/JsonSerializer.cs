@@ -27,6 +27,11 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
             _serializer = serializer;
         }
 
+        internal Newtonsoft.Json.JsonSerializer Inner
+        {
+            get { return _serializer; }
+        }
+
         public string DateFormat { get; set; }
 
         public string RootElement { get; set; }

@@ -9,8 +9,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using Obrotro.RalveVan.Cloud.Profiles.Cwc;
-using Obrotro.RalveVan.Cloud.Utilities;
-using Obrotro.RalveVan.Cloud.Utilities.Cwc;
 using Newtonsoft.Json;
 using RestSharp;
 
@@ -321,6 +319,14 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
                     $"DataStoreRestClient.DoHttpCall: HTTP REST Call failed with StatusCode:{response.StatusCode}-{response.StatusDescription}, " +
                     $"Content:{response.Content}, Xd-Transaction:{transactionId}");
             throw HandleException(response.Content, response.StatusDescription, response.ErrorException);
+        }
+
+        /// <summary>
+        /// Executes a Datastore call with only query parameters and a JSON payload.
+        /// </summary>
+        public Task<T> DoHttpCall<T>(Method httpMethod, string uri, IDictionary<string, object> queryParameters = null, object payload = null)
+        {
+            return DoHttpCall<T>(httpMethod, uri, null, null, queryParameters, payload);
         }
 
         private void AddXdHeaders(string controlPlaneId, string customerId)

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Obrotro.CloudServices.Ticketing.Api.Models;
 
 namespace Obrotro.CloudServices.Ticketing.Api
 {

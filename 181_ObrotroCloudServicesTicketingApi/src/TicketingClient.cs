@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
-using Obrotro.CloudServices.Ticketing.Api.Models;
 using Obrotro.CloudServices.Ticketing.Api.Properties;
 
 namespace Obrotro.CloudServices.Ticketing.Api
@@ -429,9 +428,9 @@ namespace Obrotro.CloudServices.Ticketing.Api
             // The id must be present here, because for adding, the ticket id is part of the model
             // and not a query pair.
             ThrowIfNullOrEmpty(model.Id, "model.Id");
-            // TicketType.Unknown is rejected on the client with the localized InvalidTicketType
+            // TicketType.None (no type set) is rejected on the client with the localized InvalidTicketType
             // message. Every other enum value is passed to the service unchecked.
-            ThrowIfInvalid(model.Type == TicketType.Unknown, "model.Type", Resources.InvalidTicketType);
+            ThrowIfInvalid(model.Type == TicketType.None, "model.Type", Resources.InvalidTicketType);
 
             // The whole model is posted as the JSON body. Unlike get, refresh and remove, no id
             // query pair is added.

@@ -52,9 +52,9 @@ namespace Obrotro.DeliveryServices.CloudUtilities.CloudHttpClients.ApiClients
         /// This is static and shared by all instances. The Lazy reads it only when StaticHttpClient
         /// is first used, so later timeouts do not change the shared client.
         /// </summary>
-        private static TimeSpan _timeout;
+        private static TimeSpan? _timeout;
         /// <summary>
-        /// If no timeout was ever set, the zero TimeSpan default is passed.
+        /// If no timeout was ever set, none is passed and the client keeps its own default.
         /// </summary>
         private static readonly Lazy<IHttpClientWrapper> StaticHttpClient =
             new Lazy<IHttpClientWrapper>(() => CreateHttpClient(_timeout));
@@ -210,7 +210,7 @@ namespace Obrotro.DeliveryServices.CloudUtilities.CloudHttpClients.ApiClients
             }
         }
 
-        private static IHttpClientWrapper CreateHttpClient(TimeSpan timeout)
+        private static IHttpClientWrapper CreateHttpClient(TimeSpan? timeout)
         {
             return
                 HttpClientWrapper.CreateDefaultInstance(

@@ -24,7 +24,7 @@ namespace Obrotro.DeliveryServices.CloudUtilities.CloudHttpClients.HttpClients
             mediaTypeMappings.Add(MediaTypes.Png, new MediaTypeMappingValue("image/png", null));
             // The formatter accepts both the vendor type and text/xml so responses labelled either
             // way can be read.
-            mediaTypeMappings.Add(MediaTypes.Rc, new MediaTypeMappingValue("application/vnd.obrotro.resources+xml", new XmlMediaTypeFormatter { SupportedMediaTypes = {
+            mediaTypeMappings.Add(MediaTypes.ObrotroResources, new MediaTypeMappingValue("application/vnd.obrotro.resources+xml", new XmlMediaTypeFormatter { SupportedMediaTypes = {
                     new MediaTypeHeaderValue("application/vnd.obrotro.resources+xml"),
                     new MediaTypeHeaderValue("text/xml"),
                 }
