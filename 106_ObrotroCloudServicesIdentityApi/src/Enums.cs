@@ -62,7 +62,17 @@ namespace Obrotro.CloudServices.Identity.Api
         /// <summary>
         /// Credential Wallet
         /// </summary>
-        CredentialWallet
+        CredentialWallet,
+
+        /// <summary>
+        /// User Object
+        /// </summary>
+        UserObject,
+
+        /// <summary>
+        /// NTLM password
+        /// </summary>
+        NtlmPassword
     }
 
     /// <summary>

@@ -138,11 +138,12 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         }
 
         /// <summary>
-        /// Each item that occurs more than once, listed once, in the order of first occurrence.
+        /// Each item that occurs more than once (under the comparer, when one is given), listed once,
+        /// in the order of first occurrence.
         /// </summary>
-        public static IEnumerable<T> Duplicates<T>(this IEnumerable<T> source)
+        public static IEnumerable<T> Duplicates<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null)
         {
-            return source.GroupBy(item => item).Where(group => group.Skip(1).Any()).Select(group => group.Key);
+            return source.GroupBy(item => item, comparer).Where(group => group.Skip(1).Any()).Select(group => group.Key);
         }
     }
 }

@@ -2,18 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Computers;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Domains;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.EntityGroups;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.EntityUsers;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Forests;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Containers;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Servers;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Sites;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Users;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.SubscriptionDomains;
-using Obrotro.CloudServices.Identity.Api.ClientModels.Services.Utility;
-using Obrotro.CloudServices.ServiceRuntime.ApiClient.Transport;
 
 namespace Obrotro.CloudServices.Identity.Api
 {

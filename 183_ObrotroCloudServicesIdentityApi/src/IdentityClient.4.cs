@@ -3,9 +3,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Obrotro.CloudServices.AuthManager;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
-using Obrotro.CloudServices.Utilities;
 
 namespace Obrotro.CloudServices.Identity.Api
 {

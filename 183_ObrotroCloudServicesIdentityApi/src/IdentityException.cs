@@ -17,8 +17,8 @@ namespace Obrotro.CloudServices.Identity.Api
         /// <param name="message"> Describes the error that occurred. </param>
         /// <param name="detail">The details associated with the exception.</param>
         /// <param name="statusCode">The HTTP status code.</param>
-        /// <param name="innerException">Information about the actual error, if applicable.</param>
-        public IdentityException(string message, string detail, HttpStatusCode? statusCode, Exception innerException) : base(message, innerException)
+        /// <param name="innerExc">Information about the actual error, if applicable.</param>
+        public IdentityException(string message, string detail, HttpStatusCode? statusCode, Exception innerExc = null) : base(message, innerExc)
         {
             // Detail and status code are set only here and by deserialization; the setters are
             // private.

@@ -12,6 +12,11 @@ namespace Microsoft.Practices.Unity
 
     public class UnityContainer : global::Unity.UnityContainer, IUnityContainer
     {
+        /// <summary>Like the old container, it hands itself to the types it builds under the old interface.</summary>
+        public UnityContainer()
+        {
+            ((global::Unity.IUnityContainer)this).RegisterInstance(typeof(IUnityContainer), null, this, new global::Unity.Lifetime.ExternallyControlledLifetimeManager());
+        }
     }
 
     /// <summary>Wraps the Unity 5 lifetime manager that one registration uses.</summary>

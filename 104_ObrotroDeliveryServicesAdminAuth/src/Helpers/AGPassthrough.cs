@@ -2,7 +2,7 @@ using System;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Interfaces.Helpers
 {
-    using ComponentModel;
+    using System.ComponentModel;
     using Model;
     using Utils.IIS;
 

@@ -34,9 +34,9 @@ namespace Obrotro.StoreFront.Model.Roaming
                 throw new Exception("A Gateway with that name already exists");
             }
 
-            // Undefined logon is allowed only when the gateway can route HDX, meaning it has an
+            // UsedForHDXOnly logon is allowed only when the gateway can route HDX, meaning it has an
             // STA and a Location.
-            if (item.Logon == GatewayLogonType.Undefined && !item.HdxRoutingCapable)
+            if (item.Logon == GatewayLogonType.UsedForHDXOnly && !item.HdxRoutingCapable)
             {
                 throw new Exception(string.Format("Logon type cannot be {0} without at least one STA configured", item.Logon));
             }

@@ -63,11 +63,11 @@ namespace Obrotro.StoreFront.Model.Roaming
         public SecureTicketAuthorityUrls SecureTicketAuthorityUrls { get; private set; }
 
         /// <summary>
-        /// Needs an absolute Location and a logon type other than None or Undefined.
+        /// Needs an absolute Location and a logon type other than None or UsedForHDXOnly.
         /// </summary>
         public bool AuthenticationCapable
         {
-            get { return Location != null && !string.IsNullOrEmpty(Location.AbsoluteUri) && (Logon != GatewayLogonType.None && Logon != GatewayLogonType.Undefined); }
+            get { return Location != null && !string.IsNullOrEmpty(Location.AbsoluteUri) && (Logon != GatewayLogonType.None && Logon != GatewayLogonType.UsedForHDXOnly); }
         }
 
         /// <summary>

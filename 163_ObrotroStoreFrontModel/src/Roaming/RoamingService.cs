@@ -196,14 +196,14 @@ namespace Obrotro.StoreFront.Model.Roaming
             }
 
             // VPN records get a "VPN - " name prefix, an empty address and type VPN; for example
-            // "Sales" becomes "VPN - Sales". Other records keep the address and get type PNA.
+            // "Sales" becomes "VPN - Sales". Other records keep the address and get type Store.
             var sRecord = new ServiceRecord(serviceRecordRef)
             {
                 Id = serviceId,
                 Description = serviceDescription,
                 Name = vpnService ? string.Format("VPN - {0}", serviceName) : serviceName,
                 Address = vpnService ? string.Empty : serviceAddress,
-                Type = vpnService ? ServiceType.VPN : ServiceType.PNA
+                Type = vpnService ? ServiceType.VPN : ServiceType.Store
             };
 
             Roaming.ServiceRecords.Add(sRecord);

@@ -32,6 +32,13 @@ namespace Obrotro.StoreFront.Model.Store
         public Certificates NetScalerTrustCertificates { get; set; }
  
         /// <summary>
+        /// Gateway constructor for a gateway with no key yet
+        /// </summary>
+        public StoreGateway() : this(null)
+        {
+        }
+
+        /// <summary>
         /// Gateway constructor
         /// </summary>
         /// <param name="key">The unique key within the store</param>

@@ -4,7 +4,7 @@ namespace Obrotro.StoreFront.Model.WindowsServices.Domain
     using System.Configuration;
     using System.Linq.Expressions;
 
-    using ConfigurationManager = StoreFrontConfiguration.Manager.ConfigurationManager;
+    using ConfigurationManager = StoreFrontConfiguration.Manager.ConfigObjectManager;
 
     using ConfigObjectManager = StoreFrontConfiguration.Manager.ConfigObjectManager;
     using ConfigObjectManagerMap = StoreFrontConfiguration.Manager.ConfigObjectManagerMap;

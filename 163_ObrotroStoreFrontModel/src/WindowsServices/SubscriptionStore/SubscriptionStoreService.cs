@@ -11,7 +11,7 @@ namespace Obrotro.StoreFront.Model.WindowsServices.SubscriptionStore
     using System.ServiceModel;
     using System.ServiceModel.PeerResolvers;
 
-    using ConfigurationManager = StoreFrontConfiguration.Manager.ConfigurationManager;
+    using ConfigurationManager = StoreFrontConfiguration.Manager.ConfigObjectManager;
     using ConfigObjectManager = StoreFrontConfiguration.Manager.ConfigObjectManager;
 
     using ConfigObjectManagerMap = StoreFrontConfiguration.Manager.ConfigObjectManagerMap;
