@@ -17,7 +17,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.Contract
         /// <summary>
         /// Window within which an Entry will be considered to be still valid.
         /// </summary>
-        protected static readonly TimeSpan Skew = Settings.ClockSkew.Allowed;
+        protected static readonly TimeSpan Skew = Framework.Settings.ClockSkew.Allowed;
 
         private readonly DateTime expires;
         /// <summary>

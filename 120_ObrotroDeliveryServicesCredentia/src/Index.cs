@@ -2,7 +2,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.Contract
 {
     using System;
     using System.Linq;
-    using Security.Cryptography.Algorithms;
+    using static Security.Cryptography.Algorithms;
 
     /// <summary>Used when storing or retreiving a WalletEntry</summary>
     public class Index

@@ -8,6 +8,9 @@ namespace Obrotro.DeliveryServices.Security.Claims.Interfaces
         None,
         Anonymous,
         Delegation,
-        Impersonation
+        Impersonation,
+        Identify,
+        PrimaryIdentity,
+        Query
     }
 }

@@ -6,7 +6,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
-using Obrotro.DeliveryServices.Security.Diagnostics.Trace;
+using static Obrotro.DeliveryServices.Security.Diagnostics.Trace;
 using Obrotro.DeliveryServices.Security.Properties;
 
 namespace Obrotro.DeliveryServices.Security.Claims.Xml

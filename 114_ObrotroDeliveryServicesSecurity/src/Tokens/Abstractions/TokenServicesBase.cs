@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Obrotro.DeliveryServices.Security.Certificates.Interfaces;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
-using Obrotro.DeliveryServices.Security.Configuration;
 using Obrotro.DeliveryServices.Security.Tokens.Exceptions;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Security.Configuration;
 using Obrotro.DeliveryServices.Security.Tokens.Exceptions;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 using System.Collections.Generic;

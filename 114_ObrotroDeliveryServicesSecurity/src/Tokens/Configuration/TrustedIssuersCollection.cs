@@ -11,7 +11,6 @@ using Obrotro.DeliveryServices.Security.Tokens.Abstractions;
 using Obrotro.DeliveryServices.Security.Tokens.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Security.Tokens.Configuration.Interfaces;
 using Obrotro.StoreFront.Model.TokenManagement;
-using Obrotro.StoreFrontConfiguration.Implementation;
 using Obrotro.StoreFrontConfiguration.Interfaces;
 
 

@@ -14,7 +14,6 @@ using Obrotro.DeliveryServices.Security.Tokens.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Security.Tokens.Configuration.Interfaces;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 using Obrotro.DeliveryServices.Security.Diagnostics;
-using Obrotro.DeliveryServices.Utilities;
 
 namespace Obrotro.DeliveryServices.Security.Tokens.Configuration.Factories
 {
