@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using Castle.MicroKernel.Registration;
+using Component = Castle.MicroKernel.Registration.Component;
 using Obrotro.DeliveryServices.Security.Authentication.Configuration;
 using Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHostingApi;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
