@@ -77,7 +77,14 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost
 
         private void RequestAdditionalTime()
         {
-            RequestAdditionalTime(2.Minutes().Milliseconds);
+            try
+            {
+                RequestAdditionalTime((int)2.Minutes().TotalMilliseconds);
+            }
+            catch (System.NotImplementedException)
+            {
+                // mono-service has no service manager to ask for time.
+            }
         }
     }
 }

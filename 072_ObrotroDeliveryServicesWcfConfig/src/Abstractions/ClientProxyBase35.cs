@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using Obrotro.DeliveryServices.Wcf.Configuration.Properties;
-using Obrotro.DeliveryServices.Security.Authentication.Certificate;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Obrotro.DeliveryServices.Wcf.Configuration.Helpers;
 using System.ServiceModel.Description;
