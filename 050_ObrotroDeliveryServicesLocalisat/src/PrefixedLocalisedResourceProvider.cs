@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.Localisation
             if (this.resourceManagers.ContainsKey(prefix))
             {
                 Tracer.WriteError("Duplicate resource prefix '{0}'", prefix);
-                throw new ArgumentException("prefix", String.Format(Properties.Resources.DuplicatePrefixFormat, prefix));
+                throw new ArgumentException(String.Format(Properties.Resources.DuplicatePrefixFormat, prefix), "prefix");
             }
 
             Tracer.WriteVerbose("Adding resource provider for prefix '{0}'", prefix);

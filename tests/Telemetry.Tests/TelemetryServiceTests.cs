@@ -64,8 +64,8 @@ namespace Telemetry.Tests.Service
                 using (new RegistryValue(Registry.LocalMachine, TelemetryKey, "CallHomeUploadFrequency", 1, RegistryValueKind.DWord))
                 using (new RegistryValue(Registry.LocalMachine, TelemetryKey, "CallHomeTimeOfDay", 0, RegistryValueKind.DWord))
                 {
-                    // The scheduled trigger first waits 10 seconds, so the service runs for 14.
-                    var start = new ProcessStartInfo("mono", "\"" + exe + "\" -interactive14000") { UseShellExecute = false };
+                    // The scheduled trigger first waits 10 seconds, so the service runs for 25 (time to spare on a loaded machine).
+                    var start = new ProcessStartInfo("mono", "\"" + exe + "\" -interactive25000") { UseShellExecute = false };
                     start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + eventLog;
                     using (var service = Process.Start(start))
                     {

@@ -39,7 +39,9 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.Runner.Helpers
 
             // Environments without configuration files or the switch are defaulted to high verbosity 
             // until after the configuration file has been read.
-            if (!File.Exists(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile))
+            // APP_CONFIG_FILE holds the same path as SetupInformation.ConfigurationFile, a property
+            // that .NET Core (pwsh) lacks; there it is unset unless a host sets it.
+            if (!File.Exists(AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE") as string))
             {
                 // Without a configuration file nothing can set the switch, so tracing stays at
                 // Verbose for the lifetime of the AppDomain.
