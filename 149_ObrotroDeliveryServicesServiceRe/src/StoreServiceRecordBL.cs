@@ -9,6 +9,11 @@ namespace Obrotro.DeliveryServices.ServiceRecords.Admin.Model.PowerShell
     public class StoreServiceRecordBL : PowerShellModule
     {
         /// <summary>
+        /// Name of the service records PowerShell module
+        /// </summary>
+        public const string ModuleName = "ServiceRecordsModule";
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="StoreServiceRecordBL" /> class
         /// </summary>
         /// <param name="commandRunnerFactory">factory</param>
