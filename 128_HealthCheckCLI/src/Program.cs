@@ -71,7 +71,7 @@ namespace HealthCheckCLI
                 if (!string.IsNullOrEmpty(executionResult) || HealthCheckUtil.CheckStatusCode.Equals(-1))
                 {
                     Logging.Info("Execute command line with error :" + executionResult);
-                    CliUtil.Exit(CliUtil.ExitCodes.CliError, executionResult);
+                    CliUtil.Exit(CliUtil.ExitCodes.ProgramError, executionResult);
                 }
                 else if (HealthCheckUtil.CheckStatusCode.Equals(0))
                 {
@@ -79,7 +79,7 @@ namespace HealthCheckCLI
                 }
                 else
                 {
-                    CliUtil.Exit(CliUtil.ExitCodes.Failure, Resources.HealthCheckCLI_ResultFailure);
+                    CliUtil.Exit(CliUtil.ExitCodes.LogicError, Resources.HealthCheckCLI_ResultFailure);
                 }
             }
             catch (Exception ex)
@@ -87,7 +87,7 @@ namespace HealthCheckCLI
                 Logging.Error("Exception happened while executing Health Check CLI: " + ex.Message);
                 // A run that throws still records usage data, with zero seconds as its time.
                 UsageCollectionContext.OnHealthCheckCliExecutionTime(HealthCheckUtil.CheckStatusCode.ToString(), 0);
-                CliUtil.Exit(CliUtil.ExitCodes.CliError, string.Format(Resources.HealthCheckCLI_MessageHealthCheckException, ex.Message));
+                CliUtil.Exit(CliUtil.ExitCodes.ProgramError, string.Format(Resources.HealthCheckCLI_MessageHealthCheckException, ex.Message));
             }
         }
     }
