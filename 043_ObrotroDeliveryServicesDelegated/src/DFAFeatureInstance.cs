@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.Configuration;
 using Obrotro.DeliveryServices.Framework.Feature.Data;
+using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 
 namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureInstance
 {
@@ -46,7 +47,7 @@ namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureIn
                 }
 
 
-                var webConfig = Path.Combine(wa.Path, "web.config");
+                var webConfig = Path.Combine(((IConfigurableFeatureInstance)wa).Path, "web.config");
                 if (!File.Exists(webConfig))
                 {
                     Trace.WriteLine(string.Format("Delegated Forms Authentication::PostDeployUpdate: Config file does not exist: {0}",webConfig));

@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureIn
     /// <summary>
     /// Cmdlet to encrypt data as protected DFA data of a feature instance.
     /// </summary>
-    [Cmdlet(VerbsData.Protect, DFAConstants.ProtectedDataNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsSecurity.Protect, DFAConstants.ProtectedDataNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
     public class ProtectDFAData : DSCmdletBase
     {
         /// <summary>
@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureIn
                     // The error id reads like "Protect-DSDFAData, <exception type>". An Instance
                     // that is not an IConfigurableFeatureInstance is reported here as a cast
                     // error.
-                    string op = string.Format("{0}-{1}", VerbsData.Protect, DFAConstants.ProtectedDataNoun);
+                    string op = string.Format("{0}-{1}", VerbsSecurity.Protect, DFAConstants.ProtectedDataNoun);
                     ErrorRecord errorRecord = new ErrorRecord(ex, string.Format("{0}, {1}",
                         op, ex.GetType().FullName),
                         ErrorCategory.NotSpecified, null);

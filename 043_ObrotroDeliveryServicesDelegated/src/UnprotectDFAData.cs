@@ -11,7 +11,7 @@ namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureIn
     /// <summary>
     /// Cmdlet to decrypt protected DFA data of a feature instance.
     /// </summary>
-    [Cmdlet(VerbsData.Unprotect, DFAConstants.ProtectedDataNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsSecurity.Unprotect, DFAConstants.ProtectedDataNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
     public class UnprotectDFAData : DSCmdletBase
     {
         /// <summary>
@@ -53,7 +53,7 @@ namespace Obrotro.DeliveryServices.DelegatedFormsAuthentication.Server.FeatureIn
                 {
                     // The error id reads like "Unprotect-DSDFAData, System.InvalidCastException".
                     // A bad cast of Instance to IConfigurableFeatureInstance also ends up here.
-                    string op = string.Format("{0}-{1}", VerbsData.Unprotect, DFAConstants.ProtectedDataNoun);
+                    string op = string.Format("{0}-{1}", VerbsSecurity.Unprotect, DFAConstants.ProtectedDataNoun);
                     ErrorRecord errorRecord = new ErrorRecord(ex, string.Format("{0}, {1}",
                         op, ex.GetType().FullName),
                         ErrorCategory.NotSpecified, null);

@@ -736,7 +736,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
         /// <param name="retries">The retries.</param>
         /// <param name="retryDelay">The retry delay.</param>
         /// <param name="retryDelayMultiplier">The retry delay multiplier.</param>
-        private static void SaveWithRetry(XmlDocument xmlDocument, [Localizable(false)] string filename, int retries = 5, int retryDelay = 100, int retryDelayMultiplier = 2)
+        public static void SaveWithRetry(XmlDocument xmlDocument, [Localizable(false)] string filename, int retries = 5, int retryDelay = 100, int retryDelayMultiplier = 2)
         {
             // There are retries+1 attempts in total. Only IOException, such as a locked file, is
             // retried, and the final failure is rethrown unchanged.

@@ -40,7 +40,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Configuration
 
         public static ConfigurationReplicationConfigSection GetSection(System.Configuration.Configuration configuration)
         {
-            return ConfigurationUtil.GetSection(DefaultSectionName) as ConfigurationReplicationConfigSection;
+            return configuration.GetSection(DefaultSectionName) as ConfigurationReplicationConfigSection;
         }
 
         public Wcf.Configuration.Interfaces.IEndpoint Endpoint  { get { return EndpointSettings.Endpoint; } }

@@ -46,14 +46,6 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps
             Value = value;
         }
 
-        public override void CheckPrerequisites()
-        {
-            if (!File.Exists(ConfigurationFile))
-            {
-                throw new FileNotFoundException(ConfigurationFile, ConfigurationFile);
-            }
-        }
-
         public override void Execute(IDictionary<string, object> notUsed)
         {
             Trace.WriteLine(string.Format("[SetConfigurationAttributeStep] {0}: {1}/@{2} = {3}", ConfigurationFile, XPath, AttributeName, Value));

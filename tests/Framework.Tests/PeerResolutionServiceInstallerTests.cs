@@ -64,7 +64,8 @@ namespace Framework.Tests.PeerResolutionServiceInstaller
             }
             finally
             {
-                Directory.Delete(folder, true);
+                // pwsh writes its log folder under a name with backslashes, which Mono's MONO_IOMAP can't remove.
+                System.Diagnostics.Process.Start("rm", "-rf '" + folder + "'").WaitForExit();
             }
         }
 
@@ -81,7 +82,8 @@ namespace Framework.Tests.PeerResolutionServiceInstaller
             }
             finally
             {
-                Directory.Delete(folder, true);
+                // pwsh writes its log folder under a name with backslashes, which Mono's MONO_IOMAP can't remove.
+                System.Diagnostics.Process.Start("rm", "-rf '" + folder + "'").WaitForExit();
             }
         }
     }

@@ -14,6 +14,11 @@ namespace Obrotro.DeliveryServices.Framework.Feature
         /// <summary>
         /// Service
         /// </summary>
-        Executable
+        Executable,
+
+        /// <summary>
+        /// A configuration file of the feature's own, at its ConfigLocation
+        /// </summary>
+        Custom
     }
 }

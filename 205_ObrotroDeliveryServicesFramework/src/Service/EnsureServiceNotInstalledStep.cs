@@ -15,6 +15,15 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps.Service
         protected bool CheckAsPrerequisite { get; set; }
 
         /// <summary>
+        /// Makes sure that a service is not already installed, checked at the step's place in the sequence.
+        /// </summary>
+        /// <param name="serviceName">Name of the service.</param>
+        public EnsureServiceNotInstalledStep(String serviceName)
+            : this(serviceName, false)
+        {
+        }
+
+        /// <summary>
         /// Makes sure that a service is not already installed.
         /// </summary>
         /// <param name="serviceName">Name of the service.</param>

@@ -13,6 +13,19 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
         }
 
         /// <summary>
+        /// The name a Windows service is installed under to run as Network Service.
+        /// </summary>
+        public const string NetworkServiceName = @"NT AUTHORITY\NetworkService";
+
+        /// <summary>
+        /// The Network Service account, translated from its SID.
+        /// </summary>
+        public static NTAccount NetworkService
+        {
+            get { return (NTAccount)new SecurityIdentifier(WellKnownSidType.NetworkServiceSid, null).Translate(typeof(NTAccount)); }
+        }
+
+        /// <summary>
         /// Throws IdentityNotMappedException when the account does not resolve to a SID.
         /// </summary>
         public static void Verify(this NTAccount account)

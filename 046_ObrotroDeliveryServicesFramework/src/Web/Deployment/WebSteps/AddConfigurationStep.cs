@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
     using System.IO;
     using CoreUtilities;
     using Framework.Deployment;
+    using Xml.Modifier;
 
     /// <summary>
     /// This step adds an XML fragment to a configuration file
@@ -90,7 +91,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
 
             element.AppendChild(docFrag);
             
-            doc.SaveWithRetry( ConfigFilePath, 5, 100, 2 );
+            XmlModifier.SaveWithRetry(doc, ConfigFilePath, 5, 100, 2);
                         
 
             Trace.WriteLine("AddConfigurationStep:Execute ends");

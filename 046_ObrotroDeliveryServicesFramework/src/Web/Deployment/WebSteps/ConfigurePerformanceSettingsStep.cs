@@ -9,6 +9,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
     using System.Xml;
     using CoreUtilities;
     using Framework.Deployment;
+    using Xml.Modifier;
 
     /// <summary>
     /// This step configures the performance settings for a Web application. 
@@ -97,7 +98,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
             httpRuntimeElement.SetAttribute(MinFreeThreadsAttributeName, minFreeThreads);
             httpRuntimeElement.SetAttribute(MinLocalRequestFreeThreadsAttrbiuteName, minLocalRequestFreeThreads);
             
-            doc.SaveWithRetry(ConfigFilePath, 5, 100, 2);
+            XmlModifier.SaveWithRetry(doc, ConfigFilePath, 5, 100, 2);
 
 
             Trace.WriteLine("ConfigurePerformanceSettingsStep:Install ends");

@@ -129,7 +129,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
       {
         // The property value is a format string whose {0} receives the tenant id in the default
         // Guid format. Any placeholder above {0} throws FormatException.
-        authData.Add(AuthFlags.Basic, new Dictionary<string, string>
+        authData.Add(AuthFlags.AuthBasic, new Dictionary<string, string>
         {
           { httpBasicRealmKey , string.Format(HttpBasicRealmStringPackageProperty.Value, tennantId)}
         });
@@ -157,7 +157,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
     {
       try
       {
-        return longFlags.FromLong();
+        return AuthFlagsExtensions.FromLong(longFlags);
       }
       catch
       {

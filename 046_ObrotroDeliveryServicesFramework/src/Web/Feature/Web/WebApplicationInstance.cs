@@ -71,7 +71,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Feature.Web
                 string frameworkHost = FrameworkController.GetFrameworkProperty(HostBaseUrlKey);
                 // Joins the framework-wide HostBaseUrl property with this application's virtual
                 // path; the site's own bindings are not used.
-                return frameworkHost.UrlCombine(this.VirtualPath);
+                return HostnameUtilities.UrlCombine(frameworkHost, this.VirtualPath);
             }
         }
 
@@ -136,7 +136,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Feature.Web
                 // ConfigLocation of "C:\inetpub\app\web.config".
                 this.Path = installDir;
                 this.ConfigLocation = System.IO.Path.Combine(installDir, WebApplicationConstants.WebConfigFile);
-                this.ConfigTypeName = FeatureConfigurationType.WebConfig.ToString();
+                this.ConfigTypeName = FeatureConfigurationType.WebApplication.ToString();
                 this.IsDeployed = true;
 
             }
