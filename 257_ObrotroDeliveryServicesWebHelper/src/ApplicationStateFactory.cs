@@ -22,7 +22,7 @@ namespace Obrotro.DeliveryServices.Web.Helpers
                 if (currentContext != null)
                 {
                     HttpApplicationStateBase state = currentContext.Application;
-                    return state.Get(element2.Index);
+                    return state.Get(element2.Name);
                 }
             }
             // Null when the element is not an ObjectElement or no request context exists.
