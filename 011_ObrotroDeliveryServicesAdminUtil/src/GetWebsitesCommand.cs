@@ -85,7 +85,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
             var resList = new List<IISBinding>();
             foreach (WebSiteBinding bind in list)
             {
-                // The typed path keeps every binding, including Unknown protocols, unlike
+                // The typed path keeps every binding, including Unsupported protocols, unlike
                 // CreateBinding on the PSObject path, and new Uri throws on a relative or
                 // unparsable BaseUrl instead of logging.
                 resList.Add(new IISBinding
@@ -111,7 +111,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
                 case "https":
                     return Protocol.HTTPS;
                 default:
-                    return Protocol.Unknown;
+                    return Protocol.Unsupported;
             }
         }
 
@@ -159,7 +159,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
         private IISBinding CreateBinding(PSObject psObject)
         {
             Protocol protocol = GetProtocol(psObject);
-            if (protocol == Protocol.Unknown)
+            if (protocol == Protocol.Unsupported)
             {
                 // Bindings whose protocol is neither HTTP nor HTTPS are dropped here and filtered
                 // out by GetBindings, so callers only ever see web bindings.
@@ -238,7 +238,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
                 return Protocol.HTTPS;
             }
 
-            return Protocol.Unknown;
+            return Protocol.Unsupported;
         }
     }
 }
