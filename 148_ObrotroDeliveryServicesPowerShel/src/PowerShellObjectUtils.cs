@@ -18,7 +18,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PowerShellObject</param>
         /// <param name="memberName">member name</param>
         /// <returns>boolean value</returns>
-        public static bool GetBoolMemberValue(PSObject psObject, string memberName)
+        public static bool GetBoolMemberValue(this PSObject psObject, string memberName)
         {
             // The indexer returns null for an unknown name, so member.Value then throws. The
             // psObject argument must not be null either.
@@ -100,7 +100,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PowerShellObject</param>
         /// <param name="memberName">member name</param>
         /// <returns>string value</returns>
-        public static string GetStringMemberValue(PSObject psObject, string memberName)
+        public static string GetStringMemberValue(this PSObject psObject, string memberName)
         {
             object value;
             // A missing member gives null, while a present member with a null value gives an empty
@@ -140,7 +140,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PS Objecte to get the member from</param>
         /// <param name="memberName">Name of the member</param>
         /// <returns>Specified type of object</returns>
-        public static object GetMemberValue(PSObject psObject, string memberName)
+        public static object GetMemberValue(this PSObject psObject, string memberName)
         {
             object value;
             return TryGetMemberValue(psObject, memberName, out value) ? value : null;
@@ -225,7 +225,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// </summary>
         /// <param name="results">The first argument to check</param>
         /// <returns>True if not null or no elements is null or based type is null</returns>
-        public static bool HasResult(Collection<PSObject> results)
+        public static bool HasResult(this Collection<PSObject> results)
         {
             // Only the first element is checked. Later null elements still pass through.
             bool hasResult = results != null && results.Count > 0 && results[0] != null;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Microsoft.ManagementConsole;
 
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.Admin.Presentation.Views;
 
 namespace Obrotro.DeliveryServices.Admin.Presentation
 {

@@ -62,7 +62,7 @@ namespace Obrotro.DeliveryServices.ServiceMonitor.FeatureInstance
                 }
 
                 this.ConfigLocation = System.IO.Path.Combine(deployPath, Constants.ConfigurationFile);
-                this.ConfigTypeName = FeatureConfigurationType.Standard.ToString();
+                this.ConfigTypeName = FeatureConfigurationType.Executable.ToString();
 
                 bool startService = false;
                 if (data.InstanceData.ContainsKey(Constants.StartServiceKey))

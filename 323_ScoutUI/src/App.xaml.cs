@@ -193,17 +193,17 @@ namespace ScoutUI
         {
             // Priority: an error text or Error status gives Error, Ok status gives Ok, and any
             // other status gives Warning.
-            if (!string.IsNullOrEmpty(errors) || (HealthCheckUtil.CheckStatusCode.Equals((int) HealthCheckConstants.CheckStatus.Error)))
+            if (!string.IsNullOrEmpty(errors) || (HealthCheckUtil.CheckStatusCode.Equals(HealthCheckConstants.HealthCheckScriptResultCode_ScriptError)))
             {
-                CliUtil.Exit(CliUtil.ExitCodes.Error, errors);
+                CliUtil.Exit(CliUtil.ExitCodes.ProgramError, errors);
             }
-            else if (HealthCheckUtil.CheckStatusCode.Equals((int)HealthCheckConstants.CheckStatus.Ok))
+            else if (HealthCheckUtil.CheckStatusCode.Equals(HealthCheckConstants.HealthCheckScriptResultCode_CheckSuccess))
             {
-                CliUtil.Exit(CliUtil.ExitCodes.Ok, "Execution completed with no issues found.");
+                CliUtil.Exit(CliUtil.ExitCodes.Normal, "Execution completed with no issues found.");
             }
             else
             {
-                CliUtil.Exit(CliUtil.ExitCodes.Warning, "Execution completed with issues found.");
+                CliUtil.Exit(CliUtil.ExitCodes.LogicError, "Execution completed with issues found.");
             }
         }
 

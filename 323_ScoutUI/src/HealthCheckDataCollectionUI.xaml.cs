@@ -11,7 +11,7 @@ using ScoutUtil.Properties;
 using ScoutUtil.Utils;
 using ScoutUtil.Utils.Common;
 using ScoutUtil.Utils.HealthCheck;
-using TelemetryService = ScoutUtil.Utils.TelemetryService.TelemetryService;
+using TelemetryService = ScoutUtil.Utils.TelemetryService;
 
 namespace ScoutUI
 {
@@ -38,8 +38,7 @@ namespace ScoutUI
 
             backPage = page;
             InitializeComponent();
-            if (GlobalContext.SelectedFlowType != TelemetryService.FlowType.MMC)
-                GlobalContext.CurrentPage = TelemetryService.ScoutPage.HealthCheckReadinessTab3;
+                GlobalContext.CurrentPage = TelemetryService.ScoutPage.HealthChecking;
         }
 
         //from row button
@@ -51,7 +50,7 @@ namespace ScoutUI
             if (selectedData.action == ScoutUtil.Properties.Resources.ViewCheckDetails)
             {
                 CommonUtil.AddFullControlForCurrentUser(HealthCheckConstants.HealthCheckLogPath);
-                GlobalContext.CurrentPage = TelemetryService.ScoutPage.HomePage;
+                GlobalContext.CurrentPage = TelemetryService.ScoutPage.None;
                 // For name "PC01" and start time "1200", this gives
                 // HealthCheckDataPath\PC01\1200-issues.html.
                 var path = Path.Combine(HealthCheckConstants.HealthCheckDataPath,

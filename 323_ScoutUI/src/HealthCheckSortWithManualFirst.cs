@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Reflection;
+using ScoutUtil.Models;
 
 namespace ScoutUI
 {
@@ -12,7 +13,7 @@ namespace ScoutUI
     /// This Comparer is used when the user sorts the "Health Check" tab
     /// In this comparer we want to sort the manually added machines first
     /// </summary>
-    public class HealthCheckSortWithManualFirst : IComparer<RowHealthCheckData>, IComparer
+    public class HealthCheckSortWithManualFirst : IComparer<RowHealthCheckReviewData>, IComparer
     {
         /// <summary>
         /// Read on every comparison: it picks the sign for mixed pairs and whether the final result
@@ -31,7 +32,7 @@ namespace ScoutUI
         /// Manually added rows always sort above the rest in both directions; within each group
         /// rows sort case-insensitively by the column's SortMemberPath value.
         /// </summary>
-        public int Compare(RowHealthCheckData x, RowHealthCheckData y)
+        public int Compare(RowHealthCheckReviewData x, RowHealthCheckReviewData y)
         {
             // Initialize the variable to zero which will be used to compare values
             int result=0;
@@ -39,12 +40,12 @@ namespace ScoutUI
             // Extract the data from the two objects based on the value from the SortMemberPath
             string xProp = column.SortMemberPath;
             // The property is looked up by name on every call; a SortMemberPath that names no
-            // property on RowHealthCheckData makes GetProperty return null and the call throws.
+            // property on RowHealthCheckReviewData makes GetProperty return null and the call throws.
             // Non-string values become null here.
-            string xvalue = typeof(RowHealthCheckData).GetProperty(xProp).GetValue(x, null) as string;
+            string xvalue = typeof(RowHealthCheckReviewData).GetProperty(xProp).GetValue(x, null) as string;
 
             string yProp = column.SortMemberPath;
-            string yvalue = typeof(RowHealthCheckData).GetProperty(yProp).GetValue(y, null) as string;
+            string yvalue = typeof(RowHealthCheckReviewData).GetProperty(yProp).GetValue(y, null) as string;
 
             // Now let's define our compare logic
             if (x.IsManuallyAdded && y.IsManuallyAdded)
@@ -103,9 +104,9 @@ namespace ScoutUI
 
         public int Compare(object x, object y)
         {
-            // Non-generic entry point for list sorting; any item that is not a RowHealthCheckData
+            // Non-generic entry point for list sorting; any item that is not a RowHealthCheckReviewData
             // throws InvalidCastException here.
-            return Compare((RowHealthCheckData)x, (RowHealthCheckData)y);
+            return Compare((RowHealthCheckReviewData)x, (RowHealthCheckReviewData)y);
         }
     }
 }

@@ -50,6 +50,7 @@ namespace ScoutUI
             cancel_button.Background = IsDataMaskingEnabled ? Brushes.SkyBlue : new SolidColorBrush(Color.FromArgb(255, 255, 0, 0));
             lblButton.Text = IsDataMaskingEnabled ? ScoutUtil.Properties.Resources.Continue : ScoutUtil.Properties.Resources.RowActionCancel;
             Keyboard.Focus(cancel_button);
+            ((SaveProgressViewModel)DataContext).SaveBundleCommand.Execute(null);
         }
 
         public void SaveBundleSuccessHandler(SaveBundleSuccessEventArgs args)

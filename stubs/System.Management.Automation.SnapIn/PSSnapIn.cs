@@ -24,5 +24,13 @@ namespace System.Management.Automation
         {
             get { return null; }
         }
+
+        /// <summary>
+        /// Format files (*.format.ps1xml, beside the snap-in's assembly) loaded with the snap-in.
+        /// </summary>
+        public virtual string[] Formats
+        {
+            get { return null; }
+        }
     }
 }

@@ -7,6 +7,8 @@ namespace Obrotro.StoreFront.Model.ReceiverForWeb
     /// </summary>
     Disconnect,
     Terminate,
-    None
+    None,
+    DoNothing,
+    RedirectToPostLogoffPage
   }
 }

@@ -31,15 +31,15 @@ namespace Obrotro.DeliveryServices.ConfigurationProvider.Helpers
             catch (ArgumentException)
             {
                 // An unrecognised or empty ConfigTypeName gives null rather than an exception, as
-                // does any type other than Web and MappedExe.
+                // does any type other than WebApplication and Executable.
                 return null;
             }
             switch (type)
             {
-                case FeatureConfigurationType.Web:
+                case FeatureConfigurationType.WebApplication:
                     return OpenWebConfiguration(instance);
 
-                case FeatureConfigurationType.MappedExe:
+                case FeatureConfigurationType.Executable:
                     return OpenExecutableConfiguration(instance);
             }
             return null;

@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using ScoutUI.Common;
-using ScoutUtil.Logging;
 using ScoutUtil.Utils;
-using ScoutUtil.Helpers;
 using ScoutUtil.Utils.HealthCheck;
 
 namespace ScoutUI.Pages

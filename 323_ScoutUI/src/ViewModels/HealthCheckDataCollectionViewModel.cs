@@ -234,7 +234,7 @@ namespace ScoutUI.ViewModels
             {
                 // A row that is not Collected was counted as failed, either by a failed check or
                 // by a cancel, so the matching counter is decremented.
-                if (row.status == CollectionStatus.Collected)
+                if (row.status == CollectionStatus.done)
                 {
                     doneCount--;
                 }
@@ -325,18 +325,18 @@ namespace ScoutUI.ViewModels
             taskFactory.StartNew( // start a new task
                            () => // Update UI elements
                            {
-                               if (GlobalContext.SelectedFlowType == FlowType.ScheduledTask)
+                               if (GlobalContext.SelectedFlowType == FlowType.Schedule)
                                {
                                    row.cancelToken = new CancellationTokenSource();
                                    row.action = string.Empty;
-                                   row.status = CollectionStatus.InQueue;
+                                   row.status = CollectionStatus.inProgress;
                                    row.statusText = Resources.Applying;
                                }
                                else
                                {
                                    row.cancelToken = new CancellationTokenSource();
 
-                                   row.status = CollectionStatus.InQueue;
+                                   row.status = CollectionStatus.inProgress;
                                    row.statusText = Resources.RowStatusChecking;
                                    row.action = string.Empty;
                                }
@@ -418,7 +418,7 @@ namespace ScoutUI.ViewModels
                            {
                                // A cancel that arrives while the script is running wins: the
                                // result is discarded, and the counters keep what cancelRow set.
-                               if (row.status == CollectionStatus.Cancelled)
+                               if (row.status == CollectionStatus.cancelled)
                                {
                                    return;
                                }
@@ -437,7 +437,7 @@ namespace ScoutUI.ViewModels
 
                                    collectedMachines.GetOrAdd(row.name, row);
                                    row.IsCollecting = false;
-                                   row.status = CollectionStatus.Collected;
+                                   row.status = CollectionStatus.done;
                                    UsageCollectionVDAHealthCheck(row, 1);
                                }
                                else
@@ -506,7 +506,7 @@ namespace ScoutUI.ViewModels
         {
             try
             {
-                if (row.status == CollectionStatus.InQueue && !row.cancelToken.IsCancellationRequested)
+                if (row.status == CollectionStatus.inProgress && !row.cancelToken.IsCancellationRequested)
                 {
                     lock (_lock)
                     {
@@ -514,7 +514,7 @@ namespace ScoutUI.ViewModels
                         failedCount++;
                     }
                     row.IsCollecting = false;
-                    row.status = CollectionStatus.Cancelled;
+                    row.status = CollectionStatus.cancelled;
                     row.cancelToken.Cancel();
                     row.statusText = Resources.RowStatusUser;
                     row.ForegroundColor = WindowTextColor.redFailure;
@@ -700,7 +700,7 @@ namespace ScoutUI.ViewModels
         private void setStatusText(string currentMachineName, string currentStatusText, string reason)
         {
             var machine = GetSingleRowData(currentMachineName);
-            if (machine != null && machine.status == CollectionStatus.Cancelled)
+            if (machine != null && machine.status == CollectionStatus.cancelled)
             {
                 Logging.Info(string.Format("setStatusText(): {0} check cancelled, skipping ", currentMachineName));
                 return;

@@ -66,16 +66,16 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
             {
                 case CustomMessageBoxButton.OKCancel:
                     ViewModel.OkButtonVisibility = Visibility.Visible;
-                    ViewModel.OkText = Resources.OkCancelViewModel_OkCancelViewModel_OK;
+                    ViewModel.OkText = Properties.Resources.OkCancelViewModel_OkCancelViewModel_OK;
                     ViewModel.CancelButtonVisibility = Visibility.Visible;
-                    ViewModel.CancelText = Resources.OkCancelViewModel_OkCancelViewModel_Cancel;
+                    ViewModel.CancelText = Properties.Resources.OkCancelViewModel_OkCancelViewModel_Cancel;
                     break;
 
                 case CustomMessageBoxButton.YesNo:
                     ViewModel.OkButtonVisibility = Visibility.Visible;
-                    ViewModel.OkText = Resources.OkCancelViewModel_OkCancelViewModel_Yes;
+                    ViewModel.OkText = Properties.Resources.OkCancelViewModel_OkCancelViewModel_Yes;
                     ViewModel.CancelButtonVisibility = Visibility.Visible;
-                    ViewModel.CancelText = Resources.OkCancelViewModel_OkCancelViewModel_No;
+                    ViewModel.CancelText = Properties.Resources.OkCancelViewModel_OkCancelViewModel_No;
                     break;
 
                 // Any other value, including OK, shows only an OK button, which also acts as
@@ -83,7 +83,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
                 default:
                     ViewModel.OkButtonVisibility = Visibility.Visible;
                     ViewModel.OkButtonAllowsCancel = true;
-                    ViewModel.OkText = Resources.OkCancelViewModel_OkCancelViewModel_OK;
+                    ViewModel.OkText = Properties.Resources.OkCancelViewModel_OkCancelViewModel_OK;
                     ViewModel.CancelButtonVisibility = Visibility.Collapsed;
                     break;
             }

@@ -23,7 +23,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.ExpandableMessageB
             {
                 if (expander.IsExpanded)
                 {
-                    ExpanderCaption.Text = Resources.ProgressMessageBox_HideDetails;
+                    ExpanderCaption.Text = Properties.Resources.ProgressMessageBox_HideDetails;
 
                     // The view is set only once the dialog is hosted; until then only the caption
                     // changes.
@@ -36,7 +36,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.ExpandableMessageB
                 }
                 else
                 {
-                    ExpanderCaption.Text = Resources.ProgressMessageBox_ShowDetails;
+                    ExpanderCaption.Text = Properties.Resources.ProgressMessageBox_ShowDetails;
 
                     if (ViewModel.View != null)
                     {

@@ -3,14 +3,12 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.HelpDataViewer;
 using Obrotro.DeliveryServices.Admin.Presentation.Model;
 using Obrotro.DeliveryServices.Admin.Presentation.Model.Wizard;
 using Obrotro.DeliveryServices.Admin.Presentation.Model.Wizard.EventArguments;
 using Obrotro.DeliveryServices.Admin.Presentation.PropertyPage.Commands;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.Admin.Utils.Tracing;
 
 namespace Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels
 {

@@ -204,7 +204,7 @@ namespace ScoutUtil.Utils.DataMasking.Business
                 }
                 if (Directory.Exists(destinationDirectoryPath))
                 {
-                    Directory.Delete(UploadContext.collectionFolder, true);
+                    Directory.Delete(destinationDirectoryPath, true);
                 }
                 Directory.CreateDirectory(destinationDirectoryPath);
 
