@@ -66,13 +66,13 @@ namespace Obrotro.DeliveryServices.Authentication.KeyExchange.RalbeTia.Configura
         /// </summary>
         private void BuildTrustedClients()
         {
-            // Passphrases are unprotected using the source file of this collection.
-            var dfaData = new DFAProtectedData(ElementInformation.Source);
-
             trustedClients = new Dictionary<string, string>();
 
             foreach (TrustedClientElement client in this)
             {
+                // Passphrases are unprotected using the source file of this collection; Mono records
+                // source files only for attributes, so there the passphrase's own is taken.
+                var dfaData = new DFAProtectedData(ElementInformation.Source ?? client.ElementInformation.Properties["passphrase"].Source);
                 trustedClients.Add(client.ClientId, dfaData.Unprotect(client.Passphrase));
             }
         }
