@@ -13,6 +13,10 @@ namespace Obrotro.DeliveryServices.DazzleResources.Contract
         Merge,
 
         [XmlEnum(Name = "replace")]
-        Replace
+        Replace,
+
+        /// <summary>Another name of Replace (the supplied properties replace the stored ones); it is not written.</summary>
+        [XmlIgnore]
+        TakeNew = Replace
     }
 }

@@ -42,6 +42,18 @@ namespace Obrotro.DeliveryServices.DazzleResources.Contract
         /// missing status.
         /// </summary>
         [XmlEnum(Name = "subscribedPendingUnsubscribe")]
-        SubscribedPendingUnsubscribe
+        SubscribedPendingUnsubscribe,
+
+        /// <summary>The resource is recommended to the user</summary>
+        [XmlEnum(Name = "recommended")]
+        Recommended,
+
+        /// <summary>The resource is mandatory for the user</summary>
+        [XmlEnum(Name = "mandatory")]
+        Mandatory,
+
+        /// <summary>The resource has been subscribed and marked as a favorite</summary>
+        [XmlEnum(Name = "favoriteAndSubscribed")]
+        FavoriteAndSubscribed
     }
 }

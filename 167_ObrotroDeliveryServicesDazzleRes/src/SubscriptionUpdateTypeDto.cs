@@ -16,6 +16,10 @@ namespace Obrotro.DeliveryServices.DazzleResources.Contract
         Unsubscribe,
 
         [XmlEnum(Name = "update")]
-        Update
+        Update,
+
+        /// <summary>Another name of Update; it is not written.</summary>
+        [XmlIgnore]
+        UpdateSubscription = Update
     }
 }

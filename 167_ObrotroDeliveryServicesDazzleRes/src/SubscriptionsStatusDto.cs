@@ -17,6 +17,14 @@ namespace Obrotro.DeliveryServices.DazzleResources.Contract
         Enabled = 2,
 
         [XmlEnum(Name = "unavailable")]
-        Unavailable = 3
+        Unavailable = 3,
+
+        /// <summary>Another name of Enabled: the subscriptions are populated.</summary>
+        [XmlIgnore]
+        Populated = Enabled,
+
+        /// <summary>A full enumeration that carried no subscriptions status.</summary>
+        [XmlEnum(Name = "full")]
+        Full = 4
     }
 }

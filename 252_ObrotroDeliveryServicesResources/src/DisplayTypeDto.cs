@@ -19,6 +19,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
         Absolute,
         
         [XmlEnum(Name = "fullscreen")]
-        Fullscreen
+        Fullscreen,
+
+        /// <summary>
+        /// Launched from a web browser: no display size is asked for.
+        /// </summary>
+        [XmlEnum(Name = "browser")]
+        Browser
     }
 }

@@ -49,7 +49,7 @@ namespace Framework.Tests.CredentialWalletInstaller
                 Assert.True(instance.IsDeployed);
                 var configFile = Path.Combine(deploy, HostConfig);
                 var config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = configFile }, ConfigurationUserLevel.None);
-                var services = (ServiceControlsConfigSection)config.GetSection("obrotro.deliveryservices/serviceControls");
+                var services = (ServiceControlsConfigSection)config.GetSection("obrotro.deliveryservices/hostedServices");
                 Assert.Equal(new[] { "credentialWalletService" }, services.ServiceControls.Cast<ServiceControlElement>().Select(s => s.Name));
                 var xml = new XmlDocument();
                 xml.Load(configFile);

@@ -134,7 +134,7 @@ namespace Framework.Tests.PeerResolutionServiceInstaller
                     Assert.NotNull(config.SelectSingleNode("/configuration/container/components/component[@id='serviceHostingStartupModule']"));
                     Assert.Equal("Obrotro.DeliveryServices.PeerResolutionService.PeerResolutionStartupModule, Obrotro.DeliveryServices.PeerResolutionService",
                         config.SelectSingleNode("/configuration/container/components/component[@id='peerResolutionStartupModule']/@type").Value);
-                    Assert.NotNull(config.SelectSingleNode("/configuration/obrotro.deliveryservices/serviceControls/add[@name='pnrs']/endpoint/@uri"));
+                    Assert.NotNull(config.SelectSingleNode("/configuration/obrotro.deliveryservices/hostedServices/services/add[@name='pnrs']/endpoint/@uri"));
                     Assert.NotNull(config.SelectSingleNode("/configuration/configSections/sectionGroup/section[@name='windowsEventLogger']"));
                     Assert.Equal("Obrotro Peer Resolution Service",
                         config.SelectSingleNode("/configuration/obrotro.deliveryservices/windowsEventLogger/@sourceName").Value);

@@ -87,7 +87,7 @@ namespace Resources.Tests.DazzleResourcesContract
             Assert.Null(back.Resources[0].GetSubscriptionStatus());
             Assert.False(back.Resources[0].HasSubscriptionDetails());
             Assert.ThrowsAny<Exception>(() => Read<ResourcesDto>(
-                "<resources xmlns=\"" + ResNs + "\" xmlns:s=\"" + Ns + "\" s:subscriptionsstatus=\"populated\"/>"));
+                "<resources xmlns=\"" + ResNs + "\" xmlns:s=\"" + Ns + "\" s:subscriptionsstatus=\"bogus\"/>"));
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Tools.Tests.WindowsServiceHost
   <configSections>
     <section name=""container"" type=""Castle.Windsor.Configuration.AppDomain.CastleSectionHandler, Castle.Windsor"" />
     <sectionGroup name=""obrotro.deliveryservices"">
-      <section name=""serviceControls"" type=""{typeof(ServiceControlsConfigSection).AssemblyQualifiedName}"" />
+      <section name=""hostedServices"" type=""{typeof(ServiceControlsConfigSection).AssemblyQualifiedName}"" />
     </sectionGroup>
   </configSections>
   <container>
@@ -68,7 +68,7 @@ namespace Tools.Tests.WindowsServiceHost
     </components>
   </container>
   <obrotro.deliveryservices>
-    <serviceControls>{services}</serviceControls>
+    <hostedServices><services>{services}</services></hostedServices>
   </obrotro.deliveryservices>
 </configuration>");
         }

@@ -7,7 +7,7 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.Configurati
 
     /// <summary>
     /// The host's service list:
-    /// &lt;serviceControls minimumThreadPoolThreads="n"&gt;&lt;add name="" enabled="" order=""&gt;&lt;endpoint .../&gt;&lt;/add&gt;&lt;/serviceControls&gt;
+    /// &lt;hostedServices minimumThreadPoolThreads="n"&gt;&lt;services&gt;&lt;add name="" enabled="" order=""&gt;&lt;endpoint .../&gt;&lt;/add&gt;&lt;/services&gt;&lt;/hostedServices&gt;
     /// </summary>
     public class ServiceControlsConfigSection : ConfigurationSection
     {
@@ -22,10 +22,10 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.Configurati
             get { return (int)this[MinimumThreadPoolThreadsPropertyName]; }
         }
 
-        [ConfigurationProperty("", IsDefaultCollection = true)]
+        [ConfigurationProperty("services")]
         public ServiceControlElementCollection ServiceControls
         {
-            get { return (ServiceControlElementCollection)this[""]; }
+            get { return (ServiceControlElementCollection)this["services"]; }
         }
     }
 

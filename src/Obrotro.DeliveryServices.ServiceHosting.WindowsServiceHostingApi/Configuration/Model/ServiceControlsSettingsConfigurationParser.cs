@@ -6,11 +6,11 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.Configurati
     using Obrotro.DeliveryServices.Configuration.Helpers;
 
     /// <summary>
-    /// Turns the host's serviceControls section into <see cref="ServiceControlsSettings"/>.
+    /// Turns the host's hostedServices section into <see cref="ServiceControlsSettings"/>.
     /// </summary>
     public class ServiceControlsSettingsConfigurationParser
     {
-        private const string DefaultSectionPath = "obrotro.deliveryservices/serviceControls";
+        private const string DefaultSectionPath = "obrotro.deliveryservices/hostedServices";
         private readonly string sectionPath;
 
         /// <summary>

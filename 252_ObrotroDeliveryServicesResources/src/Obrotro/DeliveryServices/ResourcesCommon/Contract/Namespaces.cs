@@ -10,6 +10,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract
         public const string SessionState = "http://obrotro.example/delivery-services/1-0/sessionstate";
         public const string SessionResult = "http://obrotro.example/delivery-services/1-0/sessionresult";
         public const string DataStore = "http://obrotro.example/delivery-services/1-0/datastore";
+        public const string LaunchData = "http://obrotro.example/delivery-services/1-0/launchdata";
         /// <summary>
         /// The resource namespace uses the 2-0 segment while the others use 1-0.
         /// </summary>
