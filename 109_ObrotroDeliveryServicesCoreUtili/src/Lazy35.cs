@@ -30,5 +30,14 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             result = (TEnum)Enum.Parse(typeof(TEnum), name);
             return true;
         }
+
+        /// <summary>
+        /// Parses the value as TryParse does; a value that does not parse gives defaultValue.
+        /// </summary>
+        public static TEnum Parse(string value, TEnum defaultValue)
+        {
+            TEnum result;
+            return TryParse(value, out result) ? result : defaultValue;
+        }
     }
 }

@@ -82,11 +82,11 @@ namespace Obrotro.Web.DeliveryServicesProxy.Config
                 }
                 if (bundle.Contents.Count > 1)
                 {
-                    if (bundle.ContentType.Equals(FeaturedAppContentType.keyword.ToString(),StringComparison.OrdinalIgnoreCase))
+                    if (bundle.ContentType.Equals(FeaturedAppContentType.Keyword.ToString(),StringComparison.OrdinalIgnoreCase))
                     {
                         throw new ConfigurationErrorsException("Feature application group using Keyword must have a single content item.");
                     }
-                    if (bundle.ContentType.Equals(FeaturedAppContentType.category.ToString(),StringComparison.OrdinalIgnoreCase))
+                    if (bundle.ContentType.Equals(FeaturedAppContentType.Category.ToString(),StringComparison.OrdinalIgnoreCase))
                     {
                         throw new ConfigurationErrorsException("Feature application group using Category must have a single content item.");
                     }

@@ -13,6 +13,7 @@ using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
 using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.Model.Store.Summary;
 using Obrotro.DeliveryServices.Admin.Stores.PowerShell.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.PowerShell.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Commands;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.PowerShell

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Admin.Utils.IO;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Utils.Registry;
 using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;

@@ -3,7 +3,7 @@ namespace Obrotro.DeliveryServices.StoreServiceRecordFeature.Installer
     using System.ComponentModel;
     using System.Management.Automation;
     using Obrotro.DeliveryServices.Framework.Deployment.Steps.Properties;
-    using Obrotro.DeliveryServices.Framework.Properties;
+    using Obrotro.DeliveryServices.StoreServiceRecordFeature.Installer.Properties;
 
     /// <summary>
     /// RunInstaller lets installutil register this snap-in so PowerShell can load it by the name

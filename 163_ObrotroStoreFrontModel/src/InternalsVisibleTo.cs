@@ -3,3 +3,6 @@ using System.Runtime.CompilerServices;
 // The authentication service's configuration (107) reads and writes a protocol choice's internal
 // RelativeUrl and Path.
 [assembly: InternalsVisibleTo("Obrotro.DeliveryServices.Authentication.Services.Configuration")]
+
+// The web front end's configuration (122) copies the client URLs that only this assembly sets.
+[assembly: InternalsVisibleTo("Obrotro.Web.DeliveryServicesProxy.Config")]

@@ -20,7 +20,7 @@ namespace Microsoft.ManagementConsole
     {
     }
 
-    public class FormView
+    public class FormView : View
     {
         public NamespaceSnapInBase SnapIn { get; internal set; }
     }

@@ -18,11 +18,11 @@ namespace Microsoft.Practices.ServiceLocation
     public static class ServiceLocator
     {
         /// <summary>
-        /// Sets the provider that CommonServiceLocator.ServiceLocator.Current calls.
+        /// Sets the provider that CommonServiceLocator.ServiceLocator.Current calls; null clears it.
         /// </summary>
         public static void SetLocatorProvider(ServiceLocatorProvider newProvider)
         {
-            CommonServiceLocator.ServiceLocator.SetLocatorProvider(() => newProvider());
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(newProvider == null ? null : new CommonServiceLocator.ServiceLocatorProvider(() => newProvider()));
         }
     }
 }

@@ -11,12 +11,35 @@ namespace Microsoft.Web.Administration
         internal Site(XElement element)
         {
             Name = (string)element.Attribute("name");
+            Id = (long?)element.Attribute("id") ?? 0;
+            State = (bool?)element.Attribute("serverAutoStart") == false ? ObjectState.Stopped : ObjectState.Started;
             Bindings = new BindingCollection(element.Elements("bindings").Elements("binding").Select(binding => new Binding(binding)));
         }
 
         public string Name { get; }
 
         public BindingCollection Bindings { get; }
+
+        public long Id { get; }
+
+        /// <summary>
+        /// Read from serverAutoStart; Start changes it in memory only.
+        /// </summary>
+        public ObjectState State { get; private set; }
+
+        public ObjectState Start()
+        {
+            return State = ObjectState.Started;
+        }
+    }
+
+    public enum ObjectState
+    {
+        Starting,
+        Started,
+        Stopping,
+        Stopped,
+        Unknown
     }
 
     public partial class SiteCollection : List<Site>

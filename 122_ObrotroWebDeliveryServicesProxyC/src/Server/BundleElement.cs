@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Text;
 using Obrotro.DeliveryServices.Configuration.Abstractions;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 using Obrotro.StoreFront.Model.ReceiverForWeb;
 using Obrotro.StoreFrontConfiguration.Interfaces;
 
@@ -99,7 +99,7 @@ namespace Obrotro.Web.DeliveryServicesProxy.Config.Server
             {
                 TileId = TileId,
                 Description = Description,
-                ContentType = EnumParser<FeaturedAppContentType>.Parse(ContentType, FeaturedAppContentType.category),
+                ContentType = EnumParser<FeaturedAppContentType>.Parse(ContentType, FeaturedAppContentType.Category),
                 Contents = Contents.Get() as FeaturedAppGroupContent
             };
             return featuredAppGroupConfigurationObject;

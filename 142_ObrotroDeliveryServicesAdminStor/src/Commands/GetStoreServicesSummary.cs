@@ -153,7 +153,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.PowerShell.Commands
         /// </summary>
         private static FarmsetSettings GetFarmsetSettings(PSObject psObject)
         {
-            PSObject farmsetSettingsObject = psObject.GetMemberValue("FarmsetSettings");
+            PSObject farmsetSettingsObject = (PSObject)psObject.GetMemberValue("FarmsetSettings");
             if (farmsetSettingsObject == null)
             {
                 return null;

@@ -13,6 +13,7 @@ using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFrontConfiguration.Interfaces;
 using Microsoft.Win32;
+using TransportType = Obrotro.StoreFront.Model.Store.TransportType;
 
 namespace Obrotro.DeliveryServices.Cloud.ConfigurationSync.Service.Clients
 {

@@ -9,6 +9,8 @@ namespace Obrotro.StoreFront.Model.Store
     RalveVan,
     AppController,
     VDIinaBox,
-    Store
+    Store,
+    NFuse,
+    DeliveryServices
   }
 }
