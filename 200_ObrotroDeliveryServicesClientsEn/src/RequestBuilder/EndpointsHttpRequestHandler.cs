@@ -13,8 +13,8 @@ namespace Obrotro.DeliveryServicesClients.Endpoints.RequestBuilder
                 Accept = "application/vnd.obrotro.endpoints+xml"
             };
 
-            // No request body is sent with the GET.
-            var result = HttpHelpers.ReceiveResponse(url, null, requestParameters);
+            // No token, and no request body is sent with the GET.
+            var result = HttpHelpers.ReceiveResponse(url, null, requestParameters, null);
 
             return result;
         }
