@@ -64,9 +64,12 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             return GetProperty(MetaInstallerRegistryKeyPath, name);
         }
 
+        /// <summary>
+        /// Null where the host has no registry (pwsh on Linux leaves Registry.LocalMachine null).
+        /// </summary>
         private static object GetProperty(string keyPath, string name)
         {
-            using (var key = Registry.LocalMachine.OpenSubKey(keyPath, false))
+            using (var key = Registry.LocalMachine?.OpenSubKey(keyPath, false))
             {
                 return GetProperty(key, name);
             }

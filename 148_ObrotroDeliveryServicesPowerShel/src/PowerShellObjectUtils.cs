@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PowerShellObject</param>
         /// <param name="memberName">member name</param>
         /// <returns>integer value</returns>
-        public static int GetIntMemberValue(PSObject psObject, string memberName)
+        public static int GetIntMemberValue(this PSObject psObject, string memberName)
         {
             var member = psObject.Members[memberName];
             return Convert.ToInt32(member.Value);
@@ -74,7 +74,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PowerShellObject</param>
         /// <param name="memberName">member name</param>
         /// <returns>long value</returns>
-        public static long GetLongMemberValue(PSObject psObject, string memberName)
+        public static long GetLongMemberValue(this PSObject psObject, string memberName)
         {
             var member = psObject.Members[memberName];
             return Convert.ToInt64(member.Value);
@@ -181,7 +181,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
         /// <param name="psObject">PowerShellObject</param>
         /// <param name="memberName">Name of the member</param>
         /// <returns>Sequence of values</returns>
-        public static IEnumerable<T> GetMemberValues<T>(PSObject psObject, string memberName)
+        public static IEnumerable<T> GetMemberValues<T>(this PSObject psObject, string memberName)
         {
             object value;
 
@@ -232,7 +232,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
             return hasResult;
         }
 
-        public static X509Certificate2 GetCertificateMemberValue(PSObject psObject, string memberName)
+        public static X509Certificate2 GetCertificateMemberValue(this PSObject psObject, string memberName)
         {
             // Reads the raw member value, which may be a PSObject wrapper or the certificate
             // itself.

@@ -171,7 +171,7 @@ namespace Obrotro.DeliveryServices.Features.WebReceiver.Installer
                 // leaves the instance undeployed and ConfigLocation unset.
                 Path = targetDirectory;
                 ConfigLocation = System.IO.Path.Combine(targetDirectory, "web.config");
-                ConfigTypeName = FeatureConfigurationType.Site.ToString();
+                ConfigTypeName = FeatureConfigurationType.WebApplication.ToString();
 
                 IsDeployed = true;
             }
@@ -467,7 +467,7 @@ namespace Obrotro.DeliveryServices.Features.WebReceiver.Installer
             if (upgradingFrom <= upgradeVersion1)
             {
                 //Before this version, the encryption key was statically checked in.  Generate new keys
-                BasicFeatureDeployer deployer = new BasicFeatureDeployer
+                FeatureDeployment deployer = new FeatureDeployment
                 {
                     Steps = new List<DeploymentStep>
                     {
@@ -485,7 +485,7 @@ namespace Obrotro.DeliveryServices.Features.WebReceiver.Installer
             if (upgradingFrom <= upgradeVersion2)
             {
                 //Before this version, the encryption key was statically checked in.  Generate new keys
-                BasicFeatureDeployer deployer = new BasicFeatureDeployer
+                FeatureDeployment deployer = new FeatureDeployment
                 {
                     Steps = new List<DeploymentStep>
                     {

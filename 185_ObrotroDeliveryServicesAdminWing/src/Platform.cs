@@ -10,7 +10,9 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
         XenApp = 0,
         RalveVan = 1,
         AppController = 2,
-        VDIinaBox = 3
+        VDIinaBox = 3,
+        XenMobileServer = AppController,
+        VDIInABox = VDIinaBox
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Resources;
 
 namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.StringDialog
 {

@@ -1,6 +1,5 @@
 using Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Resources;
 
 namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.StringDialog
 {

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Xml;
 using Obrotro.DeliveryServices.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Configuration.Helpers;
+using Obrotro.StoreFrontConfiguration.Interfaces;
+using Obrotro.StoreFrontConfiguration.Model.Common;
 
 namespace Obrotro.DeliveryServices.Configuration
 {
@@ -10,8 +12,13 @@ namespace Obrotro.DeliveryServices.Configuration
     /// A list of named values, such as the data of a route (&lt;data&gt;&lt;add name="..." value="..." /&gt;&lt;/data&gt;).
     /// </summary>
     [ConfigurationCollection(typeof(ObjectElement))]
-    public class ObjectCollection : ConfigurationElementCollection<string, ObjectElement>
+    public class ObjectCollection : ConfigurationElementCollection<string, ObjectElement>, IConfigManagement
     {
+        new public ObjectElement this[string name]
+        {
+            get { return (ObjectElement)BaseGet(name); }
+        }
+
         /// <summary>
         /// The entries whose value is set, by name.
         /// </summary>
@@ -23,6 +30,28 @@ namespace Obrotro.DeliveryServices.Configuration
                 values[element.Name] = element.Value;
             }
             return values;
+        }
+
+        /// <summary>
+        /// Replaces the entries with the given list of (name, value) pairs (an <see cref="ObjectDatas"/>).
+        /// </summary>
+        public void Set(IConfigObject configurationObject)
+        {
+            Clear();
+            foreach (ObjectData data in (ObjectDatas)configurationObject)
+            {
+                Add(new ObjectElement { Name = data.Name, Value = data.Value });
+            }
+        }
+
+        /// <summary>
+        /// The entries as an <see cref="ObjectDatas"/>, in order.
+        /// </summary>
+        public IConfigObject Get()
+        {
+            var datas = new ObjectDatas();
+            datas.AddRange(Entries().Select(element => new ObjectData(element.Name) { Value = element.Value }));
+            return datas;
         }
     }
 

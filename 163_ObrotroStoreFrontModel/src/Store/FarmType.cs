@@ -11,6 +11,7 @@ namespace Obrotro.StoreFront.Model.Store
     VDIinaBox,
     Store,
     NFuse,
-    DeliveryServices
+    DeliveryServices,
+    XenMobile = AppController
   }
 }

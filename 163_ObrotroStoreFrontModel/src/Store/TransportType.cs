@@ -7,6 +7,9 @@ namespace Obrotro.StoreFront.Model.Store
     /// </summary>
     HTTP,
     HTTPS,
-    SSL
+    SSL,
+    Http = HTTP,
+    Https = HTTPS,
+    Ssl = SSL
   }
 }

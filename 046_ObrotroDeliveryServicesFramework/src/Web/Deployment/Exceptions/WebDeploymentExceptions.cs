@@ -27,6 +27,8 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.Exceptions
 
         public WebApplicationNotFoundException() {}
 
+        public WebApplicationNotFoundException(string message) : base(message) {}
+
         protected WebApplicationNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 
@@ -63,6 +65,17 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.Exceptions
         }
 
         protected InvalidAuthFlagsException(SerializationInfo info, StreamingContext context) : base(info, context) {}
+    }
+
+    /// <summary>
+    /// A virtual path that is not well formed (see IsWellFormedVirtualPath), thrown with the parameter's name.
+    /// </summary>
+    [Serializable]
+    public class MalformedVirtualPathException : ArgumentException
+    {
+        public MalformedVirtualPathException(string paramName) : base("The virtual path is not well formed.", paramName) {}
+
+        protected MalformedVirtualPathException(SerializationInfo info, StreamingContext context) : base(info, context) {}
     }
 
     [Serializable]
