@@ -42,6 +42,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Configuration
         private const string logonMethodAttribute = "logonMethod";
         private const string kerberosEnabledAttribute = "kerberosEnabled";
         private const string accessConditionsAttribute = "accessConditionsTrusts";
+        private const string UriSchemeHttp = "http";
+        private const string UriSchemeHttps = "https";
 
         /// <summary>
         /// Optional: System.Configuration supplies an empty collection when the element is absent,
@@ -121,7 +123,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Configuration
         }
 
         [ConfigurationProperty(changePasswordUrlAttribute, IsRequired = false)]
-        [UriValidator(new[] { Uri.UriSchemeHttp, Uri.UriSchemeHttps }, AllowMissing = true)]
+        [UriValidator(new[] { UriSchemeHttp, UriSchemeHttps }, AllowMissing = true)]
         public string ChangePasswordUrl
         {
             get

@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Authentication.OpenIDConnect.Configuration
                 throw new ArgumentNullException("configurationObject");
             }
 
-            // Only an AthenaClient can receive these values; any other IConfigObject is rejected
+            // Only an AthenaClient can supply these values; any other IConfigObject is rejected
             // below.
             var athenaClient = configurationObject as AthenaClient;
             if (athenaClient == null)
@@ -82,8 +82,8 @@ namespace Obrotro.DeliveryServices.Authentication.OpenIDConnect.Configuration
             }
 
             // The configuration "name" attribute maps to Id on the model, not to a Name property.
-            athenaClient.Id = this.Client;
-            athenaClient.Secret = this.Secret;
+            this.Client = athenaClient.Id;
+            this.Secret = athenaClient.Secret;
         }
 
         /// <summary>
