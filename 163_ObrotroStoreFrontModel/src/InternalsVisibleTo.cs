@@ -6,3 +6,6 @@ using System.Runtime.CompilerServices;
 
 // The web front end's configuration (122) copies the client URLs that only this assembly sets.
 [assembly: InternalsVisibleTo("Obrotro.Web.DeliveryServicesProxy.Config")]
+
+// The subscriptions section (302) sets a subscription store's internal ConnectionString (its key).
+[assembly: InternalsVisibleTo("Obrotro.DeliveryServices.DazzleResources.Subscription")]

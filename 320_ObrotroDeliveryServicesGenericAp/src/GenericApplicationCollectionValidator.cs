@@ -9,6 +9,7 @@ using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.Model.Store.Interfaces;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.GenericApplications.Configuration.resources;
+using Resources = Obrotro.DeliveryServices.GenericApplications.Configuration.resources.Resources;
 using Obrotro.DeliveryServices.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Configuration.Logging;
 

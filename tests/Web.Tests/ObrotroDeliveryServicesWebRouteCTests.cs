@@ -49,7 +49,7 @@ namespace Web.Tests.WebRouteConfiguration
             return "<?xml version='1.0'?><configuration><configSections>"
                 + "<section name='auth' type='" + section + "' /><section name='store' type='" + section + "' />"
                 + "<section name='bad' type='" + section + "' />"
-                + (withRouting ? "<section name='routing' type='" + typeof(RoutingSection).AssemblyQualifiedName + "' />" : "")
+                + (withRouting ? "<sectionGroup name='obrotro.deliveryservices'><section name='routing' type='" + typeof(RoutingSection).AssemblyQualifiedName + "' /></sectionGroup>" : "")
                 + "</configSections>" + body + "</configuration>";
         }
 
@@ -77,9 +77,9 @@ namespace Web.Tests.WebRouteConfiguration
         public void CreateRoutingConfiguration_ReadsSectionAndRouteTables_LogsSkippedAndRepeatedEndpoints()
         {
             var capture = new Capture();
-            var routing = "<routing hostBaseUrl='https://ds.example' serviceName='Store'><externalEndpoints>"
+            var routing = "<obrotro.deliveryservices><routing hostBaseUrl='https://ds.example' serviceName='Store'><externalEndpoints>"
                 + "<add id='Cloud' url='https://cloud.example/api' capabilities='c1' /><add id='Shared' url='https://other.example/s' />"
-                + "</externalEndpoints></routing>";
+                + "</externalEndpoints></routing></obrotro.deliveryservices>";
 
             RoutingSettings settings = WithConfig(Config(Routes + routing), capture, () => new RoutingSectionParser().CreateRoutingConfiguration());
 
@@ -130,7 +130,7 @@ namespace Web.Tests.WebRouteConfiguration
             var capture = new Capture();
 
             Assert.Null(WithConfig(Config(Routes, false), capture, () => new RoutingSectionParser().CreateRoutingConfiguration()));
-            Assert.Contains(capture.Lines, l => l.Contains("[2006:1] The routing configuration section 'routing' is missing or invalid."));
+            Assert.Contains(capture.Lines, l => l.Contains("[2006:1] The routing configuration section 'obrotro.deliveryservices/routing' is missing or invalid."));
         }
     }
 }

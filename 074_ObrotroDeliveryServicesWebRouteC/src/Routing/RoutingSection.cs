@@ -9,7 +9,7 @@ namespace Obrotro.DeliveryServices.Web.Route.Configuration
     /// </summary>
     public class RoutingSection : ConfigurationSection
     {
-        public const string DefaultSectionName = "routing";
+        public const string DefaultSectionName = "obrotro.deliveryservices/routing";
 
         private const string HostBaseUrlAttribute = "hostBaseUrl";
         private const string ServiceNameAttribute = "serviceName";

@@ -137,7 +137,7 @@ namespace Obrotro.DeliveryServices.WebApplication.Installer.Cmdlets
                 : endpointRoute.Url;
         }
 
-        private static Configuration GetConfiguration(IWebApplicationInstance webInstance)
+        private static System.Configuration.Configuration GetConfiguration(IWebApplicationInstance webInstance)
         {
             var relativePath = webInstance.VirtualPath;
             // OpenWebConfiguration takes the site as a string, so the numeric SiteId is passed as

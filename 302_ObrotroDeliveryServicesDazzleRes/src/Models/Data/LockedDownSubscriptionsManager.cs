@@ -98,19 +98,19 @@ namespace Obrotro.DeliveryServices.DazzleResources.Subscription.Models.Data
         public OperationResult RemoveSubscription(UserData userData, string resourceId)
         {
             // Implements retutrning success.
-            return OperationResult.Succeeded;
+            return OperationResult.Success;
         }
 
         public OperationResult UpdateSubscription(UserData userData, string resourceId, SubscriptionUpdateData updateData)
         {
             // Implements retutrning success.
-            return OperationResult.Succeeded;
+            return OperationResult.Success;
         }
 
         public OperationResult UpdateSubscription(string subscriptionId, SubscriptionUpdateData updateData)
         {
             // Implements retutrning success.
-            return OperationResult.Succeeded;
+            return OperationResult.Success;
         }
 
         /// <summary>
