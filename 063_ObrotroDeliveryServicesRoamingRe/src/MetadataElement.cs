@@ -66,7 +66,7 @@ namespace Obrotro.DeliveryServices.RoamingRecords.Configuration
                    {
                        TrustSettings = (TrustSettings)TrustSettings.Get(),
                        Plugins = (Plugins)Plugins.Get(),
-                       Properties = (Properties)SimpleProperties.Get()
+                       Properties = (StoreFront.Model.Roaming.Properties)SimpleProperties.Get()
                    };
         }
     }

@@ -1,6 +1,5 @@
 using System.Configuration;
 using Obrotro.DeliveryServices.Configuration.Helpers;
-using Obrotro.DeliveryServices.Configuration.StoreFront30;
 using System.ComponentModel;
 
 namespace Obrotro.DeliveryServices.RoamingRecords.Configuration

@@ -9,3 +9,6 @@ using System.Runtime.CompilerServices;
 
 // The subscriptions section (302) sets a subscription store's internal ConnectionString (its key).
 [assembly: InternalsVisibleTo("Obrotro.DeliveryServices.DazzleResources.Subscription")]
+
+// The roaming records section (063) links each service record's gateway references to their gateways.
+[assembly: InternalsVisibleTo("Obrotro.DeliveryServices.RoamingRecords.Configuration")]
