@@ -535,7 +535,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data
                 Subscription subscription = GetDbSubscription(userData, resourceId);
                 if (subscription == null)
                 {
-                    return OperationResult.NotFound;
+                    return OperationResult.Missing;
                 }
 
                 this.data.DeleteObject(subscription);
@@ -585,7 +585,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data
 
             try
             {
-                // A missing subscription gives NotFound rather than an exception.
+                // A missing subscription gives Missing rather than an exception.
                 return UpdateSubscription(GetDbSubscription(userData, resourceId), updateData);
             }
             catch (EntityException e)
@@ -620,7 +620,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data
         {
             if (subscription == null)
             {
-                return OperationResult.NotFound;
+                return OperationResult.Missing;
             }
 
             if (updateData.Status != null)
