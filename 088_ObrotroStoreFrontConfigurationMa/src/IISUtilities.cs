@@ -65,11 +65,12 @@ namespace Obrotro.StoreFront.ConfigurationManager
             {
                 IAppPool cashedAppPool;
                 // The dictionary lookup throws on a null name before CreateApplicationPool can
-                // reject it. Nothing ever adds to the cache, so every call still creates the pool.
+                // reject it.
                 if (!createdAppPoolsCache.TryGetValue(name, out cashedAppPool))
                 {
                     // Create the pool and then stop it until we are done with configuration
                     cashedAppPool = CreateApplicationPool(name);
+                    createdAppPoolsCache[name] = cashedAppPool;
                     // The pool is stopped by the name IIS returned, which is not necessarily the
                     // name passed in.
                     this.iisManager.StopApplicationPool(cashedAppPool.Name);

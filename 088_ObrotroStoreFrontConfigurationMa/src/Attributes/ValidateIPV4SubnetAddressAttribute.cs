@@ -1,6 +1,7 @@
 using System;
 using System.Management.Automation;
 using Obrotro.StoreFrontConfiguration;
+using HostUtilities = Obrotro.StoreFrontConfiguration.HostUtilities;
 
 namespace Obrotro.StoreFront.ConfigurationManager.Attributes
 {
