@@ -158,17 +158,17 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
             basicSection[Enabled] = basic;
             // Metadata is applied after the enabled flag. It is applied even when the method is
             // being disabled, so stored settings survive a later re-enable.
-            WriteAuthenticationMetadata(basicSection, AuthFlags.Basic, authenticationMetadata);
+            WriteAuthenticationMetadata(basicSection, AuthFlags.AuthBasic, authenticationMetadata);
 
             // MD5 Authentication
             ConfigurationSection md5section = config.GetSection(AuthMD5Node, path);
             md5section[Enabled] = digest;
-            WriteAuthenticationMetadata(md5section, AuthFlags.MD5, authenticationMetadata);
+            WriteAuthenticationMetadata(md5section, AuthFlags.AuthMD5, authenticationMetadata);
 
             // NTLM Authentication
             ConfigurationSection ntlmSection = config.GetSection(AuthNTLMNode, path);
             ntlmSection[Enabled] = ntlm;
-            WriteAuthenticationMetadata(ntlmSection, AuthFlags.NTLM, authenticationMetadata);
+            WriteAuthenticationMetadata(ntlmSection, AuthFlags.AuthNTLM, authenticationMetadata);
 
             // Always turn off classic client certificate authentication
             ConfigurationSection clientAuth = config.GetSection(AuthClientCertificateNode, path);
@@ -325,7 +325,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
             SetDefaultDocuments(serverManager, path, null);
 
             // Anonymous authentication only for each application created.
-            SetAuthFlags(serverManager, path, AuthFlags.Anonymous);
+            SetAuthFlags(serverManager, path, AuthFlags.AuthAnonymous);
 
             IisTracer.Tracer.WriteVerbose("[IIS8.ServerManager.SetApplicationDefaultAttributes] Completed");
         }

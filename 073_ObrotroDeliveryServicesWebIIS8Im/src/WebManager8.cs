@@ -387,7 +387,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                     // The intermediate folders are not applications, so anonymous authentication
                     // is set on each one's location path, built from site name plus the full
                     // virtual path.
-                    iis.SetAuthFlags(fullpath, AuthFlags.AnonymousAuthentication, null);
+                    iis.SetAuthFlags(fullpath, AuthFlags.AuthAnonymous, null);
                 }
 
                 iis.CommitChanges();
@@ -1282,7 +1282,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
 			// Find a default hostname - look at binding hostname, then the certificate subject name commonName (CN) or subjectAlternativeName
 			// If nothing, then use the machine hotname
 			// If certificate requested but missing use http
-			WebSiteBindingHostnameSource source = WebSiteBindingHostnameSource.DefaultIIS;
+			WebSiteBindingHostnameSource source = default(WebSiteBindingHostnameSource);
 			// Hostname sources in order of preference: certificate name, binding host, machine
 			// host name.
 			if (binding.Protocol == Uri.UriSchemeHttps)
@@ -1305,7 +1305,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
 			if (String.IsNullOrEmpty(hostname) && ( ! String.IsNullOrEmpty(binding.Host) ) )
 			{
 				hostname = binding.Host;
-				source = WebSiteBindingHostnameSource.Binding;
+				source = WebSiteBindingHostnameSource.BindingInformation;
 			}
 
 			// remove any [ or ] from the hostname - it's a formatting thing needed for ipv6 that came from the g/i hostfile
@@ -1319,7 +1319,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
 			if (String.IsNullOrEmpty(hostname))
 			{
 				hostname = GetMachineHostName();
-				source = WebSiteBindingHostnameSource.MachineHostname;
+				source = WebSiteBindingHostnameSource.MachineName;
 			}
 
 			var baseUrl = GetBaseUrl(bindingProtocol, hostname, binding.EndPoint.Port);

@@ -10,6 +10,7 @@ using Obrotro.DeliveryServices.Web.IISInterfaces.Diagnostics;
 using Obrotro.DeliveryServices.Web.IISInterfaces.Properties;
 using Microsoft.Web.Administration;
 using Application = Microsoft.Web.Administration.Application;
+using Resources = Obrotro.DeliveryServices.Web.IIS8.Properties.Resources;
 
 namespace Obrotro.DeliveryServices.Web.IIS8.Impl
 {

@@ -39,5 +39,13 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             TEnum result;
             return TryParse(value, out result) ? result : defaultValue;
         }
+
+        /// <summary>
+        /// The member's name, as TryParse reads it back.
+        /// </summary>
+        public static string Format(TEnum value)
+        {
+            return value.ToString();
+        }
     }
 }

@@ -70,6 +70,14 @@ namespace Obrotro.DeliveryServicesClients.Authentication
         }
 
         /// <summary>
+        /// The short form the authenticators call: no languages and no cookie container.
+        /// </summary>
+        public static HttpWebResponse RequestToken(string url, RequestToken requestToken, string primaryToken = null, IEnumerable<string> acceptMimeTypes = null, IDictionary<string, string> extraHeaders = null)
+        {
+            return RequestToken(url, requestToken, primaryToken, null, null, acceptMimeTypes, extraHeaders);
+        }
+
+        /// <summary>
         /// Revokes a token by posting it both in the body and as the ObneZo credential.
         /// </summary>
         public static DestroyTokenResponse DestroyToken(string tokenIssuingServiceUrl, string token)

@@ -30,9 +30,7 @@ namespace Microsoft.Web.Administration
             {
                 if (sites == null)
                 {
-                    var siteElements = File.Exists(applicationHostConfigurationPath)
-                        ? XDocument.Load(applicationHostConfigurationPath).Descendants("sites").Elements("site")
-                        : Enumerable.Empty<XElement>();
+                    var siteElements = Document.Descendants("sites").Elements("site");
                     sites = new SiteCollection(siteElements.Select(element => new Site(element)));
                 }
                 return sites;

@@ -10,6 +10,7 @@ namespace Microsoft.Web.Administration
     {
         internal Site(XElement element)
         {
+            Element = element;
             Name = (string)element.Attribute("name");
             Id = (long?)element.Attribute("id") ?? 0;
             State = (bool?)element.Attribute("serverAutoStart") == false ? ObjectState.Stopped : ObjectState.Started;

@@ -32,5 +32,12 @@ namespace System.Management.Automation
         {
             get { return null; }
         }
+
+        /// <summary>
+        /// The real snap-in is a component; a snap-in releases what it holds by overriding this.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+        }
     }
 }

@@ -377,7 +377,7 @@ namespace Obrotro.DeliveryServices.InstallController
             if (fwc.FeatureInstances.Any(i => i.ClassType.Equals(classId)))
             {
                 msiSession.Log(string.Format("[RemoveInstalledClass] Instances of class: {0} present, cannot uninstall now", classId));
-                throw new InstancesOfClassExistException(classId.ToString());
+                throw new InstancesOfClassExistException(classId);
             }
             //Make sure the class is present
             if (fwc.FeatureClasses.Any(c => c.Type.Equals(classId)))

@@ -58,7 +58,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
             returnMessage = string.IsNullOrEmpty(returnMessage) ? ex.Message : returnMessage;
             
             TraceLine("DSFeatureClass: Error {0}", returnMessage);
-            WriteWarning(returnMessage);
+            WriteWarning("{0}", returnMessage);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
             {
                 // The warning text reused here is the uninstall failure message, even for a
                 // lookup.
-                WriteWarning(Properties.Resources.UninstallFailure);
+                WriteWarning(Properties.Resources.UninstallFailure, this.Type);
                 GiveExtraErrorMessageDetails(ex);
                 ErrorRecord er = new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null);
                 WriteError(er);

@@ -77,7 +77,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
                     Trace.WriteLine(ex);
                     // The warning text reused here is the uninstall failure message, even though
                     // this command only lists processes.
-                    WriteWarning(Properties.Resources.UninstallFailure);
+                    WriteWarning(Properties.Resources.UninstallFailure, tracerInfo);
                     this.GiveExtraErrorMessageDetails(ex);
                     ErrorRecord er = new System.Management.Automation.ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null);
                     WriteError(er);

@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
     /// <summary>
     /// Installs and Feature Class nupkg into the Feature Heirarchy
     /// </summary>
-    [Cmdlet(VerbsData.Install, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsLifecycle.Install, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
     public class InstallDSFeatureClass : DSFeatureClassCmdletBase
     {
         /// <summary>
@@ -56,12 +56,12 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
                     // is written, with no object output.
                     frameworkController.InstallFeatureClassFromFile(this.File);
 
-                    WriteVerbose(Properties.Resources.InstallSuccess);
+                    WriteVerbose(Properties.Resources.InstallSuccess, this.File);
                 }
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
-                    WriteWarning(Properties.Resources.InstallFailure);
+                    WriteWarning(Properties.Resources.InstallFailure, this.File);
                     // Tells the user why the install failed, for example missing prerequisites, an
                     // install already present, or a locked assembly.
                     this.GiveExtraErrorMessageDetails(ex);

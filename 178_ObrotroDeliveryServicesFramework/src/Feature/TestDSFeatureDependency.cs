@@ -62,7 +62,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
-                    WriteWarning(Properties.Resources.TestDependencyFailure);
+                    WriteWarning(Properties.Resources.TestDependencyFailure, this.File);
                     ErrorRecord er = new System.Management.Automation.ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null);
                     WriteError(er);
                 }

@@ -25,9 +25,9 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Firewall
         public string Description { get; set; }
 
         /// <summary>
-        /// Shares position 1 with Description.
+        /// Follows Description, at position 2.
         /// </summary>
-        [Parameter(Position = 1, Mandatory = true, ValueFromPipeline = true)]
+        [Parameter(Position = 2, Mandatory = true, ValueFromPipeline = true)]
         [ValidateNotNull]
         public string ApplicationPath { get; set; }
 

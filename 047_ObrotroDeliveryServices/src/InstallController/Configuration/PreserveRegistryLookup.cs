@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Obrotro.DeliveryServices.Framework.Graph;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 using Obrotro.DeliveryServices.InstallController.Constants;
 using System.IO;

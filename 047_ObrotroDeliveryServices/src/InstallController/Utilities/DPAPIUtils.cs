@@ -4,7 +4,7 @@ namespace Obrotro.DeliveryServices.InstallController.Utilities
     using System.Diagnostics.CodeAnalysis;
     using System.IO;
     using System.Security.Cryptography;
-    using Framework.Utilities;
+    using Obrotro.DeliveryServices.Framework.Utilities;
 
     /// <summary>
     ///  This is utility class to encrypt and decrypt the string and files using DPAPI.
@@ -473,7 +473,7 @@ namespace Obrotro.DeliveryServices.InstallController.Utilities
                 var fileinfo = new FileInfo(file);
                 // The copy sits beside the original as ##name##, on the same volume and under the
                 // same folder permissions.
-                path = Path.Combine(fileinfo.DirectoryName, "##" + fileinfo.Name + "##");
+                path = System.IO.Path.Combine(fileinfo.DirectoryName, "##" + fileinfo.Name + "##");
                 File.Copy(file, path, true);
                 // The original is made writable after the copy, so that a read-only file can then
                 // be truncated and rewritten.

@@ -1,14 +1,14 @@
 namespace Obrotro.DeliveryServices.InstallController.Utilities
 {
-    using Framework.Feature.Interfaces;
-    using Framework.Utilities;
+    using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
+    using Obrotro.DeliveryServices.Framework.Utilities;
 
     using System;
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
 
-    using Framework.Feature;
+    using Obrotro.DeliveryServices.Framework.Feature;
 
     using PowerShell.Command.Runner;
     using PowerShell.Command.RunnerInterfaces;

@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.InstallController.Framework.DataObjects
     /// Represents a implementation of <see cref="FrameworkMultiTenantDTO"/> for data read
     /// on controller initialization/upgrade.
     /// </summary>
-    [XmlRoot(ElementName = "framework", Namespace = "http://delivery-services.example/2-0/framework/")]
+    [XmlRoot(FrameworkDTO.RootElement, Namespace = FrameworkDTO.Namespace)]
     public class FrameworkInstallDTO : FrameworkMultiTenantDTO
     {
         /// <summary>

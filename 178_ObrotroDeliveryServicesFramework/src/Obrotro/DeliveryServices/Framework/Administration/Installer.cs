@@ -48,7 +48,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration
             get
             {
                 // When the card framework loads the assembly in order to retrieve the set of CmdLets etc. we are expected to return the identity (whether through an in-code resource name or a lookup through the LocalizedData mechanism).
-                return "Obrotro.DeliveryServices.Framework.Commands.Properties.Resources,VendorResource";
+                return "Obrotro.DeliveryServices.Framework.Administration.Properties.Resources,VendorResource";
             }
         }
 
@@ -70,7 +70,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration
             get
             {
                 // When the card framework loads the assembly in order to retrieve the set of CmdLets etc. we are expected to return the identity (whether through an in-code resource name or a lookup through the LocalizedData mechanism).
-                return "Obrotro.DeliveryServices.Framework.Commands.Properties.Resources,DescriptionResource";
+                return "Obrotro.DeliveryServices.Framework.Administration.Properties.Resources,DescriptionResource";
             }
         }
 

@@ -86,7 +86,7 @@ namespace Obrotro.DeliveryServices.Web.ResourceEnumeration
       if(imageDto != null)
       {
         iconUrl = StringCanonicalizer.Canonicalize(imageDto.Url);
-        iconId = StringCanonicalizer.Canonicalize(new UriBuilder(iconUrl).Path.GetSanitisedId());
+        iconId = StringCanonicalizer.Canonicalize(IdSanitiser.GetSanitisedId(new UriBuilder(iconUrl).Path));
       }
 
       var images = resourceDto.GetImages();
@@ -171,7 +171,7 @@ namespace Obrotro.DeliveryServices.Web.ResourceEnumeration
           case DesktopAssignmentTypeDto.Assigned:
             converted.DesktopAssignmentType = "assigned";
             break;
-          case DesktopAssignmentTypeDto.Autoassigned:
+          case DesktopAssignmentTypeDto.AssignOnFirstUse:
             converted.DesktopAssignmentType = "assign-on-first-use";
             break;
         }
