@@ -41,6 +41,15 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         }
 
         /// <summary>
+        /// Parses the value as TryParse does; a value that does not parse throws ArgumentException.
+        /// </summary>
+        public static TEnum Parse(string value)
+        {
+            TEnum result;
+            return TryParse(value, out result) ? result : throw new ArgumentException(string.Format("'{0}' is not a name of {1}.", value, typeof(TEnum).Name));
+        }
+
+        /// <summary>
         /// The member's name, as TryParse reads it back.
         /// </summary>
         public static string Format(TEnum value)

@@ -63,6 +63,14 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             }
         }
 
+        /// <summary>
+        /// Inserts the child at the index among the parent's child nodes; past the last child it is appended.
+        /// </summary>
+        public static void InsertChildAt(this XmlNode parent, XmlNode child, int index)
+        {
+            parent.InsertBefore(child, index < parent.ChildNodes.Count ? parent.ChildNodes[index] : null);
+        }
+
         private static string FormatXPath(string xpath, object[] args)
         {
             return args == null || args.Length == 0 ? xpath : string.Format(CultureInfo.InvariantCulture, xpath, args);

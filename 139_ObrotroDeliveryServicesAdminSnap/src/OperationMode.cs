@@ -13,6 +13,9 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces
 
         Full,
 
-        MultipleIIS
+        MultipleIIS,
+
+        /// <summary>No mode is stored for the console (the framework module answers an empty mode).</summary>
+        Unspecified
     }
 }

@@ -11,6 +11,7 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
         RalveVan = 1,
         AppController = 2,
         VDIinaBox = 3,
+        CloudGatewayEnterprise = 4,
         XenMobileServer = AppController,
         VDIInABox = VDIinaBox
     }

@@ -10,7 +10,11 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
     {
         HTTP = 0,
         HTTPS = 1,
-        SSL = 2
+        SSL = 2,
+        Http = HTTP,
+        Https = HTTPS,
+        SslRelay = SSL,
+        HTTPSSLBrokering = SSL
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace Obrotro.DeliveryServices.Admin.Framework.PowerShell
             // run at all. With zero or one deployment the stored mode is returned.
             if (command.StoreFrontDeployments.Count > 1)
             {
-                return OperationMode.MultiStoreFrontDeployment;
+                return OperationMode.MultipleIIS;
             }
 
             // When the cmdlet returns nothing, the command's property keeps its default enum

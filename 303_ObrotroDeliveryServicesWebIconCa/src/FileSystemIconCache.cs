@@ -11,7 +11,7 @@ namespace Obrotro.DeliveryServices.Web.IconCache
     /// </summary>
     public class FileSystemIconCache : IIconCache
     {
-        private const string NORSAVAN_WEB_PROXY_IMAGE_CACHE = @"App_Data\NorsavanWebProxyIconCache\";
+        private const string NORSAVAN_WEB_PROXY_IMAGE_CACHE = @"App_Data\CtxsWebProxyIconCache\";
         private const string FILE_NAME_FORMATTER = "{0}{1}_{2}.dat";
         private const int FILE_FORMAT_MARKER = 0x49434F31;
         private readonly ReaderWriterLockSlim cacheLock = new ReaderWriterLockSlim();

@@ -6,6 +6,7 @@ using System.Text;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.StringDialog;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Properties;
 using Obrotro.StoreFront.Model.Store;
+using Resources = Obrotro.DeliveryServices.Admin.Wing.Common.Properties.Resources;
 
 namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
 {

@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+
 namespace Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList
 {
     /// <summary>
@@ -7,5 +9,9 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList
     public interface IAddEditRemoveListViewModel<T>
     {
         T SelectedItem { get; set; }
+
+        bool HasSelectedItem { get; }
+
+        Collection<T> Items { get; }
     }
 }

@@ -8,7 +8,8 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
         OK,
         OKCancel,
         YesNo,
-        DisableCancel
+        DisableCancel,
+        Ok = OK
     }
 
     /// <summary>
@@ -19,7 +20,8 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
         None,
         Info,
         Warning,
-        Error
+        Error,
+        Information = Info
     }
 
     /// <summary>
