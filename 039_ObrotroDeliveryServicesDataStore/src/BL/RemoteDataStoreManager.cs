@@ -9,7 +9,7 @@ namespace Obrotro.DeliveryServices.DataStore.BL
     using Obrotro.DeliveryServices.DataStore.Contract;
     using Obrotro.DeliveryServices.DataStore.Helpers;
     using Obrotro.DeliveryServices.Diagnostics;
-    using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+    using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
     using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
     using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 

@@ -6,7 +6,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
 {
     [DataContract]
     [Localizable(false)]
-    public class AccountDto
+    public partial class AccountDto
     {
         /// <summary>
         /// The defaults are no remote access, no updater, gateway-only resources, and empty URL and

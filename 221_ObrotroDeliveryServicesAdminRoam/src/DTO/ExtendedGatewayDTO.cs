@@ -117,12 +117,12 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         }
 
         /// <summary>
-        /// Version9x or Default: None becomes Domain, and the fallback is cleared unless Logon is
+        /// Version9x or Version10_0_69_4 (the default): None becomes Domain, and the fallback is cleared unless Logon is
         /// SmartCard. Other versions force GatewayKnows, replacing even UsedForHDXOnly.
         /// </summary>
         protected void SyncLogonType()
         {
-            if (AccessGatewayVersion == AccessGatewayVersion.Version9x || AccessGatewayVersion == AccessGatewayVersion.Default)
+            if (AccessGatewayVersion == AccessGatewayVersion.Version9x || AccessGatewayVersion == AccessGatewayVersion.Version10_0_69_4)
             {
                 if (Logon == LogonType.GatewayKnows || Logon == LogonType.None)
                 {

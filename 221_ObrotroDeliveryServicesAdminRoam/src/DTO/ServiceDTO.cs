@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obrotro.DeliveryServices.StoreFront.Model.Configuration;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration;
 
 namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO

@@ -5,7 +5,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
     public static class ServiceTypeDTOExtension
     {
         /// <summary>
-        /// ServiceType.Web maps to "store"; every other value maps to its enum name, as ToString
+        /// ServiceType.Store maps to "store"; every other value maps to its enum name, as ToString
         /// gives it.
         /// </summary>
         public static string ToDTOString(this ServiceType serviceType)
@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
             string serviceName = "store";
             switch (serviceType)
             {
-                case ServiceType.Web:
+                case ServiceType.Store:
                     break;
                 default:
                     serviceName = serviceType.ToString();

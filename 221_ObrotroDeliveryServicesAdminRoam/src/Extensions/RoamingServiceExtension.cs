@@ -220,7 +220,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Extensions
 		{
 			switch (gv)
 			{
-				case StoreFront.Model.Roaming.GatewayVersion.Version10x:
+				case StoreFront.Model.Roaming.GatewayVersion.Version10_0_69_4:
 					return DTOAccessGatewayVersion.Version10_0_69_4;
 				case StoreFront.Model.Roaming.GatewayVersion.Version9x:
 					return DTOAccessGatewayVersion.Version9x;
@@ -459,7 +459,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Extensions
 			return convertedValue;
 		}
 
-		private static List<SimplePropertyDto> PropertiesToListSimplePropertiesDTO(Properties properties)
+		private static List<SimplePropertyDto> PropertiesToListSimplePropertiesDTO(Obrotro.StoreFront.Model.Roaming.Properties properties)
 		{
 			List<SimplePropertyDto> convertedlist = new List<SimplePropertyDto>();
 
@@ -524,7 +524,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Extensions
 		{
 			switch (remoteAccess)
 			{
-				case StoreFront.Model.Roaming.RemoteAccessType.FullVpn:
+				case StoreFront.Model.Roaming.RemoteAccessType.FullVPN:
 					
 					return DTO.RemoteAccessTypeDto.FullVPN;
 				case StoreFront.Model.Roaming.RemoteAccessType.None:

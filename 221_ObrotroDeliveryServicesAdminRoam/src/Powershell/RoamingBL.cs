@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Commands;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
-using Obrotro.DeliveryServices.Admin.RoamingModel.Executer;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Extensions;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Powershell.Commands;

@@ -33,7 +33,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell.Commands
             var result = new RoamingSiteSummary
             {
                 Url = psObject.GetStringValue("Url"),
-                IISSiteDetails = psObject.GetIISSiteDetails(),
+                IISSiteDetails = IISUtils.GetIISSiteDetails(psObject),
                 IISCertificate = iisCertificate == null ? null : new Certificate(iisCertificate),
                 ServiceId = psObject.GetStringValue("ServiceId"),
                 ServiceTokenCertificate = serviceTokenCertificate == null ? null : new Certificate(serviceTokenCertificate),
