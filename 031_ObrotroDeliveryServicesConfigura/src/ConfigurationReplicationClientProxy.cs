@@ -5,6 +5,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
     using System.Collections.Generic;
 
     using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+    using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 
     /// <summary>
     /// Thin WCF client. Every member forwards straight to the channel, with no tracing, error

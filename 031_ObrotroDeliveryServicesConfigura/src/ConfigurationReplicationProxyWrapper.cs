@@ -14,6 +14,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
     using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
     using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
     using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+    using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
     using Obrotro.DeliveryServices.Diagnostics;
     using Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy.Helpers;
 

@@ -25,7 +25,9 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStat
         InstanceFiles,
         AdhocFolderFiles,
         RestartServices,
-        RemoveFromCluster
+        RemoveFromCluster,
+        UpToDateAtRemote,
+        Faulted
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Feature.Web
     /// <summary>
     ///     Represents an Feature instance targeting a particular web application.
     /// </summary>
-    public interface IWebApplicationInstance
+    public interface IWebApplicationInstance : IFeatureInstance
     {
         #region Properties
 
