@@ -6,7 +6,7 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
     /// Points ConfigurationUtil.OverrideConfiguration at the given configuration until disposed,
     /// then restores the source that was set before.
     /// </summary>
-    internal sealed class ConfigurationOverride : IDisposable
+    public sealed class ConfigurationOverride : IDisposable
     {
         private readonly System.Configuration.Configuration previous;
 
