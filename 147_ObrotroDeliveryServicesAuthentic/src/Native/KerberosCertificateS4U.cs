@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using Obrotro.DeliveryServices.Authentication.Kerberos.Native.Authenticator;
+using static Obrotro.DeliveryServices.Authentication.Kerberos.Native.Authenticator;
 using Obrotro.DeliveryServices.Security.Native;
 
 namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native

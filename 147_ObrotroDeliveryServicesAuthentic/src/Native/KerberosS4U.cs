@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
-using Obrotro.DeliveryServices.Authentication.Kerberos.Native.Authenticator;
+using static Obrotro.DeliveryServices.Authentication.Kerberos.Native.Authenticator;
 using Obrotro.DeliveryServices.Security.Native;
 
 
