@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.ClusterService.ClientProxy
             // Each call builds a new endpoint, so proxies never share timeout or address settings.
             ClientEndpointBase endpoint = new ClientEndpointBase
             {
-                AuthenticationMode = AuthenticationMode.AnonymousForCertificate,
+                AuthenticationMode = AuthenticationMode.none,
                 Uri = proxyUri,
                 OpenTimeout = openTimeout,
                 CloseTimeout = closeTimeout,
@@ -80,7 +80,7 @@ namespace Obrotro.DeliveryServices.ClusterService.ClientProxy
             // machine.
             ClientEndpointBase endpoint = new ClientEndpointBase
             {
-                AuthenticationMode = AuthenticationMode.AnonymousForCertificate,
+                AuthenticationMode = AuthenticationMode.none,
                 Uri = new Uri("net.pipe://localhost/Obrotro/ClusterService"),
                 OpenTimeout = timeout,
                 CloseTimeout = timeout,
