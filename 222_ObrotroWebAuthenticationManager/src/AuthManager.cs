@@ -458,7 +458,7 @@ namespace Obrotro.Web.AuthenticationManager
 			Obrotro.Web.Proxy.Filters.AuthCookie.Expire(httpContext);
 
 			//Clear the ASP.NET_SessionId, to finish the job of abandoning the session we started
-			Obrotro.Web.Proxy.Utilities.CookieHelper.Clear(httpContext, "ASP.NET_SessionId");
+			Obrotro.Web.Proxy.Utilities.CookieHelper.Expire(httpContext, "ASP.NET_SessionId");
 		}
 	}
 }
