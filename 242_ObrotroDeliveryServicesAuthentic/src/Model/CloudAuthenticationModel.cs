@@ -18,8 +18,8 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Configuration.Model
         public AthenaAuthentication Athena { get; set; }
 
         /// <summary>
-        /// Each sub-model is copied through its own Clone. IdentityService, TwoFactor, Saml and
-        /// Athena must all be non-null, or this throws NullReferenceException.
+        /// Each sub-model is copied through its own Clone. IdentityService, TwoFactor, WebView, Saml
+        /// and Athena must all be non-null, or this throws NullReferenceException.
         /// </summary>
         public IAuthenticationSettingsObject Clone()
         {
@@ -30,6 +30,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Configuration.Model
                        ConversationFactoryName = ConversationFactoryName,
                        IdentityService = (IdentityServiceModel)IdentityService.Clone(),
                        TwoFactor = (TwoFactorModel)TwoFactor.Clone(),
+                       WebView = (WebView)WebView.Clone(),
                        Saml = (Saml)Saml.Clone(),
                        Athena = (AthenaAuthentication)Athena.Clone()
                    };

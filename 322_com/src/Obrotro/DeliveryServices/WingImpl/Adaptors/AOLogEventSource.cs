@@ -1,6 +1,6 @@
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Web.Helpers;
-using Microsoft.Diagnostics.Tracing;
+using System.Diagnostics.Tracing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

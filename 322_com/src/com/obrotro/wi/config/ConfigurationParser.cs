@@ -8,7 +8,7 @@ using com.obrotro.wing.core;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
 using Obrotro.DeliveryServices.CoreUtilities;
-using com.obrotro.sslsdk.dotnet.ConnectionModel;
+using static com.obrotro.sslsdk.dotnet.ConnectionModel;
 
 namespace com.obrotro.wi.config
 {

@@ -15,9 +15,10 @@ namespace com.obrotro.wi.config
     using Obrotro.DeliveryServices.ServiceLocator;
     using Obrotro.StoreFrontConfiguration.Interfaces;
 
-    using config.config;
+    using global::config.config;
 
     using Array = System.Array;
+    using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
     /// <summary>
     /// Turns flat farm settings into farm configs, groups and zone membership on a Configuration;

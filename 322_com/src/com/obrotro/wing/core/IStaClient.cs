@@ -1,7 +1,7 @@
 namespace com.obrotro.wing.core {
 
 	using com.obrotro.wing.types;
-    using wi.config;
+    using com.obrotro.wing.config;
 
     /// A thin abstraction to the STA publication service.
     public interface IStaClient {

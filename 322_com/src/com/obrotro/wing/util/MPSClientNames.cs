@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 
 using com.obrotro.authentication.tokens;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace com.obrotro.wing.util
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Restricted;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace com.obrotro.wing.util
 {

@@ -17,13 +17,13 @@ namespace com.obrotro.wing.util.leasing
     /// </summary>
     public static class LeasingStatusUtilities
     {
-        public static List<TService> GetServicesInFailoverOrder<TService>(IEnumerable<ServiceWithStatus<TService>> servicesWithStatuses)
+        public static List<TService> GetServicesInFailoverOrder<TService>(this IEnumerable<ServiceWithStatus<TService>> servicesWithStatuses)
         {
             // Groups come out best status first and keep their input order within each group.
             return GetServicesToUseByLeasedState(servicesWithStatuses).SelectMany(x => x).ToList();
         }
 
-        public static List<TService> GetServicesInLoadBalanceOrder<TService>(IEnumerable<ServiceWithStatus<TService>> servicesWithStatuses)
+        public static List<TService> GetServicesInLoadBalanceOrder<TService>(this IEnumerable<ServiceWithStatus<TService>> servicesWithStatuses)
         {
             // Only the order inside each status group is shuffled; a better group still always
             // comes before a worse one.

@@ -9,9 +9,8 @@ using Obrotro.DeliveryServices.WingImpl.Adaptors;
 
 namespace com.obrotro.wing.util.serviceselector
 {
-    using Obrotro.DeliveryServices.Web.Utils;
     using com.obrotro.wing.util.leasing;
-    using com.obrotro.wing.util.Utilities;
+    using global::Utilities;
     using PublicAPI.coreapi;
 
     /// <summary>

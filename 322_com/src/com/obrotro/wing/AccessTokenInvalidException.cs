@@ -1,0 +1,31 @@
+using System;
+using com.obrotro.authentication.tokens;
+using com.obrotro.wing.types;
+
+namespace com.obrotro.wing
+{
+  /// <summary>
+  /// Thrown when a source finds an access token invalid: carries the token, the source that
+  /// checked it, the validator to retry with and the validation result.
+  /// </summary>
+  public class AccessTokenInvalidException : Exception
+  {
+    public AccessTokenInvalidException(string msg, AccessToken token, string sourceName,
+      AccessTokenValidator validator, AccessTokenValidationResult code, Exception cause)
+      : base(msg, cause)
+    {
+      this.Token = token;
+      this.SourceName = sourceName;
+      this.Validator = validator;
+      this.ValidationResult = code;
+    }
+
+    public AccessToken Token { get; private set; }
+
+    public string SourceName { get; private set; }
+
+    public AccessTokenValidator Validator { get; private set; }
+
+    public AccessTokenValidationResult ValidationResult { get; private set; }
+  }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using com.obrotro.wing.core;
+using com.obrotro.wing.types;
+using PublicAPI.WingAPI.config;
+using static com.obrotro.sslsdk.dotnet.ConnectionModel;
+
+namespace com.obrotro.wing.config
+{
+    /// <summary>
+    /// The settings every farm of a site shares (addressing, timeouts, health checks, icons,
+    /// filtering, leasing). The parser sets only what the configuration names.
+    /// </summary>
+    public class GlobalConfiguration
+    {
+        public GlobalConfiguration()
+        {
+            this.LeasingConfiguration = new LeasingConfiguration();
+            this.ClientTypes = new List<ClientType>();
+        }
+
+        public MPSAddressingType MPSAddressResolutionType { get; set; }
+        public SSLConnectionMode RequestClientSSLMode { get; set; }
+        public bool TrustClientSuppliedAddresses { get; set; }
+        public bool SocketPooling { get; set; }
+        public int RequestLimitCount { get; set; }
+        public int NetworkTimeoutMillis { get; set; }
+        public int NetworkConnectTimeoutMillis { get; set; }
+        public RevocationPolicyTypes CertRevocationPolicy { get; set; }
+        public TimeSpan BackgroundHealthCheckPollingPeriod { get; set; }
+        public bool AdvancedHealthCheck { get; set; }
+        public MultiFarmAuthMode MultiFarmAuthenticationMode { get; set; }
+        public bool SuppressDuplicateResources { get; set; }
+        public bool OverlayAutologonCredsWithTicket { get; set; }
+        public bool RequireLaunchReference { get; set; }
+        public bool OverrideIcaClientname { get; set; }
+        public bool IsNoLoadBias { get; set; }
+        public bool ShowDesktopViewer { get; set; }
+        public bool AllowSpecialFolderRedirection { get; set; }
+        public HighColorIcons RequestedHighColorIconSizes { get; set; }
+        public bool AdvancedRadeRequestValidation { get; set; }
+        public ResourceFiltering ResourceFiltering { get; set; }
+        public LeasingConfiguration LeasingConfiguration { get; private set; }
+
+        /// <summary>The client types the site's access methods allow.</summary>
+        public List<ClientType> ClientTypes { get; set; }
+    }
+}

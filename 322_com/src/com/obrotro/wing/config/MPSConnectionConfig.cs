@@ -1,0 +1,70 @@
+namespace com.obrotro.wing.config {
+	using System;
+	using com.obrotro.wing.types;
+
+	/// <summary>
+	/// How one server of a farm is reached: its address and XML service port, or a service URL,
+	/// the transport and the XML service's validation settings.
+	/// </summary>
+	public class MPSConnectionConfig {
+
+		public MPSConnectionConfig(string name) {
+			this.Name = name;
+		}
+
+		/// <summary>
+		/// A copy of the template's settings (the farm's shared settings) for one more server.
+		/// </summary>
+		public MPSConnectionConfig(MPSConnectionConfig template) {
+			this.Name = template.Name;
+			this.Address = template.Address;
+			this.Port = template.Port;
+			this.SSLRelayPort = template.SSLRelayPort;
+			this.Transport = template.Transport;
+			this.ScopeGuid = template.ScopeGuid;
+			this.XMLValidationEnabled = template.XMLValidationEnabled;
+			this.XMLValidationSecret = template.XMLValidationSecret;
+			this.ServiceUrl = template.ServiceUrl;
+		}
+
+		public string Name { get; private set; }
+
+		public string Address { get; set; }
+
+		public int Port { get; set; }
+
+		public int SSLRelayPort { get; set; }
+
+		public XMLServiceTransport Transport { get; set; }
+
+		public string ScopeGuid { get; set; }
+
+		public bool XMLValidationEnabled { get; set; }
+
+		public string XMLValidationSecret { get; set; }
+
+		public string ServiceUrl { get; set; }
+
+		/// <summary>
+		/// Takes "server" or "server:port"; a port given here replaces the farm's port.
+		/// </summary>
+		public void SetAddressFromString(string address) {
+			int colon = address.LastIndexOf(':');
+			if (colon < 0) {
+				this.Address = address;
+				return;
+			}
+			this.Address = address.Substring(0, colon);
+			this.Port = int.Parse(address.Substring(colon + 1));
+		}
+
+		/// <summary>
+		/// True for an absolute http or https URL.
+		/// </summary>
+		public static bool IsValidServiceUrl(string value) {
+			Uri uri;
+			return value != null && Uri.TryCreate(value.Trim(), UriKind.Absolute, out uri)
+				&& (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace com.obrotro.wing.types
+{
+    /// <summary>
+    /// Session colour depths.
+    /// </summary>
+    public sealed class ColorDepth
+    {
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly ColorDepth COLOR_16 = new ColorDepth("16");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly ColorDepth COLOR_256 = new ColorDepth("256");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly ColorDepth COLOR_HIGH = new ColorDepth("high");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly ColorDepth COLOR_TRUE = new ColorDepth("true");
+
+        private readonly string name;
+
+        private ColorDepth(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+
+        /// <summary>
+        /// Reads an ICA file's DesiredColor value (1, 2, 4 or 8); any other value gives null.
+        /// </summary>
+        public static ColorDepth fromICAString(string str)
+        {
+            switch (str == null ? null : str.Trim())
+            {
+                case "1": return COLOR_16;
+                case "2": return COLOR_256;
+                case "4": return COLOR_HIGH;
+                case "8": return COLOR_TRUE;
+                default: return null;
+            }
+        }
+    }
+}

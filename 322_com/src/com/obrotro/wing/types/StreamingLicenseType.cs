@@ -1,0 +1,34 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace com.obrotro.wing.types
+{
+    /// <summary>
+    /// Licences for streamed applications.
+    /// </summary>
+    public sealed class StreamingLicenseType
+    {
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly StreamingLicenseType ONLINE = new StreamingLicenseType("Online");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly StreamingLicenseType OFFLINE = new StreamingLicenseType("Offline");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly StreamingLicenseType ONLINE_STREAMING = new StreamingLicenseType("OnlineStreaming");
+
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly StreamingLicenseType OFFLINE_STREAMING = new StreamingLicenseType("OfflineStreaming");
+
+        private readonly string name;
+
+        private StreamingLicenseType(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+    }
+}
