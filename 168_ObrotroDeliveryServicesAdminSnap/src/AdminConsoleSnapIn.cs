@@ -21,6 +21,7 @@ using Obrotro.DeliveryServices.Framework.FeatureToggle;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Logging;
 using Obrotro.DeliveryServices.Logging.Interfaces;
+using ILogger = Obrotro.DeliveryServices.Logging.Interfaces.ILogger;
 using Obrotro.DeliveryServices.Admin.Stores.PowerShell;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
@@ -46,7 +47,7 @@ DisplayName = ("Obrotro StoreFront Administration Console"),
 Description = ("Configure StoreFront using this SnapIn."),
 Vendor = ("Obrotro Systems"))]
 [PublishesNodeType("{9707B703-C350-4F2D-B7E0-CC93D9D3AB74}")]
-public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode 
+public class AdminConsoleSnapIn : Microsoft.ManagementConsole.SnapIn, IPluggableRootNode
 {
     #region Fields 
 
@@ -189,7 +190,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
         var locator = new LocatorImpl { };
         // Only GetInstance<TService>() is served by LocatorImpl; callers of the other locator
         // methods get NotSupportedException.
-        ServiceLocator.SetLocatorProvider(() => locator);
+        Microsoft.Practices.ServiceLocation.ServiceLocator.SetLocatorProvider(() => locator);
 
         //register composite pattern services
         var customDataService = new MmcCustomDataService();
@@ -275,7 +276,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
             // This code configures the custom help for our snap-in. However, since this is a non-standard mechanism
             // which is not officially sanctioned by Microsoft and wasn't in place in Windows NT 6.1, we need to resort
             // to this ugly reflection code so that we don't get a crash when the help is not available.
-            var mscoreAssembly = Assembly.GetAssembly(typeof(SnapIn));
+            var mscoreAssembly = Assembly.GetAssembly(typeof(Microsoft.ManagementConsole.SnapIn));
             // Looked up by name so that an MMC build without the help callback gives null here
             // instead of a load failure.
             var callbackServiceType = mscoreAssembly.GetType("Microsoft.ManagementConsole.SnapInCallbackService");
@@ -364,7 +365,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
 
         // The saved flag takes priority over the registry check, so a console saved as
         // side-by-side stays disabled until the mode matches again.
-        if (Convert.ToBoolean(this.CustomDataService.GetValue(MscDataKey.IsRalveVanSideBySideDeployment)))
+        if (Convert.ToBoolean(this.CustomDataService.GetValue(MscDataKey.RalveVanSideBySideDeploymentProperty)))
         {
             Logger.TraceInfo("AdminConsoleSnapIn.SetConsoleEnabledState: RalveVan side-by-side - checking for external configuration...");
             enabled = (operationMode == OperationMode.XenAppRalveVanSideBySide);
@@ -374,7 +375,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
                 model.Message = Resources.ConsoleDisabled_StatusMessage_RalveVanSideBySide;
             }
         }
-        else if (operationMode == OperationMode.XenAppMultiTenant || operationMode == OperationMode.XenAppMultiSite || operationMode == OperationMode.XenAppMultiInstance)
+        else if (operationMode == OperationMode.MultipleTenant || operationMode == OperationMode.XenAppMultiSite || operationMode == OperationMode.MultipleIIS)
         {
             // Here no message is set; the text set during startup checks for these modes is kept.
             enabled = false;
@@ -501,7 +502,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
 
         Logger.TraceInfo("AdminConsoleSnapIn.PerformConsoleEnabledCheck: Mode is {0}", operationMode);
 
-        if (operationMode == OperationMode.XenAppMultiTenant || operationMode == OperationMode.XenAppMultiSite || operationMode == OperationMode.XenAppMultiInstance)
+        if (operationMode == OperationMode.MultipleTenant || operationMode == OperationMode.XenAppMultiSite || operationMode == OperationMode.MultipleIIS)
         {
             this.IsEnabled = false;
             var model = IoC.Resolve<ConsoleDisabledViewModel>();
@@ -511,11 +512,11 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
                     model.Message = Resources.ConsoleDisabled_StatusMessage_UnauthenticatedStoresOnlyConfig;
                     break;
 
-                case OperationMode.XenAppMultiTenant:
+                case OperationMode.MultipleTenant:
                     model.Message = Resources.ConsoleDisabled_StatusMessage_MultiTenant;
                     break;
 
-                case OperationMode.XenAppMultiInstance:
+                case OperationMode.MultipleIIS:
                     model.Message = Resources.ConsoleDisabled_StatusMessage_MultiIIS;
                     break;
             }
@@ -593,7 +594,7 @@ public class AdminConsoleSnapIn : SnapIn, IPluggableRootNode
             }
             // Only a true flag is written, so a machine that stops being side-by-side keeps its
             // old saved value until it is overwritten.
-            CustomDataService.SetProperty(MscDataKey.IsRalveVanSideBySideDeployment, IsRalveVanSideBySideDeployment);
+            CustomDataService.SetProperty(MscDataKey.RalveVanSideBySideDeploymentProperty, IsRalveVanSideBySideDeployment);
         }
         return enabled;
     }

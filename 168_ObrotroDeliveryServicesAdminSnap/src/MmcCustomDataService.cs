@@ -37,7 +37,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
 
             switch (propertyName)
             {
-                case MscDataKey.RalveVanSideBySideDeployment:
+                case MscDataKey.RalveVanSideBySideDeploymentProperty:
                     this.mscFileData.RalveVanSideBySideDeployment = setValue;
                     break;
 
@@ -92,7 +92,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
         {
             switch (propertyName)
             {
-                case MscDataKey.RalveVanSideBySideDeployment:
+                case MscDataKey.RalveVanSideBySideDeploymentProperty:
                     {
                         // Missing or empty text reads as false. Any other text must parse as a
                         // boolean, or Convert.ToBoolean throws FormatException.

@@ -17,9 +17,16 @@ namespace Microsoft.ManagementConsole
             ActionsPaneItems = new ActionsPaneItemCollection();
             ViewDescriptions = new ViewDescriptionCollection();
             Children = new ScopeNodeCollection();
+            SnapIn = NamespaceSnapInBase.Current;
         }
 
         public bool HideExpandIcon { get; private set; }
+
+        public string DisplayName { get; set; }
+
+        public int ImageIndex { get; set; }
+
+        public int SelectedImageIndex { get; set; }
 
         public ActionsPaneItemCollection ActionsPaneItems { get; private set; }
 
@@ -31,7 +38,7 @@ namespace Microsoft.ManagementConsole
         /// <summary>The console's own verbs (refresh, print, ...) that this node offers.</summary>
         public StandardVerbs EnabledStandardVerbs { get; set; }
 
-        /// <summary>The snap-in whose tree holds this node; null until the node is attached.</summary>
+        /// <summary>The snap-in whose tree holds this node: the one being created when the node was, else null until the node is attached.</summary>
         public NamespaceSnapInBase SnapIn { get; internal set; }
 
         /// <summary>What the console runs when the user picks the Refresh verb on this node.</summary>
@@ -48,7 +55,8 @@ namespace Microsoft.ManagementConsole
     public enum StandardVerbs
     {
         None = 0,
-        Print = 1
+        Print = 1,
+        Refresh = 2
     }
 
     public class ActionsPaneItemCollection : List<ActionsPaneItem>

@@ -16,8 +16,10 @@ namespace Microsoft.ManagementConsole
         public Type ControlType { get; set; }
     }
 
+    /// <summary>The control of a form view; the console hands it its view once it has created both.</summary>
     public interface IFormViewControl
     {
+        void Initialize(FormView view);
     }
 
     public class FormView : View

@@ -8,6 +8,15 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events
         CreatedNewDeployment,
         JoinedCluster,
         BypassedInitialConfiguration,
-        ConfigurationCompleted
+        ConfigurationCompleted,
+
+        /// <summary>The console itself did the first configuration, out of band of the back end.</summary>
+        FirstTimeConfiguration,
+
+        /// <summary>The back end could not tell the state of the site.</summary>
+        ProvisioningFailure,
+
+        /// <summary>The back end configured the site.</summary>
+        ProvisioningCompleted
     }
 }

@@ -382,7 +382,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
             {
                 // In Full, FirstTimeUse and Disabled modes the site configuration is not queried.
                 // The only step taken is re-enabling a disabled console that is in Full mode.
-                if (this.Mode == OperationMode.Full || this.Mode == OperationMode.FirstTimeUse || this.Mode == OperationMode.Disabled)
+                if (this.Mode == OperationMode.Full || this.Mode == OperationMode.FirstUse || this.Mode == OperationMode.Disabled)
                 {
                     if (this.Mode == OperationMode.Full && !this.SnapIn.GetIsEnabled())
                     {
@@ -544,7 +544,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
                     // IoC registration.
                     if (this.FrameworkBL.GetIsMultiTenantDeployment())
                     {
-                        this.Mode = OperationMode.FirstTimeUse; 
+                        this.Mode = OperationMode.FirstUse; 
                     }
                 }
             }

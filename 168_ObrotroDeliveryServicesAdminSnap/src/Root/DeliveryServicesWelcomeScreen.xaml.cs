@@ -1,7 +1,6 @@
 namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
 {
     using System.Windows.Controls;
-    using Obrotro.DeliveryServices.Admin.Common;
     using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces;
     using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
     using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;

@@ -54,7 +54,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommo
             {
                 // Only the change-password setting comes from the dialog. The expiry warning
                 // fields are copied from the cached model so they are kept as they were.
-                var newPasswordOptions = new PasswordOptions
+                var newPasswordOptions = new Models.PasswordOptions
                     {
                         AllowUserToChangePassword = IsChangePasswordAllowed ? PasswordChangeOption.Always : PasswordChangeOption.Never,
                         PasswordExpiryWarningOption = ExplicitCommonBL.DataModel.PasswordOptions.PasswordExpiryWarningOption,

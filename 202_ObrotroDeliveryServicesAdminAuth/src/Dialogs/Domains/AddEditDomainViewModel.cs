@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Dialogs.LogonPage;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
 using Obrotro.DeliveryServices.CoreUtilities;
