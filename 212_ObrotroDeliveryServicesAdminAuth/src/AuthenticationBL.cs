@@ -20,6 +20,8 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.PowerShell
     using Obrotro.StoreFront.Model.Authentication;
     using Obrotro.StoreFront.Model.Store;
 
+    using FarmType = Obrotro.DeliveryServices.Admin.Wing.Model.FarmType;
+
 
     /// <summary>
     /// Business layer for authentication services; each operation builds one PowerShell command

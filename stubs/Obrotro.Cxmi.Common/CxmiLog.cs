@@ -8,7 +8,11 @@ namespace Obrotro.Cxmi.Common
         Verbose,
         Information,
         Warning,
-        Error
+        Error,
+        Debug,
+        Info,
+        Informational,
+        Exception
     }
 
     public partial class CxmiLog

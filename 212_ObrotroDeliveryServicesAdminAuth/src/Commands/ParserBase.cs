@@ -38,7 +38,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Commands
         /// The default is returned only when the key or localizer is missing, never when the
         /// localizer returns null.
         /// </summary>
-        protected static string GetLocalizedString(string key, IAuthenticationLocalizer authLocalizer, string defaultValue)
+        protected static string GetLocalizedString(string key, IAuthenticationLocalizer authLocalizer, string defaultValue = null)
         {
             if (string.IsNullOrEmpty(key))
             {
