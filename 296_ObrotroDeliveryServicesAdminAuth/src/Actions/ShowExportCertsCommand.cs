@@ -1,10 +1,8 @@
-using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Abstractions.CoreObjectActions;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.SamlForms.Dialogs.ExportCertificates;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.SamlForms.Models;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.SamlForms.Properties;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Abstractions;
-using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Types;
 using Obrotro.StoreFront.Model.Authentication;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.SamlForms.Actions

@@ -122,7 +122,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.SamlForms.Mod
             // Each export runs only when its path is given, so either file can be skipped.
             if (!string.IsNullOrEmpty(EncryptionCertPath))
             {
-                AuthenticationBL.ExportSAMLSigningCertificate(AuthenticationService, EncryptionCertPath);
+                AuthenticationBL.ExportSAMLEncryptionCertificate(AuthenticationService, EncryptionCertPath);
             }
 
             if (!string.IsNullOrEmpty(SigningCertPath))

@@ -1,10 +1,5 @@
 using System;
-using system.infrastructure;
 using com.obrotro.xml.rt;
-using com.obrotro.xml.um;
-using static com.obrotro.xml.rt.ObrotroUtils;
-using com.obrotro.xml.tr;
-using com.obrotro.xmldesktop.wingprotocol;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,0 +1,24 @@
+// Stand-in for the composite framework's subscription options (no registry serves it): every subscriber runs
+// on the publisher's thread and is held by a strong reference; a filter lets through the payloads it accepts.
+using System;
+
+namespace Microsoft.Practices.Composite.Presentation.Events
+{
+    public enum ThreadOption
+    {
+        PublisherThread
+    }
+
+    public partial class CompositePresentationEvent<TPayload>
+    {
+        public void Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
+        {
+            Subscribe(action);
+        }
+
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter = null)
+        {
+            Subscribe(filter == null ? action : payload => { if (filter(payload)) action(payload); });
+        }
+    }
+}
