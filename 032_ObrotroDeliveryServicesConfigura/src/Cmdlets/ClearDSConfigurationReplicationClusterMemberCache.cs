@@ -38,7 +38,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                 {
                     Endpoint = new ClientEndpointBase
                     {
-                        AuthenticationMode = AuthenticationMode.CertificateId,
+                        AuthenticationMode = AuthenticationMode.certificate,
                         WsSecurityEnabled = true, 
                         OpenTimeout = Constants.OpenTimeout, 
                         CloseTimeout = Constants.CloseTimeout, 

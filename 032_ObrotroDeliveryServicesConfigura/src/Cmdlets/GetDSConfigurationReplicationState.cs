@@ -5,7 +5,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
 {
     using System;
     using System.Management.Automation;
-    using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+    using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
     using Obrotro.DeliveryServices.ConfigurationReplication.FeatureInstance;
     using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
     using Obrotro.DeliveryServices.Framework.Install;
@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                 {
                     Endpoint = new ClientEndpointBase
                     {
-                        AuthenticationMode = AuthenticationMode.CertificateId,
+                        AuthenticationMode = AuthenticationMode.certificate,
                         WsSecurityEnabled = true, 
                         OpenTimeout = Constants.OpenTimeout, 
                         CloseTimeout = Constants.CloseTimeout, 

@@ -99,7 +99,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
             {
                 Endpoint = new ClientEndpointBase
                 {
-                    AuthenticationMode = AuthenticationMode.CertificateId,
+                    AuthenticationMode = AuthenticationMode.certificate,
                     OpenTimeout = this.openTimeout, 
                     CloseTimeout = this.closeTimeout,
                     SendTimeout = this.sendTimeout,

@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                 {
                     Endpoint = new ClientEndpointBase
                     {
-                        AuthenticationMode = AuthenticationMode.CertificateId,
+                        AuthenticationMode = AuthenticationMode.certificate,
                         OpenTimeout = Constants.OpenTimeout,
                         CloseTimeout = Constants.CloseTimeout,
                         SendTimeout = Constants.SendTimeout,

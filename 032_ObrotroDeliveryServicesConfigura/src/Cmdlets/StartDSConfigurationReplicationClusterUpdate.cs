@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
     /// <summary>
     /// Starts an update of the configuration on all servers of the cluster.
     /// </summary>
-    [Cmdlet(VerbsCommon.Start, ConfigurationReplication.ConfigurationReplicationClusterUpdateNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
+    [Cmdlet(VerbsLifecycle.Start, ConfigurationReplication.ConfigurationReplicationClusterUpdateNoun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
     public class StartDSConfigurationReplicationClusterUpdate : DSCmdletBase
     {
         /// <summary>
@@ -39,7 +39,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                 {
                     Endpoint = new ClientEndpointBase
                     {
-                        AuthenticationMode = AuthenticationMode.CertificateId,
+                        AuthenticationMode = AuthenticationMode.certificate,
                         WsSecurityEnabled = true, 
                         OpenTimeout = Constants.OpenTimeout, 
                         CloseTimeout = Constants.CloseTimeout, 

@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
     /// <summary>
     /// Starts a local update of configuration by reading configuration files from the deploy folder.
     /// </summary>
-    [Cmdlet(VerbsCommon.Start, "DSConfigurationReplicationLocalUpdate", SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
+    [Cmdlet(VerbsLifecycle.Start, "DSConfigurationReplicationLocalUpdate", SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
     public class StartDSConfigurationReplicationLocalUpdate : DSCmdletBase
     {
         /// <summary>
@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                 {
                     Endpoint = new ClientEndpointBase
                     {
-                        AuthenticationMode = AuthenticationMode.CertificateId,
+                        AuthenticationMode = AuthenticationMode.certificate,
                         WsSecurityEnabled = true, 
                         OpenTimeout = Constants.OpenTimeout, 
                         CloseTimeout = Constants.CloseTimeout, 

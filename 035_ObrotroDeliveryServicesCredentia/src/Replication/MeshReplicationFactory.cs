@@ -182,7 +182,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.InMemory.Replication
             // Peer security is configured only when authentication is enabled. Credentials are
             // allowed only when the binding's security mode is Message or
             // TransportWithMessageCredential.
-            if (Settings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.None)
+            if (Settings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none)
             {
                 bool allowCredential = (binding.Security.Mode == SecurityMode.Message ||
                                         binding.Security.Mode == SecurityMode.TransportWithMessageCredential);
