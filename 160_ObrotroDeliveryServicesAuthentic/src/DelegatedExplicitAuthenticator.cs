@@ -119,7 +119,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Client
                 ExplicitTracer.Tracer.WriteError("Delegated Authentication Client: The following WCF fault occurred during Authenticate: {0}", ex);
                 // Returning Failure instead of throwing lets callers treat a service fault as a
                 // rejected sign-in.
-                return new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Failure, UserInfo = userInfo };
+                return new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Failed, UserInfo = userInfo };
             }
         }
 
@@ -132,7 +132,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Client
             catch (FaultException ex)
             {
                 ExplicitTracer.Tracer.WriteError("Delegated Authentication Client: The following WCF fault occurred during UnlockAccount: {0}", ex);
-                return new UnlockAccountResult() { UnlockAccountStatus = UnlockAccountStatus.Failure, UserInfo = userInfo };
+                return new UnlockAccountResult() { UnlockAccountStatus = UnlockAccountStatus.FailedUnknownError, UserInfo = userInfo };
             }
         }
 
@@ -145,7 +145,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Client
             catch (FaultException ex)
             {
                 ExplicitTracer.Tracer.WriteError("Delegated Authentication Client: The following WCF fault occurred during ChangePassword: {0}", ex);
-                return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.Failure, UserInfo = userInfo };
+                return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.UnknownChangePasswordFailure, UserInfo = userInfo };
             }
         }
 
@@ -158,7 +158,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Client
             catch (FaultException ex)
             {
                 ExplicitTracer.Tracer.WriteError("Delegated Authentication Client: The following WCF fault occurred during ResetPassword: {0}", ex);
-                return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.Failure, UserInfo = userInfo };
+                return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.UnknownChangePasswordFailure, UserInfo = userInfo };
             }
         }
 
