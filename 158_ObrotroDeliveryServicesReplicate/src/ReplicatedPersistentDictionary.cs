@@ -9,6 +9,7 @@ using System.ServiceModel.PeerResolvers;
 using System.ServiceModel.Security;
 using System.Threading;
 using Obrotro.DeliveryServices.CoreUtilities;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ReplicatedPersistentDictionary.Configuration;
 using Obrotro.DeliveryServices.ReplicatedPersistentDictionary.Diagnostics;
@@ -573,7 +574,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
             ChunkSize = Settings.ReplicationSettings.ChunkSize;
             // Security applies unless the endpoint's authentication mode is None; only then is an
             // Authorizer created.
-            ApplyReplicationSecurity = Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != Wcf.Configuration.Interfaces.AuthenticationMode.None;
+            ApplyReplicationSecurity = Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != Wcf.Configuration.Interfaces.AuthenticationMode.none;
             ReplicationRole = (ApplyReplicationSecurity) ? new Authorizer(Settings.ReplicationSettings.Endpoint) : null;
 
             if (ApplyReplicationSecurity != false)
@@ -668,7 +669,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
                 );
 
             // Binding-agnostic security settings
-            if (Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != Wcf.Configuration.Interfaces.AuthenticationMode.None)
+            if (Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != Wcf.Configuration.Interfaces.AuthenticationMode.none)
             {
                 bool hasMessageSecurity = (binding.Security.Mode == SecurityMode.Message
                                            || binding.Security.Mode == SecurityMode.TransportWithMessageCredential);

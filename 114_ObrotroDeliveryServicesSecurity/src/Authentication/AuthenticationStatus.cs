@@ -23,6 +23,7 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         FailedSecretExpired,
         FailedSmartcardRequired,
         FailedWrongWorkstation,
-        ServiceProviderFailure
+        ServiceProviderFailure,
+        InternalError
     }
 }

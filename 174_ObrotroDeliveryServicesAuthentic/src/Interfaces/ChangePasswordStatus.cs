@@ -18,5 +18,6 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Interfaces
         UnknownChangePasswordFailure = 6,
         FailedPasswordComplexity = 7,
         FailedNewPasswordComplexity = 8,
+        InternalError = 9,
     }
 }

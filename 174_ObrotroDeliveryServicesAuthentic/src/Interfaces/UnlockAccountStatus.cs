@@ -14,5 +14,6 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Interfaces
         FailedUnknownError = 3,
         FailedForbidden = 4,
         FailedNotSupported = 5,
+        InternalError = 6,
     }
 }
