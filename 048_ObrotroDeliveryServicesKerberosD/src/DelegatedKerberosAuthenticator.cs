@@ -65,7 +65,7 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
             Authenticator = new KerberosAuthenticator(kerberosSettings, authenticationSettings);
             // A null settings object falls back to logging no attempts, so the switch in
             // Authenticate never dereferences null.
-            AuthenticationSettings = authenticationSettings ?? new AuthenticationSettings { LoggingLevel = AuthenticationSettings.LogLevel.LogNoAuthenticationAttempts };
+            AuthenticationSettings = authenticationSettings ?? new AuthenticationSettings { LoggingLevel = AuthenticationSettings.LogLevel.None };
             // A null Kerberos settings object falls back to an empty domain hint for certificate
             // authentication and its log entries.
             KerberosSettings = kerberosSettings ?? new KerberosSettings { DomainHint = string.Empty };
@@ -162,9 +162,9 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
                     // An unlisted logging level falls through with nothing logged.
                     switch (AuthenticationSettings.LoggingLevel)
                     {
-                        case AuthenticationSettings.LogLevel.LogNoAuthenticationAttempts:
+                        case AuthenticationSettings.LogLevel.None:
                             break;
-                        case AuthenticationSettings.LogLevel.LogAllFailuresOnly:
+                        case AuthenticationSettings.LogLevel.Failures:
                             if (!result.IsSuccess())
                             {
                                 KerberosLogger.AuthenticationAttempt(
@@ -173,7 +173,7 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
                                     result);
                             }
                             break;
-                        case AuthenticationSettings.LogLevel.LogAllAuthenticationAttempts:
+                        case AuthenticationSettings.LogLevel.All:
                             KerberosLogger.AuthenticationAttempt(
                                 userPrincipalName,
                                 clientRealm,
@@ -191,7 +191,7 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
                         ex);
                     return new AuthenticationResult
                     {
-                        AuthenticationStatus = AuthenticationStatus.Fail,
+                        AuthenticationStatus = AuthenticationStatus.Failed,
                         UserInfo = new UserInfo { UserIdentity = userPrincipalName }   
                     };
                 }
@@ -232,9 +232,9 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
 
                     switch (AuthenticationSettings.LoggingLevel)
                     {
-                        case AuthenticationSettings.LogLevel.LogNoAuthenticationAttempts:
+                        case AuthenticationSettings.LogLevel.None:
                             break;
-                        case AuthenticationSettings.LogLevel.LogAllFailuresOnly:
+                        case AuthenticationSettings.LogLevel.Failures:
                             if (!result.IsSuccess())
                             {
                                 KerberosLogger.AuthenticationAttempt(
@@ -243,7 +243,7 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
                                     result);
                             }
                             break;
-                        case AuthenticationSettings.LogLevel.LogAllAuthenticationAttempts:
+                        case AuthenticationSettings.LogLevel.All:
                             KerberosLogger.AuthenticationAttempt(
                                 x509Certificate.SubjectName.Name,
                                 KerberosSettings.DomainHint,
@@ -261,7 +261,7 @@ namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server
                         ex);
                     return new AuthenticationResult
                     {
-                        AuthenticationStatus = AuthenticationStatus.Fail,
+                        AuthenticationStatus = AuthenticationStatus.Failed,
                         UserInfo = new UserInfo()
                     };
                 }
