@@ -337,7 +337,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
             // Re-read after the loop so that LastUpdateStatus reflects the finished update.
             currentSyncState = this.ConfigReplicationBL.GetLocalSynchronisationState();
 
-            this.ReceiveConfigurationErrored = (currentSyncState.LastUpdateStatus == UpdateStatus.Failed);
+            this.ReceiveConfigurationErrored = (currentSyncState.LastUpdateStatus == UpdateStatus.Errored);
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
                 case UpdateStatus.ImportingServerConfiguration:
                     return false;
 
-                case UpdateStatus.Failed:
+                case UpdateStatus.Errored:
                     return true;
 
                 default:

@@ -75,7 +75,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
             // The welcome screen is built only for the Root plugin in farm-management mode.
             // welcomeScreenViewModel is assigned only here, and the join-completed path
             // dereferences it.
-            if ("Root".Equals(requestingPluginName) && (this.Mode == OperationMode.FarmManagement) )
+            if ("Root".Equals(requestingPluginName) && (this.Mode == OperationMode.FirstUse) )
             {
                 this.welcomeScreenViewModel = IoC.Resolve<WelcomeScreenViewModel>();
 
@@ -135,7 +135,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
                                 Logger.TraceInfo("FirstTimeConfiguration.OnJoinClusterDeployment: Join completed successfully");
                                 done = true;
 
-                                var args1 = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.JoinClusterSuccess);
+                                var args1 = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.JoinedCluster);
                                 this.EventAggregator.GetEvent<SetupCompleteEvent>().Publish(args1);
                                 // Reads the snap-in's own domain flag, not this node's
                                 // IsDomainJoinedHost.
@@ -190,7 +190,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
                 Logger.TraceInfo("NewClusterDeployment Completed");
 
-                var args1 = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.NewClusterSuccess);
+                var args1 = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.CreatedNewDeployment);
                 this.EventAggregator.GetEvent<SetupCompleteEvent>().Publish(args1);
             }
         }
@@ -232,7 +232,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
             Action<object> beginAction = (state) =>
                 {
-                    var setupCompleteArgs = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.NotStarted);
+                    var setupCompleteArgs = new SetupCompleteEventArgs("FirstTimeConfiguration", SetupCompletedState.BypassedInitialConfiguration);
                     this.EventAggregator.GetEvent<SetupCompleteEvent>().Publish(setupCompleteArgs);
                 };
             var result = this.SnapIn.BeginInvoke(beginAction, new object[] { this });

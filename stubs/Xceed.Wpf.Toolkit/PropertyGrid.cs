@@ -2,6 +2,7 @@
 // item (the edited property's value) an editor binds to.
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Xceed.Wpf.Toolkit.PropertyGrid
 {
@@ -15,6 +16,13 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid
             get { return GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
+
+        public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; set; }
+
+        public System.Type PropertyType
+        {
+            get { return PropertyDescriptor == null ? null : PropertyDescriptor.PropertyType; }
+        }
     }
 }
 
@@ -23,5 +31,21 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
     public interface ITypeEditor
     {
         FrameworkElement ResolveEditor(PropertyItem propertyItem);
+    }
+
+    /// <summary>A combo box editor: its items come from CreateItemsSource, its selection is the item's value.</summary>
+    public class ComboBoxEditor : ITypeEditor
+    {
+        public FrameworkElement ResolveEditor(PropertyItem propertyItem)
+        {
+            var comboBox = new ComboBox { ItemsSource = CreateItemsSource(propertyItem) };
+            comboBox.SetBinding(Selector.SelectedItemProperty, new System.Windows.Data.Binding("Value") { Source = propertyItem, Mode = System.Windows.Data.BindingMode.TwoWay });
+            return comboBox;
+        }
+
+        protected virtual System.Collections.IEnumerable CreateItemsSource(PropertyItem propertyItem)
+        {
+            return null;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Obrotro.DeliveryServices.Admin.Common.Events;
 using Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.Common.Events;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Utils;
@@ -12,7 +11,6 @@ using System;
 using Obrotro.DeliveryServices.Admin.SnapIn;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
-using Obrotro.DeliveryServices.Admin.SnapIn.Model;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Composite.Presentation.Events;
 namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Controls

@@ -57,7 +57,12 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Model
             /// <summary>
             /// URL hostname is invalid
             /// </summary>
-            InvalidHost
+            InvalidHost,
+
+            /// <summary>
+            /// URL is not one that is reachable from outside (an external address)
+            /// </summary>
+            NotIncludedExternally
         }
 
         /// <summary>
@@ -87,6 +92,9 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Model
         public static readonly UrlValidationResult PathNotAllowed =
             new UrlValidationResult(UrlValidationResultCode.PathNotAllowed,
                                     Resources.UrlValidator_Validate_The_URL_must_not_include_a_path);
+        public static readonly UrlValidationResult NotIncludedExternally =
+            new UrlValidationResult(UrlValidationResultCode.NotIncludedExternally,
+                                    Resources.UrlValidator_Validate_please_enter_a_valid_url);
 
         /// <summary>
         /// Gets the result code.

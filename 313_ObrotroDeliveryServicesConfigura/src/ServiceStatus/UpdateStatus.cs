@@ -27,7 +27,17 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStat
         RestartServices,
         RemoveFromCluster,
         UpToDateAtRemote,
-        Faulted
+        Faulted,
+
+        // The phases of receiving a server group's configuration, which the first-time configuration's join waits on.
+        NotRequired,
+        Queued,
+        AttemptingExternalTrustAccount,
+        AttemptingCurrentProcessAccount,
+        ApplyingFarmConfiguration,
+        ImportingFarmConfiguration,
+        ApplyingServerConfiguration,
+        ImportingServerConfiguration
     }
 
     /// <summary>

@@ -8,19 +8,16 @@ namespace com.obrotro.wing
   /// Thrown when a source finds an access token invalid: carries the token, the source that
   /// checked it, the validator to retry with and the validation result.
   /// </summary>
-  public class AccessTokenInvalidException : Exception
+  public class AccessTokenInvalidException : AccessTokenException
   {
     public AccessTokenInvalidException(string msg, AccessToken token, string sourceName,
       AccessTokenValidator validator, AccessTokenValidationResult code, Exception cause)
-      : base(msg, cause)
+      : base(msg, token, cause)
     {
-      this.Token = token;
       this.SourceName = sourceName;
       this.Validator = validator;
       this.ValidationResult = code;
     }
-
-    public AccessToken Token { get; private set; }
 
     public string SourceName { get; private set; }
 

@@ -28,5 +28,10 @@ namespace com.obrotro.wing
     {
       this.ResourceId = resourceId;
     }
+
+    public ResourceUseException(string msg, string resourceId)
+      : this(msg, resourceId, null)
+    {
+    }
   }
 }

@@ -21,6 +21,11 @@ namespace com.obrotro.wing
     /// <summary>
     /// Uses a fixed generic message. Use the other constructor when the cause needs describing.
     /// </summary>
+    public SourceIOException(string msg)
+      : base(msg)
+    {
+    }
+
     public SourceIOException(Exception cause)
       : base("Source IO Exception", cause)
     {

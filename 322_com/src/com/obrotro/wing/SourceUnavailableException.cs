@@ -11,6 +11,11 @@ namespace com.obrotro.wing
     /// <summary>
     /// Unlike RetryRequiredException, this tells the caller not to retry.
     /// </summary>
+    public SourceUnavailableException(String message)
+      : base(message)
+    {
+    }
+
     public SourceUnavailableException(String message, Exception cause)
       : base(message, cause)
     {
