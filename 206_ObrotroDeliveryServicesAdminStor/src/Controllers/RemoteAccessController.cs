@@ -11,7 +11,6 @@ using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.ExpandableMessageBox;
 using Obrotro.DeliveryServices.Admin.RoamingModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
-using Obrotro.DeliveryServices.Admin.Stores.Extensions;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord;
 using Obrotro.DeliveryServices.Admin.Utils;
@@ -21,10 +20,8 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Microsoft.ManagementConsole;
 using Microsoft.Practices.Composite.Events;
 using StoreConsoleResources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
-using Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord.DAO;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO.Discovery;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
 {

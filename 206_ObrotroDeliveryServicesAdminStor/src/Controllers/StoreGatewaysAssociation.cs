@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.RoamingModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
-using Obrotro.DeliveryServices.Admin.RoamingModel.Utilities;
 using Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;

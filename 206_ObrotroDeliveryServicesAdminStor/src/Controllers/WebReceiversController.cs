@@ -4,7 +4,6 @@ using System.Linq;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Presentation.PropertyPage;
 using Obrotro.DeliveryServices.Admin.Stores.CreateWebReceiver;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.AdvancedSettings;
 using Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.AppShortcuts;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;

@@ -8,7 +8,6 @@ using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 
 using Microsoft.Practices.Composite.Events;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controls

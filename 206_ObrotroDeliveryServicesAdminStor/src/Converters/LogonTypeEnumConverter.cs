@@ -4,7 +4,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Converters
     using System.Globalization;
     using System.Windows.Data;
     using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
-    using Obrotro.DeliveryServices.Admin.Stores.Enumerations;
     using Obrotro.DeliveryServices.Admin.Utils.Enum;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
-using Obrotro.DeliveryServices.Admin.Stores.Enumerations;
 using Obrotro.DeliveryServices.Admin.Utils.Enum;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Converters

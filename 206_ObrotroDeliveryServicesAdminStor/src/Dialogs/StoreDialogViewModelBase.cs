@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Obrotro.DeliveryServices.Admin.Model.DomainDiscovery;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.DeliveryServices.Admin.Stores.Utilities;
-using Obrotro.DeliveryServices.Admin.Stores.WorkItems;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Microsoft.Practices.Composite.Events;
@@ -20,8 +17,6 @@ using Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord;
 using System.Linq;
 using Obrotro.DeliveryServices.Admin.Wing.Model;
 using Obrotro.DeliveryServices.Admin.WebReceiver.Model;
-using Obrotro.DeliveryServices.Admin.Presentation.WorkItems;
-using Obrotro.DeliveryServices.Admin.Presentation.Utilities;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using Obrotro.DeliveryServices.Admin.Model;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig;
@@ -8,9 +7,7 @@ using Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.PreImpor
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Commands;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.Admin.Validation;
 using Obrotro.StoreFront.Model;
-using Obrotro.StoreFront.Model.RoamingConverter;
 using Obrotro.StoreFront.Model.Roaming.NetScalerConfiguration;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.ImportGatewayConfig

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obrotro.DeliveryServices.Admin.Presentation.Wizard;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin.Abstractions;

@@ -8,15 +8,12 @@ using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
-using Obrotro.DeliveryServices.Admin.Stores.Details;
 using Obrotro.DeliveryServices.Admin.Stores.Utilities;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
 using Obrotro.DeliveryServices.Admin.Wing.Model;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.ServiceRecords.Admin.RoamingModel;
-using Obrotro.DeliveryServices.ServiceRecords.Admin.StoreServiceRecordModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel;
 using Obrotro.DeliveryServices.Admin.WebReceiver.Model;
 

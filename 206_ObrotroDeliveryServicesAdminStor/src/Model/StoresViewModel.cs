@@ -8,7 +8,6 @@ using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.ContextMenu;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin.Abstractions;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Comparers;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;

@@ -1,5 +1,4 @@
 using Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList;
-using Obrotro.DeliveryServices.Admin.Presentation.ExtensionMethods;
 using Obrotro.DeliveryServices.Admin.Presentation.PropertyPage;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Stores.Controls.UserFarmMapping;

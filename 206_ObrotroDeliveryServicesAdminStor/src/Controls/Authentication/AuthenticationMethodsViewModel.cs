@@ -17,8 +17,6 @@ using Microsoft.Practices.Composite;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication
 {
-    public delegate void AuthenticationMethodEnabledChangedHandler(object sender, AuthenticationMethodEnabledChangedEventArgs args);
-
     public class AuthenticationMethodsViewModel : ControlViewModelBase, IAddEditRemoveListViewModel<AuthenticationMethodItemViewModel>
     {
         private AuthenticationMethodItemViewModel selectedAuthenticationMethod;

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Admin.Authentication.Model.Principals;
 using Obrotro.DeliveryServices.Admin.Presentation;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;

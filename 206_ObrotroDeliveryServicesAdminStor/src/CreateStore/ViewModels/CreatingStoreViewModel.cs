@@ -1,3 +1,5 @@
+using FarmType = Obrotro.StoreFront.Model.Store.FarmType;
+using TransportType = Obrotro.StoreFront.Model.Store.TransportType;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,11 +12,9 @@ using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.RoamingModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
-using Obrotro.DeliveryServices.Admin.RoamingModel.Utilities;
 using Obrotro.DeliveryServices.Admin.SnapIn;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication;
-using Obrotro.DeliveryServices.Admin.Stores.CreateAuth.ViewModels;
 using Obrotro.DeliveryServices.Admin.Stores.CreateWebReceiver;
 using Obrotro.DeliveryServices.Admin.Stores.CreateWebReceiver.ViewModels;
 using Obrotro.DeliveryServices.Admin.Stores.Model;

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Admin.Utils.Helpers;
 using System;
 using System.Diagnostics;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Obrotro.DeliveryServices.Admin.Presentation.Helpers;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Stores.CreateStore.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;

@@ -61,7 +61,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateWebReceiver.ViewModels
             errorViewModel = viewModel.Error;
         }
 
-        [Dependency]
+        [Unity.Dependency]
         public IWebReceiversBL WebReceiversBL { get; set; }
 
         public IStoresBL StoresBL

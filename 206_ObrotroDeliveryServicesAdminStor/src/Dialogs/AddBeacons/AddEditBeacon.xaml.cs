@@ -2,7 +2,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.AddBeacons
 {
     using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
     using Obrotro.DeliveryServices.Admin.Stores.Properties;
-    using Obrotro.DeliveryServices.Admin.Utils.Extensions;
     using Obrotro.DeliveryServices.Admin.Utils.Logging;
     using System.Windows;
     using System.Windows.Controls;

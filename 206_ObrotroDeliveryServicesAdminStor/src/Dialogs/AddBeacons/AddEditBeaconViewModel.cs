@@ -2,7 +2,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.AddBeacons
 {
     using System;
     using System.Collections.Generic;
-    using Obrotro.DeliveryServices.Admin.SnapIn.Helpers;
     using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
     using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
     using Obrotro.DeliveryServices.Admin.Presentation.Model;

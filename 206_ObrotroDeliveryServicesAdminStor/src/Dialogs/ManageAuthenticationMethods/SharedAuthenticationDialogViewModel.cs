@@ -7,7 +7,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMeth
     using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
     using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
     using Obrotro.DeliveryServices.Admin.Stores.Controllers;
-    using Obrotro.DeliveryServices.Admin.Stores.CreateAuth.ViewModels;
     using Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication;
     using Obrotro.DeliveryServices.Admin.Stores.Model;
     using Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord;

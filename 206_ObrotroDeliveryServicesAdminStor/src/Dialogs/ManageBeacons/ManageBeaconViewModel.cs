@@ -11,7 +11,6 @@ using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.Commands;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
-using Obrotro.DeliveryServices.Admin.Stores.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.DeliveryServices.Admin.Utils;

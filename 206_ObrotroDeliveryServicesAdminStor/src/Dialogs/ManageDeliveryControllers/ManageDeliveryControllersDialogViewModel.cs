@@ -1,3 +1,4 @@
+using FarmType = Obrotro.StoreFront.Model.Store.FarmType;
 #region Using Directives
 
 using System;
@@ -41,7 +42,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
         private bool showUserMappingsIcon;
         private ICommand userMappingsClearCommand;
         private string userMappingsToolTip;
-        private TooltipIcon userMappingsIcon;
+        private Icon userMappingsIcon;
         private bool showUserMappingButton;
         private bool showUserMappingClearButton;
 
@@ -126,7 +127,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
         /// <summary>
         ///     Displays the "X" or "!" in the user mapping summary area.
         /// </summary>
-        public TooltipIcon UserMappingsIcon
+        public Icon UserMappingsIcon
         {
             get { return userMappingsIcon; }
             set
@@ -437,7 +438,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
                 ShowUserMappingsIcon = true;
                 ShowUserMappingButton = false;
                 ShowUserMappingClearButton = false;
-                UserMappingsIcon = TooltipIcon.Disabled;
+                UserMappingsIcon = Icon.None;
                 UserMappingsToolTip = Resources.ManageDeliveryControllersDialog_UserMappingsNotApplicable_Tooltip;
                 UserMappingsSummary = Resources.ManageDeliveryControllersDialog_UserMappingsNotApplicable_Text;
 
@@ -453,7 +454,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
                 ShowUserMappingsIcon = true;
                 ShowUserMappingButton = false;
                 ShowUserMappingClearButton = false;
-                UserMappingsIcon = TooltipIcon.Disabled;
+                UserMappingsIcon = Icon.None;
                 UserMappingsToolTip = Resources.ManageDeliveryControllersDialog_UserMappingsNotApplicable_Tooltip;
                 UserMappingsSummary = Resources.ManageDeliveryControllersDialog_UserMappingsNotApplicable_Text;
 
@@ -465,7 +466,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
             else
             {
                 UserMappingsToolTip = null;
-                UserMappingsIcon = TooltipIcon.Info;
+                UserMappingsIcon = Icon.Information;
                 ShowUserMappingButton = true;
 
                 if (UserMappings.Count == 0)

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.Admin.Presentation.Model;
 using System;
 using System.Collections.ObjectModel;
-using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.DTO;
-using Obrotro.DeliveryServices.Admin.Stores.Controllers.Mapper;
 using Obrotro.DeliveryServices.Admin.Presentation;
 using System.Linq;
 namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageGateways

@@ -6,8 +6,6 @@ using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.DTO;
-using Obrotro.DeliveryServices.Admin.Stores.Controllers.Mapper;
 using System.Collections.ObjectModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 

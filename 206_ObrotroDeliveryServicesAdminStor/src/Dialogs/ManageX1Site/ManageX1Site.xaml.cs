@@ -14,8 +14,6 @@ using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Utilities;
 using Obrotro.DeliveryServices.Admin.Utils.Commands;
-using Obrotro.DeliveryServices.Admin.Utils.Presentation;
-using Obrotro.DeliveryServices.Admin.Presentation.Utilities;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageX1Site   
 {

@@ -20,8 +20,6 @@ using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Comparers;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.Admin.Wing.Common.Validation;
-using Obrotro.DeliveryServices.Admin.Wing.Common.Validation.ViewRules;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Microsoft.Practices.Composite.Events;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.CoreUtilities;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
-using com.obrotro.wing.util.interfaces;
-using com.obrotro.wing.facadesupport.Utilities;
 
 namespace com.obrotro.wing.facadesupport
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.obrotro.wing.logging;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
 using PublicAPI.WingAPI;

@@ -1,4 +1,4 @@
-using com.obrotro.sslsdk.dotnet.ConnectionModel;
+using static com.obrotro.sslsdk.dotnet.ConnectionModel;
 using com.obrotro.wing.config;
 using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.core.xmlclient.transactions.rade;

@@ -4,7 +4,6 @@ using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
-using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.DTO;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
 using Obrotro.StoreFront.Model.Store;
 using System.Collections.Generic;

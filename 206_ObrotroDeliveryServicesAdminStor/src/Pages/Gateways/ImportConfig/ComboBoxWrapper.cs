@@ -3,13 +3,6 @@ using System.Collections.Generic;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
 {
-    public enum WrapperContains
-    {
-        PlaceholderItem,
-        NewItem,
-        WrappedObject
-    }
-
     /// <summary>
     /// Lets a combo box show a placeholder or a "new item" entry next to real objects. Two wrappers
     /// are equal only when they have the same runtime type, equal wrapped objects and the same

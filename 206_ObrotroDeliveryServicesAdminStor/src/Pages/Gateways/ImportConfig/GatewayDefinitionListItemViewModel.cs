@@ -16,7 +16,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
         #region Class Variables
 
         NetScalerConfigurationDocument document;
-        TooltipIcon icon;
+        Icon icon;
         string gatewayAddress;
         ImportAndSelectVServerViewModel parentViewModel;
 
@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
         {
             AssociatedGateway = document.Document.Gateways[gatewayId];
             GatewayState = GatewayStates.Ready;
-            Icon = TooltipIcon.Information;
+            Icon = Icon.Information;
             GatewayAddress = AssociatedGateway.Address;
             GatewayId = gatewayId;
             this.document = document;
@@ -62,19 +62,19 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
             switch (state)
             {
                 case GatewayStates.Ready:
-                    Icon = TooltipIcon.Information;
+                    Icon = Icon.Information;
                     break;
                 case GatewayStates.Imported:
-                    Icon = TooltipIcon.Valid;
+                    Icon = Icon.Ok;
                     break;
                 case GatewayStates.InvalidUrl:
-                    Icon = TooltipIcon.Error;
+                    Icon = Icon.Error;
                     break;
                 case GatewayStates.InvalidCertificate:
-                    Icon = TooltipIcon.Error;
+                    Icon = Icon.Error;
                     break;
                 default:
-                    Icon = TooltipIcon.Error;
+                    Icon = Icon.Error;
                     break;
             }
 
@@ -88,7 +88,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
 
         #region Properties
 
-        public TooltipIcon Icon
+        public Icon Icon
         {
             get { return icon; }
             // IconToolTip and ImportButtonText are derived from GatewayState, so they are
@@ -159,7 +159,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
                 if(System.Windows.Forms.DialogResult.OK == controller.ShowWizard("Gateways", null, Resources.GatewayImportConfig_WizardCaption))
                 {
                     GatewayState = GatewayStates.Imported;
-                    Icon = TooltipIcon.Valid;
+                    Icon = Icon.Ok;
                 }
             }
         }

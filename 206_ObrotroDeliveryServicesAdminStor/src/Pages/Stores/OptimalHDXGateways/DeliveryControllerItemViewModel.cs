@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 
 using Obrotro.Console.Common;
 using Obrotro.Console.CommonControls;
-using Obrotro.Console.CommonControls.WarningAndErrors;
 
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
 using Obrotro.DeliveryServices.Admin.Utils;

@@ -5,7 +5,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
     using System.Linq;
     using System.Windows.Input;
 
-    using Obrotro.DeliveryServices.Admin.Stores.Common;
     using Obrotro.DeliveryServices.Admin.Stores.Properties;
     using Obrotro.DeliveryServices.Admin.Utils;
     using Obrotro.DeliveryServices.Admin.Utils.Logging;
@@ -244,14 +243,14 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
                     OnPropertyChanged("SourceTypeWindows");
 
                     // Upgrade at logon is cleared once neither installer comes from a local file.
-                    if (sourceTypeWindows != InstallerSourceType.Local && sourceTypeMac != InstallerSourceType.Local)
+                    if (sourceTypeWindows != InstallerSourceType.LocalFileSystem && sourceTypeMac != InstallerSourceType.LocalFileSystem)
                     {
                         UpgradeAtLogon = false;
                     }
 
                     // The remote-path choice uses the label resource with an access key, since the
                     // text box it targets is visible only then.
-                    WindowsSourceTypeLabelText = (sourceTypeWindows == InstallerSourceType.RemotePath
+                    WindowsSourceTypeLabelText = (sourceTypeWindows == InstallerSourceType.ExternalUrlLocation
                                                      ? Resources.ConfigureHTML5_Page_LabelWithAccessText_WindowsSourcePath
                                                      : Resources.ConfigureHTML5_Page_Label_WindowsSourcePath);
                 }
@@ -273,12 +272,12 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
 
                     // Same rule as the Windows setter: upgrade at logon is cleared when neither
                     // source is Local.
-                    if (sourceTypeMac != InstallerSourceType.Local && sourceTypeWindows != InstallerSourceType.Local)
+                    if (sourceTypeMac != InstallerSourceType.LocalFileSystem && sourceTypeWindows != InstallerSourceType.LocalFileSystem)
                     {
                         UpgradeAtLogon = false;
                     }
 
-                    MacSourceTypeLabelText = (sourceTypeMac == InstallerSourceType.RemotePath
+                    MacSourceTypeLabelText = (sourceTypeMac == InstallerSourceType.ExternalUrlLocation
                                                      ? Resources.ConfigureHTML5_Page_LabelWithAccessText_MacSourcePath
                                                      : Resources.ConfigureHTML5_Page_Label_MacSourcePath);
                 }
@@ -348,11 +347,11 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
 
                 // Supported clears single-tab launch and NotAvailable clears the plug-in, matching
                 // the checkboxes the page disables in those states.
-                if (deploymentType == HTML5Settings.Supported)
+                if (deploymentType == HTML5Settings.Preferred)
                 {
                     SingleTabLaunch = false;
                 }
-                else if (deploymentType == HTML5Settings.NotAvailable)
+                else if (deploymentType == HTML5Settings.Off)
                 {
                     EnabledHDXPlugin = false;
                 }
@@ -498,20 +497,20 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
 
                 switch (SourceTypeWindows)
                 {
-                    case InstallerSourceType.Local:
+                    case InstallerSourceType.LocalFileSystem:
                         LocalFilePathWindows = ConfiguredPathWindows;
                         break;
-                    case InstallerSourceType.RemotePath:
+                    case InstallerSourceType.ExternalUrlLocation:
                         RemoteFilePathWindows = ConfiguredPathWindows;
                         break;
                 }
 
                 switch (SourceTypeMac)
                 {
-                    case InstallerSourceType.Local:
+                    case InstallerSourceType.LocalFileSystem:
                         LocalFilePathMac = ConfiguredPathMac;
                         break;
-                    case InstallerSourceType.RemotePath:
+                    case InstallerSourceType.ExternalUrlLocation:
                         RemoteFilePathMac = ConfiguredPathMac;
                         break;
                 }
@@ -533,13 +532,13 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
             InvalidReason = string.Empty;
 
             // Don't check if HTML5 disabled or Auto Update disabled
-            if (DeploymentType == HTML5Settings.NotAvailable || !EnabledHDXPlugin)
+            if (DeploymentType == HTML5Settings.Off || !EnabledHDXPlugin)
             {
                 return;
             }
 
             // Check Windows data
-            if (SourceTypeWindows == InstallerSourceType.Local)
+            if (SourceTypeWindows == InstallerSourceType.LocalFileSystem)
             {
                 if (!IsLocalFileSpecifed(LocalFilePathWindows))
                 {
@@ -547,7 +546,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
                     InvalidReason = Resources.ConfigureHTML5_InvalidReason_WindowsLocalFileNotSpecified;
                 }
             }
-            else if (SourceTypeWindows == InstallerSourceType.RemotePath)
+            else if (SourceTypeWindows == InstallerSourceType.ExternalUrlLocation)
             {
                 if (!IsValidUrlForInstaller(RemoteFilePathWindows, WindowsInstallerExtension))
                 {
@@ -557,7 +556,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
             }
 
             // Check Mac data
-            if (SourceTypeMac == InstallerSourceType.Local)
+            if (SourceTypeMac == InstallerSourceType.LocalFileSystem)
             {
                 if (!IsLocalFileSpecifed(LocalFilePathMac))
                 {
@@ -565,7 +564,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
                     InvalidReason = Resources.ConfigureHTML5_InvalidReason_MacLocalFileNotSpecified;
                 }
             }
-            else if (SourceTypeMac == InstallerSourceType.RemotePath)
+            else if (SourceTypeMac == InstallerSourceType.ExternalUrlLocation)
             {
                 if (!IsValidUrlForInstaller(RemoteFilePathMac, MacInstallerExtension))
                 {
@@ -650,22 +649,22 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
 
             switch (SourceTypeWindows)
             {
-                case InstallerSourceType.Local:
+                case InstallerSourceType.LocalFileSystem:
                     // For a local source this is the full path of a newly picked file, or the file
                     // found in the upload directory at load; empty if neither exists.
                     newPathWindows = WindowsFilePathToUpload;
                     break;
-                case InstallerSourceType.RemotePath:
+                case InstallerSourceType.ExternalUrlLocation:
                     newPathWindows = RemoteFilePathWindows;
                     break;
             }
 
             switch (SourceTypeMac)
             {
-                case InstallerSourceType.Local:
+                case InstallerSourceType.LocalFileSystem:
                     newPathMac = MacFilePathToUpload;
                     break;
-                case InstallerSourceType.RemotePath:
+                case InstallerSourceType.ExternalUrlLocation:
                     newPathMac = RemoteFilePathMac;
                     break;
             }
@@ -696,22 +695,22 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
 
                 switch (SourceTypeWindows)
                 {
-                    case InstallerSourceType.Local:
+                    case InstallerSourceType.LocalFileSystem:
                         // The summary keeps the displayed virtual path, not the local file path
                         // that was sent for upload.
                         ws.Win32Path = LocalFilePathWindows;
                         break;
-                    case InstallerSourceType.RemotePath:
+                    case InstallerSourceType.ExternalUrlLocation:
                         ws.Win32Path = RemoteFilePathWindows;
                         break;
                 }
 
                 switch (SourceTypeMac)
                 {
-                    case InstallerSourceType.Local:
+                    case InstallerSourceType.LocalFileSystem:
                         ws.MacOSPath = LocalFilePathMac;
                         break;
-                    case InstallerSourceType.RemotePath:
+                    case InstallerSourceType.ExternalUrlLocation:
                         ws.MacOSPath = RemoteFilePathMac;
                         break;
                 }

@@ -17,9 +17,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureHTML
             // this table has no entry, so the converter returns null for it.
             var resourceStrings = new Dictionary<HTML5Settings, string>
                                       {
-                                          { HTML5Settings.InstallLocal, Properties.Resources.ConfigureHTML5_DeployOptions_InstallLocally },
-                                          { HTML5Settings.Hybrid, Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails },
-                                          { HTML5Settings.Remote, Properties.Resources.ConfigureHTML5_DeployOptions_UseOnlyHTML5 }
+                                          { HTML5Settings.Off, Properties.Resources.ConfigureHTML5_DeployOptions_InstallLocally },
+                                          { HTML5Settings.Preferred, Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails },
+                                          { HTML5Settings.Full, Properties.Resources.ConfigureHTML5_DeployOptions_UseOnlyHTML5 }
                                       };
             return resourceStrings;
         }

@@ -5,7 +5,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.ConfigureSess
     using Obrotro.DeliveryServices.Admin.Utils;
     using Obrotro.DeliveryServices.Admin.Utils.Logging;
     using Obrotro.DeliveryServices.Admin.WebReceiver.Model;
-    using Obrotro.DeliveryServices.Admin.Stores.Common;
 
     /// <summary>
     /// View model for the session settings page; the property setters raise change notifications

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
-using Obrotro.DeliveryServices.Admin.Stores.Automation.Controllers;
-using Obrotro.DeliveryServices.Admin.Stores.Automation.Controls;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;

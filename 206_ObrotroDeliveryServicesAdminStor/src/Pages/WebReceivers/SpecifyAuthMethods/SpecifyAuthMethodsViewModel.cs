@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.SnapIn;
-using Obrotro.DeliveryServices.Admin.Stores.Automation.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Model;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using com.obrotro.wing.config;
 using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.types;
-using NetScaler.Wing.STA;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Framework.FeatureToggle;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;

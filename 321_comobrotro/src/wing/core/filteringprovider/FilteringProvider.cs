@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obrotro.DeliveryServices.WebHelpers;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using com.obrotro.wing.config;
 using InternalAPI.MPSSourceApi;

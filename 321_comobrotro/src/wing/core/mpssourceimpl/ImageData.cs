@@ -1,4 +1,3 @@
-using com.obrotro.wing.core.utility;
 
 namespace com.obrotro.wing.core.mpssourceimpl {
     /// <summary>

@@ -3,7 +3,7 @@ using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
-using com.obrotro.wing.util.Logging;
+using com.obrotro.authentication.tokens;
 using System;
 using com.obrotro.wing.core.xmlclient.util;
 using Obrotro.DeliveryServices.CoreUtilities;

@@ -5,12 +5,12 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
-using Obrotro.DeliveryServices.Authentication.CredentialSecurity;
 using Obrotro.DeliveryServices.Authentication.VdaLogonDataProvider.Interfaces;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Diagnostics;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using Obrotro.DeliveryServices.Web.Helpers;
 using com.obrotro.authentication.tokens;
@@ -34,6 +34,7 @@ using com.obrotro.wing.util.serviceselector;
 using Private.Logging;
 using System.Collections.ObjectModel;
 using App = com.obrotro.wing.core.xmlclient.types.App;
+using SubscriptionState = com.obrotro.wing.types.SubscriptionState;
 
 namespace com.obrotro.wing.core.mpssourceimpl
 {
@@ -308,7 +309,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 				{
 					return LeasingStatusTracker.GetBestStatus();
 				}
-				return LeasingStatus.NOT_LEASING;
+				return LeasingStatus.Working;
 			}
 		}
 

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using com.obrotro.wing.core.mpssource;
-using com.obrotro.wing.core.xmlclient.helpers;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
-using com.obrotro.wing.util.Logging;
+using com.obrotro.authentication.tokens;
 using System;
 using com.obrotro.wing.core.xmlclient.util;
 

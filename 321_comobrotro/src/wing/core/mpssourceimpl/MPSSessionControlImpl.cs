@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using com.obrotro.wing.core.mpssource;
-using Behavior = com.obrotro.wing.util.Behavior;
+using Behavior = com.obrotro.wing.core.Behavior;
 using com.obrotro.wing.core.xmlclient.util;
 
 namespace com.obrotro.wing.core.mpssourceimpl

@@ -10,7 +10,6 @@ using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using com.obrotro.wing.core.HealthStatus;
 using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.xmlclient.types;
-using com.obrotro.wing.gtm2;
 using com.obrotro.wing.util;
 using PublicAPI.Utilities;
 

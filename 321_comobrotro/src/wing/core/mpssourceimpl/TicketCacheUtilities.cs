@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.obrotro.authentication.tokens;
 using com.obrotro.wing.core.xmlclient.types;
-using Logger = com.obrotro.wing.util.Logging.Logger;
+using com.obrotro.wing.core.xmlclient.util;
 using PublicAPI.Utilities;
 using Obrotro.DeliveryServices.CoreUtilities;
 

@@ -2,6 +2,7 @@ namespace com.obrotro.wing.core.simpleaggregator
 {
     using Obrotro.DeliveryServices.CoreUtilities;
     using Obrotro.DeliveryServices.ServiceLocator;
+    using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
     using Obrotro.DeliveryServices.WingImpl.Adaptors;
     using com.obrotro.wing.types;
     using com.obrotro.wing.util;

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Obrotro.DeliveryServices.Admin.Authentication.Model.MFA;
-using Obrotro.DeliveryServices.Admin.Presentation.ValidationRule;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
 using Obrotro.DeliveryServices.Admin.SnapIn;

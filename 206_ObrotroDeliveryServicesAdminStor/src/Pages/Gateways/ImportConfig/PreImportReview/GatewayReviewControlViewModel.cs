@@ -6,8 +6,6 @@ using System.Windows;
 using Obrotro.Console.Common;
 using Obrotro.DeliveryServices.Admin.Presentation;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
-using Obrotro.DeliveryServices.Admin.Presentation.GenericModel;
-using Obrotro.DeliveryServices.Admin.Stores.Extensions;
 using Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.AuthTypeSelection;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.StoreFront.Model;

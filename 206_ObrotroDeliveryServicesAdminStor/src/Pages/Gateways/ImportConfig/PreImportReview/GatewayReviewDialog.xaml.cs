@@ -1,13 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obrotro.DeliveryServices.Admin.Presentation.ConsoleCommand;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Stores.Extensions;
-using Obrotro.DeliveryServices.Admin.Stores.Services.ObrotroGateway;
-using Obrotro.DeliveryServices.Admin.Stores.Utils;
-using Obrotro.DeliveryServices.Admin.Stores.Validation;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.PreImportReview
 {

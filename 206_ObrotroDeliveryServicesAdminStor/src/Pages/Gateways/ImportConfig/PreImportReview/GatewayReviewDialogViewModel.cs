@@ -1,10 +1,7 @@
 using System;
 using System.Windows;
-using Obrotro.DeliveryServices.Admin.Presentation.ConsoleCommand;
-using Obrotro.DeliveryServices.Admin.Presentation.Controls.RolesControl.SingleRole;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Presentation.GenericModel;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
 using Obrotro.StoreFront.Model;
 

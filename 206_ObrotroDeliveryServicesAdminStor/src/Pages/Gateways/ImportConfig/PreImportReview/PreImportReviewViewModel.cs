@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 
 using Obrotro.Console.Common;
 using Obrotro.DeliveryServices.Admin.Utils;
-using Obrotro.DeliveryServices.Admin.Utils.ExceptionHandling;
 
 using Obrotro.DeliveryServices.Admin.RoamingModel;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;

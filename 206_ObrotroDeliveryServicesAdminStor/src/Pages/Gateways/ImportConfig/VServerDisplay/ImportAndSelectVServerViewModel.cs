@@ -214,7 +214,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.VSer
             IsValid = true;
         }
 
-        private bool ValidateGatewayCertificates(Gateway gateway, System.Security.Cryptography.X509Certificates.X509Certificate2[] certificates)
+        private bool ValidateGatewayCertificates(StoreFront.Model.Roaming.NetScalerConfiguration.Gateway gateway, System.Security.Cryptography.X509Certificates.X509Certificate2[] certificates)
         {
             foreach (var gatewayThumbprint in gateway.CertificateThumbprints)
             {

@@ -1,7 +1,5 @@
 using com.obrotro.xml.rt;
 using com.obrotro.wing.types;
-using com.obrotro.wing.facadesupport.transactions;
-using com.obrotro.xenapp.commonproperties.types;
 
 namespace com.obrotro.wing.core.xmlclient.transactions
 {

@@ -6,7 +6,6 @@ using com.obrotro.wing.core.xmlclient.io;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.util;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
-using Obrotro.SSLSDK;
 using Obrotro.DeliveryServices.Diagnostics;
 using com.obrotro.xml.rt;
 using Private.Logging;

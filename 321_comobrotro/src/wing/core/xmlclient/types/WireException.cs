@@ -90,7 +90,7 @@ namespace com.obrotro.wing.core.xmlclient.types
         /// </summary>
         public string RequestUrl { get; set; }
 
-        public void logException(ParsedTransaction transaction)
+        public new void logException(ParsedTransaction transaction)
         {
             logException(transaction, null);
         }

@@ -63,6 +63,11 @@ namespace com.obrotro.wing.core.xmlclient.types
         /// <param name="xmlServiceStatus">the status returned from the XML Transport Interface, if know</param>
         public abstract void logException(ParsedTransaction transaction, string xmlServiceStatus);
 
+        public void logException(ParsedTransaction transaction)
+        {
+            logException(transaction, null);
+        }
+
         /// <summary>
         /// Internal error description. E.g. json parsing error 
         /// </summary>

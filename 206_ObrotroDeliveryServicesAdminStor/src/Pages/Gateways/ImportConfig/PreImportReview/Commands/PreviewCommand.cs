@@ -1,6 +1,5 @@
 using Obrotro.DeliveryServices.Admin.Presentation.Commands;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
-using Obrotro.DeliveryServices.Admin.Utils.ExceptionHandling;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.PreImportReview.Commands

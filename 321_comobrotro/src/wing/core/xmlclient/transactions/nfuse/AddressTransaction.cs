@@ -1,14 +1,10 @@
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Authentication.CredentialSecurity;
 using com.obrotro.authentication;
 using com.obrotro.authentication.tokens;
-using com.obrotro.wing.AttributeDefinitions.Adaptor;
-using com.obrotro.wing.AttributeDefinitions.Outcome;
 using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.xmlclient.transactions;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient.util;
-using com.obrotro.wing.events.nfuse;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
 using System;
@@ -16,8 +12,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.Framework.FeatureToggle;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
-using com.obrotro.wing.tracing.adaptors;
 using NFuseProtocol;
 using Private.Logging;
 

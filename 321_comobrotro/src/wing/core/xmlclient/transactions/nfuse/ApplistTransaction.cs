@@ -9,6 +9,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
     using com.obrotro.wing.core.xmlclient.util;
     using Obrotro.DeliveryServices.CoreUtilities;
     using Obrotro.DeliveryServices.ServiceLocator;
+    using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
     using Obrotro.DeliveryServices.Framework.FeatureToggle;
     using Obrotro.DeliveryServices.WingImpl.Adaptors;
     using com.obrotro.xml.rt;

@@ -3,10 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.obrotro.wing.core.mpssource;
-using com.obrotro.wing.core.xmlclient.soap;
-using com.obrotro.wing.core.xmlclient.soap.encoding;
 using com.obrotro.xml.rt;
-using com.obrotro.wing.core.xmlclient.soap.encoding.servertypes;
 using com.obrotro.wing.core.xmlclient.types;
 using Obrotro.DeliveryServices.CoreUtilities;
 
