@@ -52,6 +52,16 @@ namespace Obrotro.DeliveryServices.ClusterService.Contract
     [KnownType(typeof(ClusterPasscodeResponse))]
     public class ClusterResponse
     {
+        public ClusterResponse()
+        {
+        }
+
+        public ClusterResponse(string statusMessage, ClusterJoinStatus status)
+        {
+            StatusMessage = statusMessage;
+            Status = status;
+        }
+
         [DataMember]
         public ClusterJoinStatus Status { get; set; }
 

@@ -2,8 +2,8 @@ namespace Obrotro.DeliveryServices.ClusterService.Service
 {
     using Obrotro.DeliveryServices.Admin.Utils;
     using Obrotro.DeliveryServices.ClusterService.ClientProxy;
-    using Obrotro.DeliveryServices.ClusterService.PowerShell;
-    using Obrotro.DeliveryServices.ClusterService.PowerShell.Interfaces;
+    using Obrotro.DeliveryServices.Admin.Cluster.PowerShell;
+    using Obrotro.DeliveryServices.Admin.Cluster.PowerShell.Interfaces;
     using Obrotro.DeliveryServices.CoreUtilities;
     using Obrotro.DeliveryServices.PowerShell.Command.Runner;
     using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Service
                 IoC.RegisterType<ICertificateBL, CertificateBL>(new ContainerControlledLifetimeManager(), false);
                 IoC.RegisterType<IClusterConfigurationBL, ClusterConfigurationBL>(new ContainerControlledLifetimeManager(), false);
 
-                IoC.RegisterType<IPowerShellModuleProvider, ConfigurationReplicationServicePowerShellModule>("ConfigurationReplicationModule", new ContainerControlledLifetimeManager());
+                IoC.RegisterType<IPowerShellModuleProvider, ConfigurationReplicationBL>("ConfigurationReplicationModule", new ContainerControlledLifetimeManager());
 
                 IoC.RegisterInstance(new ClientProxyFactory() as IClientProxyFactory);
 

@@ -871,7 +871,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Service
 
             try
             {
-                this.ServiceHelper.ClusterConfigurationBL.RemoveClusterMember(confirmRequest.Joiner);
+                this.ServiceHelper.ClusterConfigurationBL.RemoveClusterMember(confirmRequest.Joiner.Hostname);
             }
             catch (Exception ex)
             {

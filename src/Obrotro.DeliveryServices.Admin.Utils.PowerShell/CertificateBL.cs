@@ -2,9 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Obrotro.DeliveryServices.Admin.Utils.Certificates;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Interfaces;
+using Obrotro.DeliveryServices.Framework.Utilities;
 
 namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell
 {
@@ -21,10 +23,25 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell
                 .Cast<X509Certificate2>().Select(c => (ICertificate)new Certificate(c)).ToList());
         }
 
-        /// <summary>Nothing in the console creates certificates through this layer.</summary>
+        /// <summary>
+        /// A self-signed certificate for this server, with its exportable key, added to the personal store
+        /// (the server group join service's certificate, 029).
+        /// </summary>
         public ICertificate CreateCertificate(string friendlyName)
         {
-            throw new NotSupportedException();
+            using (var rsa = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=" + ServerInfo.LocalServer.Hostname, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                var certificate = new Certificate();
+                using (var created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(10)))
+                {
+                    certificate.Import(created.Export(X509ContentType.Pfx));
+                }
+
+                certificate.RawCertificate.FriendlyName = friendlyName;
+                AddCertificate(certificate);
+                return certificate;
+            }
         }
 
         public void RemoveCertificate(ICertificate certificate)
