@@ -29,7 +29,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
                 // we establish the local client endpoint
                 ClientEndpointBase localClientEndpoint = new ClientEndpointBase
                 {
-                    AuthenticationMode = AuthenticationMode.Anonymous,
+                    AuthenticationMode = AuthenticationMode.none,
                     WsSecurityEnabled = true,
                     OpenTimeout = Constants.OpenTimeout,
                     CloseTimeout = Constants.CloseTimeout,

@@ -9,7 +9,6 @@ using Obrotro.DeliveryServices.Framework.Deployment.Utilities.Exceptions;
 using Obrotro.DeliveryServices.ClusterService.Installer.Properties;
 using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
-using Obrotro.DeliveryServices.Wcf.Configuration.Utilities;
 using Obrotro.DeliveryServices.Framework.Interfaces;
 using Obrotro.DeliveryServices.ClusterService.FeatureInstance.Properties;
 using Obrotro.DeliveryServices.ClusterService.Contract;
