@@ -58,14 +58,19 @@ namespace Tools.Tests.DelegatedKerberos
             l.Start();
             var uri = $"net.tcp://127.0.0.1:{((IPEndPoint)l.LocalEndpoint).Port}/Obrotro/DelegatedKerberosAuthentication";
             l.Stop();
-            // 157's template as its deployment copies it; the endpoint moves to a free port, and the role names its
-            // group by SID, since Linux can't resolve the group the deployment creates.
+            // 157's template as its deployment copies it; the endpoint moves to a free port, and the roles name their
+            // groups by SID, since Linux can't resolve the groups the deployment creates.
             var config = new XmlDocument();
             config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template", "Obrotro.DeliveryServices.DomainServices.ServiceHost.exe.config"));
             var endpoint = (XmlElement)config.SelectSingleNode("/configuration/obrotro.deliveryservices/hostedServices/services/add[@name='kerberosAuthentication']/endpoint");
             endpoint.SetAttribute("uri", uri);
             endpoint.SetAttribute("portSharingEnabled", "false");
-            ((XmlElement)endpoint.SelectSingleNode("authorization/add[@name='allowAuthentication']")).SetAttribute("windowsGroupSid", "S-1-5-32-545");
+            foreach (XmlElement role in config.SelectNodes("//hostedServices/services/add/endpoint/authorization/add"))
+            {
+                role.SetAttribute("windowsGroupSid", "S-1-5-32-545");
+            }
+            // 243's directory claim factory, in the same host, searches a directory named here (an empty root needs a domain).
+            ((XmlElement)config.SelectSingleNode("/configuration/obrotro.deliveryservices/directoryClaimFactory")).SetAttribute("root", "LDAP://127.0.0.1/DC=example,DC=test");
             config.Save(Path.Combine(dir, Exe + ".config"));
 
             var info = new ProcessStartInfo("mono-service", $"--no-daemon -l:{dir}/host.lock -d:{dir} {dir}/{Exe}") { UseShellExecute = false };

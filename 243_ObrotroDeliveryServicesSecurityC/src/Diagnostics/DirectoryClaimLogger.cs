@@ -29,11 +29,11 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Ser
                 userSecurityIdentifierTitle, exception));
 
             // The exception is passed both as an argument and, for the trace, formatted into the
-            // text; the event log message itself holds only the localised format filled with the
-            // identifier.
+            // text; the event log message holds the localised format filled with the identifier
+            // and the exception's message.
             Logger.LogMessage(FactoryThrewExceptionErrorCode, DelegatedDirectoryClaimFactoryCategory, MessageType.Error, exception,
                 string.Format(Properties.Resources.ClaimCreationExceptionFormat,
-                    string.IsNullOrEmpty(userSecurityIdentifier) ? Properties.Resources.Unknown : userSecurityIdentifier));
+                    string.IsNullOrEmpty(userSecurityIdentifier) ? Properties.Resources.Unknown : userSecurityIdentifier, exception.Message));
         }
 
         ///<summary>
