@@ -33,7 +33,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations
             string issuer,
             string original,
             string fasServerAddress)
-            : base(subject, ClaimTypeName, fasServerAddress, ValueTypeName, issuer, original)
+            : base(subject, ClaimTypeName, fasServerAddress, ValueTypeName, issuer, original, null)
         {
         }
 

@@ -59,7 +59,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations
         /// <param name="issuer">The unique identifier for the claim issuer.</param>
         /// <param name="original">The unique identifier for the original claim issuer.</param>
         public HasRightsClaim(IClaimsPrincipal subject, string issuer, string original)
-            : base(subject, ClaimTypeName, bool.FalseString, ValueTypeName, issuer, original)
+            : base(subject, ClaimTypeName, bool.FalseString, ValueTypeName, issuer, original, null)
         {
         }
 

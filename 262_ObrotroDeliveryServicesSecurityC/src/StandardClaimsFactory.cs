@@ -171,7 +171,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations
             {
                 // Falls back to parsing the identity name. Any failure to parse or build simply
                 // leaves the result without a UPN claim.
-                var identityName = incomingClaimsPrincipal.Identity.Name;
+                var identityName = incomingClaimsPrincipal.Name;
 #pragma warning disable 168
                 try
                 {

@@ -1,6 +1,8 @@
 namespace Obrotro.DeliveryServices.Security.Authentication
 {
     using System;
+    using System.Collections.Generic;
+    using Obrotro.DeliveryServices.Security.Authentication.Exceptions;
 
     /// <summary>
     /// The user that logs on: the identity as entered, split into its parts (domain\user or
@@ -42,6 +44,11 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         public string UserSecurityIdentifier { get; set; }
 
         /// <summary>
+        /// The security identifiers of the groups the user is a member of.
+        /// </summary>
+        public IEnumerable<string> Groups { get; set; }
+
+        /// <summary>
         /// Whether the password may be passed through to resources; null when not stated.
         /// </summary>
         public bool? IsPasswordForPassthrough { get; set; }
@@ -58,6 +65,22 @@ namespace Obrotro.DeliveryServices.Security.Authentication
 
             int at = userIdentity.IndexOf('@');
             return at > 0 && at < userIdentity.Length - 1 && userIdentity.IndexOf('@', at + 1) < 0;
+        }
+
+        /// <summary>
+        /// Checks that <paramref name="userPrincipalName"/> is a user principal name (user@suffix) and
+        /// gives the account (the whole name) and its suffix.
+        /// </summary>
+        /// <exception cref="InvalidCredentialsFormatException">The name is not a user principal name.</exception>
+        public static void ValidateUpnAccount(string userPrincipalName, out string userAccount, out string upnSuffix)
+        {
+            if (!IsUPN(userPrincipalName))
+            {
+                throw new InvalidCredentialsFormatException(userPrincipalName);
+            }
+
+            userAccount = userPrincipalName;
+            upnSuffix = userPrincipalName.Substring(userPrincipalName.IndexOf('@') + 1);
         }
 
         /// <summary>

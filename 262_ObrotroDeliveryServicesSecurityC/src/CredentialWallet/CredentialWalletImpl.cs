@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.CredentialWal
                 throw new CredentialWalletException(Resources.NotDecoded);
             }
 
-            string decryptString = SymmetricCipher.DecryptString(passwordData, FromBase64String(keyData));
+            string decryptString = SymmetricCipher.DecryptString(passwordData, keyData.FromBase64String());
 
             // A null result from the cipher means the key did not match the data; it is reported
             // as a wallet error, not returned.
@@ -119,7 +119,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.CredentialWal
                 return new Dictionary<string, string>()
                     {
                         {HasPasswordClaim.WalletReferenceProperty, Convert.ToBase64String(record.Index.InnerIndex)},
-                        {HasPasswordClaim.KeyProperty, GetBase64String(keyData)},
+                        {HasPasswordClaim.KeyProperty, keyData.GetBase64String()},
                         {HasPasswordClaim.ExpiryProperty, record.Expires.ToUniversalTime().ToString("o")}
                     };
             }
@@ -178,7 +178,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.CredentialWal
             // so a null result is logged twice and rewrapped.
             try
             {
-                var decryptString = SymmetricCipher.DecryptString(passwordData, FromBase64String(keyData));
+                var decryptString = SymmetricCipher.DecryptString(passwordData, keyData.FromBase64String());
                 if (decryptString != null)
                 {
                     return decryptString;

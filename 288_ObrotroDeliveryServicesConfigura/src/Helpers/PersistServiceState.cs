@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.ConfigurationReplication.Properties;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Microsoft.Win32;
 using Tracer = Obrotro.DeliveryServices.Diagnostics.Tracer;
+using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 
 namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
 {
@@ -348,7 +349,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public ServiceStatus.UpdateStatus GetLastUpdateStatus()
         {
             // None is returned when the value is missing or Enum.Parse rejects it.
-            return ReadEnumSetting(LastUpdateStatusValueName, ConfigurationReplicationBaseKey, ServiceStatus.UpdateStatus.None);
+            return ReadEnumSetting(LastUpdateStatusValueName, ConfigurationReplicationBaseKey, ServiceStatus.UpdateStatus.Unknown);
         }
 
         /// <summary>
@@ -358,7 +359,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         /// <returns>The update status.</returns>
         public ServiceStatus.UpdateStatus GetServerLastUpdateStatus(string server)
         {
-            return ReadEnumSetting(LastUpdateStatusValueName, GetServerBaseKey(server), ServiceStatus.UpdateStatus.None);
+            return ReadEnumSetting(LastUpdateStatusValueName, GetServerBaseKey(server), ServiceStatus.UpdateStatus.Unknown);
         }
 
         /// <summary>

@@ -7,19 +7,18 @@ using System.Security.Permissions;
 using Obrotro.DeliveryServices.ConfigurationReplication.BL;
 using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
 using Obrotro.DeliveryServices.Framework.Abstractions;
-using Obrotro.DeliveryServices.WCF.Configuration;
 using Obrotro.DeliveryServices.Framework.Install;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Web.IISInterfaces.Factory;
 using Obrotro.DeliveryServices.ConfigurationReplication.Helpers;
 using Obrotro.DeliveryServices.ConfigurationReplication.Exceptions;
-using Obrotro.DeliveryServices.ConfigurationReplication.Extensions;
 using Obrotro.DeliveryServices.ConfigurationReplication.Properties;
 using Obrotro.DeliveryServices.ConfigurationReplication.Configuration;
 using Obrotro.DeliveryServices.ConfigurationReplication.PowerShell;
 using CDiagnostics = Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Framework.Interfaces;
 using Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation;
+using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 
 
 namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
@@ -123,7 +122,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.DownloadInstance);
+                    ServiceStatus.UpdateStatus.Configuration);
 
                 configFile = ConfigurationReader.FeatureConfigurationFile(instanceId);
             }
@@ -156,7 +155,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
                                 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.GetFrameworkTenants);
+                    ServiceStatus.UpdateStatus.FrameworkTenants);
 
                 tenantsInfo = ConfigurationReader.GetFrameworkTenants();
             }
@@ -189,7 +188,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
                 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.GetInstances);
+                    ServiceStatus.UpdateStatus.FeatureInstances);
                 
                 instancesInfo = ConfigurationReader.InstantiatedFeatureClasses(IisManagerFactory.Create());
             }
@@ -222,7 +221,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.GetFeatures);                
+                    ServiceStatus.UpdateStatus.Features);                
 
                 IAccountManager accountManager = new AccountManager(IisManagerFactory.Create());
                 featureClasses = ConfigurationReader.InstalledFeatureClasses(accountManager);
@@ -346,7 +345,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
                     Tracer.WriteVerbose("IsAuthenticated: {0}", Thread.CurrentPrincipal.Identity.IsAuthenticated);
                     Tracer.WriteVerbose("AuthType: {0}", Thread.CurrentPrincipal.Identity.AuthenticationType);
 
-                    ServiceStatus.UpdateStatus status = ServiceStatus.UpdateStatus.None;
+                    ServiceStatus.UpdateStatus status = ServiceStatus.UpdateStatus.Unknown;
                     var updateResult = (ServiceStatus.GetUpdateConfigurationAsyncResult) asr;
                     try
                     {
@@ -392,7 +391,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
         [PrincipalPermission(SecurityAction.Demand, Role = "ObrotroStoreFrontAdministrators")]
         public ServiceStatus.UpdateStatus EndUpdateConfiguration(IAsyncResult asyncResult)
         {
-            ServiceStatus.UpdateStatus status = ServiceStatus.UpdateStatus.Error;
+            ServiceStatus.UpdateStatus status = ServiceStatus.UpdateStatus.Errored;
 
             try
             {
@@ -507,7 +506,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.DownloadCertificates);
+                    ServiceStatus.UpdateStatus.Certificates);
 
                 certificatesInfo = ConfigurationReader.GetMissingStoreCertificates(excludeCertThumbprints, RemoteHostname);
             }
@@ -539,7 +538,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.GetFrameworkProperties);
+                    ServiceStatus.UpdateStatus.FrameworkProperties);
 
                 return ConfigurationReader.GetFrameworkProperties();
             }
@@ -571,7 +570,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                                                              ServiceStatus.UpdateStatus.GetInstanceFile);
+                                                              ServiceStatus.UpdateStatus.InstanceFiles);
 
                 replicationFileInfo = ConfigurationReader.GetInstanceFile(instanceId, templatePath);
             }
@@ -604,7 +603,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 VerifyAccess();
                 PersistServiceState.SetServerLastUpdateStatus(RemoteHostname,
-                    ServiceStatus.UpdateStatus.GetReplicationFile);
+                    ServiceStatus.UpdateStatus.AdhocFolderFiles);
 
                 replicationFileInfo = ConfigurationReader.GetReplicationFile(file);
             }
@@ -635,11 +634,11 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
                 switch (status)
                 {
-                    case ServiceStatus.UpdateStatus.Error:
+                    case ServiceStatus.UpdateStatus.Errored:
                     case ServiceStatus.UpdateStatus.Complete:
                         ConfigurationReplicationLogger.RemoteSyncEnded(RemoteHostname);
                         break;
-                    case ServiceStatus.UpdateStatus.Updating:
+                    case ServiceStatus.UpdateStatus.InProgress:
                         ConfigurationReplicationLogger.RemoteSyncStarted(RemoteHostname);
                         break;
                 }
@@ -675,7 +674,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
             // update current sync state
             PersistServiceState.SetLastSyncEndTime(SystemTime.Now);
-            PersistServiceState.SetLastUpdateStatus(ServiceStatus.UpdateStatus.Error);            
+            PersistServiceState.SetLastUpdateStatus(ServiceStatus.UpdateStatus.Errored);            
 
             throw new FaultException(ex.Message);
         }
@@ -685,7 +684,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             // update current sync state
             PersistServiceState.SetServerLastSyncError(RemoteHostname, ex.Message);
             PersistServiceState.SetServerLastSyncEndTime(RemoteHostname, SystemTime.Now);
-            PersistServiceState.SetServerLastUpdateStatus(RemoteHostname, ServiceStatus.UpdateStatus.Error);            
+            PersistServiceState.SetServerLastUpdateStatus(RemoteHostname, ServiceStatus.UpdateStatus.Errored);            
 
             throw new FaultException(ex.Message);
         }
@@ -751,7 +750,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
         /// </summary>
         private void VerifyLocalAccess()
         {
-            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Ready)
+            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Idle)
             {
                  var ex = new Exception(
                     string.Format(Resources.ConfigurationReplication_ConfigurationUnavailable,
@@ -769,8 +768,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
         /// </summary>
         private void VerifyAccess()
         {
-            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Ready &&
-                ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Downloading)
+            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Idle &&
+                ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.InProgress)
             {
                 Exception ex = new Exception(
                     string.Format(Resources.ConfigurationReplication_ConfigurationUnavailable,

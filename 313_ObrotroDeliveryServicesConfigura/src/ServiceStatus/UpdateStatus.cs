@@ -37,7 +37,10 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStat
         ApplyingFarmConfiguration,
         ImportingFarmConfiguration,
         ApplyingServerConfiguration,
-        ImportingServerConfiguration
+        ImportingServerConfiguration,
+
+        // A state from which the replication service (288) lets an update start.
+        Notified
     }
 
     /// <summary>

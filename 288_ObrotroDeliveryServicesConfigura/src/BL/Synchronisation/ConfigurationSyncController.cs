@@ -147,10 +147,10 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                             // hour 5 minute timeout is logged as 5.
                             ConfigurationReplicationLogger.SyncNotfificationTimeout(serverName, proxyOperationTimeout.Minutes);
                             ServiceState.SetServerLastSyncError(serverName, string.Format(Properties.Resources.SynchronisationTimeout, serverName, proxyOperationTimeout));
-                            ServiceState.SetServerLastUpdateStatus(serverName, UpdateStatus.Error);
+                            ServiceState.SetServerLastUpdateStatus(serverName, UpdateStatus.Errored);
                             // Overwrites the local copy so the member state built below reports
                             // Error in this same call, not on the next poll.
-                            lastUpdateStatus = UpdateStatus.Error;
+                            lastUpdateStatus = UpdateStatus.Errored;
 
                             try
                             {
@@ -234,7 +234,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             get
             {
                 return CurrentUpdateStatus == UpdateStatus.Idle
-                       || CurrentUpdateStatus == UpdateStatus.Error
+                       || CurrentUpdateStatus == UpdateStatus.Errored
                        || CurrentUpdateStatus == UpdateStatus.Notified;
             }
         }
@@ -282,7 +282,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                 ProgressStepsReset(2);
 
                 // Start from where the updates left off.
-                ProgressStepComplete(1, UpdateStatus.Restarting);
+                ProgressStepComplete(1, UpdateStatus.RemoveFromCluster);
 
                 // Remove members from SP state database.
                 Synchroniser.RemoveServersFromCluster();
@@ -296,8 +296,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             catch (Exception ex)
             {
                 Tracer.WriteVerbose("ConfigurationSyncController::ExecuteRemoveServerFromCluster errored {0}", ex);
-                ProgressStepComplete(2, UpdateStatus.Error);
-                CurrentUpdateStatus = UpdateStatus.Error;
+                ProgressStepComplete(2, UpdateStatus.Errored);
+                CurrentUpdateStatus = UpdateStatus.Errored;
                 ServiceState.SetLastSyncError(ex.Message);
                 ServiceState.SetLastUpdateStatus(CurrentUpdateStatus);
                 // The exception is rethrown on a background thread with no handler here, which
@@ -598,7 +598,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             var clusterUpdateStatus = UpdateStatus.Complete;
 
             // If a cluster member returns error the error should bubble up to the host computer
-            if (UpdateStatus.Error == args.ResultStatus)
+            if (UpdateStatus.Errored == args.ResultStatus)
             {             
                 ConfigurationReplicationLogger.AllServerUpdateFailure(new ServerUpdateConfigurationException(memberName, args.ErrorMessage));
 
@@ -610,7 +610,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             // result stays Error even if later members succeed.
             if (clusterMemberErrorMsg != string.Empty)
             {
-                clusterUpdateStatus = UpdateStatus.Error;
+                clusterUpdateStatus = UpdateStatus.Errored;
             }
 
             // Set last sync progress details. Every time one completes update details so user/error report has an accurate status.
@@ -667,7 +667,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                 try
                 {
                     // Update the current state of show it has actually been started (this was taken away from the notification stage)
-                    ProgressStepComplete(1, UpdateStatus.Started);
+                    ProgressStepComplete(1, UpdateStatus.InProgress);
 
                     ServiceState.SetLastSyncStartTime(SystemTime.Now);
                     ServiceState.SetLastSyncSourceServer(sourceServer);
@@ -675,26 +675,26 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                     Tracer.WriteVerbose("ConfigurationSyncController::Update: Update configuration process started.");
 
                     // Get lastest configuration details
-                    ProgressStepComplete(2, UpdateStatus.RequestProperties);
+                    ProgressStepComplete(2, UpdateStatus.FrameworkProperties);
                     // The framework properties are kept for SynchroniseReplicatedFolders, so the
                     // folder list comes from the same snapshot that was just applied.
                     var frameworkLevelProperties = PrimaryServerProxy.GetFrameworkLevelProperies();
                     Synchroniser.SynchroniseFrameworkProperties(frameworkLevelProperties);
 
                     // Get lastest tenants
-                    ProgressStepComplete(3, UpdateStatus.RequestTenants);
+                    ProgressStepComplete(3, UpdateStatus.FrameworkTenants);
 
                     var frameworkTenants = PrimaryServerProxy.GetFrameworkTenants();
                     Synchroniser.SynchroniseTenants(frameworkTenants);
 
                     // Copy the replicated folder files; adhoc folders or folders remaining without features.
-                    ProgressStepComplete(4, UpdateStatus.ReplicatedFolderFiles);
+                    ProgressStepComplete(4, UpdateStatus.AdhocFolderFiles);
                     Tracer.WriteVerbose("ConfigurationSyncController::Update: Synchronise Ad-hoc folder files.");
                     SynchroniseReplicatedFolders(frameworkLevelProperties);
 
                     // Get latest feature list
                     Tracer.WriteVerbose("ConfigurationSyncController::Update: Synchronise Features.");
-                    ProgressStepComplete(5, UpdateStatus.RequestFeatureClasses);
+                    ProgressStepComplete(5, UpdateStatus.Features);
                     var remotefeatureClassesInfo = PrimaryServerProxy.GetInstalledFeatureClasses();
                     Synchroniser.SynchroniseFeatures(remotefeatureClassesInfo);
 
@@ -704,7 +704,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                     if (remotefeatureClassesInfo.Count > 0)
                     {
                         Tracer.WriteVerbose("ConfigurationSyncController::Update: Synchronise Instances.");
-                        ProgressStepComplete(6, UpdateStatus.RequestInstances);
+                        ProgressStepComplete(6, UpdateStatus.FeatureInstances);
 
                         var remoteInstanceInfos = PrimaryServerProxy.GetInstantiatedFeatureClasses();
                         Synchroniser.SynchroniseInstances(remoteInstanceInfos);
@@ -713,13 +713,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                         Synchroniser.SynchroniseGroups(remotefeatureClassesInfo);
 
                         // Get files relating to instances, registry entries, assemblies, generic files
-                        ProgressStepComplete(7, UpdateStatus.ClusterFiles);
+                        ProgressStepComplete(7, UpdateStatus.InstanceFiles);
                         SynchroniseInstanceFiles(remoteInstanceInfos);
 
                         if (remoteInstanceInfos.Count > 0)
                         {
                             // Download files that specify the configuration of this instance.
-                            ProgressStepComplete(8, UpdateStatus.ConfigurationFiles);
+                            ProgressStepComplete(8, UpdateStatus.Configuration);
                             Tracer.WriteVerbose("ConfigurationSyncController::Update: Synchronise configuration files.");
                             // Only top-level instances whose Data names a ConfigLocation get a
                             // config file download; child instances are skipped.
@@ -749,7 +749,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
 
                     // Get certificates and private keys and hold in the certificate store
                     Tracer.WriteVerbose("ConfigurationSyncController::Update: Synchronise Certificates.");
-                    ProgressStepComplete(9, UpdateStatus.RequestCertificates);
+                    ProgressStepComplete(9, UpdateStatus.Certificates);
                     ICertificateStore certificateStore = new CertificateStoreBase();
                     // Only thumbprints go to the source, which returns just the certificates
                     // missing locally, so existing certificates are never sent back over the wire.
@@ -792,8 +792,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                     Tracer.WriteError("ConfigurationSyncController::Update: An exception occurred. {0}", ex);
 
                     // Update the last sync settings.
-                    ProgressStepComplete(11, UpdateStatus.Error);
-                    CurrentUpdateStatus = UpdateStatus.Error;
+                    ProgressStepComplete(11, UpdateStatus.Errored);
+                    CurrentUpdateStatus = UpdateStatus.Errored;
                     ServiceState.SetLastSyncError(ex.Message);
                     ServiceState.SetLastUpdateStatus(CurrentUpdateStatus);
                     
@@ -817,7 +817,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             }
             
             // The state of the server wasn't safe to start an update so return an error.
-            return UpdateStatus.Error;       
+            return UpdateStatus.Errored;       
         }       
 
         /// <summary>
