@@ -23,7 +23,6 @@ using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Extensions;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin.Abstractions;
 using Obrotro.DeliveryServices.Admin.Utils;
-using Obrotro.DeliveryServices.Admin.Utils.IoC;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Framework.Utilities;
@@ -112,7 +111,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
             AttachTypedFormViewDescription<MMCViewHost<ClusterOverviewControl>, ClusterFormView>(Resources.Cluster_Service_Node);
 
             // Subscribe to events raised by other elements of the Delivery Services UI
-            EventAggregator.GetEvent<ServiceChangedNotificationEvent>().Subscribe(OnServiceChanged, thread: ThreadOption.PublisherThread, keepSubscriberReferenceAlive: false,
+            EventAggregator.GetEvent<ServiceChangedNotificationEvent>().Subscribe(OnServiceChanged, threadOption: ThreadOption.PublisherThread, keepSubscriberReferenceAlive: false,
                                                                                                filter: args => AdminConsoleServices.IsForCluster(args));
             EventAggregator.GetEvent<ConsolePropertyChangedEvent>().Subscribe(OnConsolePropertyChanged);
             // Handlers run on the publishing thread, and the subscription is held by a weak
@@ -373,7 +372,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                     SnapIn);
 
                 // Any answer other than Yes, including closing the box, cancels adding a member.
-                if (msgBoxResult != CustomMessageBoxResult.Yes)
+                if (msgBoxResult != CustomMessageBoxResult.OK)
                 {
                      return;
                 }
@@ -410,11 +409,11 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                 Resources.PropagateToCluster_NotSourceServer_WarningMessage;
             // The icon depends only on isSourceServer. So when no source is recorded, the plain
             // confirmation text is shown with a warning icon.
-            CustomMessageBoxIcon msgBoxIcon = isSourceServer ? CustomMessageBoxIcon.Question : CustomMessageBoxIcon.Warning;
+            CustomMessageBoxIcon msgBoxIcon = isSourceServer ? CustomMessageBoxIcon.Information : CustomMessageBoxIcon.Warning;
             CustomMessageBoxResult msgBoxResult = MessageBoxProvider.Show(msgBoxMsgTitle, msgBoxMsgText,
                                            Resources.PropagateChanges_Dialog_Title,
                                            CustomMessageBoxButton.YesNo, msgBoxIcon, SnapIn);
-            if (msgBoxResult == CustomMessageBoxResult.Yes)
+            if (msgBoxResult == CustomMessageBoxResult.OK)
             {
                 // Propagation happens only on an explicit Yes.
                 PropagateToCluster();

@@ -197,7 +197,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
         }
 
         /// <summary>
-        /// Maps a detailed status to the summary. Active statuses give InProgress and Error gives
+        /// Maps a detailed status to the summary. Active statuses give InProgress, Errored and Faulted give
         /// Errored. Any other status is judged by end time: a change from compareEndTime means
         /// Completed, otherwise NotStarted.
         /// </summary>
@@ -206,16 +206,20 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
             Logger.TraceInfo("GetSummarySynchronizationState: Status:{0}", updateStatus);
             switch (updateStatus)
             {
-                case UpdateStatus.UpdateAvailable:
-                case UpdateStatus.UpdateRequired:
-                case UpdateStatus.DatabaseChangesDetected:
-                case UpdateStatus.StartingDatabaseChanges:
-                case UpdateStatus.ApplyingConfigurationChanges:
-                case UpdateStatus.DownloadingConfiguration:
-                case UpdateStatus.WaitingForOutstandingTasksToRun:
-                case UpdateStatus.ApplyingDatabaseChanges:
+                case UpdateStatus.UpdatingCluster:
+                case UpdateStatus.InProgress:
+                case UpdateStatus.FrameworkTenants:
+                case UpdateStatus.Features:
+                case UpdateStatus.FeatureInstances:
+                case UpdateStatus.Configuration:
+                case UpdateStatus.Certificates:
+                case UpdateStatus.FrameworkProperties:
+                case UpdateStatus.InstanceFiles:
+                case UpdateStatus.AdhocFolderFiles:
+                case UpdateStatus.RestartServices:
                     return SummarySynchronizationState.InProgress;
-                case UpdateStatus.Error:
+                case UpdateStatus.Errored:
+                case UpdateStatus.Faulted:
                     return SummarySynchronizationState.Errored;
                 default:
                     // Last end time is different to compare end time - success, we assume completed.
