@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
     using Obrotro.DeliveryServices.Framework.Settings;
     using Obrotro.DeliveryServices.Security.Claims.Interfaces;
     using Obrotro.DeliveryServices.Security.Cryptography;
-    using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+    using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
     using Obrotro.DeliveryServices.Security.Cryptography.Signature;
     using Obrotro.DeliveryServices.Security.Tokens.Exceptions;
     using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
@@ -286,7 +286,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                 {
                     // The signature is verified with the certificate of the issuer named inside
                     // the unverified document. The issuer lookup therefore has to come first.
-                    if ( !doc.Verify( issuer.VerifyCertificate, issuer.XmlSignatureAlgorithm ) )
+                    if ( !SignXml.Verify( doc, issuer.VerifyCertificate, issuer.XmlSignatureAlgorithm ) )
                     {
                         Saml11Tracer.Tracer.WriteError( "Token signature not verified for issuer: {0}",
                                                        new object[]

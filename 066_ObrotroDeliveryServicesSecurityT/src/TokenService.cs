@@ -121,7 +121,8 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                     SystemTime.Now.ToUniversalTime() + lifetime, 
                     tokenRequest.ServiceUrl, 
                     tokenRequest.RequestTokenTemplate, 
-                    relyingParty);
+                    relyingParty,
+                    null);
             }
             else
             {
@@ -275,7 +276,8 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                     finalExpiry, 
                     token.ServiceUrl, 
                     token.RequiredTokenTemplate, 
-                    token.RelyingParty);
+                    token.RelyingParty,
+                    null);
             }
 
             return refreshed;

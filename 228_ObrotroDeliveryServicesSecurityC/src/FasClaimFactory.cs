@@ -102,8 +102,8 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Fas
                     // FAS claims.
                     if (CollectFasEvidence)
                         throw new FaultException<FederatedAuthenticationServerFault>(
-                            new FederatedAuthenticationServerFault {Reason = FederatedAuthenticationServerFaultReason.
-                                                                                FailureOrAccessDenied});
+                            new FederatedAuthenticationServerFault {Reason = (int)FederatedAuthenticationServerFault.
+                                                                                ReasonCode.AccessDenied});
                     return standardClaims;
                 }
 
@@ -126,8 +126,8 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Fas
                 // If this call throws, no FasServerClaim or HasFasEvidenceClaim is added. When
                 // evidence collection is off, sign-in still continues with only the standard
                 // claims.
-                server.PrepareIdentity(targetUserPrincipalName: upn, targetUserSid: userSid, rule: userRule,
-                                       securityContext: securityContext, disposition: disposition, evidences: evidence);
+                server.PrepareIdentity(userPrincipalName: upn, sid: userSid, userRole: userRule,
+                                       securityContext: securityContext, disposition: disposition, evidence: evidence);
 
                 // ok, we prepared the identity and we stored the server that was utilised in a security token claim and we now might as well tell the caller
                 standardClaims.Add(new FasServerClaim(null, issuer, originalIssuer, server.Address));

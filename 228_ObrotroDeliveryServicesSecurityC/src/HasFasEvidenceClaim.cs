@@ -12,7 +12,7 @@ using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.CredentialWallet;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Helpers;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Properties;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 #endregion
 
@@ -55,8 +55,8 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Fas
         /// </summary>
         /// <param name="subject"> The subject. Represents the person the Claim refers to. </param>
         public HasFasEvidenceClaim(IClaimsPrincipal subject, string issuer, string original)
-            : base(subject, claimType: HasFasEvidenceClaim.ClaimTypeName, value: bool.FalseString,
-                   valueType: HasFasEvidenceClaim.ValueTypeName, issuer: issuer, original: original) {}
+            : base(subject, type: HasFasEvidenceClaim.ClaimTypeName, value: bool.FalseString,
+                   valueType: HasFasEvidenceClaim.ValueTypeName, issuer: issuer, original: original, props: null) {}
 
         /// <summary>
         ///   Initializes a new instance of the <see cref="Claim" /> class.
@@ -67,7 +67,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Fas
         /// <param name="props"> </param>
         protected HasFasEvidenceClaim(IClaimsPrincipal subject, string issuer, string original,
                                       IDictionary<string, string> props)
-            : base(subject, claimType: HasFasEvidenceClaim.ClaimTypeName, value: bool.TrueString,
+            : base(subject, type: HasFasEvidenceClaim.ClaimTypeName, value: bool.TrueString,
                    valueType: HasFasEvidenceClaim.ValueTypeName, issuer: issuer, original: original, props: props) {}
 
         /// <summary>
