@@ -25,7 +25,7 @@ namespace Obrotro.DeliveryServices.Security.ObneZo.SessionManager
     {
         #region Constants
         public static readonly string SessionManagerAuthScheme = "ObrotroSessionManagerAuth";
-        private static readonly Diagnostics.Tracer Tracer = ObneZoTracer.Tracer;
+        private static readonly Obrotro.DeliveryServices.Diagnostics.Tracer Tracer = ObneZoTracer.Tracer;
         #endregion
 
         #region Private constants
