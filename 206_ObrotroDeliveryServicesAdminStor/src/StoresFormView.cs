@@ -26,6 +26,7 @@ using Obrotro.DeliveryServices.Admin.Stores.Dialogs.RemoteAccess;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.WebReceiver.Model;
@@ -663,7 +664,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
                 {
                     storeSummary.StatusMessages.Add(new StatusMessage
                     {
-                        StatusType = StatusType.Info,
+                        StatusType = StatusType.Information,
                         Text = string.Format(CultureInfo.CurrentCulture, Resources.StatusMessage_WebReceiver_ConfigureAuthMethodSeparately, enabledProtocols[0].DisplayName)
                     });
                 }
@@ -683,7 +684,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
 
                     storeSummary.StatusMessages.Add(new StatusMessage
                     {
-                        StatusType = StatusType.Info,
+                        StatusType = StatusType.Information,
                         Text = string.Format(CultureInfo.CurrentCulture, Resources.StatusMessage_WebReceiver_ConfigureAuthMethodsSeparately, formattedMethods, lastMethod)
                     });
                 }

@@ -203,7 +203,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         {
             // The full configuration control is returned only to the "Root" plug-in and only in
             // FullSetup mode. Every other request gets null.
-            if ("Root".Equals(requestingPluginName) && (Mode == OperationMode.FullSetup))
+            if ("Root".Equals(requestingPluginName) && (Mode == OperationMode.Full))
             {
                 FullConfigControl fullModeControl = new FullConfigControl();
                 fullModeControl.Initialize(this, view);
@@ -248,7 +248,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             // so later updates do not select that store again.
             NewlyCreatedStoreName = string.Empty;
 
-            if (Mode == OperationMode.FullSetup)
+            if (Mode == OperationMode.Full)
             {
                 // In FullSetup mode the node context follows the current store summaries after
                 // every store change.
@@ -280,7 +280,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         private void OnConsolePropertyChanged(ConsolePropertyChangedEventArgs args)
         {
             Logger.TraceInfo("StoresNode.OnConsolePropertyChanged: {0}, {1}", args.Property, args.NewValue);
-            if (args.Property == ConsoleProperty.ConsoleMode)
+            if (args.Property == ConsoleProperty.Mode)
             {
                 OnConsoleModePropertyChanged(args);
             }
@@ -366,7 +366,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
 
             // The wizard opens on a mode change only when OnSetupComplete has requested full
             // configuration.
-            if (args.Property != ConsoleProperty.ConsoleMode || !ShowCreateWizardOnConsoleModeChange)
+            if (args.Property != ConsoleProperty.Mode || !ShowCreateWizardOnConsoleModeChange)
             {
                 return;
             }
@@ -374,7 +374,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             // Enum.Parse throws if NewValue's text is not an OperationMode name or number.
             OperationMode opMode = (OperationMode)Enum.Parse(typeof(OperationMode), args.NewValue.ToString());
 
-            if (opMode != OperationMode.FullSetup)
+            if (opMode != OperationMode.Full)
             {
                 return;
             }
@@ -393,7 +393,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
                 // The name is cleared here before the mode is set again to FullSetup.
                 Logger.TraceInfo("StoresNode.OnConsoleModePropertyChanged: Setting Mode to Full after IC wizard");
                 NewlyCreatedStoreName = string.Empty;
-                Mode = OperationMode.FullSetup;
+                Mode = OperationMode.Full;
             }
         }
 
@@ -402,16 +402,16 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             Logger.TraceInfo("StoresNode.OnSetupComplete: Mode={0}, state={1}", Mode, args.CompletedState);
 
             // Once in FullSetup, further setup-complete notifications change nothing.
-            if (Mode == OperationMode.FullSetup)
+            if (Mode == OperationMode.Full)
             {
                 return;
             }
 
-            if (args.CompletedState == SetupCompletedState.FullConfigurationRequested)
+            if (args.CompletedState == SetupCompletedState.CreatedNewDeployment)
             {
                 // The mode is set and the flag raised together, so the following ConsoleMode
                 // change to Full opens the create-store wizard.
-                Mode = OperationMode.FullSetup;
+                Mode = OperationMode.Full;
                 ShowCreateWizardOnConsoleModeChange = true;
             }
         }

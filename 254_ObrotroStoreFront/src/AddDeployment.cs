@@ -12,6 +12,8 @@ using Obrotro.StoreFront.AGServices;
 using Obrotro.StoreFront.ConfigurationManager;
 using Obrotro.StoreFront.ConfigurationManager.Attributes;
 using Obrotro.StoreFront.ConfigurationManager.PowerShell;
+using Obrotro.StoreFront.ConfigurationManager.Deployment;
+using HostUtilities = Obrotro.StoreFrontConfiguration.HostUtilities;
 using Obrotro.StoreFront.Exceptions;
 using Obrotro.StoreFront.Model;
 using Obrotro.StoreFront.PowerShellHelp.Attributes;
@@ -89,7 +91,7 @@ namespace Obrotro.StoreFront
         /// </summary>
         [Parameter(Position = 0, Mandatory = false, ValueFromPipeline = false, HelpMessage = "Url used to access the StoreFront server group")]
         [ValidateNotNull]
-        [ValidateHostbaseUrl(alwaysReturn: true)]
+        [ValidateHostbaseUrl(allowNullHostbaseUrl: true)]
         public string HostBaseUrl { get; set; }
 
         private Uri HostBaseUri
@@ -275,7 +277,7 @@ namespace Obrotro.StoreFront
 
                             WriteVerbose("Adding DefaultDomainServices service");
                             var ddsInstaller = new DomainServicesInstaller(FrameworkManagement, CertificateManagement, SecurityGroupManagement);
-                            ddsInstaller.AddDomainService(GetServiceInstallPath("DefaultDomainServices"), domainJoined: isDomainJoined);
+                            ddsInstaller.AddDomainService(GetServiceInstallPath("DefaultDomainServices"));
                             NotifyProgress(deploymentProgress.PercentComplete + progressPerInstall);
 
                             WriteVerbose("Adding CredentialWallet service");

@@ -6,6 +6,7 @@ using System.Management.Automation;
 using Obrotro.DeliveryServices.Framework;
 using Obrotro.DeliveryServices.Framework.Feature.Exceptions;
 using Obrotro.DeliveryServices.Framework.Install;
+using ZipPackage = Obrotro.DeliveryServices.Framework.Install.ZipPackage;
 using Obrotro.DeliveryServices.Framework.Utilities;
 
 using Obrotro.StoreFront.ConfigurationManager;

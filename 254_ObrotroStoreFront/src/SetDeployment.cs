@@ -19,6 +19,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
+using DiscoveryService = Obrotro.StoreFront.Model.Store.DiscoveryService;
+using HostUtilities = Obrotro.StoreFrontConfiguration.HostUtilities;
+using Resources = Obrotro.StoreFront.Properties.Resources;
 
 namespace Obrotro.StoreFront
 {
@@ -344,7 +347,7 @@ namespace Obrotro.StoreFront
             ServiceRecords serviceRecords = roaming.Roaming.ServiceRecords;
             // The Id of each store record is recomputed from the new address. It is hashed in
             // lower case, so changing only the case of the URL still gives the same Id.
-            foreach (ServiceRecord record in from sr in serviceRecords where sr.Type == ServiceType.STORE select sr)
+            foreach (ServiceRecord record in from sr in serviceRecords where sr.Type == ServiceType.Store select sr)
             {
                 WriteVerbose("        - updating Store: $($serviceRecord.Description)");
                 Uri srAddress = new Uri(record.Address);

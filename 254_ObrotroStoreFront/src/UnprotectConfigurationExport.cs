@@ -23,7 +23,7 @@ namespace Obrotro.StoreFront
         " \r\n\r\nCreate a PowerShell credential object containing a username and password for symmetric encryption and decryption of configuration backup archives. PowerShell credential objects store passwords as secure strings in memory." +
         "\r\nThe user is irrelevant but mandatory to create a PowerShell credential object. The example code uses the currently logged in user.  " +
         "\r\nThe password is used for symmetric encryption/decryption of the backup archive. NOTE: The password DOES NOT need to match the user's password to create a valid credential object.")]
-    [Cmdlet(VerbsData.Unprotect, "STFConfigurationExport", SupportsShouldProcess = true)]
+    [Cmdlet(VerbsSecurity.Unprotect, "STFConfigurationExport", SupportsShouldProcess = true)]
     public class UnprotectConfigurationExport : SDKCmdletBase
     {
         private const string Noun = "ConfigurationExport";

@@ -14,6 +14,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         }
 
         public Farmset Farmset { get; set; }
+        /// <summary>Whether the new store synchronises its subscriptions' applications (not yet offered: Skip).</summary>
+        public ApplicationSyncronizationOption EnableSynchronization { get; set; }
         public bool IsAnonymous { get; set; }
         public string AuthVirtualPath { get; set; }
         public string WebReceiverVirtualPath { get; set; }

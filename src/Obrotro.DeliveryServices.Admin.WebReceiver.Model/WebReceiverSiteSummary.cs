@@ -9,6 +9,24 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.Model
     public class WebReceiverSiteSummary : SiteSummaryBase
     {
         private readonly List<string> authenticationMethodNamesList = new List<string>();
+        private readonly List<string> appShortcutTrustedUrls = new List<string>();
+
+        static WebReceiverSiteSummary()
+        {
+            // The methods a web site can offer (the web receiver's own list of valid methods).
+            AuthenticationMethodNamesValidforRfWeb = new List<string> { "ExplicitForms", "IntegratedWindows", "Certificate", "GallaVik", "GenericForms", "Forms-Saml" };
+            AuthenticationMethodNamesConfiguredIndependently = new List<string>();
+            AuthenticationMethodNamesConfiguredViaAuthService = new List<string>();
+        }
+
+        /// <summary>Protocol choices a web site can use.</summary>
+        public static List<string> AuthenticationMethodNamesValidforRfWeb { get; private set; }
+
+        /// <summary>Protocol choices a web site configures by itself, apart from its store's authentication service.</summary>
+        public static List<string> AuthenticationMethodNamesConfiguredIndependently { get; private set; }
+
+        /// <summary>Protocol choices a web site takes from its store's authentication service.</summary>
+        public static List<string> AuthenticationMethodNamesConfiguredViaAuthService { get; private set; }
 
         public string StoreUrl { get; set; }
         public string StoreVirtualPath { get; set; }
@@ -51,6 +69,20 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.Model
         public int MultiClickTimeout { get; set; }
 
         public ReceiverExperience WebsiteType { get; set; }
+
+        public string AppShortcutViewUrl { get; set; }
+        public List<string> AppShortcutTrustedUrls { get { return appShortcutTrustedUrls; } }
+        public int CommunicationTimeoutDuration { get; set; }
+        public StyleInfo DefaultStyle { get; set; }
+        public StyleInfo CustomStyle { get; set; }
+        public Dictionary<string, string> AppGroupTiles { get; set; }
+        public AppGroupsInfo AppGroupsInfo { get; set; }
+
+        /// <summary>The site's own style, else the default one.</summary>
+        public StyleInfo GetCurrentStyle()
+        {
+            return CustomStyle ?? DefaultStyle;
+        }
 
         public override string ServiceUrlName
         {

@@ -66,5 +66,10 @@ namespace Microsoft.ManagementConsole.Advanced
         {
             return form.ShowDialog();
         }
+
+        public DialogResult ShowDialog(CommonDialog dialog)
+        {
+            return dialog.ShowDialog();
+        }
     }
 }

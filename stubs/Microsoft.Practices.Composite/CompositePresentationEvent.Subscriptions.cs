@@ -1,6 +1,7 @@
 // Stand-in for the composite framework's subscription options (no registry serves it): every subscriber runs
 // on the publisher's thread and is held by a strong reference; a filter lets through the payloads it accepts.
 using System;
+using Microsoft.Practices.Composite.Events;
 
 namespace Microsoft.Practices.Composite.Presentation.Events
 {
@@ -11,14 +12,14 @@ namespace Microsoft.Practices.Composite.Presentation.Events
 
     public partial class CompositePresentationEvent<TPayload>
     {
-        public void Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
+        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
         {
-            Subscribe(action);
+            return Subscribe(action);
         }
 
-        public void Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter = null)
+        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter = null)
         {
-            Subscribe(filter == null ? action : payload => { if (filter(payload)) action(payload); });
+            return Subscribe(filter == null ? action : payload => { if (filter(payload)) action(payload); });
         }
     }
 }

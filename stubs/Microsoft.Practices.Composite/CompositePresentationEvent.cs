@@ -1,5 +1,6 @@
 // Stand-in for the composite framework's payload event (no registry serves it): subscribers
-// are kept in order and each Publish calls them on the publisher's thread.
+// are kept in order and each Publish calls them on the publisher's thread; a subscription's token
+// unsubscribes it.
 using System;
 using System.Collections.Generic;
 using Microsoft.Practices.Composite.Events;
@@ -9,12 +10,29 @@ namespace Microsoft.Practices.Composite.Presentation.Events
     public partial class CompositePresentationEvent<TPayload> : EventBase
     {
         private readonly List<Action<TPayload>> subscribers = new List<Action<TPayload>>();
+        private readonly Dictionary<SubscriptionToken, Action<TPayload>> tokens = new Dictionary<SubscriptionToken, Action<TPayload>>();
 
-        public void Subscribe(Action<TPayload> action)
+        public SubscriptionToken Subscribe(Action<TPayload> action)
         {
+            var token = new SubscriptionToken();
             lock (subscribers)
             {
                 subscribers.Add(action);
+                tokens[token] = action;
+            }
+            return token;
+        }
+
+        public void Unsubscribe(SubscriptionToken token)
+        {
+            lock (subscribers)
+            {
+                Action<TPayload> action;
+                if (token != null && tokens.TryGetValue(token, out action))
+                {
+                    tokens.Remove(token);
+                    subscribers.Remove(action);
+                }
             }
         }
 
@@ -38,5 +56,13 @@ namespace Microsoft.Practices.Composite.Presentation.Events
                 action(payload);
             }
         }
+    }
+}
+
+namespace Microsoft.Practices.Composite.Events
+{
+    /// <summary>Identifies one subscription to an event.</summary>
+    public class SubscriptionToken
+    {
     }
 }

@@ -39,11 +39,16 @@ namespace Xceed.Wpf.Toolkit.PropertyGrid.Editors
         public FrameworkElement ResolveEditor(PropertyItem propertyItem)
         {
             var comboBox = new ComboBox { ItemsSource = CreateItemsSource(propertyItem) };
-            comboBox.SetBinding(Selector.SelectedItemProperty, new System.Windows.Data.Binding("Value") { Source = propertyItem, Mode = System.Windows.Data.BindingMode.TwoWay });
+            comboBox.SetBinding(Selector.SelectedItemProperty, new System.Windows.Data.Binding("Value") { Source = propertyItem, Mode = System.Windows.Data.BindingMode.TwoWay, Converter = CreateValueConverter() });
             return comboBox;
         }
 
         protected virtual System.Collections.IEnumerable CreateItemsSource(PropertyItem propertyItem)
+        {
+            return null;
+        }
+
+        protected virtual System.Windows.Data.IValueConverter CreateValueConverter()
         {
             return null;
         }

@@ -183,7 +183,7 @@ $agg = [Microsoft.Practices.Composite.Events.EventAggregator]::new()
 [Obrotro.DeliveryServices.Admin.Utils.IoC]::SetContainer([Microsoft.Practices.Unity.UnityContainer]::new())
 [Obrotro.DeliveryServices.Admin.Utils.IoC]::RegisterInstance[Microsoft.Practices.Composite.Events.IEventAggregator]($agg)
 $heard = [Collections.Generic.List[string]]::new()
-$agg.GetEvent[Obrotro.DeliveryServices.Admin.Authentication.Model.Events.DeployedProtocolsChangedEvent]().Subscribe([Action[Obrotro.DeliveryServices.Admin.Authentication.Model.Events.DeployedProtocolsChangedEventArgs]]{
+$null = $agg.GetEvent[Obrotro.DeliveryServices.Admin.Authentication.Model.Events.DeployedProtocolsChangedEvent]().Subscribe([Action[Obrotro.DeliveryServices.Admin.Authentication.Model.Events.DeployedProtocolsChangedEventArgs]]{
     param($a) $heard.Add(""heard $($a.AuthenticationSiteDetails.VirtualPath) $($a.Protocols.ProtocolChoice)"") })
 $f.Runner.Reply['Set-DSAuthenticationProtocolsDeployed'] = [pscustomobject]@{ Choice = 'ExplicitForms'; DisplayInConsole = $true; Enabled = [psobject]$true
     Dependencies = [object[]]@(); FeatureClass = 'f1'; DisplayOrder = 1; NameKey = ''; Localizer = '' }

@@ -38,7 +38,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands
             var detailedMessage = Properties.Resources.RemoveWebSiteViewModel_ReceiverNameText_Users_will_no_longer_access_the_site;
             var messageBox = IoC.Resolve<IMessageBoxProvider>();
             var result = messageBox.Show(message, detailedMessage, Properties.Resources.RemoveWebSiteViewModel_TitleText, CustomMessageBoxButton.YesNo, Properties.Resources.RemoveWebSiteViewModel_OkButtonText, CustomMessageBoxIcon.Warning);
-            if (result == CustomMessageBoxResult.Yes)
+            if (result == CustomMessageBoxResult.OK)
             {
                 ViewModel.RemoveSite();
             }

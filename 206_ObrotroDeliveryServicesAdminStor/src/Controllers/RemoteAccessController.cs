@@ -256,18 +256,18 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
                     siteSummary.IISSiteDetails.FriendlyName);
                 var description = StoreConsoleResources.HideStoreViewModel_Warning_Description;
 
-                result = messageBoxProvider.Show(heading, description, title, CustomMessageBoxButton.OkCancel, CustomMessageBoxIcon.Warning);
+                result = messageBoxProvider.Show(heading, description, title, CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.Warning);
             }
             else
             {
                 title = StoreConsoleResources.AdvertiseStoreViewModel_Title;
                 heading = String.Format(StoreConsoleResources.AdvertiseStoreViewModel_Message,
                     siteSummary.IISSiteDetails.FriendlyName);
-                result = messageBoxProvider.Show(heading, title, CustomMessageBoxButton.OkCancel, CustomMessageBoxIcon.Warning);
+                result = messageBoxProvider.Show(heading, title, CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.Warning);
             }
 
             // Nothing is changed or announced unless the user picks OK.
-            if (result != CustomMessageBoxResult.Ok) return;
+            if (result != CustomMessageBoxResult.OK) return;
             Logger.TraceInfo("Changing Published Status of Store {0} to {1} from {2}", siteSummary.IISSiteDetails.FriendlyName, status, account.Published);
             account.Published = status;
             RoamingBL.UpdateAccount(account); 

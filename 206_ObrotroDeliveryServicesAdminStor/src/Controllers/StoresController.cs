@@ -20,6 +20,7 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces.Exceptions;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO.Discovery;
+using Discovery = Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO.Discovery;
 using Microsoft.Practices.Composite.Events;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
@@ -209,9 +210,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
 
             // This assumes Gateways is non-null, unlike GetGateway, which checks for null first.
             allGateways = RoamingSummary.Gateways.Select(gw => new ExtendedGatewayDTO(gw)).ToList();
-            // When HDX gateways are excluded, only 2-way and 3-way gateway usages are kept. Any
-            // other usage is dropped too.
-            if(!includeHDXGateways) allGateways = allGateways.Where(x=>x.GatewayUsage == NetscalerUsage.NETSCALER_2_WAY_GATEWAY || x.GatewayUsage == NetscalerUsage.NETSCALER_3_WAY_GATEWAY).ToList();
+            // When HDX gateways are excluded, only gateways that authenticate are kept.
+            if(!includeHDXGateways) allGateways = allGateways.Where(x=>x.GatewayUsage == NetscalerUsage.Authentication_and_HDX_routing || x.GatewayUsage == NetscalerUsage.Authentication_only).ToList();
             
             return allGateways;
         }
@@ -223,7 +223,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
             allGateways = RoamingSummary.Gateways.ToList();
             // This filter excludes only the HDX engine usage, so it can keep more kinds of gateway
             // than the filter in GetGateways.
-            if (!includeHDXGateways) allGateways = allGateways.Where(x => x.GetNetscalerUsageType() != NetscalerUsage.NETSCALER_HDX_ENGINE).ToList();
+            if (!includeHDXGateways) allGateways = allGateways.Where(x => x.GetNetscalerUsageType() != NetscalerUsage.HDX_routing_only).ToList();
 
             return allGateways;
         }
@@ -439,12 +439,12 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
         {
             switch (rwMode)
             {
-                case RewriteMode.ReverseRewriteOnly:
-                    return Discovery.rewriteModeType.reverseRewrite;
-                case RewriteMode.NoRewrite:
-                    return Discovery.rewriteModeType.none;
-                case RewriteMode.FullRewrite:
-                    return Discovery.rewriteModeType.fullRewrite;
+                case RewriteMode.SG_RW:
+                    return Discovery.rewriteModeType.SG_RW;
+                case RewriteMode.NONE:
+                    return Discovery.rewriteModeType.NONE;
+                case RewriteMode.ENTCVPN_RW:
+                    return Discovery.rewriteModeType.ENTCVPN_RW;
                 default:
                     // Each converter below throws on any enum value it doesn't map, which aborts
                     // the whole export.
@@ -475,14 +475,14 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
                     return Discovery.authType.RSA;
                 case LogonType.SMS:
                     return Discovery.authType.SMS;
-                case LogonType.Smartcard:
+                case LogonType.SmartCard:
                     return Discovery.authType.SmartCard;
-                case LogonType.SmartcardPin:
-                    return Discovery.authType.SmartCardPIN;
-                case LogonType.TwoFactor:
-                    return Discovery.authType.TwoFactor;
-                case LogonType.EdgeSight:
-                    return Discovery.authType.EdgeSight;
+                case LogonType.DomainAndRSA:
+                    return Discovery.authType.DomainAndRSA;
+                case LogonType.None:
+                    return Discovery.authType.None;
+                case LogonType.GatewayKnows:
+                    return Discovery.authType.GatewayKnows;
                 default:
                     throw new ArgumentException("Unexpected logon type: " + logonType, "logonType");
             }
@@ -492,14 +492,12 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
         {
             switch (gatewayVersion)
             {
-                // The edition mapping is not ordered by version: v4 maps to Enterprise, v5 to
-                // Platinum and v6 to Express.
-                case AccessGateway.v4:
+                case AccessGateway.Standard:
+                    return Discovery.editionType.Standard;
+                case AccessGateway.Advanced:
+                    return Discovery.editionType.Advanced;
+                case AccessGateway.Enterprise:
                     return Discovery.editionType.Enterprise;
-                case AccessGateway.v5:
-                    return Discovery.editionType.Platinum;
-                case AccessGateway.v6:
-                    return Discovery.editionType.Express;
                 default:
                     throw new ArgumentException("Unexpected AccessGateway type: " + gatewayVersion, "gatewayVersion");
             }

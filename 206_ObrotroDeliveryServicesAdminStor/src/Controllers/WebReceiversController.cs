@@ -162,7 +162,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controllers
 
                 // Both view models must be assigned before this toggle, because it dereferences
                 // the static fields.
-                if (webReceiverSummary.WebsiteType == Obrotro.DeliveryServices.Admin.WebReceiver.Model.ReceiverExperience.ReceiverExperience)
+                if (webReceiverSummary.WebsiteType == Obrotro.DeliveryServices.Admin.WebReceiver.Model.ReceiverExperience.Modern)
                 {
                     ToggleClassicExperiencePages(false);
                 }

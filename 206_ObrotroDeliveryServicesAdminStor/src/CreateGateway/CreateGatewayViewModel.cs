@@ -16,7 +16,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway
         public CreateGatewayViewModel(ExtendedGatewayDTO gatewayDTO)
         {
             // Usage starts as unspecified on the DTO that every page shares.
-            gatewayDTO.GatewayUsage = NetscalerUsage.Unspecified;
+            gatewayDTO.GatewayUsage = NetscalerUsage.Authentication_and_HDX_routing;
 
             //Initialize the GeneralSettingsViewModel
             GeneralSettingsVM = new GeneralSettingsViewModel(gatewayDTO);

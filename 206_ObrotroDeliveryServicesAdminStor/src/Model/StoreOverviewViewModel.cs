@@ -103,7 +103,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
                     IsUsingReceiverX1 = false;
                     IsXenAppServicesEnabled = false;
                     XenAppServicesUrl = string.Empty;
-                    RemoteAccessType = RemoteAccessTypeDto.NoVpn;
+                    RemoteAccessType = RemoteAccessTypeDto.None;
                 }
                 else
                 {
@@ -121,7 +121,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
                     // LegacySupportUtilities.
                     XenAppServicesUrl = IsXenAppServicesEnabled ? LegacySupportUtilities.GetPnaConfigUrlFromStore(storeSiteSummary) : String.Empty;
                     // A store without an Account is shown as NoVpn.
-                    RemoteAccessType = storeSiteSummary.Account != null ? storeSiteSummary.Account.RemoteAccessType : RemoteAccessTypeDto.NoVpn;
+                    RemoteAccessType = storeSiteSummary.Account != null ? storeSiteSummary.Account.RemoteAccessType : RemoteAccessTypeDto.None;
                 }
 
                 // This runs after all derived properties are set because the content builders read
@@ -292,12 +292,12 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         {
             get
             {
-                // Any type not listed below, including NoVpn, falls back to the None text.
+                // Any type not listed below, including None, falls back to the None text.
                 switch (RemoteAccessType)
                 {
-                    case RemoteAccessTypeDto.VpnAoT:
+                    case RemoteAccessTypeDto.StoresOnly:
                         return Properties.Resources.StorePropertiesControl_RemoteAccess_NoVPN;
-                    case RemoteAccessTypeDto.VpnAlways:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Properties.Resources.StorePropertiesControl_RemoteAccess_FullVPN;
                     default:
                         return Properties.Resources.StorePropertiesControl_RemoteAccess_None;

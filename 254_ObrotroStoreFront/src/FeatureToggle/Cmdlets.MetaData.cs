@@ -161,7 +161,7 @@ namespace Obrotro.StoreFront.FeatureToggle {
     [CmdletRelatedCmdlets(typeof (AddFeatureState),
         typeof (GetFeatureState), typeof (GetFeatureStateNames), typeof (NewFeatureState), typeof (NewFeatureStateProperty),
         typeof (RemoveFeatureState), typeof (ClearFeatureState), typeof (SetFeatureState))]
-    [Cmdlet(VerbsData.Reset, "STFFeatureData", SupportsShouldProcess = false, ConfirmImpact = ConfirmImpact.None)]
+    [Cmdlet(VerbsCommon.Reset, "STFFeatureData", SupportsShouldProcess = false, ConfirmImpact = ConfirmImpact.None)]
     public class ResetFeatureData : FeatureStateCommandBase {
         private const string Noun = "FeatureData";
 

@@ -36,6 +36,11 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
             return item;
         }
 
+        public void AddItem(KeyValueListItem item)
+        {
+            Items.Add(item);
+        }
+
         public void Clear()
         {
             Items.Clear();
@@ -48,13 +53,22 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
     public class KeyValueListItem
     {
         public KeyValueListItem(string key, string value)
+            : this(key, value, false)
+        {
+        }
+
+        /// <param name="isLink">Whether the value is an address (a URL) the user may open or copy.</param>
+        public KeyValueListItem(string key, string value, bool isLink)
         {
             Key = key;
             Value = value;
+            IsLink = isLink;
         }
 
         public string Key { get; private set; }
 
         public string Value { get; private set; }
+
+        public bool IsLink { get; private set; }
     }
 }

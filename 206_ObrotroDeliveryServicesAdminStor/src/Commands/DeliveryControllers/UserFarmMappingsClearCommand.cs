@@ -27,7 +27,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.DeliveryControllers
                 Axe.Resources.UserFarmMappingsClearCommand_MessageBox_Warning_Title,
                 Axe.Resources.UserFarmMappingsClearCommand_MessageBox_Warning_Message,
                 Axe.Resources.UserFarmMappingsClearCommand_MessageBox_Title,
-                CustomMessageBoxButton.OK_CANCEL, CustomMessageBoxIcon.WARNING
+                CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.Warning
                 );
 
             if (result == CustomMessageBoxResult.OK)

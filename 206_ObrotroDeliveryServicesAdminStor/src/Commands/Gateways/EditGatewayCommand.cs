@@ -6,7 +6,6 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.Gateways
     using DTO = RoamingModel.DTO;
     using System.Windows.Forms;
     using Presentation.Commands;
-    using CreateGateway.Pages;
     using Presentation.WizardDialog;
     using Presentation.PropertyPage;
     using CreateGateway.ViewModels;
@@ -53,18 +52,18 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.Gateways
 
                 // Usage is derived before any pages are built: Redirection logon means
                 // CloudGateway; no STA URLs means StoreFront; otherwise Gateway.
-                if (selectedGateway.Logon == DTO.LogonType.Redirection) // Pure HTTP(S) gateway
+                if (selectedGateway.Logon == DTO.LogonType.UsedForHDXOnly) // Pure HTTP(S) gateway
                 {
-                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.CloudGateway;
+                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.HDX_routing_only;
                     
                 }
                 else if (selectedGateway.SecureTicketAuthorityURLs.Count == 0)
                 {
-                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.StoreFront;
+                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.Authentication_only;
                 }
                 else
                 {
-                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.Gateway;
+                    selectedGateway.GatewayUsage = DTO.NetscalerUsage.Authentication_and_HDX_routing;
                 }
 
                 List<WizardPageBase> propertyPages = new List<WizardPageBase>();
@@ -76,7 +75,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.Gateways
                 propertyPages.Add(new GeneralSettingsPage(generalPageVM)); // First page
                 // Appliance and silent-authentication pages are shown only for on-premises
                 // Version10 gateways.
-                if (selectedGateway.DeploymentType == DTO.DeploymentMode.OnPremises && selectedGateway.AccessGatewayVersion == DTO.AccessGatewayVersion.Version10)
+                if (selectedGateway.DeploymentType == DTO.DeploymentMode.Appliance && selectedGateway.AccessGatewayVersion == DTO.AccessGatewayVersion.Version10_0_69_4)
                 {
                     ApplianceViewModel applianceVM = new ApplianceViewModel(selectedGateway);
                     propertyPages.Add(new AppliancePage(applianceVM));

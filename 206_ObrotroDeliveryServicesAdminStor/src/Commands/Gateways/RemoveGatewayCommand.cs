@@ -79,7 +79,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.Gateways
                 description = Axe.Resources.RemoveGateway_NGNotInUse_DescriptionText;
             }
 
-            if (selectedGateway.AccessGatewayVersion == AccessGatewayVersion.Version5)
+            if (selectedGateway.AccessGatewayVersion == AccessGatewayVersion.Version5x)
             {
                 // Version 5 gateways get an extra note on its own line after the main description.
                 description = string.Format("{0}{1}{2}", description, Environment.NewLine, Axe.Resources.RemoveGateway_NGForV5_SuffixText);
@@ -87,7 +87,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Commands.Gateways
 
             var messageBoxProvider = IoC.Resolve<IMessageBoxProvider>();
             var caption = String.Format(Axe.Resources.RemoveGateway_ConfirmationTitleText, selectedGateway.Name);
-            var messageBoxResult = messageBoxProvider.Show(caption, description, Axe.Resources.RemoveGateway_WindowTitle, CustomMessageBoxButton.OK_CANCEL, CustomMessageBoxIcon.WARNING);
+            var messageBoxResult = messageBoxProvider.Show(caption, description, Axe.Resources.RemoveGateway_WindowTitle, CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.Warning);
             // Cancel leaves both the gateway and the view untouched.
             if (messageBoxResult == CustomMessageBoxResult.OK)
             {

@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.Admin.Stores.Commands.DeliveryControllers;
 using Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings;
 using Obrotro.DeliveryServices.Admin.Stores.Model.UserFarmMapping;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
 using Obrotro.StoreFront.Model.Store;
 using System;

@@ -134,7 +134,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
         private void UpdateHasDataFlag()
         {
             // Only managed deployments need appliances to have all data.
-            HasAllData = (GatewayDTO.DeploymentType != DeploymentMode.Managed) || (Appliances.Count > 0);            
+            HasAllData = (GatewayDTO.DeploymentType != DeploymentMode.AccessController) || (Appliances.Count > 0);            
             // IsValid is reset to true here, so the page's validity is recomputed only by
             // UpdateIsValidFlags.
             IsValid = true;            

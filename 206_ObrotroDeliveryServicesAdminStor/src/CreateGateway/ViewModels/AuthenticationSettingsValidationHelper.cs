@@ -114,7 +114,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             {
                 // For version 9 the internal IP address is required and must pass the subnet
                 // address check.
-                case AccessGatewayVersion.Access9:
+                case AccessGatewayVersion.Version9x:
                     {
                         if (IsEmptyString(gatewayDTO.IPAddress))
                         {
@@ -132,7 +132,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
 
                 // For version 10 the IP address is optional, but if given it must still pass the
                 // check.
-                case AccessGatewayVersion.Access10:
+                case AccessGatewayVersion.Version10_0_69_4:
                     {
                         if (!IsEmptyString(gatewayDTO.IPAddress) && !IsValidSubnetIPAddress(gatewayDTO.IPAddress))
                         {
@@ -144,14 +144,14 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             }
 
             // Managed version 5 gateways skip the callback URL checks entirely.
-            if (!(gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Access5 && gatewayDTO.DeploymentType == DeploymentMode.Managed))
+            if (!(gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version5x && gatewayDTO.DeploymentType == DeploymentMode.AccessController))
             {
                 // Despite its name, this flag is true when a callback URL is present.
                 var isEmptyCallbackUrl = !IsEmptyString(gatewayDTO.CallbackURL);
                 // A callback URL given with any sign-on type other than domain or token
                 // authentication is rejected.
                 if (gatewayDTO.Logon != LogonType.Domain &&
-                    gatewayDTO.Logon != LogonType.TokenAuthentication &&
+                    gatewayDTO.Logon != LogonType.RSA &&
                     !isEmptyCallbackUrl)
                 {
                     invalidReason = string.Format(Resources.Error_GeneralSettings_InvalidURL, Resources.Error_GeneralSettings_CallbackUrl_Invalid_FillerText);

@@ -19,7 +19,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
         public AuthenticationSettingsViewModel(ExtendedGatewayDTO gateway)
         {
             gatewayDTO = gateway;
-            if (gateway.GatewayUsage == NetscalerUsage.AlwaysHdx)
+            if (gateway.GatewayUsage == NetscalerUsage.HDX_routing_only)
             {
                 IsVisible = false;
             }
@@ -34,8 +34,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
         /// </summary>
         void OnVisibilityChanged(object sender, EventArgs e)
         {
-            IsVisible = !(gatewayDTO.GatewayUsage == NetscalerUsage.AlwaysHdx);
-            if (IsVisible && gatewayDTO.Logon == LogonType.SecondFactorOnly)
+            IsVisible = !(gatewayDTO.GatewayUsage == NetscalerUsage.HDX_routing_only);
+            if (IsVisible && gatewayDTO.Logon == LogonType.UsedForHDXOnly)
             {
                 gatewayDTO.Logon = LogonType.Domain;
             }
@@ -54,13 +54,13 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
         {
             HasAllData = true;
 
-            if ((gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Access9) && AuthenticationSettingsValidationHelper.IsEmptyString(gatewayDTO.IPAddress))
+            if ((gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version9x) && AuthenticationSettingsValidationHelper.IsEmptyString(gatewayDTO.IPAddress))
             {
                 HasAllData = false;
                 return;
             }
 
-            if ((gatewayDTO.Logon != LogonType.Domain) && (gatewayDTO.Logon != LogonType.TokenAuthentication) && AuthenticationSettingsValidationHelper.IsEmptyString(gatewayDTO.CallbackURL))
+            if ((gatewayDTO.Logon != LogonType.Domain) && (gatewayDTO.Logon != LogonType.RSA) && AuthenticationSettingsValidationHelper.IsEmptyString(gatewayDTO.CallbackURL))
             {
                 HasAllData = false;
             }
@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
 
             string invalidReason;
             // Second-factor-only sign-on skips all address and callback checks.
-            if (gatewayDTO.Logon != LogonType.SecondFactorOnly && !AuthenticationSettingsValidationHelper.ValidateGatewayAuthenticationDetails(gatewayDTO, out invalidReason))
+            if (gatewayDTO.Logon != LogonType.UsedForHDXOnly && !AuthenticationSettingsValidationHelper.ValidateGatewayAuthenticationDetails(gatewayDTO, out invalidReason))
             {
                 InvalidReason = invalidReason;
                 IsValid = false;
@@ -109,9 +109,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
 
             // Version 5 takes its sign-on from the gateway itself, so the IP address and
             // smart-card fallback are cleared.
-            if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Access5)
+            if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version5x)
             {
-                if (gatewayDTO.DeploymentType == DeploymentMode.Managed)
+                if (gatewayDTO.DeploymentType == DeploymentMode.AccessController)
                 {
                     gatewayDTO.CallbackURL = null;
                 }
@@ -122,11 +122,11 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             else
             {
                 // Anything but version 5 is forced to the detailed deployment mode.
-                gatewayDTO.DeploymentType = DeploymentMode.Detailed;
+                gatewayDTO.DeploymentType = DeploymentMode.Appliance;
             }
 
             // Cluster nodes are cleared only when the silent-authentication list also exists.
-            if (gatewayDTO.DeploymentType == DeploymentMode.Detailed && gatewayDTO.SilentAuthenticationURLs != null)
+            if (gatewayDTO.DeploymentType == DeploymentMode.Appliance && gatewayDTO.SilentAuthenticationURLs != null)
             {
                 if (gatewayDTO.SilentAuthenticationURLs != null)
                 {

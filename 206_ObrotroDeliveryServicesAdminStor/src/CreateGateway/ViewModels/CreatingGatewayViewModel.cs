@@ -79,7 +79,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
 
                 // HDX-only gateways take their own path whatever their version; other versions
                 // than 9 and 10 add nothing.
-                if (gatewayDTO.GatewayUsage == NetscalerUsage.AlwaysHdx)
+                if (gatewayDTO.GatewayUsage == NetscalerUsage.HDX_routing_only)
                 {
                     roamingBL.AddHDXGateway(gatewayDTO);
                 }
@@ -87,13 +87,13 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
                 {
                     switch (gatewayDTO.AccessGatewayVersion)
                     {
-                        case AccessGatewayVersion.Access10:
+                        case AccessGatewayVersion.Version10_0_69_4:
                             {
                                 roamingBL.AddV10Gateway(gatewayDTO);
                             }
                             break;
 
-                        case AccessGatewayVersion.Access9:
+                        case AccessGatewayVersion.Version9x:
                             {
                                 roamingBL.AddV9Gateway(gatewayDTO);
                             }

@@ -106,27 +106,27 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             // it, then usage-specific defaults overwrite whatever is left.
             Logger.TraceInfo("SaveChangesInternal: [Name: {0}] [{1}]", GatewayDTO.Name, GatewayDTO.Address);
 
-            // For AG11, the deployment mode is always DMZ. And in any case, the user will not be able to see
+            // For version 5, the deployment mode is always AccessController. And in any case, the user will not be able to see
             // or change the mode when creating a new gateway.
-            if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.AG11)
+            if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version5x)
             {
-                if (gatewayDTO.DeploymentType == DeploymentMode.DMZ)
+                if (gatewayDTO.DeploymentType == DeploymentMode.AccessController)
                 {
                     gatewayDTO.CallbackURL = null;
                 }
-                // AG11 gateways always get username/password logon with no smart-card fallback and
+                // Version 5 gateways always get gateway-known logon with no smart-card fallback and
                 // no IP address.
                 gatewayDTO.IPAddress = string.Empty;
-                gatewayDTO.Logon = LogonType.usernamePassword;
-                gatewayDTO.SmartCardFallback = LogonType.none;
+                gatewayDTO.Logon = LogonType.GatewayKnows;
+                gatewayDTO.SmartCardFallback = LogonType.None;
             }
             else
             {
-                // Versions other than AG11 have no deployment mode, which leads into the cleanup
+                // Versions other than 5 are Appliance deployments, which leads into the cleanup
                 // of STAs and cluster nodes below.
-                gatewayDTO.DeploymentType = DeploymentMode.None;
+                gatewayDTO.DeploymentType = DeploymentMode.Appliance;
             }
-            if (gatewayDTO.DeploymentType == DeploymentMode.None)
+            if (gatewayDTO.DeploymentType == DeploymentMode.Appliance)
             {
                 if (gatewayDTO.SilentAuthenticationURLs != null)
                 {
@@ -141,20 +141,20 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             }
 
             //Default name of smart card fall back
-            if (gatewayDTO.Logon != LogonType.smartcard)
+            if (gatewayDTO.Logon != LogonType.SmartCard)
             {
                 // A fallback only makes sense with smart-card logon, so for any other logon it is
                 // reset.
-                gatewayDTO.SmartCardFallback = LogonType.none;
+                gatewayDTO.SmartCardFallback = LogonType.None;
             }
 
             // If NetScaler is for StoreFront, reset the config of STA server to default
-            if (GatewayDTO.GatewayUsage == NetscalerUsage.StoreFrontServer)
+            if (GatewayDTO.GatewayUsage == NetscalerUsage.Authentication_only)
             {
                 GatewayDTO.DefaultSTAConfig();
             }
             // Otherwise reset the config of authentication to default
-            else if (GatewayDTO.GatewayUsage == NetscalerUsage.Authentication)
+            else if (GatewayDTO.GatewayUsage == NetscalerUsage.HDX_routing_only)
             {
                 GatewayDTO.DefaultAuthConfig();
             }

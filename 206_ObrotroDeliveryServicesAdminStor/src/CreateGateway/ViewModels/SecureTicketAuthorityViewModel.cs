@@ -76,7 +76,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             }
         
             //If AccessGatewayServer is storefront netscaler then set the optional steps to default
-            if (gateway.GatewayUsage == NetscalerUsage.StoreFrontServer)
+            if (gateway.GatewayUsage == NetscalerUsage.Authentication_only)
             {
                 // For StoreFront usage the page has nothing required and is treated as complete
                 // and valid from the start.
@@ -87,7 +87,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
                 IsValid = HasAllData = false;
             }
 
-            if (gateway.GatewayUsage == NetscalerUsage.StoreFrontServer)
+            if (gateway.GatewayUsage == NetscalerUsage.Authentication_only)
                 IsVisible = false;
 
             // Usage can change after this page is created, so visibility is recomputed whenever
@@ -97,7 +97,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
 
         private void handleVisibilityChange(object sender, EventArgs e)
         {
-            if (gatewayDTO.GatewayUsage == NetscalerUsage.StoreFrontServer)
+            if (gatewayDTO.GatewayUsage == NetscalerUsage.Authentication_only)
             {
                 IsVisible = false;
             }
@@ -262,7 +262,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             IsValid = true;
             InvalidReason = null;
 
-            if (gatewayDTO.GatewayUsage != NetscalerUsage.StoreFrontServer)
+            if (gatewayDTO.GatewayUsage != NetscalerUsage.Authentication_only)
             {
                 if (SecureTicketAuthorityUrls.Count == 0)
                 {
@@ -294,7 +294,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
             GatewayDTO.SecureTicketAuthorityURLs.Clear();
 
             //If AccessGatewayServer is for storefront netscaler then set the optional fields to default
-            if (GatewayDTO.GatewayUsage == NetscalerUsage.StoreFrontServer)
+            if (GatewayDTO.GatewayUsage == NetscalerUsage.Authentication_only)
             {
                 GatewayDTO.DefaultSTAConfig();
             }
@@ -357,7 +357,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateGateway.ViewModels
         {
             OnPropertyChanged("DataModified");
             HasCollectionChanged = true;
-            if (gatewayDTO.GatewayUsage != NetscalerUsage.StoreFrontServer)
+            if (gatewayDTO.GatewayUsage != NetscalerUsage.Authentication_only)
             {
                 // Any change to the list marks the page as having its data; count rules are left
                 // to the validity check.

@@ -28,13 +28,13 @@ using Obrotro.DeliveryServices.Admin.WebReceiver.Model;
 using Obrotro.DeliveryServices.Admin.WebReceiver.PowerShell;
 using Obrotro.DeliveryServices.Admin.Presentation.Model.Wizard.EventArguments;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Controls;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
 using Obrotro.DeliveryServices.Admin.Wing.Model;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.StoreFront.Model.Authentication;
 using Obrotro.StoreFront.Model.Store;
-using Microsoft.Practices.Composite;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
@@ -223,24 +223,24 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
             var farmType = FarmType.XenApp;
             switch (type)
             {
-                case Wing.Model.FarmType.AppCenter:
-                    farmType = FarmType.AppCenter;
+                case Wing.Model.FarmType.AppController:
+                    farmType = FarmType.AppController;
                     break;
-                case Wing.Model.FarmType.Xen:
+                case Wing.Model.FarmType.XenApp:
                     farmType = FarmType.XenApp;
                     break;
                 case Wing.Model.FarmType.RalveVan:
                     farmType = FarmType.RalveVan;
                     break;
-                case Wing.Model.FarmType.Vdi:
-                    farmType = FarmType.Vdi;
+                case Wing.Model.FarmType.VDIinaBox:
+                    farmType = FarmType.VDIinaBox;
                     break;
             }
             return farmType;
         }
 
         /// <summary>
-        /// SSL relay maps to SSLVPN. Any unlisted value falls back to HTTP.
+        /// SSL relay maps to SSL. Any unlisted value falls back to HTTP.
         /// </summary>
         private TransportType XmlServiceTransportToTransportType(XmlServiceTransport transportType)
         {
@@ -253,8 +253,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
                 case XmlServiceTransport.HTTPS:
                     transport = TransportType.HTTPS;
                     break;
-                case XmlServiceTransport.SSL_RELAY:
-                    transport = TransportType.SSLVPN;
+                case XmlServiceTransport.SslRelay:
+                    transport = TransportType.SSL;
                     break;
             }
             return transport;
@@ -392,8 +392,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
             Logger.TraceInfo("[CreatingStoreViewModel:ConfigureRemoteAccess] Setting store account RemoteAccess to '{0}'", remoteAccessViewModel.SelectedRemoteAccessType.RemoteAccessType);
             account.RemoteAccessType = remoteAccessViewModel.SelectedRemoteAccessType.RemoteAccessType;
 
-            // If accounts remoteAccess is set to Gateway, we need to create the store VPN service and signify it in the store account's AnnotatedServices list. 
-            if (account.RemoteAccessType == RemoteAccessTypeDto.Gateway)
+            // If accounts remoteAccess is set to FullVPN, we need to create the store VPN service and signify it in the store account's AnnotatedServices list. 
+            if (account.RemoteAccessType == RemoteAccessTypeDto.FullVPN)
             {
                 ServiceDTO vpnServiceDto = StoreServiceUtilities.CreateVPNServiceDto(service, StoreSiteSummary);
 

@@ -143,11 +143,11 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
             var authMethods = string.Join(", ", storeAuthMethodNames.ToArray());
 
             var remoteAccessTypeSelected = remoteAccessViewModel.SelectedRemoteAccessType.RemoteAccessType;
-            // FullVpn and NoVpn get their own text; any other value, including types added later,
+            // FullVPN and StoresOnly get their own text; any other value, including types added later,
             // is shown as disabled.
-            var remoteAccessMethod = (remoteAccessTypeSelected == RemoteAccessTypeDto.FullVpn)
+            var remoteAccessMethod = (remoteAccessTypeSelected == RemoteAccessTypeDto.FullVPN)
                                          ? Resources.WizardPageSummary_RemoteFullVpn
-                                         : (remoteAccessTypeSelected == RemoteAccessTypeDto.NoVpn)
+                                         : (remoteAccessTypeSelected == RemoteAccessTypeDto.StoresOnly)
                                                ? Resources.WizardPageSummary_RemoteNoVpn
                                                : Resources.WizardPageSummary_RemoteDisabled;
 

@@ -33,7 +33,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
             // rebuild the method list.
             SharedAuthenticationViewModel.InitializeViewModel(null);
 
-            var authenticationPackages = AuthenticationExtensions.GetPackages();
+            var authenticationPackages = AuthenticationExtensions.GetPackages(null);
 
             // Exclude authentication methods like ExplicitForm that requires domain configuration if host is not domain joined
             if (!AdminConsoleSnapIn.IsDomainJoinedHost)
@@ -43,7 +43,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
                 authenticationPackages = authenticationPackages.Where((x) => !x.RequiresDomain).ToList();
             }
 
-            AuthenticationMethodsViewModel.SetAuthenticationMethodItems(null, authenticationPackages);
+            AuthenticationMethodsViewModel.SetAuthenticationMethodItems(null, authenticationPackages, null);
             SharedAuthenticationViewModel.PropertyChanged += SharedAuthenticationViewModelPropertyChanged;
 
             // subscribe to events to enable/disable remote access authentication methods.
@@ -84,11 +84,11 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
                 var result = MessageBoxProvider.Show(Resources.WizardPageAuthMethods_MethodsChangedDialog_Prompt_TitleText,
                                                      message,
                                                      Resources.WizardPageAuthMethods_MethodsChangedDialog_TitleText,
-                                                     CustomMessageBoxButton.Yes_No,
-                                                     CustomMessageBoxIcon.Exclamation);
+                                                     CustomMessageBoxButton.YesNo,
+                                                     CustomMessageBoxIcon.Warning);
                 // Declining turns off shared sign-in and leaves the page invalid so the user
                 // reviews the rebuilt list; IsBusy brackets the change.
-                if (result != CustomMessageBoxResult.Yes)
+                if (result != CustomMessageBoxResult.OK)
                 {
                     IsBusy = true;
                     SharedAuthenticationViewModel.IsSharedAuth = false;
@@ -125,14 +125,15 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
                 var authenticationPackages = AuthenticationExtensions.GetPackages(SharedAuthenticationViewModel.SelectedAuthenticationSummary);
                 AuthenticationMethodsViewModel.SetAuthenticationMethodItems(
                     SharedAuthenticationViewModel.SelectedAuthenticationSummary,
-                    authenticationPackages);
+                    authenticationPackages,
+                    null);
             }
             if (propertyChangedEventArgs.PropertyName == "IsSharedAuth" && !SharedAuthenticationViewModel.IsSharedAuth)
             {
                 // Leaving shared sign-in restores the full package list without the domain filter
                 // applied in the constructor.
-                var authenticationPackages = AuthenticationExtensions.GetPackages();
-                AuthenticationMethodsViewModel.SetAuthenticationMethodItems(null, authenticationPackages);
+                var authenticationPackages = AuthenticationExtensions.GetPackages(null);
+                AuthenticationMethodsViewModel.SetAuthenticationMethodItems(null, authenticationPackages, null);
             }
         }
 

@@ -237,9 +237,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.DefaultWebsite
             string message = Resources.SetDefaultIISSiteDialog_Confirmation_Message;
 
             var messageBox = IoC.Resolve<IMessageBoxProvider>();
-            var result = messageBox.Show(message, description, title, CustomMessageBoxButton.OkCancel, CustomMessageBoxIcon.None);
+            var result = messageBox.Show(message, description, title, CustomMessageBoxButton.OKCancel, CustomMessageBoxIcon.None);
             // Any result other than OK, including closing the box, cancels the save.
-            return result == CustomMessageBoxResult.Ok;
+            return result == CustomMessageBoxResult.OK;
         }
 
         /// <summary>

@@ -152,7 +152,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMeth
 
                 // Answering No cancels the save, but the packages keep the IsSelected values
                 // copied from the checkboxes.
-                return messageBoxResult == CustomMessageBoxResult.Yes;
+                return messageBoxResult == CustomMessageBoxResult.OK;
             }
 
             return true;

@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Abstra
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
+using CustomMessageBox = Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
@@ -227,7 +228,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMeth
          // important to set this as it may have a previous warning set which does not pertain 
          InvalidReason = string.Empty;
 
-         return result == CustomMessageBox.CustomMessageBoxResult.Yes;
+         return result == CustomMessageBox.CustomMessageBoxResult.OK;
       }
 
       private bool IsDialogDirty()
@@ -445,7 +446,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMeth
          }
 
          var gatewayWithSmartCardLogon = AssociatedGateways.FirstOrDefault(
-            gateway => gateway.Logon == LogonType.SMARTCARD) ;
+            gateway => gateway.Logon == LogonType.SmartCard) ;
 
          // This check runs independently of the one above, so a method matching both branches
          // would have its warning replaced here rather than prepended to.

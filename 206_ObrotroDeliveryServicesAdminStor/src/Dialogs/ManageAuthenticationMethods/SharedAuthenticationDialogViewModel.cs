@@ -127,7 +127,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMeth
                 CustomMessageBoxButton.YesNo,
                 CustomMessageBoxIcon.Warning);
 
-            return messageBoxResult == CustomMessageBoxResult.Yes;
+            return messageBoxResult == CustomMessageBoxResult.OK;
         }
 
         protected override void SaveChangesInternal()

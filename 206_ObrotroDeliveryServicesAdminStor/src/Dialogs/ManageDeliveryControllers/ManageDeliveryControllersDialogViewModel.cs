@@ -16,6 +16,7 @@ using Obrotro.DeliveryServices.Admin.Stores.Commands.DeliveryControllers;
 using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Wing.Common.Controls;
@@ -576,7 +577,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageDeliveryController
             }
             else if ("SSL".Equals(transportType))
             {
-                return XmlServiceTransport.SSLRelay;
+                return XmlServiceTransport.SslRelay;
             }
             else
             {

@@ -13,6 +13,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings
     using Obrotro.DeliveryServices.Admin.Stores.Controls.UserFarmMapping;
     using Obrotro.DeliveryServices.Admin.Stores.Model.UserFarmMapping;
     using Obrotro.DeliveryServices.Admin.Stores.Properties;
+    using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
     using Obrotro.DeliveryServices.Admin.Utils;
     using Obrotro.DeliveryServices.Admin.Utils.Logging;
     using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
@@ -493,7 +494,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings
             EquivalentFarmSet resultFarmSet = equivalentFarmSets.FirstOrDefault();
             if(resultFarmSet != null)
             {
-                LoadBalanceAggregatedControllers = (resultFarmSet.LoadBalanceMode == LoadBalanceMode.RoundRobin);
+                LoadBalanceAggregatedControllers = (resultFarmSet.LoadBalanceMode == LoadBalanceMode.LoadBalanced);
                 AggregatedControllersAreIdentical = resultFarmSet.FarmsAreIdentical;
             }
             else
@@ -591,7 +592,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Dialogs.UserMappings
 
         internal static int GetLoadBalanceState(EquivalentFarmSet farmSet)
         {
-            return farmSet.LoadBalanceMode == LoadBalanceMode.RoundRobin ? IsLoadBalanced : IsNotLoadBalanced;
+            return farmSet.LoadBalanceMode == LoadBalanceMode.LoadBalanced ? IsLoadBalanced : IsNotLoadBalanced;
         }
 
 

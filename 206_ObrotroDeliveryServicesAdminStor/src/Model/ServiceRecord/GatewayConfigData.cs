@@ -14,8 +14,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
         {
             // Defaults apply to a new gateway; the copying constructor chains here first and then
             // overwrites them.
-            this.AccessGatewayVersion = AccessGatewayVersion.v10;
-            this.GatewayKnowsLogonType = LogonType.Undefined;
+            this.AccessGatewayVersion = AccessGatewayVersion.Version10_0_69_4;
+            this.GatewayKnowsLogonType = LogonType.None;
             //// Connect the dots for when the IsChecked property is set.
             this.IsCheckedChangedViaProperty += this.GatewayConfigData_IsCheckedChangedViaProperty;
         }

@@ -31,9 +31,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
                 // Unknown types show no label; only StoreOnly and FullVpn have captions.
                 switch (this.RemoteAccessType)
                 { 
-                    case RemoteAccessTypeDto.StoreOnly:
+                    case RemoteAccessTypeDto.StoresOnly:
                         return Resources.RemoteAccessTypeDto_StoresOnly_Caption;
-                    case RemoteAccessTypeDto.FullVpn:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Resources.RemoteAccessTypeDto_FullVPN_Caption;
                     default:
                         return string.Empty;
@@ -47,10 +47,10 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
             {
                 switch (this.RemoteAccessType)
                 {
-                    case RemoteAccessTypeDto.StoreOnly:
+                    case RemoteAccessTypeDto.StoresOnly:
                         // StoreOnly deliberately has no info text.
                         return string.Empty;
-                    case RemoteAccessTypeDto.FullVpn:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Resources.RemoteAccessTypeDto_FullVPN_InfoText;
                     default:
                         return string.Empty;
@@ -64,9 +64,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
             {
                 switch (this.RemoteAccessType)
                 {
-                    case RemoteAccessTypeDto.StoreOnly:
+                    case RemoteAccessTypeDto.StoresOnly:
                         return Resources.RemoteAccessTypeTooltip_StoreOnly;
-                    case RemoteAccessTypeDto.FullVpn:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Resources.RemoteAccessTypeTooltip_FullVPN;
                     default:
                         return string.Empty;

@@ -63,7 +63,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
             SelectedDisplayedRemoteAccessType = RemoteAccessTypeOptions[0];
             IsRemoteAccessEnabled = false;
 
-            SetGateways(StoresController.GetGateways(throwForFailures: false));
+            SetGateways(StoresController.GetGateways(false));
 
             gatewaysViewModel = new GatewaysViewModel();
             gatewaysViewModel.SetGateways(Gateways, true);
@@ -79,7 +79,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
                 // Off is never offered in the drop-down. It is reached only through
                 // IsRemoteAccessEnabled = false, so the drop-down always keeps a real mode to
                 // return to.
-                return allRemoteAccessTypeOptions.Where(t => t.RemoteAccessType != RemoteAccessTypeDto.Off).ToList();
+                return allRemoteAccessTypeOptions.Where(t => t.RemoteAccessType != RemoteAccessTypeDto.None).ToList();
             }
         }
 
@@ -124,7 +124,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
         {
             get
             {
-                return SelectedRemoteAccessType.RemoteAccessType != RemoteAccessTypeDto.Off;
+                return SelectedRemoteAccessType.RemoteAccessType != RemoteAccessTypeDto.None;
             }
             set
             {
@@ -132,7 +132,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
                 // is taken from the full option list because the displayed list leaves it out.
                 SelectedRemoteAccessType = value
                                                ? SelectedDisplayedRemoteAccessType
-                                               : allRemoteAccessTypeOptions.First(t => t.RemoteAccessType == RemoteAccessTypeDto.Off);
+                                               : allRemoteAccessTypeOptions.First(t => t.RemoteAccessType == RemoteAccessTypeDto.None);
             }
         }
 
@@ -273,7 +273,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
                 // has one, because the options are built from Enum.GetValues.
                 SelectedRemoteAccessType = allRemoteAccessTypeOptions.First(t => t.RemoteAccessType == account.RemoteAccessType);
 
-                if (SelectedRemoteAccessType.RemoteAccessType != RemoteAccessTypeDto.Off)
+                if (SelectedRemoteAccessType.RemoteAccessType != RemoteAccessTypeDto.None)
                 {
                     // The drop-down is updated only for a non-Off account. An Off account leaves
                     // the previously displayed mode in place, which re-enabling will restore.
@@ -481,7 +481,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model.ServiceRecord
 
         private void ValidateInternal()
         {
-            if (SelectedRemoteAccessType.RemoteAccessType == RemoteAccessTypeDto.Off)
+            if (SelectedRemoteAccessType.RemoteAccessType == RemoteAccessTypeDto.None)
             {
                 IsValid = true;
                 InvalidReason = string.Empty;

@@ -61,7 +61,7 @@ namespace Obrotro.StoreFront.WindowsServices.Cluster
         {
             var localEndPoint = new ClientEndpointBase()
             {
-                AuthenticationMode = AuthenticationMode.Windows,
+                AuthenticationMode = AuthenticationMode.windows,
                 WsSecurityEnabled = true,
                 OpenTimeout = OpenTimeout,
                 CloseTimeout = CloseTimeout,

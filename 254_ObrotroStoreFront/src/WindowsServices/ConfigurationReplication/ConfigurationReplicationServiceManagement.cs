@@ -79,7 +79,7 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication
                                        Endpoint =
                                            new ClientEndpointBase
                                                {
-                                                   AuthenticationMode = AuthenticationMode.Certificate,
+                                                   AuthenticationMode = AuthenticationMode.certificate,
                                                    WsSecurityEnabled = true,
                                                    OpenTimeout = OpenTimeout,
                                                    CloseTimeout = CloseTimeout,

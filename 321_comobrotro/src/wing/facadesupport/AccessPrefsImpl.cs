@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.CoreUtilities;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
+using Utilities;
 
 namespace com.obrotro.wing.facadesupport
 {

@@ -139,7 +139,7 @@ namespace com.obrotro.wing.radeimpl
                     }).Cast<MPSService>();
                     // Load balancing rotates round-robin across servers. Otherwise servers are
                     // tried in their configured order.
-                    ServiceSelectorType loadBalancingType = mpsFarmConfig.UseLoadBalancing ? ServiceSelectorType.LOAD_BALANCING_ROUND_ROBIN : ServiceSelectorType.ONE_BY_ONE_PRIORITISATION;
+                    ServiceSelectorType loadBalancingType = mpsFarmConfig.UseLoadBalancing ? ServiceSelectorType.LoadBalancer : ServiceSelectorType.Failover;
                     var servicePool = new ServicePool<MPSService>(loadBalancingType, services,
                         mpsFarmConfig.FailedServerBypassDuration, mpsFarmConfig.AllFailedBypassDuration);
                     servicePoolTable[mpsFarmConfig.Name] = servicePool;

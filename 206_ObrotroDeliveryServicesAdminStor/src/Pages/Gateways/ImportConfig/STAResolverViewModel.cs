@@ -77,7 +77,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig
             var statusMessage = new StatusMessage
             {
                 Text = Resources.STAResolver_STA_Error,
-                StatusType = StatusType.ERROR
+                StatusType = StatusType.Error
             };
 
             // The error message is queued whether or not validation failed.

@@ -16,6 +16,7 @@ using Obrotro.DeliveryServices.Admin.Stores.Controllers;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.Properties;
+using Resources = Obrotro.DeliveryServices.Admin.Stores.Properties.Resources;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.StoreFront.Model.Store;
@@ -151,7 +152,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Stores.OptimalHDXGateways
         {
             get
             {
-                return this.GatewaysViewModel.AddGatewayCommand;
+                return (AddGatewayCommand)this.GatewaysViewModel.AddGatewayCommand;
             }
         }
 
@@ -270,7 +271,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Stores.OptimalHDXGateways
 
             // Only items with at least one farm or zone are written. An item with both lists empty
             // produces no association at all.
-            var normalGateways = DeliveryControllerItems.Where(x => x.Gateway.ActionType == HDXGatewayItemType.UseGatewayMappedToController && (!CollectionUtils.IsNullOrEmpty(x.Farms) || !CollectionUtils.IsNullOrEmpty(x.Zones))).ToList();
+            var normalGateways = DeliveryControllerItems.Where(x => x.Gateway.ActionType == HDXGatewayItemType.Gateway && (!CollectionUtils.IsNullOrEmpty(x.Farms) || !CollectionUtils.IsNullOrEmpty(x.Zones))).ToList();
             var noGateways = DeliveryControllerItems.Where(x => x.Gateway.ActionType == HDXGatewayItemType.NoGateway && (!CollectionUtils.IsNullOrEmpty(x.Farms) || !CollectionUtils.IsNullOrEmpty(x.Zones))).ToList();
 
             if (normalGateways.Any())

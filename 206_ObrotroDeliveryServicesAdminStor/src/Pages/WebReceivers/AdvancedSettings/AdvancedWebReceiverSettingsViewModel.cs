@@ -118,8 +118,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.WebReceivers.AdvancedSetti
             ServerSettings serverSettings = WebReceiverModel.WebReceiver.ServerSettings;
             ClientSettings clientSettings = WebReceiverModel.WebReceiver.ClientSettings;
 
-            // Any stored value other than "full", including null, is read as Summary.
-            ResourceDetails resourceDetails = ResourceDetails.Full.ToString().Equals(clientSettings.StoreProxy.ResourcesProxy.ResourceDetails, StringComparison.OrdinalIgnoreCase) ? ResourceDetails.Full : ResourceDetails.Summary;
+            // Any stored value other than "full", including null, is read as Default (summary details).
+            ResourceDetails resourceDetails = ResourceDetails.Full.ToString().Equals(clientSettings.StoreProxy.ResourcesProxy.ResourceDetails, StringComparison.OrdinalIgnoreCase) ? ResourceDetails.Full : ResourceDetails.Default;
 
             // A stored size that is not an IconSize member falls back to 128, so the editor always
             // gets a defined value.

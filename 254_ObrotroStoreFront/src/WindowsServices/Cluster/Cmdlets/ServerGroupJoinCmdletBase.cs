@@ -28,11 +28,11 @@ namespace Obrotro.StoreFront.WindowsServices.Cluster.Cmdlets
         {
             switch (status)
             {
-                case ClusterJoinStatus.Complete:
+                case ClusterJoinStatus.Completed:
                 case ClusterJoinStatus.Failed:
-                case ClusterJoinStatus.Rollback:
-                case ClusterJoinStatus.SecureFailure:
-                case ClusterJoinStatus.VersionMismatch:
+                case ClusterJoinStatus.JoinError:
+                case ClusterJoinStatus.JoinDisallowed:
+                case ClusterJoinStatus.JoinVersionMismatch:
                     return true;
             }
 

@@ -32,7 +32,7 @@ namespace Obrotro.StoreFront.WindowsServices.Cluster.Cmdlets
                     var clusterJoinStatus = ClusterServiceManagement.GetClusterJoinStatus().Status;
 
                     // Confirm if currently joining
-                    if (!IsCompleteState(clusterJoinStatus) || clusterJoinStatus == ClusterJoinStatus.PasscodeReady)
+                    if (!IsCompleteState(clusterJoinStatus) || clusterJoinStatus == ClusterJoinStatus.JoinAuthorizerConfiguring)
                     {
                         // Only a join in progress, or an authorizer still offering a passcode,
                         // asks for confirmation, because stopping it can break the other server's

@@ -222,7 +222,7 @@ namespace Obrotro.StoreFront.WindowsServices.Cluster.Cmdlets
                 while (!IsCompleteState(status))
                 {
                     // When residing in Validting ports keep status at 1 until update (no update if not supported with old server)
-                    if (status != ClusterJoinStatus.ValidatingPorts)
+                    if (status != ClusterJoinStatus.JoinPrepared)
                     {
                         // Simulate percentage
                         if (percentComplete < 100)

@@ -64,7 +64,7 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication.Cmdlets
                     // Refuses to start while another update is still active; only a finished or
                     // idle state allows a new publish.
                     var status = ConfigurationReplicationServiceManagement.GetUpdateStatus().CurrentUpdateStatus;
-                    if (!IsCompleteState(status) && status != UpdateStatus.NotInProgress)
+                    if (!IsCompleteState(status) && status != UpdateStatus.Idle)
                     {
                         WriteWarning(Properties.Resources.ClusterServiceBusy);
                         return;
@@ -180,7 +180,7 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication.Cmdlets
 
                     // An idle state after the request is treated as done, since no update is
                     // running any more.
-                    if (status.CurrentUpdateStatus == UpdateStatus.NotInProgress)
+                    if (status.CurrentUpdateStatus == UpdateStatus.Idle)
                     {
                         break;
                     }

@@ -26,9 +26,9 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication.Cmdlets
         /// </summary>
         protected static bool IsCompleteState(UpdateStatus status)
         {
-            return status == UpdateStatus.Success
-                   || status == UpdateStatus.Failed
-                   || status == UpdateStatus.Rollback;
+            return status == UpdateStatus.Complete
+                   || status == UpdateStatus.Errored
+                   || status == UpdateStatus.Faulted;
         }
     }
 }

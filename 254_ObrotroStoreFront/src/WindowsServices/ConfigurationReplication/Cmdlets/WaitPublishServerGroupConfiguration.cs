@@ -144,7 +144,7 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication.Cmdlets
 
                 while (!IsCompleteState(status.CurrentUpdateStatus))
                 {
-                    if (status.CurrentUpdateStatus != UpdateStatus.NotInProgress)
+                    if (status.CurrentUpdateStatus != UpdateStatus.Idle)
                     {
                         watchedUpdate = true;
                         var progressRecord = new ProgressRecord(1, Properties.Resources.WaitPublishClusterConfigurationMessage, Properties.Resources.WaitPublishClusterConfigurationPublishingMessage)
@@ -166,7 +166,7 @@ namespace Obrotro.StoreFront.WindowsServices.ConfigurationReplication.Cmdlets
 
                     // Once an update has been observed, a return to NotInProgress also counts as
                     // finished.
-                    if (watchedUpdate && (IsCompleteState(status.CurrentUpdateStatus) || status.CurrentUpdateStatus == UpdateStatus.NotInProgress))
+                    if (watchedUpdate && (IsCompleteState(status.CurrentUpdateStatus) || status.CurrentUpdateStatus == UpdateStatus.Idle))
                     {
                         break;
                     }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
+using Obrotro.DeliveryServices.Authentication.CredentialSecurity;
 using Obrotro.DeliveryServices.Authentication.VdaLogonDataProvider.Interfaces;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Diagnostics;
@@ -158,8 +159,8 @@ namespace com.obrotro.wing.core.mpssourceimpl
 					List<MPSService> allServices = farmConfig.Connections.Select(c => (MPSService)new MPSServiceImpl(c)).ToList();
 
 					ServiceSelectorType type = farmConfig.UseLoadBalancing
-													? ServiceSelectorType.LOAD_BALANCED
-													: ServiceSelectorType.FAILOVER_ONLY;
+													? ServiceSelectorType.LoadBalancer
+													: ServiceSelectorType.Failover;
 
 					LeasingStatusTracker = new LeasingStatusTracker<MPSService>(globalConfig.LeasingConfiguration, allServices);
 
@@ -661,7 +662,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			if (farmConfig.FarmType == FarmType.AppController)
 			{
 				WingTraceHelper.NetworkTracer.WriteInformation("getReconnectApps: returning empty list for AppController");
-				return new AppSet(new List<App>(), QueryStatus.NORMAL); // earlier we use to return null, but that is like error and we return incomplete errors
+				return new AppSet(new List<App>(), QueryStatus.FULL); // earlier we use to return null, but that is like error and we return incomplete errors
 			}
 
 			bool succeeded = false;
@@ -669,7 +670,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			Exception lastException = null;
 			ReconnectTransaction t = null;
 			ServiceSelector<MPSService> xmlServiceSelector = GetServiceSelector();
-			QueryStatus status = QueryStatus.NORMAL;
+			QueryStatus status = QueryStatus.FULL;
 
 			if (accessToken == null)
 			{
@@ -678,11 +679,11 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			else if (accessToken is GuestToken)
 			{
 				// Guest tokens have no sessions to reconnect.
-				return new AppSet(new List<App>(), QueryStatus.NORMAL);
+				return new AppSet(new List<App>(), QueryStatus.FULL);
 			}
 			else if (!allowSessionTransactions)
 			{
-				return new AppSet(new List<App>(), QueryStatus.NORMAL);
+				return new AppSet(new List<App>(), QueryStatus.FULL);
 			}
 
 			bool allLeasingFailures = true;
@@ -706,7 +707,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a farm that is not a member of the specified aggregation group or is a backup farm: {0}",
 								queryInfo.AggregationGroup);
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						// Workspace control applies to all types of applications. So this transaction is done for both app and desktop
@@ -722,7 +723,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						{
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a non-extended workspace control service required to preserve active sessions");
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						// Extended Workspace Control allows us to selectively apply workspace control to
@@ -732,7 +733,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						{
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a non-extended workspace control service required to query only apps");
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						bool currentEndpointSessionsSupported = capabilities.Contains(MPSServiceCapabilityType.INCLUDE_CURRENT_ENDPOINT_SESSIONS);
@@ -795,9 +796,9 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						// return empty list instead of throwing exception.
 						// This allows us to launch already connected sessions from a pcip
 						finished = true;
-						// Ends the loop with FEED_FAILURES and an empty set rather than failing
+						// Ends the loop with PARTIAL_PERSISTENT and an empty set rather than failing
 						// over to another service.
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 						e.logException(t);
 					}
 					else
@@ -821,7 +822,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						// Instead return empty list. This allows applications being constantly monitored and any events are relayed to to the user later.
 
 						finished = true;
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 						e.logException(t);
 					}
 					else if (e.isEqual("NotLicensed"))
@@ -830,7 +831,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						// Which causes us to receive this message if the PCIP Server is not licensed for Workspace Control
 						// Suppress session query in this case and give the applications as normal.
 						finished = true;
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 
 						if (t != null)
 						{
@@ -869,11 +870,11 @@ namespace com.obrotro.wing.core.mpssourceimpl
 				servicesTriedCount++;
 			} while (!finished);
 
-			// PARTIAL_FAILURE is set only after a successful transaction that reported a partial
-			// workspace control failure; it overrides NORMAL.
+			// PARTIAL_TEMPORARY is set only after a successful transaction that reported a partial
+			// workspace control failure; it overrides FULL.
 			if (succeeded && t.WorkspaceControlPartialFailure)
 			{
-				status = QueryStatus.PARTIAL_FAILURE;
+				status = QueryStatus.PARTIAL_TEMPORARY;
 			}
 
 			// Every path that ends without success returns an empty list, never null.
@@ -886,7 +887,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			if (farmConfig.FarmType == FarmType.AppController)
 			{
 				WingTraceHelper.NetworkTracer.WriteInformation("getReconnectApps: returning empty list for AppController");
-				return new AppSet(new List<App>(), QueryStatus.NORMAL); // earlier we use to return null, but that is like error and we return incomplete errors
+				return new AppSet(new List<App>(), QueryStatus.FULL); // earlier we use to return null, but that is like error and we return incomplete errors
 			}
 
 			bool succeeded = false;
@@ -894,7 +895,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			Exception lastException = null;
 			ReconnectTransaction reconnectTransaction = null;
 			ServiceSelector<MPSService> xmlServiceSelector = GetServiceSelector();
-			QueryStatus status = QueryStatus.NORMAL;
+			QueryStatus status = QueryStatus.FULL;
 
 			if (accessToken == null)
 			{
@@ -902,11 +903,11 @@ namespace com.obrotro.wing.core.mpssourceimpl
 			}
 			else if (accessToken is GuestToken)
 			{
-				return new AppSet(new List<App>(), QueryStatus.NORMAL);
+				return new AppSet(new List<App>(), QueryStatus.FULL);
 			}
 			else if (!allowSessionTransactions)
 			{
-				return new AppSet(new List<App>(), QueryStatus.NORMAL);
+				return new AppSet(new List<App>(), QueryStatus.FULL);
 			}
 
 			bool allLeasingFailures = true;
@@ -929,7 +930,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a farm that is not a member of the specified aggreation group or is a backup farm: {0}",
 								queryInfo.AggregationGroup);
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						// Workspace control applies to all types of applications. So this transaction is done for both app and desktop
@@ -944,7 +945,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						{
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a non-extended workspace control service required to preserve active sessions");
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						// Extended Workspace Control allows us to selectively apply workspace control to
@@ -956,7 +957,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						{
 							WingTraceHelper.NetworkTracer.WriteInformation(
 								"getReconnectApps: returning empty list for a non-extended workspace control service required to query only apps");
-							return new AppSet(new List<App>(), QueryStatus.NORMAL);
+							return new AppSet(new List<App>(), QueryStatus.FULL);
 						}
 
 						bool currentEndpointSessionsSupported = capabilities.Contains(MPSServiceCapabilityType.INCLUDE_CURRENT_ENDPOINT_SESSIONS);
@@ -1005,14 +1006,14 @@ namespace com.obrotro.wing.core.mpssourceimpl
 				{
 					WingTraceHelper.NetworkTracer.WriteError("getReconnectApps: {0}", e);
 
-					// Ends with FEED_FAILURES and an empty set, as in the synchronous version.
+					// Ends with PARTIAL_PERSISTENT and an empty set, as in the synchronous version.
 					if (e.isEqual("HttpErrorPacket405") || e.isEqual("CharlotteErrorBadRequest"))
 					{
 						// Available servers don't support this transaction
 						// return empty list instead of throwing exception.
 						// This allows us to launch already connected sessions from a pcip
 						finished = true;
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 						e.logException(reconnectTransaction);
 					}
 					else
@@ -1036,7 +1037,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						// Instead return empty list. This allows applications being constantly monitored and any events are relayed to to the user later.
 
 						finished = true;
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 						e.logException(reconnectTransaction);
 					}
 					else if (e.isEqual("NotLicensed"))
@@ -1045,7 +1046,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						// Which causes us to receive this message if the PCIP Server is not licensed for Workspace Control
 						// Suppress session query in this case and give the applications as normal.
 						finished = true;
-						status = QueryStatus.FEED_FAILURES;
+						status = QueryStatus.PARTIAL_PERSISTENT;
 
 						if (reconnectTransaction != null)
 						{
@@ -1082,7 +1083,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
 			if (succeeded && reconnectTransaction.WorkspaceControlPartialFailure)
 			{
-				status = QueryStatus.PARTIAL_FAILURE;
+				status = QueryStatus.PARTIAL_TEMPORARY;
 			}
 
 			List<App> apps = succeeded ? reconnectTransaction.ReconnectAppData : new List<App>();
@@ -1285,7 +1286,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
 						// Results are copied only after Transact succeeds, so a failed attempt
 						// leaves the earlier values untouched.
-						tgt = t.TicketTag;
+						ticket = t.TicketTag;
 						sslRelayAddress = t.SslRelayAddress;
 						sslRelayAddressType = t.SslRelayAddressType;
 						serverAddress = t.ServerAddress;
@@ -1295,7 +1296,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 						sessionSharingKey = t.SessionSharingKey;
 						webSocketPort = t.WebSocketPort;
 						launchReference = t.LaunchReference;
-						ticket = t.Ticket;
+						tgt = t.Ticket;
 						zoneUid = t.ZoneUid;
 						zoneName = t.ZoneName;
 						rendezvousConnect = t.RendezvousEnabled;
@@ -2555,7 +2556,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 				}
 
 				// An unhealthy status carries no leasing status.
-				return new ServerHealthStatus(serverFriendlyName, false);
+				return new ServerHealthStatus(serverFriendlyName, false, null);
 			}
 
 			return new ServerHealthStatus(serverFriendlyName, result.Healthy, result.LeasingStatus);

@@ -285,7 +285,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
             var allResources = new List<Resource>();
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
 
             //
             // various types of query, be it enumerate or find one resource or a limited number of resources
@@ -339,7 +339,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
             var allResources = new List<Resource>();
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
 
             //
             // various types of query, be it enumerate or find one resource or a limited number of resources
@@ -401,7 +401,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
                 FindSessionControlResource(allResources, converter);
             }
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
             if (resourceTypesToRequest.Contains("Obrotro.MPS.Session"))
             {
                 queryStatus = findSessionResources(allResources, env, converter, queryInfo);
@@ -433,7 +433,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
                 FindSessionControlResource(allResources, converter);
             }
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
             if (resourceTypesToRequest.Contains("Obrotro.MPS.Session"))
             {
                 queryStatus = await findSessionResourcesAsync(allResources, env, converter, queryInfo);
@@ -482,7 +482,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
             var sessionResources = BuildSessionResources(env, appSet.Apps, converter, farmConfig);
             allResources.AddRange(sessionResources);
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
             // The status is taken only when it outranks None, so the result is never lower than
             // None.
             if (appSet.Status.isHigherPrecedenceThan(queryStatus))
@@ -510,7 +510,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
             var sessionResources = await BuildSessionResourcesAsync(env, rawSessions.Apps, converter, farmConfig);
             allResources.AddRange(sessionResources);
 
-            var queryStatus = QueryStatus.None;
+            var queryStatus = QueryStatus.NOT_APPLICABLE;
             if (rawSessions.Status.isHigherPrecedenceThan(queryStatus))
             {
                 queryStatus = rawSessions.Status;

@@ -35,12 +35,12 @@ namespace com.obrotro.wing.core.mpssourceimpl
         /// Empty StartsWith values act as templates: isSuperSet against them picks out rules on
         /// that attribute.
         /// </summary>
-        private static readonly QueryRule FARM_RULE = new QueryRule("Obrotro.NameOfSource", QueryOperator.StartsWith, "");
-        private static readonly QueryRule DISPLAY_PATH_RULE = new QueryRule("Obrotro.DisplayPath", QueryOperator.StartsWith, "");
-        private static readonly QueryRule ID_RULE = new QueryRule("Obrotro.Id", QueryOperator.StartsWith, "");
-        private static readonly QueryRule AGGREGATED_ID_RULE = new QueryRule("Obrotro.AggregationId", QueryOperator.StartsWith, "");
+        private static readonly QueryRule FARM_RULE = new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE_STARTING, "");
+        private static readonly QueryRule DISPLAY_PATH_RULE = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_STARTING, "");
+        private static readonly QueryRule ID_RULE = new QueryRule("Obrotro.Id", QueryOperator.HAS_VALUE_STARTING, "");
+        private static readonly QueryRule AGGREGATED_ID_RULE = new QueryRule("Obrotro.AggregationId", QueryOperator.HAS_VALUE_STARTING, "");
         private static readonly QueryRule DISCONNECTED_SESSION_RULE = new QueryRule("Obrotro.MPS.SessionState",
-                                                                                    QueryOperator.Equals,
+                                                                                    QueryOperator.HAS_VALUE,
                                                                                     MPSSessionState.DISCONNECTED);
 
         private QueryInspectionInfo()
@@ -163,7 +163,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
             var queryInspectionInfo = new QueryInspectionInfo();
             // Any select type other than ALL means one result.
-            queryInspectionInfo.MaxResults = query.SelectType == Query.QuerySelectType.ALL ? int.MaxValue : 1;
+            queryInspectionInfo.MaxResults = query.SelectType == Query.QuerySelectType.All ? int.MaxValue : 1;
 
             if (!foundIdRule && resourceTypesToRequest.Contains("Obrotro.MPS.Session"))
             {
@@ -195,7 +195,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
         private static bool IsResourceTypeRule(QueryRule qr)
         {
             return qr.AttributeName == "Obrotro.ResourceType" &&
-                   qr.QueryOperator == QueryOperator.Equals;
+                   qr.QueryOperator == QueryOperator.HAS_VALUE;
         }
 
         // Check if query actually covers any of the knownResourcePrefixTypes. EXA resources that match the farm name plus

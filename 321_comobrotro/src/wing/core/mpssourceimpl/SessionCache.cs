@@ -1,5 +1,6 @@
 using System.Threading;
 using Obrotro.DeliveryServices.CoreUtilities;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
 
 namespace com.obrotro.wing.core.mpssourceimpl
 {

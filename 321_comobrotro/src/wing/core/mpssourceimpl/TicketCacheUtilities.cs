@@ -7,6 +7,7 @@ using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient.util;
 using PublicAPI.Utilities;
 using Obrotro.DeliveryServices.CoreUtilities;
+using com.obrotro.wing.util;
 
 namespace com.obrotro.wing.core.mpssourceimpl {
 

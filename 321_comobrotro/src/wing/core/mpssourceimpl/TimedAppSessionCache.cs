@@ -6,6 +6,7 @@ using com.obrotro.authentication;
 using com.obrotro.authentication.tokens;
 using com.obrotro.wing.util;
 using Obrotro.DeliveryServices.CoreUtilities;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
 
 namespace com.obrotro.wing.core.mpssourceimpl
 {

@@ -77,7 +77,7 @@ namespace com.obrotro.wing.core.simpleaggregator
                     {
                         yield return result;
                     }
-                    else if (this.queryType == Query.QuerySelectType.Single)
+                    else if (this.queryType == Query.QuerySelectType.First)
                     {
                         // Only the last secondary result is kept; an earlier one is overwritten
                         // and never yielded.

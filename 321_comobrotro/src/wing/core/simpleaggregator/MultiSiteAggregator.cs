@@ -68,7 +68,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             // An auth-URL query needs only one resource, so the result is capped at 1. Every other
             // query is capped at MaximumSupportedResources, which bounds the merged list even
             // though the farm loop itself runs with no limit.
-            int maxResources = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : MaximumSupportedResources;
+            int maxResources = query.SelectType == Query.QuerySelectType.First ? 1 : MaximumSupportedResources;
             var results = GetFarmsResults(query, farmQuerier);
             var resources = ProcessResources(results, maxResources);
 
@@ -76,7 +76,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             // minimum-supported status is a floor: it keeps Max from throwing on an empty sequence
             // when no farm was enumerated.
             var status = results.Select(res => res.Status)
-                .Concat(new[] { QueryStatus.QS_STATUS_MIN_SUPPORTED_STATUS })
+                .Concat(new[] { QueryStatus.FULL })
                 .Max();
 
             return new QueryResult(resources, status);
@@ -85,10 +85,10 @@ namespace com.obrotro.wing.core.simpleaggregator
         public async Task<QueryResult> findResourcesAsync(Query query, Context env)
         {
             // SingleSite scenario: falling back to the sync logic.
-            // Also, we don't support this async logic for the ST_GET_AUTH_URL type of query, because in our case it could 
+            // Also, we don't support this async logic for the First (single-result) type of query, because in our case it could 
             // (and does by default) return the unauthenticated address, so that would degrade the async performance:
             //  we would have to wait for the full timeout period prior to returning the URL - that would keep the users waiting.
-            if (!AsyncSourceEnumeration.IsSupported || query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL)
+            if (!AsyncSourceEnumeration.IsSupported || query.SelectType == Query.QuerySelectType.First)
             {
                 return findResources(query, env);
             }
@@ -101,7 +101,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             // The auth-URL branch here can never be taken, because such queries already returned
             // through the sync fallback above. maxResources is therefore always
             // MaximumSupportedResources on this path.
-            int maxResources = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : MaximumSupportedResources;
+            int maxResources = query.SelectType == Query.QuerySelectType.First ? 1 : MaximumSupportedResources;
             // The token is validated inside this call and throws before any farm is queried. A
             // missing or invalid token therefore fails the whole request instead of becoming a
             // per-farm result.
@@ -109,7 +109,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             var resources = ProcessResources(results, maxResources);
 
             var status = results.Select(res => res.Status)
-                .Concat(new[] { QueryStatus.QS_STATUS_MIN_SUPPORTED_STATUS })
+                .Concat(new[] { QueryStatus.FULL })
                 .Max();
 
             return new QueryResult(resources, status);
@@ -232,7 +232,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             IFarmCursor farmCursor = this.GetFarmCursor(query);
             // Int32.MaxValue means "no limit" here. The actual cap is applied later in
             // ProcessResources.
-            int maxResources = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : Int32.MaxValue;
+            int maxResources = query.SelectType == Query.QuerySelectType.First ? 1 : Int32.MaxValue;
 
             // Get aggregated list of resources from farms.
             int enumeratedResourcesCount = 0;
@@ -285,7 +285,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             // Ensure that we have it at this point or throw.
             this.AsyncSourceEnumeration.AsyncSourcesTokenVerification.ValidateToken(env.getDefaultAccessToken());
             var farmCursor = this.GetFarmCursorAsync(query);
-            int maxResourcesCount = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : Int32.MaxValue;
+            int maxResourcesCount = query.SelectType == Query.QuerySelectType.First ? 1 : Int32.MaxValue;
 
             // Get aggregated list of resources from farms.
             int enumeratedResourcesCount = 0;
@@ -328,7 +328,7 @@ namespace com.obrotro.wing.core.simpleaggregator
         {
             IFarmCursor farmCursor;
             // Any selector other than QS_ALL, including unknown values, gets the best-farm cursor.
-            if (query.SourceSelectorType != Query.QuerySourceSelectorType.QS_ALL)
+            if (query.SourceSelectorType != Query.QuerySourceSelectorType.All)
             {
                 farmCursor = new BestFarmCursor(aggregationGroupings, query.SelectType);
             }
@@ -351,7 +351,7 @@ namespace com.obrotro.wing.core.simpleaggregator
         private IFarmCursorAsync GetFarmCursorAsync(Query query)
         {
             IFarmCursorAsync farmCursor;
-            if (query.SourceSelectorType != Query.QuerySourceSelectorType.QS_ALL)
+            if (query.SourceSelectorType != Query.QuerySourceSelectorType.All)
             {
                 // The history: the previous behavior for AllFarmCursorAsync was to wait for the request completion from all backends 
                 //  prior to considering whether the top-prioritized backend query has been successful. However with the async logic we could not apply it:
@@ -378,12 +378,12 @@ namespace com.obrotro.wing.core.simpleaggregator
             }
             catch (SourceIOException ex)
             {
-                var errorResult = EnumerationResultEx.CreateSourceErrorResult(ex,  QueryStatus.QS_ERROR_IO);
+                var errorResult = EnumerationResultEx.CreateSourceErrorResult(ex,  QueryStatus.PARTIAL_TEMPORARY);
                 return errorResult;
             }
             catch (Exception ex)
             {
-                var errorResult = EnumerationResultEx.CreateFatalErrorResult(ex, QueryStatus.QS_ERROR_GENERAL);
+                var errorResult = EnumerationResultEx.CreateFatalErrorResult(ex, QueryStatus.PARTIAL_PERSISTENT);
                 return errorResult;
             }
         }
@@ -404,12 +404,12 @@ namespace com.obrotro.wing.core.simpleaggregator
             }
             catch (SourceIOException ex)
             {
-                var errorResult = EnumerationResultEx.CreateSourceErrorResult(ex, QueryStatus.QS_ERROR_IO);
+                var errorResult = EnumerationResultEx.CreateSourceErrorResult(ex, QueryStatus.PARTIAL_TEMPORARY);
                 return errorResult;
             }
             catch (Exception ex)
             {
-                var errorResult = EnumerationResultEx.CreateFatalErrorResult(ex, QueryStatus.QS_ERROR_GENERAL);
+                var errorResult = EnumerationResultEx.CreateFatalErrorResult(ex, QueryStatus.PARTIAL_PERSISTENT);
                 return errorResult;
             }
         }
@@ -418,7 +418,7 @@ namespace com.obrotro.wing.core.simpleaggregator
         {
             // A null resource list or an unknown status gives an empty list, so query.filter is
             // never handed null.
-            var resources = provResources.Status != QueryStatus.QS_UNKNOWN && provResources.Resources != null
+            var resources = provResources.Status != QueryStatus.NOT_APPLICABLE && provResources.Resources != null
                 ? query.filter(provResources.Resources)
                 : new List<Resource>();
 

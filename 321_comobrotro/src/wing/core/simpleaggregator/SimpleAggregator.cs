@@ -37,7 +37,7 @@ namespace com.obrotro.wing.core.simpleaggregator
         /// </summary>
         /// <remarks>Note that in case the exception is fatal (not a <see cref="SourceIOException"/>), the <see cref="FarmResources"/> property value will be null.
         /// We don't have to distinguish between the next two conditions (from the perspective of the <see cref="AggregatorBase"/> business logic):
-        ///  - we do have the <see cref="FarmResources"/> collection and the QueryStatus = QS_ERROR_IO;
+        ///  - we do have the <see cref="FarmResources"/> collection and the QueryStatus = PARTIAL_TEMPORARY;
         ///  - the <see cref="FarmResources"/> is null (and the error is raised instead).</remarks>
         public Exception Error { get; set; }
     }
@@ -67,7 +67,7 @@ namespace com.obrotro.wing.core.simpleaggregator
 
         public async Task<QueryResult> findResourcesAsync(Query query, Context env)
         {
-            var maxCount = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : Int32.MaxValue;
+            var maxCount = query.SelectType == Query.QuerySelectType.First ? 1 : Int32.MaxValue;
             var res = await GetFarmsResourcesAsync(query, env, maxCount);
 
             // Null entries are dropped here. The sequential aggregator leaves null slots for farms
@@ -157,7 +157,7 @@ namespace com.obrotro.wing.core.simpleaggregator
 
         public QueryResult findResources(Query query, Context env)
         {
-            var maxCount = query.SelectType == Query.QuerySelectType.ST_GET_AUTH_URL ? 1 : Int32.MaxValue;
+            var maxCount = query.SelectType == Query.QuerySelectType.First ? 1 : Int32.MaxValue;
             var res = GetFarmsResources(query, env, maxCount);
 
             var resultsAsArray = res.Where(res1 => res1 != null).ToArray();
@@ -240,7 +240,7 @@ namespace com.obrotro.wing.core.simpleaggregator
         {
             // Get the resources that we need.
             return results
-                .Where(res => res.Error == null && res.Status != QueryStatus.QS_UNKNOWN && res.FarmResources != null)
+                .Where(res => res.Error == null && res.Status != QueryStatus.NOT_APPLICABLE && res.FarmResources != null)
                 .SelectMany(res => res.FarmResources)
                 .Take(maxResources)
                 .ToList();
@@ -257,16 +257,16 @@ namespace com.obrotro.wing.core.simpleaggregator
         /// </returns>
         protected EnumerationResult findResourceSingleFarm(IProvider provider, Query query, Context env)
         {
-            // The status starts as QS_ERROR_GENERAL, so a non-IO exception keeps that status
+            // The status starts as PARTIAL_PERSISTENT, so a non-IO exception keeps that status
             // alongside the recorded error.
-            EnumerationResult result = new EnumerationResult() { Status = QueryStatus.QS_ERROR_GENERAL };
+            EnumerationResult result = new EnumerationResult() { Status = QueryStatus.PARTIAL_PERSISTENT };
             try
             {
                 QueryResult provResources = provider.findResources(query, env);
                 result.Status = provResources.Status;
-                // When the status is QS_UNKNOWN, FarmResources keeps its initial empty list and
+                // When the status is NOT_APPLICABLE, FarmResources keeps its initial empty list and
                 // ExtractResources skips it anyway.
-                if (provResources.Status != QueryStatus.QS_UNKNOWN)
+                if (provResources.Status != QueryStatus.NOT_APPLICABLE)
                 {
                     result.FarmResources = query.filter(provResources.Resources);
                 }
@@ -274,7 +274,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             catch (SourceIOException ex)
             {
                 result.Error = ex;
-                result.Status = QueryStatus.QS_ERROR_IO;
+                result.Status = QueryStatus.PARTIAL_TEMPORARY;
             }
             catch (Exception ex)
             {
@@ -294,12 +294,12 @@ namespace com.obrotro.wing.core.simpleaggregator
         /// </returns>
         protected async Task<EnumerationResult> findResourceSingleFarmAsync(IProvider provider, Query query, Context env)
         {
-            EnumerationResult result = new EnumerationResult() { Status = QueryStatus.QS_ERROR_GENERAL };
+            EnumerationResult result = new EnumerationResult() { Status = QueryStatus.PARTIAL_PERSISTENT };
             try
             {
                 var provResources = await provider.findResourcesAsync(query, env);
                 result.Status = provResources.Status;
-                if (provResources.Status != QueryStatus.QS_UNKNOWN)
+                if (provResources.Status != QueryStatus.NOT_APPLICABLE)
                 {
                     result.FarmResources = query.filter(provResources.Resources);
                 }
@@ -307,7 +307,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             catch (SourceIOException ex)
             {
                 result.Error = ex;
-                result.Status = QueryStatus.QS_ERROR_IO;
+                result.Status = QueryStatus.PARTIAL_TEMPORARY;
             }
             catch (Exception ex)
             {

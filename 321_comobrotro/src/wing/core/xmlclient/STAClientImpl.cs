@@ -76,13 +76,10 @@ namespace com.obrotro.wing.core.xmlclient
 			// With load balancing each request rotates through the STAs; without it the configured
 			// order decides which STA is tried first.
 			var selectorType = staGroup.UseLoadBalancing
-									? ServiceSelectorType.RoundRobinSelector
-									: ServiceSelectorType.OrderedSelector;
+									? ServiceSelectorType.LoadBalancer
+									: ServiceSelectorType.Failover;
 			servicePool = new ServicePool<STAElement>(selectorType, staGroup.StaURLs.ToList(),
-																staGroup.BypassDuration, failedServicePauseDuration: null,
-																beaconSelectedCallback: null,
-																leasingStatusTracker: null,
-																maximumRetries: 0);
+																staGroup.BypassDuration);
 
 			this.ioconfig = ioconfig;
 			this.staGroup = staGroup;

@@ -14,7 +14,6 @@ using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.StoreFront.Model.Roaming;
 using Obrotro.StoreFront.Model.Roaming.NetScalerConfiguration;
-using Microsoft.Practices.Composite;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.AuthTypeSelection
 {
@@ -85,13 +84,13 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.Auth
             callbackDescription = new StatusMessage()
             {
                 Text = Resources.GeneralSettingsControl_SilentAuthCallbackURL_Tooltip,
-                StatusType = StatusType.Info
+                StatusType = StatusType.Information
             };
 
             generatedCallbackInfo = new StatusMessage()
             {
                 Text = Resources.GatewayImportConfig_AuthTypeSelection_CallbackMessage,
-                StatusType = StatusType.Info
+                StatusType = StatusType.Information
             };
             // Both status messages must exist before this call because it adds them to the list.
             resetStatusItems();
@@ -326,8 +325,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.Auth
             }
 
             // Default result, used in case the worker leaves the out value unassigned. It carries
-            // an empty URL and a NotTested lookup.
-            DocumentValidationGateway validationResult = new DocumentValidationGateway("", "", false, CallbackLookupResult.NotTested, DocumentValidationSeverity.None);
+            // an empty URL and a lookup that was not attempted.
+            DocumentValidationGateway validationResult = new DocumentValidationGateway("", "", false, CallbackLookupResult.VerificationNotAttempted, DocumentValidationSeverity.Message);
 
             // This call may hang for up to 30 seconds on bad URLs in Domain-Joined environments, so it is moved to a separate thread
             DispatchWorkThenWait(

@@ -115,7 +115,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.PreI
             DisplayConflictPreview = true;
             StatusMessage displayText = new StatusMessage{
                 Text = statusText,
-                StatusType = StatusType.Optional
+                StatusType = StatusType.Information
             };
             AddStatusIfNotAlreadyPresent(displayText);
 

@@ -126,7 +126,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.VSer
             this.OkButtonAllowsCancel = true;
             this.OkText = Obrotro.Console.CommonControls.Properties.Resources.Button_Close;
 
-            this.WindowTitle = Stores.Properties.Resources.ImportAndSelectVserverViewModel_WindowTitle_Text;
+            this.WindowTitle = Admin.Stores.Properties.Resources.ImportAndSelectVserverViewModel_WindowTitle_Text;
             this.IsFileLoaded = false;
             this.GatewayItemSource = new ObservableCollection<GatewayDefinitionListItemViewModel>();
         }
@@ -170,7 +170,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Pages.Gateways.ImportConfig.VSer
                 if (!IsValid)
                 {
                     // This one message covers both a read failure and a null result.
-                    MessageBoxProvider.Show(Stores.Properties.Resources.ImportAndSelectVserverViewModel_InvalidReason_FileNotFound);
+                    MessageBoxProvider.Show(Admin.Stores.Properties.Resources.ImportAndSelectVserverViewModel_InvalidReason_FileNotFound);
                 }
                 else
                 {

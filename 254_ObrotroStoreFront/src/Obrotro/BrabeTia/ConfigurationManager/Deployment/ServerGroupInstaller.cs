@@ -1,4 +1,4 @@
-namespace Obrotro.BrabeTia.ConfigurationManager.Deployment
+namespace Obrotro.StoreFront.ConfigurationManager.Deployment
 {
     using System;
     using System.Collections.Generic;
@@ -6,12 +6,12 @@ namespace Obrotro.BrabeTia.ConfigurationManager.Deployment
     using System.Diagnostics;
 
     using Obrotro.DeliveryServices.Framework.Feature.Abstractions;
-    using Obrotro.BrabeTia.ConfigurationManager.Factory;
-    using Obrotro.BrabeTia.ConfigurationManager.Interfaces;
-    using Obrotro.BrabeTia.Model;
-    using Obrotro.BrabeTia.Model.Cluster;
-    using Obrotro.BrabeTiaConfiguration;
-    using Obrotro.BrabeTiaConfiguration.Interfaces;
+    using Obrotro.StoreFront.ConfigurationManager.Factory;
+    using Obrotro.StoreFront.ConfigurationManager.Interfaces;
+    using Obrotro.StoreFront.Model;
+    using Obrotro.StoreFront.Model.Cluster;
+    using Obrotro.StoreFrontConfiguration;
+    using Obrotro.StoreFrontConfiguration.Interfaces;
 
     /// <summary>
     /// Configuration class for adding the Server Group
@@ -91,7 +91,7 @@ namespace Obrotro.BrabeTia.ConfigurationManager.Deployment
                     // also join the administrators group.
                     if (featureInstance.FeatureClass.ActiveDirectoryGroups[0].Name.Equals("ObrotroClusterMembers"))
                     {
-                        this.SecurityGroupManagement.AddMemberToGroup(account, "ObrotroBrabeTiaAdministrators", true);
+                        this.SecurityGroupManagement.AddMemberToGroup(account, "ObrotroStoreFrontAdministrators", true);
                     }
                 }
 

@@ -1,4 +1,4 @@
-namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
+namespace Obrotro.StoreFront.ServerGroup.Cmdlets
 {
     using System;
     using System.Linq;
@@ -6,11 +6,11 @@ namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
     
     using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
     using Obrotro.DeliveryServices.Framework.Feature.Exceptions;
-    using Obrotro.BrabeTia.ConfigurationManager;
-    using Obrotro.BrabeTia.ConfigurationManager.Factory;
-    using Obrotro.BrabeTia.Model.Cluster;
-    using Obrotro.BrabeTia.PowerShellHelp.Attributes;
-    using Obrotro.BrabeTia.Properties;
+    using Obrotro.StoreFront.ConfigurationManager;
+    using Obrotro.StoreFront.ConfigurationManager.Factory;
+    using Obrotro.StoreFront.Model.Cluster;
+    using Obrotro.StoreFront.PowerShellHelp.Attributes;
+    using Obrotro.StoreFront.Properties;
 
     /// <summary>
     /// A cmdlet for getting the BrabeTia server group configuration.

@@ -1,4 +1,4 @@
-namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
+namespace Obrotro.StoreFront.ServerGroup.Cmdlets
 {
     using System;
     using System.DirectoryServices.ActiveDirectory;
@@ -6,16 +6,17 @@ namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
     using System.Management.Automation;
 
     using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+    using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
     using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
     using Obrotro.DeliveryServices.Framework.Utilities;
-    using Obrotro.BrabeTia.ConfigurationManager;
-    using Obrotro.BrabeTia.ConfigurationManager.Factory;
-    using Obrotro.BrabeTia.Model.Cluster;
-    using Obrotro.BrabeTia.Model.WindowsServices.Pnrs;
-    using Obrotro.BrabeTia.PowerShellHelp.Attributes;
-    using Obrotro.BrabeTia.Properties;
-    using Obrotro.BrabeTia.WindowsServices.ConfigurationReplication;
-    using Obrotro.BrabeTiaConfiguration;
+    using Obrotro.StoreFront.ConfigurationManager;
+    using Obrotro.StoreFront.ConfigurationManager.Factory;
+    using Obrotro.StoreFront.Model.Cluster;
+    using Obrotro.StoreFront.Model.WindowsServices.Pnrs;
+    using Obrotro.StoreFront.PowerShellHelp.Attributes;
+    using Obrotro.StoreFront.Properties;
+    using Obrotro.StoreFront.WindowsServices.ConfigurationReplication;
+    using Obrotro.StoreFrontConfiguration;
 
     /// <summary>
     /// A cmdlet for removing a server from the brabetia server group.
@@ -83,7 +84,7 @@ namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
                         // is Applied, Failed, Rejected or NotInCluster. Any other state writes a
                         // warning and changes nothing.
                         if (!IsCompleteState(updateStatus)
-                            && updateStatus != ServiceStatus.UpdateStatus.NotInCluster)
+                            && updateStatus != ServiceStatus.UpdateStatus.Idle)
                         {
                             WriteWarning(Resources.ClusterServiceBusy);
                             return;
@@ -200,9 +201,9 @@ namespace Obrotro.BrabeTia.ServerGroup.Cmdlets
             // false.
             switch(status)
             {
-                case ServiceStatus.UpdateStatus.Applied:
-                case ServiceStatus.UpdateStatus.Failed:
-                case ServiceStatus.UpdateStatus.Rejected:
+                case ServiceStatus.UpdateStatus.Complete:
+                case ServiceStatus.UpdateStatus.Errored:
+                case ServiceStatus.UpdateStatus.Faulted:
                     return true;
             }
 

@@ -1,18 +1,18 @@
-namespace Obrotro.BrabeTia.WindowsServices.CredentialWallet
+namespace Obrotro.StoreFront.WindowsServices.CredentialWallet
 {
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Security.Cryptography.X509Certificates;
     using Obrotro.DeliveryServices.Framework.Utilities;
-    using Obrotro.BrabeTia.ConfigurationManager.Deployment;
-    using Obrotro.BrabeTia.ConfigurationManager.Factory;
-    using Obrotro.BrabeTia.ConfigurationManager.Interfaces;
-    using Obrotro.BrabeTia.Model;
-    using Obrotro.BrabeTia.Model.WindowsServices.Common;
-    using Obrotro.BrabeTia.Model.WindowsServices.CredentialWallet;
-    using Obrotro.BrabeTiaConfiguration;
-    using Obrotro.BrabeTiaConfiguration.Interfaces;
+    using Obrotro.StoreFront.ConfigurationManager.Deployment;
+    using Obrotro.StoreFront.ConfigurationManager.Factory;
+    using Obrotro.StoreFront.ConfigurationManager.Interfaces;
+    using Obrotro.StoreFront.Model;
+    using Obrotro.StoreFront.Model.WindowsServices.Common;
+    using Obrotro.StoreFront.Model.WindowsServices.CredentialWallet;
+    using Obrotro.StoreFrontConfiguration;
+    using Obrotro.StoreFrontConfiguration.Interfaces;
 
     /// <summary>
     /// Installs the Credential Wallet Windows service and sets up its in-memory wallet for
@@ -114,7 +114,7 @@ namespace Obrotro.BrabeTia.WindowsServices.CredentialWallet
                 // certificate whose thumbprint is listed under "CredentialWallet".
                 management.InMemoryCredentialWallet.ReplicateOnWrite = true;
                 var auth = management.InMemoryCredentialWallet.Endpoint.Authentication;
-                auth.AuthenticationMode = AuthenticationMode.CertificateMatch;
+                auth.AuthenticationMode = AuthenticationMode.Certificate;
                 auth.ServerCertificate.StoreName = "Obrotro Delivery Services";
                 auth.ServerCertificate.StoreLocation = StoreLocation.LocalMachine;
                 auth.ServerCertificate.Thumbprint = certificate.Thumbprint;

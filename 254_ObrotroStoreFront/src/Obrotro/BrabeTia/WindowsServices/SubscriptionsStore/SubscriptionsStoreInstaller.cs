@@ -1,4 +1,4 @@
-namespace Obrotro.BrabeTia.WindowsServices.SubscriptionsStore
+namespace Obrotro.StoreFront.WindowsServices.SubscriptionsStore
 {
     using System;
     using System.Collections.Generic;
@@ -8,14 +8,14 @@ namespace Obrotro.BrabeTia.WindowsServices.SubscriptionsStore
     using Obrotro.DeliveryServices.Framework.Feature.Abstractions;
     using Obrotro.DeliveryServices.Framework.Tenant;
     using Obrotro.DeliveryServices.Framework.Utilities;
-    using Obrotro.BrabeTia.ConfigurationManager.Deployment;
-    using Obrotro.BrabeTia.ConfigurationManager.Factory;
-    using Obrotro.BrabeTia.ConfigurationManager.Interfaces;
-    using Obrotro.BrabeTia.Model;
-    using Obrotro.BrabeTia.Model.WindowsServices.Common;
-    using Obrotro.BrabeTia.Model.WindowsServices.SubscriptionStore;
-    using Obrotro.BrabeTiaConfiguration;
-    using Obrotro.BrabeTiaConfiguration.Interfaces;
+    using Obrotro.StoreFront.ConfigurationManager.Deployment;
+    using Obrotro.StoreFront.ConfigurationManager.Factory;
+    using Obrotro.StoreFront.ConfigurationManager.Interfaces;
+    using Obrotro.StoreFront.Model;
+    using Obrotro.StoreFront.Model.WindowsServices.Common;
+    using Obrotro.StoreFront.Model.WindowsServices.SubscriptionStore;
+    using Obrotro.StoreFrontConfiguration;
+    using Obrotro.StoreFrontConfiguration.Interfaces;
 
     /// <summary>
     /// Installer to configure the SubscriptionStore Service
@@ -144,7 +144,7 @@ namespace Obrotro.BrabeTia.WindowsServices.SubscriptionsStore
                 // On both endpoints, one certificate serves as the server certificate and as the
                 // only thumbprint added for the "SubscriptionsStore" entry.
                 var notifyAuth = syncManagement.SubscriptionSynchronisation.LocalCluster.ClusterNotfication.Endpoint.Authentication;
-                notifyAuth.AuthenticationMode = AuthenticationMode.CertificateMatch;
+                notifyAuth.AuthenticationMode = AuthenticationMode.Certificate;
                 notifyAuth.ServerCertificate.StoreLocation = StoreLocation.LocalMachine;
                 notifyAuth.ServerCertificate.StoreName = "Obrotro Delivery Services";
                 notifyAuth.ServerCertificate.Thumbprint = certificate.Thumbprint;
@@ -152,7 +152,7 @@ namespace Obrotro.BrabeTia.WindowsServices.SubscriptionsStore
 
                 Trace.WriteLine(string.Format("SubscriptionsStoreInstaller::AddSubscriptionsStore: Configuring Subscription sync database endpoint with certificate: {0}", certificate.Thumbprint));
                 var replicationAuth = syncManagement.SubscriptionSynchronisation.LocalCluster.SynchronisationStateData.Replication.Endpoint.Authentication;
-                replicationAuth.AuthenticationMode = AuthenticationMode.CertificateMatch;
+                replicationAuth.AuthenticationMode = AuthenticationMode.Certificate;
                 replicationAuth.ServerCertificate.StoreLocation = StoreLocation.LocalMachine;
                 replicationAuth.ServerCertificate.StoreName = "Obrotro Delivery Services";
                 replicationAuth.ServerCertificate.Thumbprint = certificate.Thumbprint;

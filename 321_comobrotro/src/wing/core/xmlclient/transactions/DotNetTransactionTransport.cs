@@ -104,7 +104,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions
                     this.setRequestURL(credentials != null);
                     Tracer.WriteVerbose("sendRequestPacket: creating HttpWebRequest for: " + RequestUrl);
                     this.request = (HttpWebRequest)WebRequest.Create(RequestUrl);
-                    this.request.ProtocolVersion = new Version(1, 1);
+                    this.request.ProtocolVersion = new System.Version(1, 1);
                     this.request.Method = "POST";
                     this.request.ContentType = HTTP_CONTENTTYPE_CHARLOTTE;
                     this.request.KeepAlive = true;
@@ -186,7 +186,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions
                     this.setRequestURL(credentials != null);
                     Tracer.WriteVerbose("sendRequestPacket: creating HttpWebRequest for: " + this.RequestUrl);
                     this.request = (HttpWebRequest)WebRequest.Create(this.RequestUrl);
-                    this.request.ProtocolVersion = new Version(1, 1);
+                    this.request.ProtocolVersion = new System.Version(1, 1);
                     this.request.Method = "POST";
                     this.request.ContentType = HTTP_CONTENTTYPE_CHARLOTTE;
                     this.request.KeepAlive = true;

@@ -733,6 +733,17 @@ namespace com.obrotro.wing.core.xmlclient.transactions
             ErrorResponsePacket.handleError(errorInfo);
         }
 
+        /// <summary>
+        /// Raises the response's error with the given values attached to the exception.
+        /// </summary>
+        protected void HandleResponseError(XmlMessage response, Dictionary<string, object> properties)
+        {
+            var errorInfo = createErrorInfoFromResponse(response);
+            errorInfo.Properties = properties;
+            errorInfo.RequestUrl = this.RequestUrl;
+            ErrorResponsePacket.handleError(errorInfo);
+        }
+
         protected virtual XmlServiceErrorInfo createErrorInfoFromResponse(XmlMessage response)
         {
             // A missing ErrorId field, or one that is not a string, gives a null errorId.

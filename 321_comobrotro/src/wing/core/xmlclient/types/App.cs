@@ -100,7 +100,7 @@ namespace com.obrotro.wing.core.xmlclient.types
             this.serverType = serverType;
             // clientTypes is copied so later changes to the caller's array do not reach this
             // object.
-            this.clientTypes = clientTypes != null ? GalretiaArrays.CreateCopy(clientTypes) : null;
+            this.clientTypes = clientTypes != null ? CtxArrays.CreateCopy(clientTypes) : null;
             this.zoneIds = zoneIds;
             // When omitted, ContentAddress stays null and IsContent stays clear, because typeFlags
             // starts at zero.
@@ -110,7 +110,7 @@ namespace com.obrotro.wing.core.xmlclient.types
             IsDesktop = isDesktop;
             FileTypes = fileTypes;
             if (clientTypes != null)
-                this.clientTypes = GalretiaArrays.CreateCopy(clientTypes);
+                this.clientTypes = CtxArrays.CreateCopy(clientTypes);
             // Settings always starts with defaults; applySettings overlays later values onto it.
             Settings = new AppSettings();
         }

@@ -125,6 +125,25 @@ namespace com.obrotro.wing.core.xmlclient.types
 
 		}
 
+        /// <summary>
+        /// The error a service answered, with the arguments, internal error, resolutions and values
+        /// that came with it.
+        /// </summary>
+        public TransactionStatusException(string errorId, util.XmlServiceErrorInfo errorInfo)
+            : base(errorId, errorInfo.Arguments)
+        {
+            RequestClass = errorInfo.RequestClass;
+            RequestUrl = errorInfo.RequestUrl;
+            InternalErrorType = errorInfo.InternalErrorType;
+            InternalError = errorInfo.InternalErrorValue;
+            BrowserError = errorInfo.BrowserErrorValue;
+            SuggestedResolutions = errorInfo.SuggestedResolutions ?? new ErrorResolution[0];
+            if (errorInfo.Properties != null)
+            {
+                addProperties(errorInfo.Properties);
+            }
+        }
+
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         /// <summary>
         /// Get properties attached to the exception.

@@ -18,8 +18,8 @@ namespace com.obrotro.wing.core.xmlclient.util
 		{
 			var valueMapping = new Dictionary<string, SubscriptionAction>
 										{
-											{SubscribeActionString, SubscriptionAction.SUBSCRIBE},
-											{UnsubscribeActionString, SubscriptionAction.UNSUBSCRIBE}
+											{SubscribeActionString, SubscriptionAction.Subscribe},
+											{UnsubscribeActionString, SubscriptionAction.Unsubscribe}
 										};
 
 

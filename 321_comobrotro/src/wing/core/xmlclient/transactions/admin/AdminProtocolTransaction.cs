@@ -23,7 +23,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.admin
                 connConfig.Transport.ToString(),
                 connConfig.Address.Host,
                 connConfig.Address.Port,
-                connConfig.AdminPath,
+                ADMIN_PROTOCOL_PATH,
                 connConfig.Address.Host,
                 connConfig.SSLRelayPort,
                 connConfig.ScopeGuid,

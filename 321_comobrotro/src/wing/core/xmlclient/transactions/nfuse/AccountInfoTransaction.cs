@@ -22,6 +22,16 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse
         /// Each entry holds the error type, the error text, the account name, the account type, and
         /// a trailing null slot.
         /// </summary>
+        /// <summary>Positions of the entries of a lookup failure, as StoreLookupError writes them.</summary>
+        public enum LookupFailuresEntriesIndex
+        {
+            XMLERRORTYPE = 0,
+            XMLCAUSE = 1,
+            DOMAIN = 2,
+            DOMAINTYPE = 3,
+            EXCEPTION = 4
+        }
+
         public List<object[]> LookupFailures { get; private set; }
         public Dictionary<AccountInformation, FullAccountInfo> FullAccountInfoMap { get; private set; }
 

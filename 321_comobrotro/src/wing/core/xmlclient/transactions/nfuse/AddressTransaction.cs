@@ -15,6 +15,7 @@ using Obrotro.DeliveryServices.ServiceLocator;
 using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using NFuseProtocol;
+using Obrotro.DeliveryServices.Authentication.CredentialSecurity;
 using Private.Logging;
 
 namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
@@ -186,7 +187,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
                 addresstype = addressType
             };
             if (ClientCookies != null) {
-                request.ClientCookie = ClientCookies.ConvertArray(cc => new TClientCookie {
+                request.ClientCookie = CollectionUtils.ConvertArray(ClientCookies, cc => new TClientCookie {
                     name = cc.Name,
                     ClientCookie = cc.Value,
                 });

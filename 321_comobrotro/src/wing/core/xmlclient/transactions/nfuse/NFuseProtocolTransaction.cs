@@ -102,18 +102,19 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
 
         /// <summary>
         /// Every answer must be of the expected type; an answer of another type that carries an
-        /// error id is raised as that error, anything else (or no answer) is bad syntax.
+        /// error id is raised as that error, anything else (or no answer) is bad syntax. The
+        /// transport's answer array has empty slots after the answers it read; they are skipped.
         /// </summary>
         private List<TResponse> CheckResponses<TResponse>(XmlMessage[] responses) where TResponse : class, XmlMessage {
-            if (responses == null || responses.Length == 0) {
+            if (responses == null || responses.All(response => response == null)) {
                 throw new WireException("BadCharlotteSyntax");
             }
             var result = new List<TResponse>();
-            foreach (var response in responses) {
+            foreach (var response in responses.Where(response => response != null)) {
                 ReadLeasingStatus(response);
                 var expected = response as TResponse;
                 if (expected == null) {
-                    if (response != null && response.getObjectField("ErrorId") is string) {
+                    if (response.getObjectField("ErrorId") is string) {
                         handleResponseError(response);
                     }
                     throw new WireException("BadCharlotteSyntax");
@@ -124,7 +125,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
         }
 
         private void ReadLeasingStatus(XmlMessage response) {
-            switch (response == null ? null : response.getObjectField(LEASING_STATUS) as string) {
+            switch (response.getObjectField(LEASING_STATUS) as string) {
                 case NFuseDtd.LeasingStatus_working: LeasingStatus = wi.types.LeasingStatus.Working; break;
                 case NFuseDtd.LeasingStatus_leasing: LeasingStatus = wi.types.LeasingStatus.Leasing; break;
                 case NFuseDtd.LeasingStatus_pendingfailed: LeasingStatus = wi.types.LeasingStatus.PendingFailed; break;
@@ -152,6 +153,13 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
             if (tracker != null && status.HasValue) {
                 tracker[service] = status.Value;
             }
+        }
+
+        /// <summary>
+        /// True when the transaction's service reported that it runs in leasing mode.
+        /// </summary>
+        public static bool IsLeasing(this ParsedTransaction transaction) {
+            return (transaction as ILeasingStatusAwareTransaction)?.LeasingStatus == wi.types.LeasingStatus.Leasing;
         }
     }
 }
