@@ -12,3 +12,6 @@ using System.Runtime.CompilerServices;
 
 // The roaming records section (063) links each service record's gateway references to their gateways.
 [assembly: InternalsVisibleTo("Obrotro.DeliveryServices.RoamingRecords.Configuration")]
+
+// The StoreFront cmdlets (254) rename a token service's audiences when the host base URL changes.
+[assembly: InternalsVisibleTo("Obrotro.StoreFront")]

@@ -46,7 +46,7 @@ namespace Resources.Tests.WingCore
 
             var farm = cfg.MPSFarmConfigs.Single();
             Assert.Equal("Farm1", farm.Name);
-            Assert.Equal(new[] { "srv1:8080", "srv2:443" }, farm.Connections.Select(c => c.Address + ":" + c.Port));
+            Assert.Equal(new[] { "srv1:8080", "srv2:443" }, farm.Connections.Select(c => c.Address.ToString()));
             Assert.Same(XMLServiceTransport.HTTPS, farm.Connections[1].Transport);
             Assert.Equal(new[] { ClientType.ICA_30, ClientType.RDP, ClientType.RADE }, cfg.GlobalConfig.ClientTypes);
 

@@ -27,6 +27,16 @@ namespace com.obrotro.authentication {
 			return authority;
 		}
 
+		/// <summary>The account, or the given value when there is none.</summary>
+		public string getAccount(string defaultValue) {
+			return account ?? defaultValue;
+		}
+
+		/// <summary>The authority, or the given value when there is none.</summary>
+		public string getAuthority(string defaultValue) {
+			return authority ?? defaultValue;
+		}
+
 		public string getAuthorityType() {
 			return authorityType;
 		}

@@ -61,5 +61,13 @@ namespace com.obrotro.wing
             }
             return null;
         }
+
+        /// <summary>
+        /// "On" for true, "Off" for false, and the given default for no value: the inverse of parseOnOff.
+        /// </summary>
+        public static string boolToIcaConstant(bool? value, string defaultValue)
+        {
+            return value.HasValue ? (value.Value ? VALUE_ON : VALUE_OFF) : defaultValue;
+        }
     }
 }

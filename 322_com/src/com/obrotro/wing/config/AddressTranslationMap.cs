@@ -28,6 +28,14 @@ namespace com.obrotro.wing.config {
 		}
 
 		/// <summary>
+		/// The address the map gives for one the farm answered; an address without a port is taken on
+		/// the protocol's default port, so rules that name that port apply to it.
+		/// </summary>
+		public ServiceAddress evaluate(ServiceAddress address, int defaultPort) {
+			return address == null ? null : Translate(address.EnsurePortSpecified(defaultPort));
+		}
+
+		/// <summary>
 		/// A rule's "from" address without a port matches any port of its host; a "to" address
 		/// without a port keeps the original port. An address no rule matches stays as it is.
 		/// </summary>

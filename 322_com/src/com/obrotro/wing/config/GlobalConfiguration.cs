@@ -28,6 +28,24 @@ namespace com.obrotro.wing.config
         public int NetworkConnectTimeoutMillis { get; set; }
         public RevocationPolicyTypes CertRevocationPolicy { get; set; }
         public TimeSpan BackgroundHealthCheckPollingPeriod { get; set; }
+
+        /// <summary>Farms are checked in the background only when a polling period is set.</summary>
+        public bool BackgroundHealthCheckPollingEnabled
+        {
+            get { return this.BackgroundHealthCheckPollingPeriod > TimeSpan.Zero; }
+        }
+
+        /// <summary>The sockets each pool keeps open when socket pooling is on.</summary>
+        public int NumberOfPooledSockets { get; set; }
+
+        /// <summary>Desktops are listed and launched as applications.</summary>
+        public bool TreatDesktopsAsApps { get; set; }
+
+        /// <summary>The name of the registered provider of VDA logon data; none when empty.</summary>
+        public string VdaLogonDataProviderName { get; set; }
+
+        /// <summary>Which full-size icon data is asked of the farms.</summary>
+        public FullIconDataType RequestFullIconDataByPreference { get; set; }
         public bool AdvancedHealthCheck { get; set; }
         public MultiFarmAuthMode MultiFarmAuthenticationMode { get; set; }
         public bool SuppressDuplicateResources { get; set; }

@@ -10,9 +10,9 @@ namespace com.obrotro.wing.config
     public class HighColorIcons
     {
         public const int SIZE_NONE = 0;
-        public const int SIZE_16 = 16;
-        public const int SIZE_32 = 32;
-        public const int SIZE_48 = 48;
+        public const int SIZE_16 = 1;
+        public const int SIZE_32 = 2;
+        public const int SIZE_48 = 4;
 
         private readonly List<int> sizes = new List<int>();
 
@@ -31,6 +31,17 @@ namespace com.obrotro.wing.config
                 throw new InvalidOperationException("Icon size " + size + " can't be added to " + string.Join(",", sizes));
             }
             sizes.Add(size);
+        }
+
+        /// <summary>The sizes asked for, as a mask of the SIZE_ flags.</summary>
+        public int getSizes()
+        {
+            int mask = SIZE_NONE;
+            foreach (int size in sizes)
+            {
+                mask |= size;
+            }
+            return mask;
         }
 
         public IList<int> getIconSizes()

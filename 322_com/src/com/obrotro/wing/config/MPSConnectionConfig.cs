@@ -17,7 +17,7 @@ namespace com.obrotro.wing.config {
 		/// </summary>
 		public MPSConnectionConfig(MPSConnectionConfig template) {
 			this.Name = template.Name;
-			this.Address = template.Address;
+			this.host = template.host;
 			this.Port = template.Port;
 			this.SSLRelayPort = template.SSLRelayPort;
 			this.Transport = template.Transport;
@@ -29,7 +29,20 @@ namespace com.obrotro.wing.config {
 
 		public string Name { get; private set; }
 
-		public string Address { get; set; }
+		private string host;
+
+		/// <summary>
+		/// The server and its XML service port; setting an address with a port sets the port too.
+		/// </summary>
+		public ServiceAddress Address {
+			get { return new ServiceAddress(host, Port); }
+			set {
+				host = value == null ? null : value.Host;
+				if (value != null && !value.HasUnspecifiedPort) {
+					Port = value.Port;
+				}
+			}
+		}
 
 		public int Port { get; set; }
 
@@ -51,11 +64,22 @@ namespace com.obrotro.wing.config {
 		public void SetAddressFromString(string address) {
 			int colon = address.LastIndexOf(':');
 			if (colon < 0) {
-				this.Address = address;
+				this.host = address;
 				return;
 			}
-			this.Address = address.Substring(0, colon);
+			this.host = address.Substring(0, colon);
 			this.Port = int.Parse(address.Substring(colon + 1));
+		}
+
+		/// <summary>The server's host name (of the service URL when one is set).</summary>
+		public string GetHostName() {
+			Uri uri;
+			return ServiceUrl != null && Uri.TryCreate(ServiceUrl, UriKind.Absolute, out uri) ? uri.Host : host;
+		}
+
+		/// <summary>Where the service is, for messages: its URL, or its host and port.</summary>
+		public string GetFriendlyLocationString() {
+			return ServiceUrl ?? Address.ToString();
 		}
 
 		/// <summary>

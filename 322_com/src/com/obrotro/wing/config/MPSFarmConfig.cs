@@ -43,6 +43,9 @@ namespace com.obrotro.wing.config {
 
 		public bool LegacyWorkspaceControl { get; set; }
 
+		/// <summary>Launches log on with a ticket the farm issues in place of the user's credentials.</summary>
+		public bool UseTicketing { get; set; } = true;
+
 		public string RestrictPoPs { get; set; }
 
 		public string Product { get; set; }

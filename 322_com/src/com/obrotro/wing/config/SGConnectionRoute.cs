@@ -14,7 +14,22 @@ namespace com.obrotro.wing.config {
 			this.InternalRoute = new SimpleConnectionRoute { UseAlternateAddress = false };
 		}
 
+		/// <summary>A route through a gateway found at launch (by its SSL proxy host).</summary>
+		public SGConnectionRoute(HostAndPort sslProxyHost, IStaClient staClient)
+			: this(sslProxyHost.Host, sslProxyHost.Port, staClient) {
+		}
+
 		public string Server { get; private set; }
+
+		/// <summary>The gateway's host, as clients connect to it.</summary>
+		public string GatewayAddress {
+			get { return Server; }
+		}
+
+		/// <summary>The gateway's port; 443 when the configuration names none.</summary>
+		public int GatewayPort {
+			get { return Port ?? 443; }
+		}
 
 		/// <summary>Null when the configuration names no port.</summary>
 		public int? Port { get; private set; }

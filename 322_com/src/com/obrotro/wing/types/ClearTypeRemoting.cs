@@ -24,5 +24,18 @@ namespace com.obrotro.wing.types
         {
             return name;
         }
+
+        /// <summary>The value of the given name (case ignored); null for null or an unknown name.</summary>
+        public static ClearTypeRemoting fromString(string str)
+        {
+            foreach (var value in new[] { FONT_SMOOTHING_NONE, FONT_SMOOTHING_CLIENT_DEFAULT })
+            {
+                if (string.Equals(value.name, str, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
     }
 }

@@ -31,6 +31,19 @@ namespace com.obrotro.wing.types
             return name;
         }
 
+        /// <summary>The value of the given name (case ignored); null for null or an unknown name.</summary>
+        public static ColorDepth fromString(string str)
+        {
+            foreach (var value in new[] { COLOR_16, COLOR_256, COLOR_HIGH, COLOR_TRUE })
+            {
+                if (string.Equals(value.name, str, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// Reads an ICA file's DesiredColor value (1, 2, 4 or 8); any other value gives null.
         /// </summary>

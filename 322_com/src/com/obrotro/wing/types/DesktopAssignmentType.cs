@@ -27,5 +27,18 @@ namespace com.obrotro.wing.types
         {
             return name;
         }
+
+        /// <summary>The value of the given name (case ignored); null for null or an unknown name.</summary>
+        public static DesktopAssignmentType fromString(string str)
+        {
+            foreach (var value in new[] { SHARED, ASSIGNED, ASSIGN_ON_FIRST_USE })
+            {
+                if (string.Equals(value.name, str, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
     }
 }

@@ -35,6 +35,19 @@ namespace com.obrotro.wing.types
             return name;
         }
 
+        /// <summary>The value of the given name (case ignored); null for null or an unknown name.</summary>
+        public static EncryptionLevel fromString(string str)
+        {
+            foreach (var value in new[] { BASIC, RC5_LOGIN, RC5_40, RC5_56, RC5_128 })
+            {
+                if (string.Equals(value.name, str, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// Case is ignored; an unmatched value (or null) gives null.
         /// </summary>

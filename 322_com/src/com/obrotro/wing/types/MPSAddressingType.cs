@@ -19,6 +19,9 @@ namespace com.obrotro.wing.types
         [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
         public static readonly MPSAddressingType IPv4_PORT = new MPSAddressingType("IPv4-PORT");
 
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly MPSAddressingType URI = new MPSAddressingType("URI");
+
         private readonly string name;
 
         private MPSAddressingType(string name)

@@ -30,5 +30,18 @@ namespace com.obrotro.wing.types
         {
             return name;
         }
+
+        /// <summary>The value of the given name (case ignored); null for null or an unknown name.</summary>
+        public static StreamingLicenseType fromString(string str)
+        {
+            foreach (var value in new[] { ONLINE, OFFLINE, ONLINE_STREAMING, OFFLINE_STREAMING })
+            {
+                if (string.Equals(value.name, str, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return value;
+                }
+            }
+            return null;
+        }
     }
 }

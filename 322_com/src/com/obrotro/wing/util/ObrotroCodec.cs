@@ -2,7 +2,7 @@ namespace com.obrotro.wing.util
 {
 	/// <summary>
 	/// Text-safe byte encodings used in launch files and identifiers: "A to P" writes each byte as
-	/// two letters from 'A' to 'P' (high half first), and XOR masks each byte with a key.
+	/// two letters from 'A' to 'P' (high half first), XOR masks each byte with a key, and base64.
 	/// </summary>
 	public static class ObrotroCodec
 	{
@@ -25,6 +25,33 @@ namespace com.obrotro.wing.util
 				result[i] = (byte)(data[i] ^ key);
 			}
 			return result;
+		}
+
+		/// <summary>The inverse of encodeAtoP.</summary>
+		public static byte[] decodeAtoP(string data)
+		{
+			var result = new byte[data.Length / 2];
+			for (int i = 0; i < result.Length; i++)
+			{
+				result[i] = (byte)(((data[2 * i] - 'A') << 4) | (data[2 * i + 1] - 'A'));
+			}
+			return result;
+		}
+
+		/// <summary>XOR is its own inverse.</summary>
+		public static byte[] decodeXOR(byte[] data, byte key)
+		{
+			return encodeXOR(data, key);
+		}
+
+		public static char[] b64Encode(byte[] data)
+		{
+			return System.Convert.ToBase64String(data).ToCharArray();
+		}
+
+		public static byte[] base64Decode(char[] data)
+		{
+			return System.Convert.FromBase64CharArray(data, 0, data.Length);
 		}
 	}
 }
