@@ -8,6 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 using Obrotro.DeliveryServices.Framework;
 using Obrotro.DeliveryServices.Framework.FeatureToggle;
 using Obrotro.DeliveryServices.Framework.Utilities;
+using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
 using Obrotro.DeliveryServices.Web.IISInterfaces;
 using Obrotro.StoreFront.ConfigurationManager.Deployment;
 using Obrotro.StoreFront.ConfigurationManager.Factory;

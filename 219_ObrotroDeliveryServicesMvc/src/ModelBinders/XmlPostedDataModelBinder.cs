@@ -29,7 +29,7 @@ namespace Obrotro.DeliveryServices.Mvc.ModelBinders
                     object result = serializer.Deserialize(reader);
                     if (Tracer.TraceVerbose)
                     {
-                        Tracer.WriteVerbose("Parsed xml content of type '{0}':\r\n{1}", modelType.FullName, result.Format());
+                        Tracer.WriteVerbose("Parsed xml content of type '{0}':\r\n{1}", modelType.FullName, XmlFormatterUtilities.Format(result));
                     }
                     // Guards against a result that is not of the target type; that also falls
                     // through to null.
