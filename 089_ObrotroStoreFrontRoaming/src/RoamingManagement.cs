@@ -3,6 +3,7 @@ namespace Obrotro.StoreFront.Roaming
     #region references
 
     using Obrotro.DeliveryServices.CoreUtilities;
+    using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO;
     using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO.Discovery;
     using Obrotro.StoreFront.ConfigurationManager;
     using Obrotro.StoreFront.ConfigurationManager.Factory;
@@ -456,39 +457,36 @@ namespace Obrotro.StoreFront.Roaming
                         storeServiceRecord.Gateways.Any(gw => gw.Reference.Equals(gateway.Id) && gw.Default);
 
                     authType auth;
-                    // Domain logon with a username/password smart-card fallback maps to the same
-                    // combined type as DomainOrSmartCard; every other fallback is decided by Logon
-                    // alone.
-                    if (gateway.Logon == GatewayLogonType.Domain && gateway.SmartCardFallback == GatewayLogonType.UsernamePassword)
+                    // A smart card logon publishes its fallback (or GatewayKnows); every other
+                    // logon is decided by Logon alone.
+                    if (gateway.Logon == GatewayLogonType.SmartCard)
                     {
-                        auth = authType.DomainOrTwoFactor;
+                        auth = DiscoveryDtoUtilities.GetGatewayAuthType(authType.SmartCard,
+                            gateway.SmartCardFallback == GatewayLogonType.UsedForHDXOnly ? authType.None : (authType)Enum.Parse(typeof(authType), gateway.SmartCardFallback.ToString()));
                     }
                     else
                     {
                         switch (gateway.Logon)
                         {
-                            case GatewayLogonType.CertificateThenDomain:
-                                auth = authType.CertificateAndDomain;
+                            case GatewayLogonType.RSA:
+                                auth = authType.RSA;
                                 break;
-                            case GatewayLogonType.Certificate:
-                                auth = authType.Certificate;
+                            case GatewayLogonType.DomainAndRSA:
+                                auth = authType.DomainAndRSA;
                                 break;
-                            case GatewayLogonType.DomainOrSmartCard:
-                                auth = authType.DomainOrTwoFactor;
+                            case GatewayLogonType.SMS:
+                                auth = authType.SMS;
                                 break;
-                            case GatewayLogonType.DomainThenToken:
-                                auth = authType.DomainAndToken;
-                                break;
-                            case GatewayLogonType.TokenThenDomain:
-                                auth = authType.TokenAndDomain;
+                            case GatewayLogonType.GatewayKnows:
+                                auth = authType.GatewayKnows;
                                 break;
                             case GatewayLogonType.Domain:
                                 auth = authType.Domain;
                                 break;
-                            // Logon types not listed here are written as Undefined rather than
+                            // Logon types not listed here are written as None rather than
                             // failing.
                             default:
-                                auth = authType.Undefined;
+                                auth = authType.None;
                                 break;
                         }
                     }
@@ -500,7 +498,7 @@ namespace Obrotro.StoreFront.Roaming
                         Default = defaultGateway,
                         Location = gateway.Location != null ? gateway.Location.AbsoluteUri : "",
                         Name = gateway.Name,
-                        RewriteMode = rewriteModeType.Cookie
+                        RewriteMode = (rewriteModeType)Enum.Parse(typeof(rewriteModeType), gateway.RWMode, true)
                     };
                     gtList.Add(gt);
                 }
@@ -657,7 +655,7 @@ namespace Obrotro.StoreFront.Roaming
             var serviceRecordsAdded = false;
 
             // Create discovery Record if there isnt one
-            if (discoveryServices.FirstOrDefault(sr => sr.Type == ServiceType.Discovery) == null)
+            if (discoveryServices.FirstOrDefault(sr => sr.Type == ServiceType.Store) == null)
             {
                 var discoveryPath = HostUtilities.JoinUrlFragments(store.VirtualPath, "/discovery");
                 // The record id is the CRC32 of the lower-cased discovery path, so the same store
@@ -670,7 +668,7 @@ namespace Obrotro.StoreFront.Roaming
             // Create remote access service Record if there isnt one
             if (useVpn)
             {
-                if (discoveryServices.FirstOrDefault(sr => sr.Type == ServiceType.RemoteAccess) == null)
+                if (discoveryServices.FirstOrDefault(sr => sr.Type == ServiceType.VPN) == null)
                 {
                     var remoteAccessPath = HostUtilities.JoinUrlFragments(store.VirtualPath, "/discovery");
                     // The remote access record is hashed from the same discovery path but passes
@@ -741,8 +739,8 @@ namespace Obrotro.StoreFront.Roaming
             if (account == null)
             {
                 // A store without an account gets one with no remote access; the check below
-                // raises it to Clientless when the store has gateways.
-                account = roaming.AddGlobalAccount(store, Guid.NewGuid().ToString(), store.FriendlyName, string.Empty, true, UpdaterType.Store, RemoteAccessType.None);
+                // raises it to StoresOnly when the store has gateways.
+                account = roaming.AddGlobalAccount(store, Guid.NewGuid().ToString(), store.FriendlyName, string.Empty, true, UpdaterType.Obrotro, RemoteAccessType.None);
             }
 
             var allGateways = store.Gateways.Select(gw => gw.Key).ToList();
@@ -757,10 +755,10 @@ namespace Obrotro.StoreFront.Roaming
             }
             else
             {
-                // An existing access type other than None, such as FullAccess, is kept unchanged.
+                // An existing access type other than None, such as FullVPN, is kept unchanged.
                 if (account.RemoteAccessType == RemoteAccessType.None)
                 {
-                    account.RemoteAccessType = RemoteAccessType.Clientless;
+                    account.RemoteAccessType = RemoteAccessType.StoresOnly;
                 }
             }
         }
@@ -967,8 +965,8 @@ namespace Obrotro.StoreFront.Roaming
                 var account = roaming.Roaming.Accounts.GetAccountForStore(store);
                 if (account == null)
                 {
-                    account = roaming.AddGlobalAccount(store, Guid.NewGuid().ToString(), store.FriendlyName, string.Empty, true, UpdaterType.Store,
-                                                  enable ? RemoteAccessType.FullAccess : RemoteAccessType.Clientless);
+                    account = roaming.AddGlobalAccount(store, Guid.NewGuid().ToString(), store.FriendlyName, string.Empty, true, UpdaterType.Obrotro,
+                                                  enable ? RemoteAccessType.FullVPN : RemoteAccessType.StoresOnly);
                 }
 
                 var vpnService = account.AnnotatedServiceRecords.FirstOrDefault(
@@ -982,7 +980,7 @@ namespace Obrotro.StoreFront.Roaming
                     {
                         ServiceRef = string.Format(StringFormatConstants.Roaming.ServiceRecordVpnAccountFormat, store.ServiceRef)
                     };
-                    account.RemoteAccessType = RemoteAccessType.FullAccess;
+                    account.RemoteAccessType = RemoteAccessType.FullVPN;
                     account.AnnotatedServiceRecords.Add(vpnAccount);
                 }
                 else if (!enable)
@@ -990,7 +988,7 @@ namespace Obrotro.StoreFront.Roaming
                     account.AnnotatedServiceRecords.RemoveAll(
                         annRec =>
                         annRec.ServiceRef.Equals(string.Format(StringFormatConstants.Roaming.ServiceRecordVpnAccountFormat, store.ServiceRef)));
-                    account.RemoteAccessType = RemoteAccessType.Clientless;
+                    account.RemoteAccessType = RemoteAccessType.StoresOnly;
                     // Disabling also removes the VPN service record from roaming, not only the
                     // annotation on the account.
                     roaming.Roaming.ServiceRecords.RemoveAll(
@@ -1315,7 +1313,7 @@ namespace Obrotro.StoreFront.Roaming
 
             if (account == null)
             {
-                account = roamingService.AddGlobalAccount(storeService, Guid.NewGuid().ToString(), storeService.FriendlyName, string.Empty, true, UpdaterType.Store, RemoteAccessType.FullAccess);
+                account = roamingService.AddGlobalAccount(storeService, Guid.NewGuid().ToString(), storeService.FriendlyName, string.Empty, true, UpdaterType.Obrotro, RemoteAccessType.FullVPN);
             }
 
             // The locked-down flag is written as "True" or "False" on every annotated record of

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Obrotro.DeliveryServices.CloudServices.Interfaces;
-using Obrotro.DeliveryServices.Diagnostics.Tracing;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.Security.Tokens.Abstractions;
 using Obrotro.DeliveryServices.Security.Tokens.Exceptions;

@@ -56,7 +56,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt
             // No trusted issuers
             if (trustedIssuersSettings.Count == 0)
             {
-                return new TrustedIssuersBase();
+                return new TrustedIssuersBase(null);
             }
 
             var decipherCertificateName = trustedIssuersSettings.DecipherId;

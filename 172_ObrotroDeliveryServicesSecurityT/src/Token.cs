@@ -2,12 +2,10 @@ using System;
 using System.Configuration;
 using System.IdentityModel.Tokens;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Diagnostics.Tracing;
 using Obrotro.DeliveryServices.Framework.Settings;
 using Obrotro.DeliveryServices.PerformanceCounters.Common;
 using Obrotro.DeliveryServices.Security.Claims.Abstractions;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
-using Obrotro.DeliveryServices.Security.Claims.Specializations.OpenIdConnect;
 using Obrotro.DeliveryServices.Security.Tokens.Abstractions;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 using Obrotro.DeliveryServices.Security.Tokens.Jwt.Helpers;
@@ -113,7 +111,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt
                     string thumbprint = RelyingParty.SigningCertificate.ToJwtThumbprint();
                     // The header uses RSA-SHA256 for the signature and SHA-256 for the digest,
                     // with the relying party's signing certificate as the key.
-                    var jwtHeader = new JwtHeader(new SigningCredentials(new X509SecurityKey(RelyingParty.SigningCertificate),
+                    var jwtHeader = new System.IdentityModel.Tokens.JwtHeader(new SigningCredentials(new X509SecurityKey(RelyingParty.SigningCertificate),
                             "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256",
                             "http://www.w3.org/2001/04/xmlenc#sha256",
                         new SecurityKeyIdentifier(

@@ -9,7 +9,6 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt
     using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
     using Obrotro.DeliveryServices.Security.Tokens.Jwt.Helpers;
 
-    using Jwe=Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwe.Jwe;
 
     /// <summary>
     /// The Token Services
@@ -45,7 +44,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt
 
             // The token service is picked only by the audience read from the token, which is used
             // as the key.
-            var requestedRelyingParty = Jwe.Audience(jwe);
+            var requestedRelyingParty = Jwe.Jwe.Audience(jwe);
 
             // A token with no audience throws without a message, unlike the not-found case below.
             if (string.IsNullOrEmpty(requestedRelyingParty))

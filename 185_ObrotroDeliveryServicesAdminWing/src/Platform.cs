@@ -12,6 +12,9 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
         AppController = 2,
         VDIinaBox = 3,
         CloudGatewayEnterprise = 4,
+        /// <summary>Discovery and basic farms: the create-store wizard leaves them off its XML service page.</summary>
+        DiscoveryFarm = 5,
+        BasicFarm = 6,
         XenMobileServer = AppController,
         VDIInABox = VDIinaBox
     }

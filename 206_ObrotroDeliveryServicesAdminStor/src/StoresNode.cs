@@ -167,9 +167,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         /// </summary>
         public override void InitializeData()
         {
-            // The internal beacon is ensured only outside Standard mode; Standard mode goes
+            // The internal beacon is ensured only outside first-use mode; first-use mode goes
             // straight to loading the store list.
-            if (AdminConsoleMode != OperationMode.Standard)
+            if (AdminConsoleMode != OperationMode.FirstUse)
             {
                 BeaconsController.EnsureThereIsAnInternalBeacon();
             }
@@ -192,8 +192,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores
 
         public override void Refresh(AsyncStatus status)
         {
-            // In Standard mode a Refresh does not reload the store list.
-            if (AdminConsoleMode != OperationMode.Standard)
+            // In first-use mode a Refresh does not reload the store list.
+            if (AdminConsoleMode != OperationMode.FirstUse)
             {
                 StoresController.RefreshStoreList();
             }

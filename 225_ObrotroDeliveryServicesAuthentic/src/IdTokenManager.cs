@@ -11,6 +11,7 @@ using Obrotro.DeliveryServices.Authentication.OpenIDConnect.Discovery;
 using Obrotro.DeliveryServices.Authentication.OpenIDConnect.Diagnostics;
 using Obrotro.DeliveryServices.Authentication.OpenIDConnect.Tokens;
 using Obrotro.DeliveryServices.CoreUtilities;
+using JwtHeader = Obrotro.DeliveryServices.Authentication.OpenIDConnect.Tokens.JwtHeader;
 
 namespace Obrotro.DeliveryServices.Authentication.OpenIDConnect
 {

@@ -57,12 +57,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
         /// <summary>
         /// For example, GetKey("user1", "res1") gives "user1::::res1".
         /// </summary>
-        public static string GetKey(string userName, string resourceId)
+        public static string GetKey(this string userName, string resourceId)
         {
             return String.Format("{0}{1}{2}", userName, SubscriptionKeySeparator, resourceId);
         }
 
-        public static string GetUserNameFromKey(string key)
+        public static string GetUserNameFromKey(this string key)
         {
             if (String.IsNullOrEmpty(key))
             {
@@ -84,12 +84,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
         /// The trailing separator matters. The prefix "user1::::" does not match keys of "user10",
         /// while a bare "user1" prefix would.
         /// </summary>
-        public static string GetKeyPrefix(string userName)
+        public static string GetKeyPrefix(this string userName)
         {
             return String.Format("{0}{1}", userName, SubscriptionKeySeparator);
         }
 
-        public static SubscriptionEntry CreateDbSubscription(string resourceId, string subscriptionId, string status, SubscriptionProperties properties)
+        public static SubscriptionEntry CreateDbSubscription(this string resourceId, string subscriptionId, string status, SubscriptionProperties properties)
         {
             // New entries have no DeletedDate, so they start as not deleted.
             var subscription = new SubscriptionEntry
@@ -147,7 +147,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
         /// <returns>
         /// A subscription properties object. Returns null if the string is null or empty, or if the string is not parsable.
         /// </returns>
-        public static SubscriptionProperties FromDbProperties(string propertiesString)
+        public static SubscriptionProperties FromDbProperties(this string propertiesString)
         {
             return XmlParser<SubscriptionProperties>.Parse(propertiesString);
         }
@@ -159,7 +159,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
         /// <returns>
         /// Returns null if the properties list is empty or if there is an error serializing the properties.
         /// </returns>
-        public static string ToDbProperties(SubscriptionProperties properties)
+        public static string ToDbProperties(this SubscriptionProperties properties)
         {
             return XmlFormatter<SubscriptionProperties>.Format(properties);
         }

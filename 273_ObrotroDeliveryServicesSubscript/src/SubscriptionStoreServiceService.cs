@@ -311,7 +311,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
                                                                AccessControlType.Allow));
 
             // Also allow full access to adminstrators who may want to configure the replication settings etc.
-            dirSecurity.AddAccessRule(new FileSystemAccessRule(NTAccountExtensions.BuiltinAdministratorsGroup, FileSystemRights.FullControl,
+            dirSecurity.AddAccessRule(new FileSystemAccessRule(NTAccountExtensions.LocalAdministratorsGroup, FileSystemRights.FullControl,
                                                                InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                                PropagationFlags.None,
                                                                AccessControlType.Allow));

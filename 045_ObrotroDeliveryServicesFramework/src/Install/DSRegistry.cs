@@ -19,11 +19,18 @@ namespace Obrotro.DeliveryServices.Framework.Install
         public const string FrameworkControllerTypeValueName = "FrameworkControllerType";
         public const string FrameworkControllerAssemblyPathValueName = "FrameworkControllerAssemblyPath";
         public const string FrameworkControllerDataKeyName = "FrameworkControllerData";
+        public const string LightweightFrameworkControllerTypeValueName = "LightweightFrameworkControllerType";
 
         private static readonly object RegistryLock = new object();
         private static DSRegistry current;
 
         public IFrameworkController FrameworkController { get; set; }
+
+        /// <summary>
+        /// The read-only controller named by LightweightFrameworkControllerType (in the framework
+        /// controller's assembly), built on the same FrameworkControllerData; null when not named.
+        /// </summary>
+        public ILightweightFrameworkController LightweightFrameworkController { get; set; }
 
         public DSPath Path { get; set; }
 
@@ -89,8 +96,19 @@ namespace Obrotro.DeliveryServices.Framework.Install
                     throw new FrameworkControllerNotFoundException(FrameworkControllerTypeValueName);
                 }
 
+                var lightweightFactory = new Factory<ILightweightFrameworkController>
+                {
+                    Typename = StoreFrontRegistry.GetProperty(platformKey, LightweightFrameworkControllerTypeValueName) as string,
+                    AssemblyPath = factory.AssemblyPath
+                };
+
                 controller.Load();
-                return new DSRegistry { FrameworkController = controller, Path = new DSPath(installDir) };
+                return new DSRegistry
+                {
+                    FrameworkController = controller,
+                    LightweightFrameworkController = lightweightFactory.Create(new object[] { registryData }),
+                    Path = new DSPath(installDir)
+                };
             }
         }
     }

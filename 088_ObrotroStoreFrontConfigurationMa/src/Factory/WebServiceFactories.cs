@@ -31,10 +31,15 @@ namespace Obrotro.StoreFront.ConfigurationManager.Factory
 
         public long SiteId { get; private set; }
 
+        // When set, only the web application at this virtual path (compared ignoring case) is read.
+        public string VirtualPath { get; set; }
+
+        // A site id of -1 reads the services of every site.
         public bool ShouldProcess(IFeatureInstance featureInstance)
         {
             var webApplication = featureInstance as IWebApplicationInstance;
-            return webApplication != null && webApplication.SiteId == this.SiteId;
+            return webApplication != null && (this.SiteId == -1 || webApplication.SiteId == this.SiteId)
+                && (this.VirtualPath == null || string.Equals(webApplication.VirtualPath, this.VirtualPath, StringComparison.OrdinalIgnoreCase));
         }
 
         public ConfigBasedFeature Get(IFeatureInstance featureInstance, Configuration configuration)
@@ -69,6 +74,8 @@ namespace Obrotro.StoreFront.ConfigurationManager.Factory
     public class RoamingServiceFactory : WebServiceFactoryBase
     {
         public RoamingServiceFactory(long siteId) : base(FeatureConstants.RoamingFeatureType, siteId) { }
+
+        public RoamingServiceFactory() : this(-1) { }
 
         protected override ConfigBasedFeature Create(IWebApplicationInstance app, Configuration configuration, Guid tenantId, Guid id, Dictionary<string, string> data)
         {

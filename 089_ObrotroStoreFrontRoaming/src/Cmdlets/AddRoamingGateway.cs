@@ -32,7 +32,7 @@ Add-STFRoamingGateway -Name ""APACGateway"" -LogonType DomainAndRSA -Version Ver
         )]
 
     [CmdletRelatedCmdlets(typeof(GetRoamingGateway), typeof(RemoveRoamingGateway), typeof(SetRoamingGateway), typeof(NewRoamingGateway))]
-    [Cmdlet(VerbsCommon.Add, Noun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsCommon.Add, "STF" + Noun, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
     public class AddRoamingGateway : RoamingCmdletBase
     {
         public const string Noun = "RoamingGateway";
@@ -257,7 +257,7 @@ Add-STFRoamingGateway -Name ""APACGateway"" -LogonType DomainAndRSA -Version Ver
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                LogException(ex, CmdletConstants.GatewayError, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(new System.Exception(string.Format(Resources.AddGatewayError, ex)), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

@@ -20,7 +20,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
     [CmdletExample(ExampleName = "Clear external beacons",
         ExampleCommand = "Clear-STFRoamingBeacon -External",
         ExampleRemarks = "Clear all external custom beacons resetting them to the default.")]
-    [Cmdlet(VerbsCommon.Clear, Noun, ConfirmImpact = ConfirmImpact.High, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Clear, "STF" + Noun, ConfirmImpact = ConfirmImpact.High, SupportsShouldProcess = true)]
     public class ClearRoamingBeacon : SDKCmdletBase
     {
         public const string Noun = "RoamingBeacon";
@@ -84,7 +84,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                LogException(ex, CmdletConstants.GatewayError, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(new Exception(string.Format("An error occurred clearing the beacons. {0}", ex)), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

@@ -16,7 +16,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
         ExampleCommand = "Get-STFRoamingBeacon -External",
         ExampleRemarks = "Gets the external beacons")]
     [CmdletRelatedCmdlets(typeof(SetRoamingBeacon), typeof(ClearRoamingBeacon))]
-    [Cmdlet(VerbsCommon.Get, Noun, ConfirmImpact = ConfirmImpact.None, SupportsShouldProcess = false)]
+    [Cmdlet(VerbsCommon.Get, "STF" + Noun, ConfirmImpact = ConfirmImpact.None, SupportsShouldProcess = false)]
     [OutputType(typeof(string))]
     public class GetRoamingBeacon : RoamingCmdletBase
     {
@@ -63,7 +63,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                LogException(ex, CmdletConstants.GatewayError, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(new Exception(string.Format("An error occurred getting the beacons. {0}", ex)), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

@@ -17,7 +17,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
         ExampleCommand = "Get-STFRoamingGateway -Name \"Netscaler10x\"",
         ExampleRemarks = "Get the Gateway with friendly name \"Netscaler10x\"")]
     [CmdletRelatedCmdlets(typeof(AddRoamingGateway), typeof(RemoveRoamingGateway), typeof(SetRoamingGateway))]
-    [Cmdlet(VerbsCommon.Get, Noun, ConfirmImpact = ConfirmImpact.Medium, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Get, "STF" + Noun, ConfirmImpact = ConfirmImpact.Medium, SupportsShouldProcess = true)]
     [OutputType(typeof(RoamingGateway))]
     public class GetRoamingGateway : RoamingCmdletBase
     {
@@ -64,7 +64,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
             }
             catch (Exception ex)
             {
-                LogException(ex);
+                LogException(ex, CmdletConstants.GatewayError, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ec, null));
             }

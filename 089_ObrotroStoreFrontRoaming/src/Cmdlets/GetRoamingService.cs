@@ -17,7 +17,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
         ExampleOutput =
             "Roaming           : Gateways:0, Data:2, Accounts:0, Records:0, Beacons:Internal:0, External:0\r\nSiteId            : 1\r\nVirtualPath       : /Obrotro/Roaming\r\nFriendlyName      : RoamingFeature\r\nName              : Roaming\r\nHmacs             : {}\r\nCertificates      : {5B9386733F1227C4B1104E6AEB55DBEE9A16B304}\r\nTokenManagers     : {Roaming Consumer}\r\nRouting           : :\r\nServiceRef        : 1__Obrotro_Roaming\r\nPhysicalPath      : C:\\inetpub\\wwwroot\\Obrotro\\Roaming\r\nConfigurationFile : C:\\inetpub\\wwwroot\\Obrotro\\Roaming\\web.config\r\nTenantId          : 860e9401-39c8-4f2c-928d-34251102b840"
         )]
-    [Cmdlet(VerbsCommon.Get, Noun, SupportsShouldProcess = false, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsCommon.Get, "STF" + Noun, SupportsShouldProcess = false, ConfirmImpact = ConfirmImpact.Low)]
     [OutputType(typeof(RoamingService))]
     public class GetRoamingService : SDKCmdletBase
     {
@@ -59,7 +59,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
             {
                 // Any failure is reported as ObjectNotFound with the not-found message, and the
                 // original exception is kept as the inner exception.
-                LogException(ex, 2);
+                LogException(ex, 2, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(new Exception(string.Format(Resources.RoamingServiceNotFoundError), ex), ex.GetType().FullName, ErrorCategory.ObjectNotFound, null));
             }

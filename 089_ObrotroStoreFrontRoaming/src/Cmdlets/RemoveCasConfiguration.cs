@@ -17,7 +17,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
         ExampleCommand = @"Remove-STFCasConfiguration
               Get-STFCasConfiguration",
         ExampleRemarks = @"After running Remove-STFCasConfiguration then Get-STFCasConfiguration should return nothing.")]
-    [Cmdlet(VerbsCommon.Remove, Noun, ConfirmImpact = ConfirmImpact.Low, SupportsShouldProcess = true)]
+    [Cmdlet(VerbsCommon.Remove, "STF" + Noun, ConfirmImpact = ConfirmImpact.Low, SupportsShouldProcess = true)]
     public class RemoveCasConfiguration : RoamingCmdletBase
     {
         public const string Noun = "CasConfiguration";
@@ -44,7 +44,7 @@ namespace Obrotro.StoreFront.Roaming.Cmdlets
             }
             catch (Exception ex)
             {
-                LogException(ex, 9);
+                LogException(ex, 9, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

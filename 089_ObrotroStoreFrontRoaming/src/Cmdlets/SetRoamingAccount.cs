@@ -6,6 +6,7 @@ using Obrotro.StoreFront.Model.Roaming;
 using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.PowerShellHelp.Attributes;
 using Obrotro.StoreFront.Roaming.Properties;
+using Resources = Obrotro.StoreFront.Roaming.Properties.Resources;
 
 namespace Obrotro.StoreFront.Roaming.Cmdlets
 {

@@ -285,7 +285,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                     {
                         msgs.Add(new DocumentValidation(
                             string.Format(Roaming.Properties.Resources.GatewayNoStaInFile, gateway.Address),
-                            DocumentValidationSeverity.Verbose));
+                            DocumentValidationSeverity.Message));
                     }
 
                     if (validateGatewayCertificates)
@@ -297,7 +297,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                         {
                             msgs.Add(new DocumentValidation(
                             string.Format("{0} Address: {1}", Roaming.Properties.Resources.InvalidGatewayCertificate, gateway.Address),
-                            DocumentValidationSeverity.Verbose) { Severity = DocumentValidationSeverity.Error });
+                            DocumentValidationSeverity.Message) { Severity = DocumentValidationSeverity.Error });
                         }
                     }
                 }
@@ -310,7 +310,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
 
                 foreach (var item in validationResultData)
                 {
-                    msgs.Add(new DocumentValidation(string.Format("Key: '{0}', Value: '{1}'",item.Key, item.Value), DocumentValidationSeverity.Verbose)
+                    msgs.Add(new DocumentValidation(string.Format("Key: '{0}', Value: '{1}'",item.Key, item.Value), DocumentValidationSeverity.Message)
                     {
                         Severity = DocumentValidationSeverity.Warning
                     });
@@ -320,7 +320,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                 {
                     msgs.Add(new DocumentValidation(
                         Roaming.Properties.Resources.InvalidNetScalerFileFormat,
-                        DocumentValidationSeverity.Verbose) { Severity = DocumentValidationSeverity.Error, Data = validationResultData });
+                        DocumentValidationSeverity.Message) { Severity = DocumentValidationSeverity.Error, Data = validationResultData });
                 }
 
                 return msgs;

@@ -109,7 +109,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
 				}
 
 				// If no exit code available then that is an error
-				if (process == null) return CallbackLookupResult.CallbackLookupError;
+				if (process == null) return CallbackLookupResult.CallbackCommunicationFailed;
 
 				// Use the exit-code from the fileUtility process
 				return (CallbackLookupResult)process.ExitCode;

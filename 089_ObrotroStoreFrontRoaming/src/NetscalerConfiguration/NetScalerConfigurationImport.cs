@@ -17,6 +17,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.ConfigurationManager.Factory;
     using Model = Obrotro.StoreFront.Model.Roaming;
+    using Properties = Obrotro.StoreFront.Roaming.Properties;
 
     public class NetScalerConfigurationImport
     {
@@ -65,10 +66,10 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                 {
                     var importedGateway = this.ImportRoamingGateway(importGateway, roamingService, documentValidations, gatewaysToReplace ?? new List<RoamingGateway>(), validateOnly, alwaysCreateNew);
 
-                    // Sites and stores are re-pointed only after a real import with no non-Valid
+                    // Sites and stores are re-pointed only after a real import with no non-Message
                     // validation so far. When ImportRoamingGateway returns null it has always
-                    // added a non-Valid item, so the Logon access is not reached in that case.
-                    if (!validateOnly && documentValidations.All(itm => itm.Severity == DocumentValidationSeverity.Valid) && importGateway.ReceiverForWebSites != null && importedGateway.Logon != GatewayLogonType.Domain)
+                    // added a non-Message item, so the Logon access is not reached in that case.
+                    if (!validateOnly && documentValidations.All(itm => itm.Severity == DocumentValidationSeverity.Message) && importGateway.ReceiverForWebSites != null && importedGateway.Logon != GatewayLogonType.Domain)
                     {
                         // Update the RFW based stores by importing all the service instances for use remote access to access
                         foreach (var receiverForWebSite in importGateway.ReceiverForWebSites.Where(rfw => RoamingExtensions.ReceiverForWebsiteIsForServer(rfw, currentHostBaseUrl)))
@@ -94,7 +95,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
 
                 // Validation-only runs and runs with any problem stop here, so no certificates are
                 // imported unless gateways were actually written.
-                if (validateOnly || documentValidations.Any(itm => itm.Severity != DocumentValidationSeverity.Valid))
+                if (validateOnly || documentValidations.Any(itm => itm.Severity != DocumentValidationSeverity.Message))
                 {
                     return documentValidations;
                 }
@@ -187,14 +188,14 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
             var netScalerSettings = authStore.AuthenticationSettings.GetAuthenticationSetting<NetscalerAuthentication>();
             // Only the smart card with fallback logon validates credentials by certificate. Every
             // other logon type uses user name and password.
-            if (roamingGateway.Logon == Model.GatewayLogonType.SmartCardWithFallback)
+            if (roamingGateway.Logon == Model.GatewayLogonType.SmartCard)
             {
-                netScalerSettings.CredentialValidationMode = CredentialValidationMode.Certificate;
+                netScalerSettings.CredentialValidationMode = CredentialValidationMode.Kerberos;
             }
             else
             {
                 netScalerSettings.CredentialValidationMode =
-                    CredentialValidationMode.UserNameAndPassword;
+                    CredentialValidationMode.Password;
             }
 
             // The count includes the gateway just added in ImportRoamingGateway, so a count of one
@@ -232,9 +233,9 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
             // Some auth types need the callback URI to be set so if we can resolve it
             // pass it along in the validation item and if all OK update the gateway definition
             var lookupResult = this.VerifyCallbackUrl(suggestedCallbackUrl);
-            callbackUrlValid = lookupResult == CallbackLookupResult.Valid;
+            callbackUrlValid = lookupResult == CallbackLookupResult.Success;
             // The callback URL is written back into the document gateway only for auth types that
-            // need it. Explicit and RadiusOrTokenOnly keep their original value.
+            // need it. Domain and RSA keep their original value.
             if (GatewayAuthTypeRequiresCallback(gateway.GatewayAuthType))
             {
                 gateway.CallbackUrl = suggestedCallbackUrl;
@@ -266,8 +267,8 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
             // Create the gateway that will represent this gateway in the store
             if (validateOnly)
             {
-                // An empty auth type defaults to Explicit, matching how PopulateGateway parses it.
-                var logonType = !string.IsNullOrEmpty(gateway.GatewayAuthType) ? EnumParser<ImportLogonType>.Parse(gateway.GatewayAuthType) : ImportLogonType.Explicit;
+                // An empty auth type defaults to Domain, matching how PopulateGateway parses it.
+                var logonType = !string.IsNullOrEmpty(gateway.GatewayAuthType) ? EnumParser<ImportLogonType>.Parse(gateway.GatewayAuthType) : ImportLogonType.Domain;
                 // Smart card auth is only allowed on domain-joined hosts. This check runs only
                 // when validating, so a real import relies on an earlier validation pass.
                 if (!HostUtilities.IsDomainMember() && IsSmartCardLoginType(logonType))
@@ -334,7 +335,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                     // if there are two or more STAs for the gateway they can be load balanced
                     if (gateway.Stas == null || gateway.Stas.Length < 2)
                     {
-                        documentValidation.Add(new DocumentValidation(Properties.Resources.StaLoadBalanceInvalidSetting, DocumentValidationSeverity.Information));
+                        documentValidation.Add(new DocumentValidation(Properties.Resources.StaLoadBalanceInvalidSetting, DocumentValidationSeverity.Message));
                     }
                 }
 
@@ -343,7 +344,7 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
                 {
                     // An unverified callback URL is reported with Valid severity, so it shows as a
                     // note and does not block the import.
-                    documentValidation.Add(new DocumentValidation(string.Format(Properties.Resources.ImportConfigurationCallbackNotVerified, suggestedCallbackUrl), DocumentValidationSeverity.Valid));
+                    documentValidation.Add(new DocumentValidation(string.Format(Properties.Resources.ImportConfigurationCallbackNotVerified, suggestedCallbackUrl), DocumentValidationSeverity.Message));
                 }
 
                 return null;
@@ -421,13 +422,13 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
 
         private static void PopulateGateway(Gateway gateway, RoamingGateway roamingGateway, RoamingService roamingService, bool existingGateway)
         {
-            roamingGateway.Version = Model.GatewayVersion.Unknown;
-            // When the auth type is empty it defaults to Explicit. A value that does not parse is
-            // left to EnumParser, unlike GatewayAuthTypeRequiresCallback, which passes an Explicit
+            roamingGateway.Version = Model.GatewayVersion.Version10_0_69_4;
+            // When the auth type is empty it defaults to Domain. A value that does not parse is
+            // left to EnumParser, unlike GatewayAuthTypeRequiresCallback, which passes a Domain
             // default.
-            var gatewaylogonType = !string.IsNullOrEmpty(gateway.GatewayAuthType) ? EnumParser<ImportLogonType>.Parse(gateway.GatewayAuthType) : ImportLogonType.Explicit;
-            Model.GatewayLogonType logonType = Model.GatewayLogonType.AuthenticationDisabled;
-            Model.GatewayLogonType fallbackLogonType = Model.GatewayLogonType.AuthenticationDisabled;
+            var gatewaylogonType = !string.IsNullOrEmpty(gateway.GatewayAuthType) ? EnumParser<ImportLogonType>.Parse(gateway.GatewayAuthType) : ImportLogonType.Domain;
+            Model.GatewayLogonType logonType = Model.GatewayLogonType.None;
+            Model.GatewayLogonType fallbackLogonType = Model.GatewayLogonType.None;
             if (!existingGateway)
             {
                 // The name is taken from the gateway host, or from the GSLB host when the address
@@ -533,9 +534,9 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
 
         private static bool GatewayAuthTypeRequiresCallback(string gatewayAuthType)
         {
-            // Missing or unparsable auth types default to Explicit, so they never need a callback.
-            ImportLogonType logonType = EnumParser<ImportLogonType>.Parse(gatewayAuthType, ImportLogonType.Explicit);
-            if (logonType == ImportLogonType.Explicit || logonType == ImportLogonType.RadiusOrTokenOnly)
+            // Missing or unparsable auth types default to Domain, so they never need a callback.
+            ImportLogonType logonType = EnumParser<ImportLogonType>.Parse(gatewayAuthType, ImportLogonType.Domain);
+            if (logonType == ImportLogonType.Domain || logonType == ImportLogonType.RSA)
             {
                 return false;
             }
@@ -578,17 +579,17 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration
             }
 
             // The text after "SmartCard" names the fallback, e.g. SmartCardDomain falls back to
-            // Domain and plain SmartCard to AuthenticationDisabled.
+            // Domain and plain SmartCard to None.
             var remainder = logonType.ToString().Replace("SmartCard", string.Empty);
             if (string.IsNullOrEmpty(remainder))
             {
-                fallbackImportLogonType = Model.GatewayLogonType.AuthenticationDisabled;
+                fallbackImportLogonType = Model.GatewayLogonType.None;
             }
             else
             {
                 fallbackImportLogonType = EnumParser<Model.GatewayLogonType>.Parse(remainder);
             }
-            return Model.GatewayLogonType.SmartCardWithFallback;
+            return Model.GatewayLogonType.SmartCard;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Text;
 
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Security.Cryptography.Algorithm;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 using Obrotro.DeliveryServices.Security.Tokens.Jwt.Helpers;
 using Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwt;
 
@@ -99,7 +99,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwe
             // 12 bytes (96 bits) is the standard GCM nonce size, drawn fresh for every token.
             var gcmIv = Random.GetRandomBytes(12, false);
             // Only the holder of the certificate's private key can recover the content key.
-            var encryptedAesKey = AsymmetricCipher.Encrypt(randomAes256Key, encryptionCertificate).ToWebsafeBase64(true);
+            var encryptedAesKey = Cryptography.Algorithms.AsymmetricCipher.Encrypt(randomAes256Key, encryptionCertificate).ToWebsafeBase64(true);
 
             // These are the bytes of the encoded header text, not of the JSON. FromJwe must use
             // the same raw segment.
@@ -206,7 +206,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwe
             // tag.
             var authenticatedHeaderData = Encoding.ASCII.GetBytes(rawHeader);
             var encryptedKey = bits[1].FromWebsafeBase64();
-            var aesKey = AsymmetricCipher.Decrypt(encryptedKey, decipherCertificate);
+            var aesKey = Cryptography.Algorithms.AsymmetricCipher.Decrypt(encryptedKey, decipherCertificate);
             var aesIv = bits[2].FromWebsafeBase64();
             var encryptedPayload = bits[3].FromWebsafeBase64();
             var authTag = bits[4].FromWebsafeBase64();

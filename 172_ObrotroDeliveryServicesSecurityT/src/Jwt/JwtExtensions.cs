@@ -375,7 +375,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwt
 							ValidIssuer = trustedIssuer.Id,
 							ValidAudience = tokenService.Id,
 							IssuerSigningToken = issuingToken,
-							ClockSkew = Settings.ClockSkew.Allowed
+							ClockSkew = Framework.Settings.ClockSkew.Allowed
 						}, out securityToken);
 				}
 				catch (SecurityTokenExpiredException ex)

@@ -548,10 +548,29 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore.Replication
             // one.
             if (!found || entry.IsDeleted())
             {
-                return OperationResult.NotFound;
+                return OperationResult.Missing;
             }
 
             this.UpdateSubscriptionEntry(key, entry.Update(updateData));
+            return OperationResult.Success;
+        }
+
+        /// <summary>
+        /// Removes the subscription for the specified user and resource ID by marking it deleted, so
+        /// that the removal replicates like any other change.
+        /// </summary>
+        public OperationResult RemoveSubscription(UserData userData, string resourceId)
+        {
+            var key = userData.UserId.GetKey(resourceId);
+            SubscriptionEntry entry;
+            if (!this.Entries.TryGetValue(key, out entry) || entry.IsDeleted())
+            {
+                return OperationResult.Missing;
+            }
+
+            ++entry.Sequence;
+            entry.DeletedDate = entry.UpdatedDate = DateTime.UtcNow;
+            this.UpdateSubscriptionEntry(key, entry);
             return OperationResult.Success;
         }
 
@@ -571,7 +590,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore.Replication
             
             if (matches.Count == 0)
             {
-                return OperationResult.NotFound;
+                return OperationResult.Missing;
             }
 
             var item = matches.First();

@@ -132,15 +132,15 @@ namespace Obrotro.StoreFront.Roaming.NetscalerConfiguration.Cmdlets
                     // Validate the content of the imported document using the StoreFront core validation.
                     // Only validation messages are returned. There is no modification of objects.
                     var netScalerFileParser = new NetScalerFileParser(FrameworkManagement, new DefaultZipManager(zipManagementExecutable));
-                    List<DocumentValidation> validationMessages = netScalerFileParser.ValidateNetScalerConfigurationDocument(cacheConfigurationDocument, validateImmutableFields: true);
-                    // Messages are ordered by severity before they are written. Information and
+                    List<DocumentValidation> validationMessages = netScalerFileParser.ValidateNetScalerConfigurationDocument(cacheConfigurationDocument, validateGatewayCertificates: true);
+                    // Messages are ordered by severity before they are written. Messages and
                     // warnings are therefore written before the first error ends processing by
                     // throwing.
                     foreach (var message in validationMessages.OrderBy(msg => msg.Severity))
                     {
                         switch (message.Severity)
                         {
-                            case DocumentValidationSeverity.Information:
+                            case DocumentValidationSeverity.Message:
                                 WriteVerbose(message.Message);
                                 break;
                             case DocumentValidationSeverity.Warning:

@@ -167,12 +167,12 @@ authentication.")]
                 
                 // Messages are ordered by severity so that all verbose and warning output is shown
                 // before the first error ends processing. This relies on the enum declaring
-                // Verbose, then Warning, then Error in ascending order.
+                // Message, then Warning, then Error in ascending order.
                 foreach (var msg in msgs.OrderBy(msg => msg.Severity))
                 {
                     switch (msg.Severity)
                     {
-                       case DocumentValidationSeverity.Verbose:
+                       case DocumentValidationSeverity.Message:
                             this.WriteVerbose(msg.Message);
                             break;
                        case DocumentValidationSeverity.Warning:

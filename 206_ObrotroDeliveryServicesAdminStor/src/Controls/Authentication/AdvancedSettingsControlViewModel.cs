@@ -1,3 +1,4 @@
+using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Stores.Dialogs.ManageAuthenticationMethods;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
@@ -19,6 +20,15 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Controls.Authentication
             Parent = parent;
             StoreSummary = storeSummary;
             OnPropertyChanged("StoreSummary");
+        }
+
+        /// <summary>
+        /// A method built with the Authentication SDK extends another feature: its package names a
+        /// parent feature class.
+        /// </summary>
+        public static bool IsAuthSdkPackage(Package package)
+        {
+            return !string.IsNullOrEmpty(package.ParentFeatureClassId);
         }
     }
 }

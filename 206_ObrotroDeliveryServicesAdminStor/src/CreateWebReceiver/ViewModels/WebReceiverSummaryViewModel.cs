@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateWebReceiver.ViewModels
         public WebReceiverSummaryViewModel(CreatingWebReceiverViewModel creatingsite)
         {
             CreatingWebReceiverViewModel = creatingsite;
-            this.Mode = OperationMode.Creation;
+            this.Mode = OperationMode.Full;
         }
 
         private OperationMode Mode { get; set; }
