@@ -258,6 +258,14 @@ namespace Obrotro.StoreFront.ConfigurationManager
         }
 
         /// <summary>
+        /// Logs an exception under the generic event id in the StoreFront administration category.
+        /// </summary>
+        protected void LogException(Exception ex)
+        {
+            this.LogException(ex, 1, 2852);
+        }
+
+        /// <summary>
         /// Called to check if feature toggling needs to take place
         /// </summary>
         protected override void BeginProcessing()

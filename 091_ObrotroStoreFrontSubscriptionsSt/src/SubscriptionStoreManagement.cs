@@ -55,7 +55,7 @@ namespace Obrotro.StoreFront.SubscriptionsStore
                     Name = clusterName,
                     Address = clusterAddress,
                     Enabled = true,
-                    AuthenticationMode = Obrotro.StoreFront.Model.WindowsServices.Common.AuthenticationMode.Integrated
+                    AuthenticationMode = Obrotro.StoreFront.Model.WindowsServices.Common.AuthenticationMode.Windows
                 };
 
                 // Remote store names come from the local stores' FriendlyName, so synchronization

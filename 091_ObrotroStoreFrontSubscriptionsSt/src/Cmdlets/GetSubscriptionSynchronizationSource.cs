@@ -1,6 +1,7 @@
 namespace Obrotro.StoreFront.SubscriptionsStore.Cmdlets
 {
     using System;
+    using Obrotro.StoreFront.ConfigurationManager;
     using Obrotro.StoreFront.ConfigurationManager.Factory;
     using Obrotro.StoreFront.ConfigurationManager.Interfaces;
     using Obrotro.StoreFront.Model.WindowsServices.SubscriptionStore;

@@ -38,7 +38,7 @@ namespace Obrotro.StoreFront.Authentication.Cloud.Cmdlets.Saml
             }
             catch (Exception ex)
             {
-                LogException(ex, CmdletConstants.SamlNewCertificate);
+                LogException(ex, CmdletConstants.SamlNewCertificate, CmdletConstants.StoreFrontCategory);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

@@ -54,7 +54,7 @@ namespace Obrotro.StoreFront.Authentication.Cloud.Cmdlets.Saml
             }
             catch (Exception ex)
             {
-                LogException(ex, CmdletConstants.SamlNewIdPCertificate);
+                LogException(ex, CmdletConstants.SamlNewIdPCertificate, CmdletConstants.StoreFrontCategory);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

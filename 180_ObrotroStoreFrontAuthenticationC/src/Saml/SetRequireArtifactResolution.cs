@@ -43,7 +43,7 @@ namespace Obrotro.StoreFront.Authentication.Cloud.Cmdlets.Saml
             }
             catch (Exception ex)
             {
-                LogException(ex, CmdletConstants.SamlRequireArtifactResolution);
+                LogException(ex, CmdletConstants.SamlRequireArtifactResolution, CmdletConstants.StoreFrontCategory);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

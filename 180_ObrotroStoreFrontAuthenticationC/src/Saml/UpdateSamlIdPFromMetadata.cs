@@ -117,7 +117,7 @@ namespace Obrotro.StoreFront.Authentication.Cloud.Cmdlets.Saml
             {
                 // CmdletConstants.SamlUpdateFromMetadata is already a short. The cast has no
                 // effect.
-                LogException(ex, (short)CmdletConstants.SamlUpdateFromMetadata);
+                LogException(ex, (short)CmdletConstants.SamlUpdateFromMetadata, CmdletConstants.StoreFrontCategory);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

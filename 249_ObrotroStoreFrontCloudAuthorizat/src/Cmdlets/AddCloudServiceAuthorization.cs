@@ -147,7 +147,7 @@ namespace Obrotro.StoreFront.Cloud.Authorization.Cmdlets
                     else
                     {
                         // Get an instance of the web application feature type
-                        IFeatureInstance webApp = FrameworkManagement.FrameworkController.FeatureInstances.FirstOrDefault(inst => inst.FeatureClass.Type == Model.FeatureConstants.WebApplicationFeatureType
+                        IFeatureInstance webApp = FrameworkManagement.FrameworkController.FeatureInstances.FirstOrDefault(inst => inst.FeatureClass.Type == StoreFront.Model.FeatureConstants.WebApplicationFeatureType
                             && factory.ShouldProcess(inst));
                         // A missing web application gives a warning rather than an error, and no
                         // object is written.

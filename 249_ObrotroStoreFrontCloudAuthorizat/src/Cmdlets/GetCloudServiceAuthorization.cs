@@ -77,7 +77,7 @@ namespace Obrotro.StoreFront.Cloud.Authorization.Cmdlets
             }
             catch (Exception ex)
             {
-                LogException(ex, Constants.Log.Level.Error);
+                LogException(ex, CmdletConstants.DeploymentError, CmdletConstants.StoreFrontCategory);
                 // Any failure is reported as ObjectNotFound with the requested site id and path in
                 // the message.
                 WriteError(new ErrorRecord(

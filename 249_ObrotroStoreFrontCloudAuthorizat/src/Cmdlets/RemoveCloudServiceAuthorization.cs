@@ -75,7 +75,7 @@ namespace Obrotro.StoreFront.Cloud.Authorization.Cmdlets
                     // The match needs an equal SiteId and a case-insensitive equal VirtualPath, so
                     // '/obrotro/store' finds '/Obrotro/Store'. The Cast assumes every instance
                     // of the web application feature type is a WebApplicationInstance.
-                    WebApplicationInstance parentWebAppSettings = FrameworkManagement.FrameworkController.FeatureInstances.Where(inst => inst.FeatureClass.Type == Model.FeatureConstants.WebApplicationFeatureType)
+                    WebApplicationInstance parentWebAppSettings = FrameworkManagement.FrameworkController.FeatureInstances.Where(inst => inst.FeatureClass.Type == StoreFront.Model.FeatureConstants.WebApplicationFeatureType)
                         .Cast<WebApplicationInstance>().Where(inst => inst.SiteId == SiteId && inst.VirtualPath.Equals(VirtualPath, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                     // An unknown web application gives a warning, not an error.
                     if (parentWebAppSettings == null)

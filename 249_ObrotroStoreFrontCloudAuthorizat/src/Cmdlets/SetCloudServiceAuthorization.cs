@@ -130,7 +130,7 @@ namespace Obrotro.StoreFront.Cloud.Authorization.Cmdlets
                 }
                 catch (Exception ex)
                 {
-                    LogException(ex, Constants.Log.Level.Error);
+                    LogException(ex, CmdletConstants.DeploymentError, CmdletConstants.StoreFrontCategory);
                     // Errors are reported with the add error text, not a set-specific message, and
                     // processing continues for later pipeline input.
                     WriteError(new ErrorRecord(

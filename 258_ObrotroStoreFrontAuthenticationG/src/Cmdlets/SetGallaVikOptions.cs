@@ -39,7 +39,7 @@ namespace Obrotro.StoreFront.Authentication.GallaVik.Cmdlets
     {
       // This default stays only until a bound value replaces it. In the legacy parameter set this
       // parameter is never bound, and the value is then replaced from PasswordRequired.
-      CredentialValidationMode = CredentialValidationMode.AgBasic;
+      CredentialValidationMode = CredentialValidationMode.Password;
     }
 
     /// <summary>
@@ -91,11 +91,11 @@ namespace Obrotro.StoreFront.Authentication.GallaVik.Cmdlets
           throw new Exception("Authentication method not supported");
         }
 
-        // The legacy boolean is mapped to a mode: true gives PasswordAuthentication and false
-        // gives PassThruAuthentication.
+        // The legacy boolean is mapped to a mode: true gives Password and false
+        // gives Kerberos (no password).
         if (ParameterSetName.Equals(LegacyBoolModeParamSet) && ParameterIsPresent("PasswordRequired"))
         {
-          CredentialValidationMode = PasswordRequired ? CredentialValidationMode.PasswordAuthentication : CredentialValidationMode.PassThruAuthentication;
+          CredentialValidationMode = PasswordRequired ? CredentialValidationMode.Password : CredentialValidationMode.Kerberos;
         }
 
         authentication.CredentialValidationMode = CredentialValidationMode ;

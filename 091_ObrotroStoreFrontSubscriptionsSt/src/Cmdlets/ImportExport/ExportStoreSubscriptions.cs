@@ -8,6 +8,7 @@ namespace Obrotro.StoreFront.SubscriptionsStore.Cmdlets.ImportExport
     using Obrotro.StoreFront.Model.Store;
     using System.IO;
     using Obrotro.StoreFront.SubscriptionsStore.Properties;
+    using Resources = Obrotro.StoreFront.SubscriptionsStore.Properties.Resources;
     using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
 
     /// <summary>

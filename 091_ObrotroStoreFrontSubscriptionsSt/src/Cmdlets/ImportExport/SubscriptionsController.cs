@@ -16,6 +16,7 @@ using Obrotro.DeliveryServices.SubscriptionsManagement.Client;
 using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.SubscriptionsStore.Properties;
 using Guid = System.Guid;
+using Resources = Obrotro.StoreFront.SubscriptionsStore.Properties.Resources;
 
 namespace Obrotro.StoreFront.SubscriptionsStore.Cmdlets.ImportExport
 {
@@ -52,7 +53,7 @@ namespace Obrotro.StoreFront.SubscriptionsStore.Cmdlets.ImportExport
             {
                 // Each chunk is sent as its own call, so a failure partway leaves the earlier
                 // chunks already applied.
-                foreach (var subscriptionList in subscriptions.Chunk(chunkSize))
+                foreach (var subscriptionList in subscriptions.ChunkToArrays(chunkSize))
                 {
                     serviceClient.AddOrUpdateSubscriptions(serviceRef, subscriptionList);
                 }
@@ -70,7 +71,7 @@ namespace Obrotro.StoreFront.SubscriptionsStore.Cmdlets.ImportExport
             string serviceRef = FindStoreInfoForStore(storeService).ServiceRef;
             using (var serviceClient = GetServiceClient())
             {
-                foreach (var subscriptionList in subscriptions.Chunk(chunkSize))
+                foreach (var subscriptionList in subscriptions.ChunkToArrays(chunkSize))
                 {
                     serviceClient.AddOrUpdateSubscriptions(serviceRef, subscriptionList);
                 }
