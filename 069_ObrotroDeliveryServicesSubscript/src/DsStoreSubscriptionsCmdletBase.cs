@@ -1,5 +1,6 @@
 namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
 {
+    using Obrotro.StoreFront.SubscriptionsStore.Cmdlets;
     using Obrotro.StoreFront.SubscriptionsStore.Cmdlets.ImportExport;
     using Obrotro.StoreFront.ConfigurationManager;
 

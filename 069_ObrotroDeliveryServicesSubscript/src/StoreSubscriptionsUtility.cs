@@ -32,9 +32,8 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
         /// </exception>
         public static StoreService FindStoreService(string storeIdentifingName, IFrameworkManagement frameworkManagement)
         {
-            // The factory argument true is passed as it stands. The sequence is enumerated again
-            // if the first match fails.
-            IEnumerable<StoreService> stores = frameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(true)).Cast<StoreService>();
+            // The sequence is enumerated again if the first match fails.
+            IEnumerable<StoreService> stores = frameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(-1)).Cast<StoreService>();
 
             // First find store by provider (web service) name.
             // ReSharper disable once PossibleNullReferenceException
@@ -46,7 +45,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
                 // The features are fetched again rather than reusing the stores sequence. Both
                 // lookups ignore case, and FirstOrDefault returns the first of any duplicate
                 // names.
-                storeService = frameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(true)).Cast<StoreService>().FirstOrDefault(st => st.Name.Equals(storeIdentifingName, StringComparison.OrdinalIgnoreCase));
+                storeService = frameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(-1)).Cast<StoreService>().FirstOrDefault(st => st.Name.Equals(storeIdentifingName, StringComparison.OrdinalIgnoreCase));
             }
 
             // A null result is never returned, so callers can assign the result without checking

@@ -30,7 +30,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
         /// <summary>
         /// Gets the description of the PSSnapIn.
         /// </summary>
-        public override string Description => Obrotro.DeliveryServices.Framework.Properties.Resources.DescriptionResource;
+        public override string Description => Properties.Resources.DescriptionResource;
 
         /// <summary>
         /// Gets a string which references the description of the PSSnapIn.

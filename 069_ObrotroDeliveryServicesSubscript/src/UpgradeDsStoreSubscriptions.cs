@@ -41,9 +41,9 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
 
                 foreach (var name in this.StoreNames)
                 {
-                    // Unhandled stays the result when an unexpected exception is caught, since
+                    // Failure stays the result when an unexpected exception is caught, since
                     // that catch does not assign result.
-                    var result = UpgradeResult.Unhandled;
+                    var result = UpgradeResult.Failure;
                     try
                     {
                         // currentStore is incremented after it is passed, so the first store is
@@ -61,19 +61,19 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
                     {
                         // A database failure only warns and moves on to the next store, so one bad
                         // store does not stop the batch.
-                        result = UpgradeResult.FailedToConnectToDatabase;
+                        result = UpgradeResult.CouldNotConnectToDatabase;
                         this.WriteWarning(ex.Message, new object[0]);
                     }
                     catch (StoreNotFoundException ex)
                     {
-                        result = UpgradeResult.StoreNotFound;
+                        result = UpgradeResult.CouldNotFindStore;
                         this.WriteWarning(ex.Message, new object[0]);
                     }
                     catch (Exception ex)
                     {
                         // Unexpected exceptions become non-terminating errors targeted at the
                         // store name, and the loop continues.
-                        this.WriteError(new ErrorRecord(ex, UpgradeResult.Unhandled.ToString(), ErrorCategory.NotSpecified, name));
+                        this.WriteError(new ErrorRecord(ex, UpgradeResult.Failure.ToString(), ErrorCategory.NotSpecified, name));
                     }
                     finally
                     {
@@ -96,10 +96,10 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
             // warned in a catch block or need no message.
             switch (status)
             {
-                case UpgradeResult.ConnectionStringNotFound:
+                case UpgradeResult.NoConnectionStringFound:
                     this.WriteWarning(string.Format(Resources.ConnectionStringNotFound, storeName), new object[0]);
                     break;
-                case UpgradeResult.ProviderNotSet:
+                case UpgradeResult.NoProviderNameFound:
                     this.WriteWarning(string.Format(Resources.ProviderNameNotFound, storeName), new object[0]);
                     break;
             }

@@ -87,6 +87,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands.Properties {
         /// <summary>
         ///   Looks up a localized string similar to {0}% Exporting store subscriptions file(s) to {1}.
         /// </summary>
+        public static string DescriptionResource {
+            get {
+                return ResourceManager.GetString("DescriptionResource", resourceCulture);
+            }
+        }
+
         public static string ExportProgressMessageFormat {
             get {
                 return ResourceManager.GetString("ExportProgressMessageFormat", resourceCulture);
