@@ -15,3 +15,6 @@ using System.Runtime.CompilerServices;
 
 // The StoreFront cmdlets (254) rename a token service's audiences when the host base URL changes.
 [assembly: InternalsVisibleTo("Obrotro.StoreFront")]
+
+// The store cmdlets (280) turn Kerberos delegation on and off (Set-STFStoreService -KerberosDelegation).
+[assembly: InternalsVisibleTo("Obrotro.StoreFront.Stores")]

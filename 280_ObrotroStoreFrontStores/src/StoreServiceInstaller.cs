@@ -129,12 +129,12 @@ namespace Obrotro.StoreFront.Stores {
                 ConfigureSubscriptionStoreClient(storeService, subscriptionStoreConnectionString);
 
                 // Add the app pool account to the required security groups
-                this.SecurityGroupManagement.AddMemberToGroup(storeAppPool.Account.Value, "ObrotroDelegatedAuthenticatorUsers", addImmediately: true);
-                this.SecurityGroupManagement.AddMemberToGroup(storeAppPool.Account.Value, "ObrotroSubscriptionsStoreServiceUsers", addImmediately: true);
+                this.SecurityGroupManagement.AddMemberToGroup(storeAppPool.Account.Value, "ObrotroDelegatedAuthenticatorUsers", true);
+                this.SecurityGroupManagement.AddMemberToGroup(storeAppPool.Account.Value, "ObrotroSubscriptionsStoreServiceUsers", true);
 
                 // If this is the local store then restart the Subscription Store Service so that it can pick up the new default store configuration.
                 if (defaultSubscriptionStoreConfiguration && !ServerInfo.LocalServer.IsCloudServer) {
-                    WCFUtilities.RestartWCFService(subscriptionStoreServiceName, true);
+                    ServiceUtilities.RestartService(subscriptionStoreServiceName, true);
                 }
 
                 // Calculate the service URL
@@ -161,8 +161,8 @@ namespace Obrotro.StoreFront.Stores {
                 storeService.DiscoveryService.ServiceRecord = xDoc;
 
                 // These are the defaults for authenticated stores. The anonymous branch turns off
-                // both passthrough and machine import.
-                UpdaterType roamingUpdaterType = UpdaterType.MachineImportable;
+                // both passthrough and the updater.
+                UpdaterType roamingUpdaterType = UpdaterType.Obrotro;
                 bool passthroughEnabled = true;
                 // The farm list is cleared, so the store ends up with only the given farm, or with
                 // no farms when it is null.
@@ -180,7 +180,7 @@ namespace Obrotro.StoreFront.Stores {
                     ConfigureAnonymousStore(storeService, serviceUrl);
                 }
                 else if (!ServerInfo.LocalServer.IsCloudServer) {
-                    storeService.SetAuthenticationService(authenticationService, FrameworkManagement.GetSite(siteId).HostbaseUrl);
+                    ((IAuthenticatedService)storeService).SetAuthenticationService(authenticationService, FrameworkManagement.GetSite(siteId).HostbaseUrl);
                     authenticationService.Save();
                 }
 
@@ -276,7 +276,7 @@ namespace Obrotro.StoreFront.Stores {
 
                 // Remove pna support from store if it is enabled
                 if (pnaResourcesFeature != null) {
-                    FrameworkManagement.FrameworkController.DeleteInstance(pnaResourcesFeature.Id, deleteConfiguration: true);
+                    FrameworkManagement.FrameworkController.DeleteInstance(pnaResourcesFeature.Id, true);
                     // The store is reloaded so its in-memory view matches the deleted
                     // configuration.
                     storeService.Reload();
@@ -503,7 +503,7 @@ namespace Obrotro.StoreFront.Stores {
 
                     foreach (var receiverWebFeature in receiverWebFeatures) {
                         Trace.WriteLine(string.Format("StoreServiceInstaller::RevoveStoreService: Removing linked Receiver for Web {0}", receiverWebFeature.Id));
-                        FrameworkManagement.FrameworkController.DeleteInstance(receiverWebFeature.Id, deleteConfiguration: true);
+                        FrameworkManagement.FrameworkController.DeleteInstance(receiverWebFeature.Id, true);
                     }
                 }
 
@@ -527,7 +527,7 @@ namespace Obrotro.StoreFront.Stores {
                 IFeatureInstance storeWebFeature = GetRootWebApplicationInstance(storeService) as IFeatureInstance;
                 // The store application is deleted only if it can be found as a feature instance.
                 if (storeWebFeature != null) {
-                    FrameworkManagement.FrameworkController.DeleteInstance(storeWebFeature.Id, deleteConfiguration: true);
+                    FrameworkManagement.FrameworkController.DeleteInstance(storeWebFeature.Id, true);
                 }
 
                 // Unlink subscription store
@@ -538,7 +538,7 @@ namespace Obrotro.StoreFront.Stores {
                 subscriptionStoreService.Save();
 
                 // Restart subscription store service
-                WCFUtilities.RestartWCFService(subscriptionStoreServiceName, false);
+                ServiceUtilities.RestartService(subscriptionStoreServiceName, false);
 
                 // Unlink the Store from Roaming
                 RoamingService roamingService = (RoamingService)this.FrameworkManagement.GetRootConfigBasedFeatures(new RoamingServiceFactory(storeService.SiteId)).First();
@@ -568,7 +568,7 @@ namespace Obrotro.StoreFront.Stores {
             }
 
             Trace.WriteLine(string.Format("StoreServiceInstaller::RevoveStoreService: Unlinking Authentication Service {0}", authService));
-            storeService.RemoveAuthenticationService(authService);
+            ((IAuthenticatedService)storeService).RemoveAuthenticationService(authService);
             authService.Save();
             storeService.Save();
         }

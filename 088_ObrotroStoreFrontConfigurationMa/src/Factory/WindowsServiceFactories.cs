@@ -12,6 +12,7 @@ namespace Obrotro.StoreFront.ConfigurationManager.Factory
     using Obrotro.StoreFront.Model.WindowsServices.CredentialWallet;
     using Obrotro.StoreFront.Model.WindowsServices.Domain;
     using Obrotro.StoreFront.Model.WindowsServices.Pnrs;
+    using Obrotro.StoreFront.Model.WindowsServices.ProtocolTransition;
     using Obrotro.StoreFront.Model.WindowsServices.ServiceMonitor;
     using Obrotro.StoreFront.Model.WindowsServices.SubscriptionStore;
     using Obrotro.StoreFrontConfiguration.Interfaces;
@@ -73,6 +74,11 @@ namespace Obrotro.StoreFront.ConfigurationManager.Factory
     public class PeerResolutionServiceFactory : ServerFeatureFactoryBase
     {
         public PeerResolutionServiceFactory() : base(FeatureConstants.PeerNameResoultionFeatureType, (c, fi) => new PeerResolutionService(c, fi.TenantId, fi.Id)) { }
+    }
+
+    public class ProtocolTransitionServiceFactory : ServerFeatureFactoryBase
+    {
+        public ProtocolTransitionServiceFactory() : base(FeatureConstants.ProtocolTransitionFeatureType, (c, fi) => new ProtocolTransitionService(c, fi.TenantId, fi.Id)) { }
     }
 
     public class SubscriptionStoreServiceFactory : ServerFeatureFactoryBase

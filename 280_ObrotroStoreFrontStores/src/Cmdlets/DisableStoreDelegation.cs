@@ -9,6 +9,7 @@ using Obrotro.StoreFront.AdminApi;
 using Obrotro.StoreFront.PowerShellHelp.Attributes;
 using Obrotro.StoreFront.Stores.Properties;
 using Obrotro.StoreFrontConfiguration.Model;
+using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
 namespace Obrotro.StoreFront.Stores.Cmdlets
 {

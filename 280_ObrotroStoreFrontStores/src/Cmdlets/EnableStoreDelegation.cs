@@ -95,7 +95,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
             }
             catch (Exception e)
             {
-                LogException(e, (short)LogSeverityIdType.Error, (short)LogProcessingCodeType.SetStore, false);
+                LogException(e, CmdletConstants.EnableDelegation, CmdletConstants.StoreFrontCategory, false);
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, e));
                 WriteError(new ErrorRecord(new Exception(string.Format(Properties.Resources.SetStoreError), e), e.GetType().FullName, ErrorCategory.NotSpecified, null));                                       
             }

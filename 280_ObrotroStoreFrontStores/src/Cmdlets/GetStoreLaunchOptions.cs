@@ -73,7 +73,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
             {
                 // A failure is logged at debug severity and written as a non-terminating error
                 // carrying the original exception, not a wrapped one.
-                LogException(e, (short)LogSeverityIdType.Debug, (short)LogProcessingCodeType.GetScopedComputerOU, false);
+                LogException(e, CmdletConstants.LaunchSettings, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));                                                 
             }
         }

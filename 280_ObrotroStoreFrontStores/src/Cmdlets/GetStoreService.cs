@@ -13,6 +13,7 @@ using Obrotro.StoreFront.PowerShellHelp.Attributes;
 using Obrotro.StoreFront.Stores.Properties;
 using System;
 using System.Management.Automation;
+using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
 namespace Obrotro.StoreFront.Stores.Cmdlets
 {

@@ -67,7 +67,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
             }
             catch (Exception e)
             {
-                LogException(e, (short)LogSeverityIdType.Debug, (short) LogProcessingCodeType.GetStore, false);
+                LogException(e, CmdletConstants.SubscriptionStore, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));                                                 
             }
         }

@@ -59,7 +59,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
             }
             catch (Exception e)
             {
-                LogException(e, (short) LogSeverityIdType.Error, (short) LogProcessingCodeType.NewStore, false);
+                LogException(e, CmdletConstants.SessionManager, CmdletConstants.StoreFrontCategory, false);
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, e));
 
                 WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));

@@ -78,7 +78,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
                 }
                 catch (Exception e)
                 {
-                    LogException(e, (short)LogSeverityIdType.Alert, (short)LogProcessingCodeType.RemoveStore, false);
+                    LogException(e, CmdletConstants.StoreService, CmdletConstants.StoreFrontCategory, false);
                     TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, e));
                     // The wrapped message embeds e.Message, and the original exception is kept as
                     // the inner exception.

@@ -120,7 +120,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
 			{
 				// Errors are logged under the Action category and reported without terminating the
 				// pipeline.
-				LogException(ex, EventCategory.Action);
+				LogException(ex, CmdletConstants.LaunchSettings, CmdletConstants.StoreFrontCategory);
 				TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
 				WriteError(new ErrorRecord(new Exception(string.Format(StoreCmdletHelp.SetStoreError), ex), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
 			}

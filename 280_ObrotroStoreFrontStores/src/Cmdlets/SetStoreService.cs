@@ -255,7 +255,7 @@ Set-STFStoreService $storeService -IcaFileSigning $true -IcaFileSigningCertifica
 					else if (!KerberosDelegation && StoreService.Authentication.KerberosDelegation)
 					{
 						// Remove the protocol transition component if no other stores are using it
-						if (!FrameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(true)).Cast<StoreService>().Any(
+						if (!FrameworkManagement.GetRootConfigBasedFeatures(new StoreServiceFactory(-1)).Cast<StoreService>().Any(
 							store => store.Authentication.KerberosDelegation && !(store.VirtualPath.Equals(StoreService.VirtualPath) && store.SiteId == StoreService.SiteId)))
 						{
 							// The component is removed only when no other Store has delegation on.

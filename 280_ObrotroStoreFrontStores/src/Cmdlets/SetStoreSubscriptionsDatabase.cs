@@ -6,6 +6,7 @@ using Obrotro.StoreFront.ConfigurationManager.Factory;
 using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.Model.WindowsServices.SubscriptionStore;
 using Obrotro.StoreFront.PowerShellHelp.Attributes;
+using Obrotro.DeliveryServices.Framework.Utilities;
 
 namespace Obrotro.StoreFront.Stores.Cmdlets
 {
@@ -160,7 +161,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
                     if (requiresRestart)
                     {
                         // The restart applies only when switching between SQL and local storage.
-                        WCFUtilities.RestartWCFService(subscriptionStoreServiceName, true);
+                        ServiceUtilities.RestartService(subscriptionStoreServiceName, true);
                     }
                 }
 
@@ -170,7 +171,7 @@ namespace Obrotro.StoreFront.Stores.Cmdlets
             }
             catch (Exception e)
             {
-                LogException(e, (short)LogSeverityIdType.Debug, (short)LogProcessingCodeType.SetStore, false);
+                LogException(e, CmdletConstants.SubscriptionStore, CmdletConstants.StoreFrontCategory, false);
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, e));
                 WriteError(new ErrorRecord(new Exception(string.Format(Properties.Resources.SetStoreError), e), e.GetType().FullName, ErrorCategory.NotSpecified, null));                                                   
             }

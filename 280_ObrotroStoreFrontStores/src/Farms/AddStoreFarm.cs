@@ -8,6 +8,7 @@ namespace Obrotro.StoreFront.Stores.Farms
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Cmdlets;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     /// <summary>
     /// Cmdlet to add a farm to a Store service
@@ -200,7 +201,7 @@ namespace Obrotro.StoreFront.Stores.Farms
                     // FarmType is bound only in the value parameter set. With a Farm object, this
                     // check and the ones below see the property's default value, not the type of
                     // the object being added.
-                    if (this.FarmType.Equals(FarmType.PNAgent))
+                    if (this.FarmType.Equals(FarmType.NFuse))
                     {
                         throw new ArgumentException(@"Farms of this type are not supported in the current version.");
                     }
@@ -208,7 +209,7 @@ namespace Obrotro.StoreFront.Stores.Farms
 
                 // PNAgent farms take ServiceUrls and never Servers. ServiceUrls is required only
                 // in the value parameter set, because a Farm object supplies its own.
-                if (this.FarmType.Equals(FarmType.PNAgent))
+                if (this.FarmType.Equals(FarmType.NFuse))
                 {
                     if (this.ParameterIsPresent("Servers"))
                     {
@@ -331,7 +332,7 @@ namespace Obrotro.StoreFront.Stores.Farms
             }
             catch (Exception ex)
             {
-                this.LogException(ex, LogLevel.Error, 2854);
+                this.LogException(ex, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
 
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", this.CmdletName, ex));
                 // Unlike the set cmdlet, the original exception is formatted into the message text

@@ -76,7 +76,7 @@ namespace Obrotro.StoreFront.Stores.Farms
             }
             catch (Exception ex)
             {
-                this.LogException(ex, LogLevel.Error, 2854);
+                this.LogException(ex, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
 
                 // The category is always NotSpecified, and the original exception is passed
                 // through unwrapped.

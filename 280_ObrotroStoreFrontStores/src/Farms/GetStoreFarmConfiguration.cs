@@ -58,7 +58,7 @@ Get -STFStoreFarmConfiguration -StoreService $storeService",
             {
                 // A failure while reading the store, such as a missing configuration, is logged
                 // and written as a non-terminating error.
-                this.LogException(e, CmdletLogId.GetFarmsConfiguration, Diagnostics.EventId.CmdletProcessRecordException);
+                this.LogException(e, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
                 this.WriteError(new ErrorRecord(e, e.GetType().FullName, errorCategory, null));
             }
         }

@@ -4,6 +4,7 @@ namespace Obrotro.StoreFront.Stores.Farms
     using System.Management.Automation;
 
     using Obrotro.DeliveryServices.Framework.Commands;
+    using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
     using Obrotro.StoreFront.ConfigurationManager;
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
@@ -344,7 +345,7 @@ namespace Obrotro.StoreFront.Stores.Farms
             }
             catch (Exception e)
             {
-                this.LogException(e, CmdletLogId.BuildStoreFarm, Diagnostics.EventId.CmdletProcessRecordException);
+                this.LogException(e, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", this.CmdletName, e));
                 this.WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

@@ -8,6 +8,7 @@ using Obrotro.StoreFront.Stores.Properties;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.StoreFront.ConfigurationManager;
 using Obrotro.StoreFrontConfiguration.Model;
+using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
 namespace Obrotro.StoreFront.Stores.Farms
 {

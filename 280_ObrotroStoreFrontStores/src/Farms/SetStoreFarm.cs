@@ -13,6 +13,8 @@ using Obrotro.StoreFront.ConfigurationManager.Client;
 using System.ServiceModel.Description;
 using Obrotro.StoreFront.Roaming.Common;
 using System.Net;
+using TransportType = Obrotro.StoreFront.Model.Store.TransportType;
+using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
 namespace Obrotro.StoreFront.Stores.Farms
 {
@@ -155,7 +157,7 @@ Set-STFStoreFarm $farm -FarmType RalveVan -Port 80 -TransportType HTTP -Servers 
                     {
                         throw new ArgumentException("Use of the ServiceUrls parameter of this type are not supported in the current version.");
                     }
-                    if (FarmType.Equals(FarmType.AppsCloud))
+                    if (FarmType.Equals(FarmType.NFuse))
                     {
                         throw new ArgumentException("Farms of this type are not supported in the current version.");
                     }
@@ -165,7 +167,7 @@ Set-STFStoreFarm $farm -FarmType RalveVan -Port 80 -TransportType HTTP -Servers 
                 // not passed, not the farm's current type. AppsCloud farms take only ServiceUrls,
                 // and every other type needs Servers, so one of the two lists must always be
                 // supplied.
-                if (FarmType.Equals(FarmType.AppsCloud))
+                if (FarmType.Equals(FarmType.NFuse))
                 {
                     if (ParameterIsPresent("Servers"))
                     {

@@ -8,6 +8,7 @@ namespace Obrotro.StoreFront.Stores.Farms
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Cmdlets;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
     using Obrotro.StoreFrontConfiguration;
 
 
@@ -158,7 +159,7 @@ namespace Obrotro.StoreFront.Stores.Farms
             }
             catch (Exception ex)
             {
-                this.LogException(ex, LogLevel.Error, 2854);
+                this.LogException(ex, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
 
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 // The original exception is kept as the inner exception under a generic set-store

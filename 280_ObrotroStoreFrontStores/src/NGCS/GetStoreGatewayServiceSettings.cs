@@ -59,7 +59,7 @@ RequestTwoTickets         : False")]
             {
                 // Errors are logged and reported as non-terminating, so piping several stores goes
                 // on past one that fails.
-                this.LogException(e, CmdletLogId.GetGatewayService, Diagnostics.EventId.CmdletProcessRecordException);
+                this.LogException(e, CmdletConstants.CloudGatewayService, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", this.CmdletName, e));
                 this.WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));
             }

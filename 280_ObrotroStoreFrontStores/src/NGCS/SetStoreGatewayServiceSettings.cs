@@ -9,6 +9,7 @@ namespace Obrotro.StoreFront.Stores.NGCS
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     /// <summary>
     /// This cmdlet sets the gateway service settings held in a <see cref="CloudGatewayService"/> object.
@@ -202,7 +203,7 @@ Set-STFStoreGatewayService -StoreService $storeService -Enabled $True -CustomerI
                 }
                 catch (Exception e)
                 {
-                    this.LogException(e, CmdletLogId.SetGatewayService, Diagnostics.EventId.CmdletProcessRecordException);
+                    this.LogException(e, CmdletConstants.CloudGatewayService, CmdletConstants.StoreFrontCategory);
                     DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", this.CmdletName, e));
                     // The original exception is wrapped in a store-specific message that names the
                     // StoreService, and it is kept as the inner exception.

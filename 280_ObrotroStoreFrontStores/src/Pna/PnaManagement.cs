@@ -101,9 +101,9 @@ namespace Obrotro.StoreFront.Stores.Pna
                 throw new Exception("PNA is not enabled for the Store service");
             }
 
-            // Kerberos is enabled only for SmartAccess and Certificate logons, and disabled for
+            // Kerberos is enabled only for the pass-through (SSON, Smartcard_SSON) logons, and disabled for
             // every other method.
-            bool kerberosEnabled = logonMethod == LogonMethod.SmartAccess || logonMethod == LogonMethod.Certificate;
+            bool kerberosEnabled = logonMethod == LogonMethod.SSON || logonMethod == LogonMethod.Smartcard_SSON;
 
             // When the logon method is unchanged, nothing is written, even if KerberosEnabled
             // disagrees with it.

@@ -8,6 +8,7 @@ using Obrotro.StoreFrontConfiguration.Interfaces;
 using System;
 using System.Diagnostics;
 using System.Linq;
+using Obrotro.DeliveryServices.Framework.Utilities;
 
 namespace Obrotro.StoreFront.Stores.ProtocolTransition
 {
@@ -75,7 +76,7 @@ namespace Obrotro.StoreFront.Stores.ProtocolTransition
                 Add(pTGuid, folder, eventSource, startService);
                 SecurityGroupManagement.AddMemberToGroup(ResourcesAppPool, PTSGroupName, true);
                 // WCF service must be restarted after being added to a user group
-                WCFUtilities.RestartWCFService(ServiceName, true);
+                ServiceUtilities.RestartService(ServiceName, true);
                 Trace.WriteLine(string.Format("ProtocolTransitionInstaller::AddProtocolTransition: Completed addition of {0}", folder));
                 // Returns the feature as read back from configuration after installation. The cast
                 // throws if a different feature type comes back.

@@ -10,6 +10,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     [CmdletDescription("Clear the default PNA store", "Clears the default PNA store hosted at the default PNA url, http://example.storefront.com/Obrotro/Store/PNAgent/config.xml.")]
     [CmdletExample(ExampleName = "Clear the default PNA store", ExampleCommand = "Clear-STFDefaultPnaStore", ExampleRemarks = "Clears the default PNA store.")]

@@ -7,6 +7,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     [CmdletDescription("Disable PNA (XenApp Services) for a Store", "Disable PNA (XenApp Services) for a Store so it cannot be accessed clients using the PNA protocol.")]
     [CmdletExample(ExampleName = "Disable PNA for the only Store", ExampleCommand = "$storeService = Get-STFStoreService\r\nDisable-STFStorePna -StoreService $storeService", ExampleRemarks = "Disables PNA for the only configured Store service.")]

@@ -7,6 +7,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     [CmdletDescription("Enable PNA (XenApp Services) for a Store", "Enable PNA (XenApp Services) for a Store so it can be accessed clients using the PNA protocol.")]
     [CmdletExample(ExampleName = "Enable PNA for the only Store", ExampleCommand="$storeService = Get-STFStoreService\r\nEnable-STFStorePna $storeService -AllowUserPasswordChange -DefaultPnaService", ExampleRemarks="Enable PNA on the only Store, allow users to change password and make it the deafult PNA site.")]
@@ -24,7 +25,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
         public EnableStorePna()
         {
             // Default logon method is set to password
-            this.LogonMethod = LogonMethod.Password;
+            this.LogonMethod = LogonMethod.Prompt;
         }
         #endregion
 
@@ -66,7 +67,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
             {
                 // Checked before ShouldProcess, so the bad combination is reported even under
                 // -WhatIf.
-                if (AllowUserPasswordChange && this.LogonMethod != LogonMethod.Password)
+                if (AllowUserPasswordChange && this.LogonMethod != LogonMethod.Prompt)
                 {
                     throw new ArgumentException("AllowUserPasswordChange is only compatible with LogonMethod Prompt authentication");
                 }

@@ -51,7 +51,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
                 {
                     // Only reached when StoreService is null. The parameter is mandatory and
                     // ValidateNotNull, so binding normally prevents this.
-                    List<StoreService> storeServices = FrameworkManagement.GetRootConfigBasedFeatures( new StoreServiceFactory(true)).Cast<StoreService>().ToList();
+                    List<StoreService> storeServices = FrameworkManagement.GetRootConfigBasedFeatures( new StoreServiceFactory(-1)).Cast<StoreService>().ToList();
                     
                     // The helper still reads this.StoreService rather than its argument, so each
                     // summary here describes the bound store.

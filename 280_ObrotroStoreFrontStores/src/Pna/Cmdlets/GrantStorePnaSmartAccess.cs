@@ -11,6 +11,7 @@ namespace Obrotro.StoreFront.Stores.Pna.Cmdlets
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
     using Obrotro.StoreFront.Stores.Properties;
+    using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
     [CmdletDescription("Grant a server PNA SmartAccess", "Configures a certificate to be used for the purpose of verifying signed data supplied in PNA SmartAccess headers.", "Verifying the signed data of a PNA SmartAccess header ensures it was provided by a trusted source.")]
     [CmdletExample(ExampleName = "Grant SmartAccess", ExampleCommand = "$store = Get-STFStoreService -VirtualPath /Obrotro/Store\r\nGrant-STFStorePnaSmartAccess -StoreService $store -ServerName \"XenMobile\" -CertificatePath C:\\Certs\\cert.cer", ExampleRemarks = "Configures the certificate so it can be used for verfying signed headers.")]

@@ -149,7 +149,7 @@ Revoke-STFStorePnaSmartAccess -StoreService $store -CertificateThumbprint ""DFD2
             {
                 // Any failure, including one partway through -All, is logged and turned into a
                 // non-terminating error. Trusts already revoked before the failure stay revoked.
-                this.LogException(e, Obrotro.DeliveryServices.Framework.Commands.CmdletLogId.RemoveSmartAccessData, Diagnostics.EventId.CmdletProcessRecordException);
+                this.LogException(e, CmdletConstants.Pna, CmdletConstants.StoreFrontCategory);
                 this.WriteError(new ErrorRecord(e, e.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

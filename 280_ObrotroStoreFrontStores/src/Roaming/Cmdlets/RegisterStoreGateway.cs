@@ -103,7 +103,7 @@ namespace Obrotro.StoreFront.Stores.Roaming.Cmdlets
 			}
 			catch (Exception ex)
 			{
-				LogException(ex, (short)ErrorCategory.InvalidOperation, ErrorMappingsStore.RegisterGateway, false);
+				LogException(ex, (short)ErrorCategory.InvalidOperation, CmdletConstants.StoreFrontCategory, false);
 				TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
 				// Formatting ex uses its ToString, so the message carries the exception type and
 				// stack trace as well as its text.
@@ -242,7 +242,7 @@ namespace Obrotro.StoreFront.Stores.Roaming.Cmdlets
 			}
 			catch (Exception ex)
 			{
-				LogException(ex, (short)ErrorCategory.InvalidOperation, ErrorMappingsStore.RegisterGateway, false);
+				LogException(ex, (short)ErrorCategory.InvalidOperation, CmdletConstants.StoreFrontCategory, false);
 				TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
 				WriteError(new ErrorRecord(new Exception(string.Format(Properties.Resources.RegisterOptimalGatewayError, ex)), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
 			}

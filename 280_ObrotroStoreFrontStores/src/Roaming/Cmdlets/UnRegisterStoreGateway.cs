@@ -10,6 +10,7 @@ using Obrotro.StoreFront.Model.Store;
 using Obrotro.StoreFront.PowerShellHelp.Attributes;
 using Obrotro.StoreFront.Roaming;
 using Obrotro.StoreFront.Stores.Properties;
+using Resources = Obrotro.StoreFront.Stores.Properties.Resources;
 
 namespace Obrotro.StoreFront.Stores.Roaming.Cmdlets
 {
