@@ -156,6 +156,8 @@ namespace Framework.Tests.DeliveryServicesLogging
             logger.LogMessage(42, 7, MessageType.Error, null, "store unreachable");
 
             Assert.IsType<TextFileLogger>(logger.Consumers.Single());
+            // The finalizer writes "Closed" and would race the folder's deletion.
+            GC.SuppressFinalize(logger.Consumers.Single());
             var lines = File.ReadAllLines(logFile);
             Assert.StartsWith("Initialised ", lines[0]);
             Assert.EndsWith(" 42 7 " + MessageType.Error + " store unreachable", lines[1]);
