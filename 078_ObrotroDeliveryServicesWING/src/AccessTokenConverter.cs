@@ -385,7 +385,7 @@ namespace Obrotro.DeliveryServices.WING
 			{
 				string userPassword = ((IIdentity)principal).Name;
 				string password = HasPasswordClaim.GetPassword(claim);
-				WingExplicitAccessToken passwordAccessToken = GetAccessToken(userPassword, null, password, null, authConfig);
+				WingExplicitAccessToken passwordAccessToken = GetAccessToken(userPassword, null, password, (string)null, authConfig);
 				return passwordAccessToken;
 			}
 			catch (Security.Claims.Specializations.CredentialWallet.CredentialWalletException ex)

@@ -288,7 +288,7 @@ namespace Obrotro.DeliveryServices.WING.Adaptors
         {
             string iconDataSettingValue;
             // An empty, missing or unparsable value all give the default.
-            return settings.TryGetValue(key, out iconDataSettingValue) && !string.IsNullOrEmpty(iconDataSettingValue) ? FullIconDataType.fromString(iconDataSettingValue) ?? defaultValue : defaultValue;
+            return settings.TryGetValue(key, out iconDataSettingValue) && !string.IsNullOrEmpty(iconDataSettingValue) ? Enum.TryParse(iconDataSettingValue, true, out FullIconDataType iconData) ? iconData : defaultValue : defaultValue;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace com.obrotro.authentication.tokens {
 	/// member throws.
 	/// </summary>
 	[Serializable]
-	public class UPNCredentials : ChangeablePasswordBasedAccessToken {
+	public class UPNCredentials : ChangeablePasswordBasedAccessToken, SIDBasedToken {
 
 		private readonly string upn;
 
@@ -38,6 +38,28 @@ namespace com.obrotro.authentication.tokens {
 				string name = UPN;
 				int at = name.IndexOf('@');
 				return at < 0 ? name : name.Substring(0, at);
+			}
+		}
+
+		public string UserSid { get; set; }
+
+		public string[] GroupSids { get; set; }
+
+		/// <summary>The UPN suffix: the part after the '@', or null if there is none.</summary>
+		public string FullDomain {
+			get {
+				string name = UPN;
+				int at = name.IndexOf('@');
+				return at < 0 ? null : name.Substring(at + 1);
+			}
+		}
+
+		/// <summary>The first label of the UPN suffix.</summary>
+		public string ShortDomain {
+			get {
+				string domain = FullDomain;
+				int dot = domain == null ? -1 : domain.IndexOf('.');
+				return dot < 0 ? domain : domain.Substring(0, dot);
 			}
 		}
 
