@@ -335,9 +335,9 @@ namespace Obrotro.StoreFront.Stores.Farms
                 this.LogException(ex, CmdletConstants.Farms, CmdletConstants.StoreFrontCategory);
 
                 TraceLine(string.Format("{0}::ProcessRecord Exception {1}", this.CmdletName, ex));
-                // Unlike the set cmdlet, the original exception is formatted into the message text
-                // rather than kept as an inner exception.
-                this.WriteError(new ErrorRecord(new Exception(string.Format(Resources.AddFarmError, ex)), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
+                // The message names the farm that failed (none was added) and keeps the original
+                // exception as the inner exception.
+                this.WriteError(new ErrorRecord(new Exception(string.Format(Resources.AddFarmError, string.Empty, this.FarmName ?? this.Farm.FarmName), ex), ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }
 

@@ -218,7 +218,7 @@ namespace Obrotro.StoreFront.Stores.Roaming.Cmdlets
 					List<string> farms = StoreService.FarmsConfiguration.Farms.Select(frm => frm.FarmName).ToList();
 					if (FarmName.Except(farms, StringComparer.OrdinalIgnoreCase).Any())
 					{
-						throw new Exception(Properties.Resources.OptimalFarmNonExistentFarmsError);
+						throw new Exception(string.Format(Properties.Resources.OptimalFarmNonExistentFarmsError, Gateway?.Name));
 					}
 				}
 
