@@ -18,3 +18,7 @@ using System.Runtime.CompilerServices;
 
 // The store cmdlets (280) turn Kerberos delegation on and off (Set-STFStoreService -KerberosDelegation).
 [assembly: InternalsVisibleTo("Obrotro.StoreFront.Stores")]
+
+// The web receiver cmdlets (198) set a site's DefaultIISSite (Set-STFWebReceiverService) and a new site's
+// receiver configuration DownloadUrl (Add-STFWebReceiverService).
+[assembly: InternalsVisibleTo("Obrotro.StoreFront.WebReceiver")]

@@ -132,15 +132,15 @@ namespace Obrotro.StoreFront.WebReceiver
         public void SetHtml5ClientConfiguration(WebReceiverService webReceiverService, IIISUtilities iisUtilities)
         {
             var html5Installer = new Html5ReceiverInstaller(this.frameworkManagement);
-            if (webReceiverService.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled == Html5ClientMode.Disabled)
+            if (webReceiverService.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled == Html5ClientMode.Off)
             {
                 var html5virtual = new Html5VirtualFolderInstaller(this.frameworkManagement, null, null);
                 html5virtual.Remove(webReceiverService);
-                var ws = new WebReceiverServiceFactory(iisUtilities);
+                var ws = new WebReceiverServiceFactory(iisUtilities, webReceiverService.SiteId);
                 // The current site is excluded by ServiceRef, so its own setting never keeps the
                 // shared client installed.
                 bool exists = this.frameworkManagement.GetRootConfigBasedFeatures(ws).Cast<WebReceiverService>()
-                                  .Any(rfw => rfw.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled != Html5ClientMode.Disabled && rfw.ServiceRef != webReceiverService.ServiceRef);
+                                  .Any(rfw => rfw.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled != Html5ClientMode.Off && rfw.ServiceRef != webReceiverService.ServiceRef);
                 if (!exists)
                 {
                     html5Installer.Remove();

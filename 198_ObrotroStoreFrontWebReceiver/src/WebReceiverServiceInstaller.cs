@@ -94,7 +94,7 @@ namespace Obrotro.StoreFront.WebReceiver
 
                 // The pool is created stopped so the site cannot serve requests before its
                 // certificate, tokens and sign-in settings are saved.
-                IAppPool webReceiverAppPool = this.IISUtilities.CreateStoppedApplicationPool(webReceiverAppPoolName, new TimeSpan(0, 0, 0), new TimeSpan(0, 2, 0));
+                IAppPool webReceiverAppPool = this.IISUtilities.CreateStoppedApplicationPool(webReceiverAppPoolName, new TimeSpan(0, 0, 0), new[] { new TimeSpan(0, 2, 0) });
                 Trace.WriteLine("WebReceiverServiceInstaller::AddReceiverForWebService: Created Receiver for Web Application Pool");
 
                 var webReceiverInstance = Add(
@@ -117,7 +117,7 @@ namespace Obrotro.StoreFront.WebReceiver
                 // Starts from an empty token manager list, so only the consumer and producer added
                 // below exist, and on a cloud server none at all.
                 webReceiverSettings.TokenManagers.Clear();
-                webReceiverSettings.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled = Html5ClientMode.Prefer;
+                webReceiverSettings.WebReceiver.ClientSettings.PluginAssistant.Html5.Enabled = Html5ClientMode.Fallback;
                 
                 var baseStoreUrl = HostUtilities.JoinUrlFragments(
                     siteUrl.AbsoluteUri, 

@@ -113,10 +113,10 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
                 }
                 catch (Exception ex)
                 {
-                    LogException(ex, TraceLogLevel.Error);
+                    LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory);
                     DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                     WriteError(new ErrorRecord(
-                        new Exception(string.Format(Resources.NewWebReceiverServiceError, VirtualPath, ex.Message), ex),
+                        new Exception(string.Format(Properties.Resources.NewWebReceiverServiceError, VirtualPath, ex.Message), ex),
                         ex.GetType().FullName, ErrorCategory.NotSpecified, null));
                 }
             }

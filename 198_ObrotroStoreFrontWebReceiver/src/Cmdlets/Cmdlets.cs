@@ -128,7 +128,7 @@ Set-STFWebReceiverApplicationShortcuts -WebReceiverService $webReceiver -Trusted
             {
                 // The exception is logged and reported as a non-terminating error, so pipeline
                 // input after a failed record is still processed.
-                LogException(ex, LoggingHelper.Severity.Error, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }
@@ -207,10 +207,10 @@ Set-STFWebReceiverStrictTransportSecurity -WebReceiverService $receiver -Enabled
             }
             catch (Exception ex)
             {
-                // Failures here are logged as Critical, traced, and reported with category
+                // Failures here are logged as errors, traced, and reported with category
                 // InvalidOperation. This differs from the Error/NotSpecified pair used by several
                 // other cmdlets in this file.
-                LogException(ex, LoggingHelper.Severity.Critical, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, false);
                 TraceLine("{0}::ProcessRecord Exception {1}", CmdletName, ex);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.InvalidOperation, null));
             }
@@ -277,7 +277,7 @@ Set-STFWebReceiverAuthenticationManager -WebReceiverService $receiver -RunDiscov
             }
             catch (Exception ex)
             {
-                LogException(ex, LoggingHelper.Severity.Critical, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, false);
                 TraceLine("{0}::ProcessRecord Exception {1}", CmdletName, ex);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.InvalidOperation, null));
             }
@@ -393,7 +393,7 @@ Set-STFWebReceiverResourcesService -WebReceiverService $webReceiver -ShowDesktop
             }
             catch (Exception ex)
             {
-                LogException(ex, LoggingHelper.Severity.Error, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }
@@ -552,7 +552,7 @@ Set-STFWebReceiverCommunication -WebReceiverService $webReceiver -Timeout 240",
             }
             catch (Exception ex)
             {
-                LogException(ex, LoggingHelper.Severity.Error, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, false);
                 TraceLine("{0}::ProcessRecord Exception {1}", CmdletName, ex);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
@@ -660,7 +660,7 @@ Set-STFWebReceiverAuthenticationMethods -WebReceiverService $webReceiver -Authen
             }
             catch (Exception ex)
             {
-                LogException(ex, LoggingHelper.Severity.Error, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.Authentication, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }
@@ -720,7 +720,7 @@ Methods       : {ExplicitForms, GallaVik}")]
             {
                 // Read failures are logged and emitted as non-terminating errors, so other piped
                 // services are still written.
-                LogException(ex, LoggingHelper.Severity.Error, LogId.WebReceiverCmdletException, false);
+                LogException(ex, CmdletConstants.Authentication, CmdletConstants.StoreFrontCategory, false);
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

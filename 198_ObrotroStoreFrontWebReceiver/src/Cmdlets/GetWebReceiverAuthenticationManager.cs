@@ -46,7 +46,7 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
             {
                 // Failures become non-terminating errors, so later pipeline input is still
                 // processed.
-                LogException(ex, TraceLogLevel.Error);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.ObjectNotFound, null));
             }

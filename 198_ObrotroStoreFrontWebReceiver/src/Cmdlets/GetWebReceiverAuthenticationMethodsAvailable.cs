@@ -33,7 +33,7 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
             catch (Exception exc)
             {
                 // Logged at Info level, unlike the Error level used by the other cmdlets here.
-                LogException(exc, TraceLogLevel.Info);
+                LogException(exc, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory, true);
                 WriteError(new ErrorRecord(exc, exc.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

@@ -127,9 +127,9 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
         // SiteId, which can be -1.
         private void LogException(Exception ex)
         {
-            LogException(ex, TraceLogLevel.Error);
+            LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory);
             DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
-            WriteError(new ErrorRecord(new Exception(string.Format(Resources.WebReceiverServicesNotFound, SiteId, ex.Message), ex), ex.GetType().FullName, ErrorCategory.ObjectNotFound, null));
+            WriteError(new ErrorRecord(new Exception(string.Format(Properties.Resources.WebReceiverServicesNotFound, SiteId, ex.Message), ex), ex.GetType().FullName, ErrorCategory.ObjectNotFound, null));
         }
     }
 }

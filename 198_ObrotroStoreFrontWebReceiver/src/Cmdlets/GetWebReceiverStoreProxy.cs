@@ -48,7 +48,7 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
             {
                 // Every failure is logged, traced and written as a non-terminating error, so later
                 // pipeline input is still processed.
-                LogException(ex, TraceLogLevel.Error);
+                LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory);
                 DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                 WriteError(new ErrorRecord(ex, ex.GetType().FullName, ErrorCategory.ObjectNotFound, null));
             }

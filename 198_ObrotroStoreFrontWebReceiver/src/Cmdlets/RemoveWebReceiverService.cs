@@ -47,7 +47,7 @@ namespace Obrotro.StoreFront.WebReceiver.Cmdlets
                 {
                     // Failures are wrapped with the removal error message and written as
                     // non-terminating errors.
-                    LogException(ex, TraceLogLevel.Error);
+                    LogException(ex, CmdletConstants.WebReceiverService, CmdletConstants.StoreFrontCategory);
                     DSCmdletBase.TraceLine(string.Format("{0}::ProcessRecord Exception {1}", CmdletName, ex));
                     WriteError(new ErrorRecord(
                         new Exception(string.Format(Resources.RemoveWebReceiverError, ex.Message), ex),

@@ -42,7 +42,7 @@ namespace Obrotro.StoreFront.WebReceiver.Html5Receiver
                 var classId = FeatureConstants.Html5ClientFeatureType;
                 // The feature class must be registered before an instance of it can be added.
                 FrameworkManagement.GetOrInstallClass(FeatureConstants.Html5ClientFeatureType, HTML5ClientName);
-                Add(classId, folder);
+                Add(classId, folder, Guid.Empty);
 
                 Trace.WriteLine(string.Format("Html5ReceiverInstaller::AddHtml5Receiver: Completed addition of {0}", folder));
             }

@@ -65,7 +65,7 @@ namespace Obrotro.StoreFront.WebReceiver.Bundles.Cmdlets
             {
                 // This failure is logged at WARN level, where the plug-in commands use the default
                 // level. It is still reported to the caller through WriteError.
-                LogException(exception, Obrotro.DeliveryServices.Framework.Logging.CmdletLogging.Tracelevel.WARN);
+                LogException(exception, CmdletConstants.FeaturedAppGroups, CmdletConstants.StoreFrontCategory, true);
                 WriteError(new ErrorRecord(exception, exception.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }
@@ -124,7 +124,7 @@ namespace Obrotro.StoreFront.WebReceiver.Bundles.Cmdlets
             }
             catch (Exception exception)
             {
-                LogException(exception, Obrotro.DeliveryServices.Framework.Logging.CmdletLogging.Tracelevel.WARN);
+                LogException(exception, CmdletConstants.FeaturedAppGroups, CmdletConstants.StoreFrontCategory, true);
                 WriteError(new ErrorRecord(exception, exception.GetType().FullName, ErrorCategory.NotSpecified, null));
             }
         }

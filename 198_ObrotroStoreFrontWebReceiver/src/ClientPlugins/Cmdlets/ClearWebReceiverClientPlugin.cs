@@ -42,7 +42,7 @@ namespace Obrotro.StoreFront.WebReceiver.ClientPlugins.Cmdlets
             {
                 // Logged as a warning but still written as an error record, so piped input
                 // continues.
-                LogException(ex, TraceLogLevel.Warning);
+                LogException(ex, CmdletConstants.ClientPlugins, CmdletConstants.StoreFrontCategory, true);
                 WriteError(new System.Management.Automation.ErrorRecord(ex, ex.GetType().FullName,
                                                                          System.Management.Automation.ErrorCategory.NotSpecified, null));
             }
