@@ -6,7 +6,6 @@ namespace Obrotro.StoreFront.Stores.MultiSite.Cmdlets
     using System.Linq;
     using System.Management.Automation;
     using Obrotro.DeliveryServices.CoreUtilities;
-    using Obrotro.DeliveryServices.Interfaces;
     using Obrotro.StoreFront.ConfigurationManager;
     using Obrotro.StoreFront.Model.Store;
     using Obrotro.StoreFront.PowerShellHelp.Attributes;
