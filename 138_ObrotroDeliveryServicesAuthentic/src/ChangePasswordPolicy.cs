@@ -4,7 +4,7 @@ using System;
 namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
 {
     /// <summary>
-    /// Turns the three-way AllowUserPasswordChange setting into two flags; AllowElective implies
+    /// Turns the three-way AllowUserPasswordChange setting into two flags; Always implies
     /// expired change is allowed too, so ElectiveChangePasswordAllowed true always means
     /// ChangeExiredPasswordAllowed true.
     /// </summary>
@@ -17,10 +17,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
                 throw new ArgumentNullException("settings");
             }
 
-            // Any value other than NotAllowed permits changing an expired password, including
-            // AllowWhenExpired and AllowElective.
-            ChangeExiredPasswordAllowed = settings.AllowUserPasswordChange != AllowPasswordChangeValue.NotAllowed;
-            ElectiveChangePasswordAllowed = settings.AllowUserPasswordChange == AllowPasswordChangeValue.AllowElective;
+            // Any value other than Never permits changing an expired password, including
+            // ExpiredOnly and Always.
+            ChangeExiredPasswordAllowed = settings.AllowUserPasswordChange != AllowPasswordChangeValue.Never;
+            ElectiveChangePasswordAllowed = settings.AllowUserPasswordChange == AllowPasswordChangeValue.Always;
         }
         /// <summary>
         /// True if users can change expired passwords

@@ -119,10 +119,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
                 PerformPasswordComplexityCheck(userInfo);
                 var result = ProcessAuthenticationResult(Authenticator.Authenticate(userInfo, ObtainExpiryInfo));
 
-                // Only the ExpiredPassword status, produced when policy allows changing expired
-                // passwords, arms ChangeExpiredPassword; PasswordExpiredNotAllowed leaves it
+                // Only the FailedChangeExpiredSecret status, produced when policy allows changing expired
+                // passwords, arms ChangeExpiredPassword; FailedSecretExpired leaves it
                 // unarmed.
-                if (result.AuthenticationStatus == AuthenticationStatus.ExpiredPassword)
+                if (result.AuthenticationStatus == AuthenticationStatus.FailedChangeExpiredSecret)
                 {
                     ExpiredUserInfo = result.UserInfo;
                 }
@@ -132,27 +132,27 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             catch (BlankUsernameException)
             {
                 // userInfo may still be null here if Parse itself threw.
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.BlankUsername, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.FailedBlankUsername, UserInfo = userInfo };
             }
             catch (InvalidDomainException)
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.InvalidDomain, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.FailedInvalidDomain, UserInfo = userInfo };
             }
             catch (MissingDomainException)
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.MissingDomain, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.FailedMissingDomain, UserInfo = userInfo };
             }
             catch (InvalidCredentialsFormatException)
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.InvalidCredentialFormat, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.FailedInvalidCredentialFormat, UserInfo = userInfo };
             }
             catch (PasswordComplexityException)
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.PasswordDoesNotMeetComplexity, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.FailedPasswordComplexity, UserInfo = userInfo };
             }
             catch (ExplicitAuthenticationException)
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.AuthenticationFailed, UserInfo = userInfo };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Failed, UserInfo = userInfo };
             }
         }
 
@@ -168,7 +168,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new UnlockAccountResult
                 {
-                    UnlockAccountStatus = UnlockAccountStatus.PolicyRestricted
+                    UnlockAccountStatus = UnlockAccountStatus.FailedForbidden
                 };
             }
 
@@ -223,7 +223,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         public ChangePasswordPolicy ChangePasswordPolicy { get; private set; }
 
         /// <summary>
-        /// Only valid after an Authenticate that returned ExpiredPassword; otherwise throws
+        /// Only valid after an Authenticate that returned FailedChangeExpiredSecret; otherwise throws
         /// InvalidOperationException.
         /// </summary>
         public virtual ChangePasswordResult ChangeExpiredPassword(string oldPassword, string newPassword)
@@ -336,7 +336,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new ChangePasswordResult()
                 {
-                    ChangePasswordStatus = ChangePasswordStatus.PolicyRestricted
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword
                 };
             }
 
@@ -346,7 +346,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new ChangePasswordResult()
                 {
-                    ChangePasswordStatus = ChangePasswordStatus.PolicyRestricted
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword
                 };
             }
             return Authenticator.ResetPassword(userInfo, newPassword);
@@ -358,7 +358,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         /// </summary>
         private bool ObtainExpiryInfo
         {
-            get { return !ExpiredPasswordChanged &&  Settings.ShowPasswordExpiryWarning != PasswordExpiryWarningValue.ShowNever; }
+            get { return !ExpiredPasswordChanged &&  Settings.ShowPasswordExpiryWarning != PasswordExpiryWarningValue.Never; }
         }
 
         protected string DefaultDomain
@@ -370,14 +370,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         }
 
         /// <summary>
-        /// With HideAccountErrors on, every non-success collapses to AuthenticationFailed so
+        /// With HideAccountErrors on, every non-success collapses to Failed so
         /// callers cannot tell why a change failed.
         /// </summary>
         protected ChangePasswordStatus SecureChangePasswordStatus(ChangePasswordStatus untrimmed)
 		{
             if (untrimmed != ChangePasswordStatus.Success && AuthenticationSettings.HideAccountErrors)
             {
-				return ChangePasswordStatus.AuthenticationFailed;
+				return ChangePasswordStatus.FailedChangePassword;
 			}
 			return untrimmed;
 		}
@@ -405,7 +405,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
 			{
 				return realStatus;
 			}
-			return AuthenticationStatus.AuthenticationFailed;
+			return AuthenticationStatus.Failed;
 		}
 
         /// <summary>
@@ -427,14 +427,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         protected ChangePasswordResult VerifyElectiveChangePassword(UserInfo userInfo, string oldPassword,
             string newPassword)
 		{
-            // Elective change requires exactly AllowElective; AllowWhenExpired is not enough.
-            if (Settings.AllowUserPasswordChange != AllowPasswordChangeValue.AllowElective)
+            // Elective change requires exactly Always; ExpiredOnly is not enough.
+            if (Settings.AllowUserPasswordChange != AllowPasswordChangeValue.Always)
 			{
                 TraceHelper.Tracer.WriteInformation("ChangePassword called but elective password change is not enabled.");
 
 				return new ChangePasswordResult
 				{
-                    ChangePasswordStatus = ChangePasswordStatus.AuthenticationFailed,
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword,
                     UserInfo = userInfo
 				};
 			}
@@ -448,24 +448,24 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         protected ChangePasswordResult VerifyChangeExpiredPassword(UserInfo userInfo, string oldPassword, 
             string newPassword)
         {
-            // Under AllowElective the password need not be expired, so this path then also works
+            // Under Always the password need not be expired, so this path then also works
             // as an ordinary change.
-            if (Settings.AllowUserPasswordChange == AllowPasswordChangeValue.NotAllowed)
+            if (Settings.AllowUserPasswordChange == AllowPasswordChangeValue.Never)
             {
                 TraceHelper.Tracer.WriteInformation("ChangeExpiredPassword called but password change is not enabled.");
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = ChangePasswordStatus.AuthenticationFailed,
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword,
                     UserInfo = userInfo
                 };
             }
-            else if (Settings.AllowUserPasswordChange == AllowPasswordChangeValue.AllowWhenExpired && 
+            else if (Settings.AllowUserPasswordChange == AllowPasswordChangeValue.ExpiredOnly && 
                      !userInfo.PasswordExpired)
             {
                 TraceHelper.Tracer.WriteInformation("ChangeExpiredPassword called but password is not expired.");
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = ChangePasswordStatus.AuthenticationFailed,
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword,
                     UserInfo = userInfo
                 };
             }
@@ -488,7 +488,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.PasswordMismatch),
+                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.OldInvalid),
                     UserInfo = UserInfo
                 };
             }
@@ -497,7 +497,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.OldPasswordDoesNotMeetComplexity),
+                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.FailedPasswordComplexity),
                     UserInfo = UserInfo
                 };
             }
@@ -511,7 +511,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.NewPasswordDoesNotMeetComplexity),
+                    ChangePasswordStatus = SecureChangePasswordStatus(ChangePasswordStatus.FailedNewPasswordComplexity),
                     UserInfo = UserInfo
                 };
             }
@@ -551,13 +551,13 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
 
             AuthenticationResult result = new AuthenticationResult()
             {
-                AuthenticationStatus = showExpiryWarning ? AuthenticationStatus.WarnExpiringPassword : AuthenticationStatus.Success,
+                AuthenticationStatus = showExpiryWarning ? AuthenticationStatus.SuccessInExpiryPeriod : AuthenticationStatus.Success,
                 UserInfo = rawSuccessResult.UserInfo,
                 PasswordInfo = rawSuccessResult.PasswordInfo
             };
 
             // The warning is dropped when outside the warning period so callers see it only
-            // alongside WarnExpiringPassword.
+            // alongside SuccessInExpiryPeriod.
             if (!showExpiryWarning)
             {
                 result.PasswordInfo.PasswordExpiryWarning = null;
@@ -581,15 +581,15 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             }
             if (!rawResult.IsSuccess())
             {
-                // Expired passwords are not masked: they become ExpiredPassword when change is
-                // allowed, else stay PasswordExpiredNotAllowed; all other failures go through
+                // Expired passwords are not masked: they become FailedChangeExpiredSecret when change is
+                // allowed, else stay FailedSecretExpired; all other failures go through
                 // masking.
                 return 
                     new AuthenticationResult 
                     {
-                        AuthenticationStatus = rawResult.AuthenticationStatus == AuthenticationStatus.PasswordExpiredNotAllowed ?
-                            ChangePasswordPolicy.ChangeExiredPasswordAllowed ? AuthenticationStatus.ExpiredPassword : 
-                                                                AuthenticationStatus.PasswordExpiredNotAllowed :
+                        AuthenticationStatus = rawResult.AuthenticationStatus == AuthenticationStatus.FailedSecretExpired ?
+                            ChangePasswordPolicy.ChangeExiredPasswordAllowed ? AuthenticationStatus.FailedChangeExpiredSecret : 
+                                                                AuthenticationStatus.FailedSecretExpired :
                                                                 SecureAuthenticationStatus(rawResult.AuthenticationStatus),
                         UserInfo = rawResult.UserInfo,
                         WindowsErrorCode = SecureWindowsErrorCode(rawResult.WindowsErrorCode)
@@ -605,14 +605,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
         {
             // If there is no userInfo, or no expiry warning, then there is no warning to show.
             if (userPasswordInfo == null || userPasswordInfo.PasswordExpiryWarning == null ||
-                 Settings.ShowPasswordExpiryWarning == PasswordExpiryWarningValue.ShowNever)
+                 Settings.ShowPasswordExpiryWarning == PasswordExpiryWarningValue.Never)
             {
                 return false;
             }
 
             // DaysUntilExpiry is compared inclusively, e.g. with a period of 14, a password 14
             // days from expiry warns and one at 15 does not.
-            if (Settings.ShowPasswordExpiryWarning == PasswordExpiryWarningValue.ShowForPeriod)
+            if (Settings.ShowPasswordExpiryWarning == PasswordExpiryWarningValue.Custom)
             {
                 return userPasswordInfo.PasswordExpiryWarning.DaysUntilExpiry <=
                        Settings.PasswordExpiryWarningPeriod;

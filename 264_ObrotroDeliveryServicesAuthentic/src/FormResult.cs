@@ -16,6 +16,18 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces
         /// moreInfo is the zero value, so a default FormResult reads as moreInfo. Reordering the
         /// members changes that default.
         /// </summary>
-        moreInfo, fail, success, canceled
+        moreInfo, fail, success, canceled,
+
+        // The forms protocol engine's names (319): a result that asks for the next form is Pending,
+        // and the names that mean the same stand for it.
+        Pending = moreInfo,
+        Success = success,
+        Cancelled = canceled,
+        UnrecoverableFailure = fail,
+        Failure = fail,
+        FormRendered = Pending,
+        NeedMoreInformation = Pending,
+        NextFormCreated = Pending,
+        CurrentFormFailed = fail
     }
 }

@@ -16,6 +16,13 @@ namespace Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces
         /// Rendering is the zero value and so is the default state. Reordering the members changes
         /// the default and any stored numeric values.
         /// </summary>
-        Rendering, Processing, Complete
+        Rendering, Processing, Complete,
+
+        // The forms protocol's form states (319): a form is allocated, and so incomplete, until it
+        // renders, and processed once it has taken a reply.
+        Allocated,
+        Incomplete = Allocated,
+        Rendered,
+        Processed
     }
 }

@@ -172,6 +172,8 @@ namespace Authentication.Tests.FormsTemplate
         {
             public IEnumerable<CultureInfo> Cultures { get; private set; }
 
+            public IEnumerable<CultureInfo> AvailableLocales => new CultureInfo[0];
+
             public ILocaliser Create(IEnumerable<CultureInfo> cultures)
             {
                 this.Cultures = cultures;

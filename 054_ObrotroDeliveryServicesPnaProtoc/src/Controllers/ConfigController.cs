@@ -24,6 +24,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Redirect.Controllers
             if (string.IsNullOrEmpty(url))
             {
                 TracerHelper.Tracer.WriteError("Missing or empty redirect config.xml url");
+                PnaRedirectionLogger.MissingConfigUrlValue();
                 return new HttpStatusActionResult(HttpStatusCode.NotFound);
             }
 

@@ -54,6 +54,11 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         public bool? IsPasswordForPassthrough { get; set; }
 
         /// <summary>
+        /// Set by the authenticator when the user's password has expired.
+        /// </summary>
+        public bool PasswordExpired { get; set; }
+
+        /// <summary>
         /// True for user@suffix: one '@' with text on both sides and no '\'.
         /// </summary>
         public static bool IsUPN(string userIdentity)

@@ -7,7 +7,7 @@ using System.Web;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Diagnostics;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
 using Obrotro.DeliveryServices.CoreUtilities;
@@ -172,7 +172,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations
         {
             return new FailureMessageForm(TemplateEngine, Cultures,
                 new[] { new FormsMessage {
-                            MessageType = LabelType.ErrorType,
+                            MessageType = LabelType.error,
                             LocalisationKey = FormsProtocolMessages.ClientDoesNotMeetMinimumRequirementsKey }
                 }, Endpoint, CancelEndpoint
             );
@@ -186,7 +186,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations
         {
             return new FailureMessageForm(TemplateEngine, Cultures,
                 new[] { new FormsMessage {
-                            MessageType = LabelType.ErrorType,
+                            MessageType = LabelType.error,
                             LocalisationKey = FormsProtocolMessages.FailureToCreateformKey }
                 }, Endpoint, CancelEndpoint
             );

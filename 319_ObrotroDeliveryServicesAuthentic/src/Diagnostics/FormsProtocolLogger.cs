@@ -40,7 +40,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Diagnostics
             Logger.LogMessage(ConfigurationErrorCode, FormsProtocolCategory, MessageType.Error, null, configurationError);
         }
 
-        public static void LogKeyExchangeFailedToCreateCipher(string method, Exception exception)
+        public static void LogKeyExchangeFailedToCreateCipher(string method = null, Exception exception = null)
         {
             // A null or empty method name is logged as "<unknown>" so the message never has a
             // blank slot.

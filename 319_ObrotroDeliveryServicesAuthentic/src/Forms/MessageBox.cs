@@ -43,24 +43,24 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms
         throw new ArgumentNullException("message");
       }
 
-      // Each icon maps to one label type, for example Confirmation maps to Success. An icon value
+      // Each icon maps to one label type, for example Confirmation maps to confirmation. An icon value
       // outside the enum adds no message.
       switch (icon)
       {
         case Icon.None:
-          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.Subtitle });
+          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.plain });
           break;
         case Icon.Information:
-          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.Information });
+          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.information });
           break;
         case Icon.Warning:
-          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.Warning });
+          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.warning });
           break;
         case Icon.Error:
-          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.Error });
+          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.error });
           break;
         case Icon.Confirmation:
-          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.Success });
+          this.Messages.Add(new FormsMessage() { LocalisationKey = message, MessageType = Label.LabelType.confirmation });
           break;
       }
 

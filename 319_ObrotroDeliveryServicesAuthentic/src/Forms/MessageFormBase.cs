@@ -15,7 +15,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms
     /// Base for pages that only show messages; it asks for no credentials and starts incomplete
     /// with itself as the current form.
     /// </summary>
-    public class MessageFormBase : FormBase
+    public abstract class MessageFormBase : FormBase
     {
         protected bool DisplayHeading { get; private set; }
         protected string HeadingText { get; private set; }

@@ -23,7 +23,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms
         protected string ClientStatus { get; set; }
         protected string ClientResult { get; set; }
         private readonly string FormName;
-        public TerminalForm(FormsTemplateEngine templateEngine, string formName, IEnumerable<string> requiredCredentialTypes, IEnumerable<CultureInfo> cultures, string clientStatus, string clientResult, string logMessageKey)
+        public TerminalForm(FormsTemplateEngine templateEngine, string formName, IEnumerable<string> requiredCredentialTypes, IEnumerable<CultureInfo> cultures, string clientStatus, string clientResult, string logMessageKey = null)
         {
             if (templateEngine == null)
             {
