@@ -5,6 +5,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
     using ServiceHosting.WindowsServiceHostingApi;
     using Framework.Interfaces;
     using Framework.Install;
+    using Framework.Feature.Data;
     using SubscriptionsStore;
     using SubscriptionsStore.Replication;
     using CoreUtilities;

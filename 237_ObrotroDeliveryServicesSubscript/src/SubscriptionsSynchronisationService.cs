@@ -388,7 +388,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                                                       PropagationFlags.None,
                                                       AccessControlType.Allow));
             
-            ds.AddAccessRule(new FileSystemAccessRule(NTAccountExtensions.BuiltinAdministratorsGroup, 
+            ds.AddAccessRule(new FileSystemAccessRule(NTAccountExtensions.LocalAdministratorsGroup, 
                                                       FileSystemRights.FullControl, 
                                                       InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                       PropagationFlags.None,

@@ -9,6 +9,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
     using PerfCounters;
     using Helpers;
     using CoreUtilities;
+    using Contract;
 
     /// <summary>
     /// SubscriptionSynchroniser
@@ -151,7 +152,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                             // Writes go in batches of DefaultChunkSize. A batch that fails stops
                             // the remaining batches for that store, while earlier batches stay
                             // written.
-                            foreach (var chunk in dedupedSubs.Chunk(DefaultChunkSize))
+                            foreach (var chunk in dedupedSubs.ChunkToArrays(DefaultChunkSize))
                             {
                                 localSubscriptionsManager.AddOrUpdateSubscriptions(chunk);
                             }
