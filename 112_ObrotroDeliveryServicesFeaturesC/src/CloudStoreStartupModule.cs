@@ -1,4 +1,5 @@
 using Castle.MicroKernel.Registration;
+using Component = Castle.MicroKernel.Registration.Component;
 using Castle.Windsor;
 using Obrotro.DeliveryServices.Features.CloudStore.Service.Properties;
 using Obrotro.DeliveryServices.CloudUtilities.CloudHttpClients.ApiClients;
@@ -84,8 +85,8 @@ namespace Obrotro.DeliveryServices.Features.CloudStore.Service
             ICloudCustomer storeFrontConfiguration = ServiceLocation.GetInstanceOrDefault<ICloudCustomer>(); 
             if (!string.IsNullOrEmpty(storeFrontConfiguration?.CasServiceBaseUrl))
             {
-                return CasServiceClient.CreateDefaultInstance(storeFrontConfiguration.CasServiceBaseUrl,
-                    storeFrontConfiguration.ServiceName, storeFrontConfiguration.PrivateKey);
+                return CasServiceClient.CreateDefaultInstance(storeFrontConfiguration.ServiceName,
+                    storeFrontConfiguration.PrivateKey);
             }
             else
             {

@@ -85,7 +85,7 @@ namespace Obrotro.DeliveryServices.Cloud.Authorization
                 };
             string serviceKey = serviceKeyHandler.CreateKey(serviceKeyDescriptor);
 
-            var headerValue = new CwsAuthorizationHeaderValue(null, serviceKey);
+            var headerValue = new CwsAuthorizationHeaderDescriptor(null, serviceKey);
             WingTraceHelper.NetworkTracer.WriteVerbose("[CloudServiceAuthorizationFactory::GenerateAuthenticationHeader] Generated header for {0}", serviceUrl);
 
             return "Authorization: " + headerValue;

@@ -21,6 +21,7 @@ using Obrotro.StoreFrontConfiguration.Interfaces;
 using Microsoft.Win32;
 using Castle.Windsor;
 using Castle.MicroKernel.Registration;
+using Component = Castle.MicroKernel.Registration.Component;
 
 namespace Obrotro.DeliveryServices.CloudServices
 {

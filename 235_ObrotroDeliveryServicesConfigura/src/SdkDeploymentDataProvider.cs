@@ -161,11 +161,11 @@ namespace Obrotro.DeliveryServices.ConfigurationApi.Provider
 
                     switch (state.CurrentUpdateStatus)
                     {
-                        case UpdateStatus.Successful:
+                        case UpdateStatus.Complete:
                         case UpdateStatus.NotRequired:
                             return "ready";
 
-                        // Any status other than Successful or NotRequired, including values added
+                        // Any status other than Complete or NotRequired, including values added
                         // later, counts as still updating.
                         default:
                             return "updating";
@@ -205,7 +205,7 @@ namespace Obrotro.DeliveryServices.ConfigurationApi.Provider
         
         private List<UnauthenticatedStoreSummary<UnauthenticatedReceiverWebSummary>> GetUnauthenticatedStoreSummaries(IFrameworkManagement management)
         {
-            var factory = new StoreServiceFactory(true);
+            var factory = new StoreServiceFactory(-1);
             var list = management.GetRootConfigBasedFeatures(factory).Cast<StoreService>().ToList();
 
             return

@@ -11,7 +11,6 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
     using Obrotro.DeliveryServices.ServiceLocator;
     using Obrotro.DeliveryServices.WindsorServiceLocator;
     using Obrotro.StoreFrontConfiguration.Interfaces;
-    using Obrotro.DeliveryServices.Diagnostics.Tracing;
     using Obrotro.CloudServices.Ticketing.Api;
     using Obrotro.StoreFrontConfiguration;
 
@@ -111,8 +110,8 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
             var identityCustomerlessUrl = CloudCustomerUtilities.CreateServiceLocationUrlWithoutCustomer(cloudCustomer, "identity");
             
             return new MultiTenantIdentityClient(
-                serviceUrl: identityCustomerlessUrl,
-                serviceKeyParameters: new ServiceKeyParameters { ServiceName = cloudCustomer.ServiceName, InstanceId = cloudCustomer.InstanceId, SigningKey = cloudCustomer.PrivateKey }
+                serviceUri: identityCustomerlessUrl,
+                parameters: new ServiceKeyParameters { ServiceName = cloudCustomer.ServiceName, InstanceId = cloudCustomer.InstanceId, SigningKey = cloudCustomer.PrivateKey }
                 );
         }
 

@@ -81,7 +81,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
         /// <returns>The result of the account unlocking operation.</returns>
         public UnlockAccountResult UnlockAccount(UserInfo userInfo)
         {
-            return new UnlockAccountResult() { UnlockAccountStatus = UnlockAccountStatus.Unsupported };
+            return new UnlockAccountResult() { UnlockAccountStatus = UnlockAccountStatus.FailedNotSupported };
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
         /// </returns>
         public ChangePasswordResult ChangePassword(UserInfo userInfo, [SuppressMessage("Microsoft.Usage", "CA2241:ProvideCorrectArgumentsToFormattingMethods", Justification = "Base interface will be changed to SecureString")] string oldPassword, [SuppressMessage("Microsoft.Usage", "CA2241:ProvideCorrectArgumentsToFormattingMethods", Justification = "Base interface will be changed to SecureString")] string newPassword)
         {
-            return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.Unsupported, UserInfo = userInfo };
+            return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword, UserInfo = userInfo };
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
         /// <returns>Password Change Result</returns>
         public ChangePasswordResult ResetPassword(UserInfo userInfo, [SuppressMessage("Microsoft.Usage", "CA2241:ProvideCorrectArgumentsToFormattingMethods", Justification = "Base interface will be changed to SecureString")] string newPassword)
         {
-               return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.Unsupported, UserInfo = userInfo };
+               return new ChangePasswordResult() { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword, UserInfo = userInfo };
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                      // not copied over.
                      authenticationResult = new AuthenticationResult()
                     {
-                        AuthenticationStatus = AuthenticationStatus.Successful,
+                        AuthenticationStatus = AuthenticationStatus.Success,
                         UserInfo = new UserInfo
                         {
                             UserIdentity = userInfo.UserIdentity,
@@ -181,7 +181,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 Exception exception = ae.Flatten().InnerException;
                 AuthenticationResult authenticationResult = new AuthenticationResult
                 {
-                    AuthenticationStatus = AuthenticationStatus.UnknownError,
+                    AuthenticationStatus = AuthenticationStatus.InternalError,
                     UserInfo = userInfo
                 };
 
@@ -192,7 +192,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
             {
                 AuthenticationResult authenticationResult = new AuthenticationResult
                 {
-                    AuthenticationStatus = AuthenticationStatus.UnknownError,
+                    AuthenticationStatus = AuthenticationStatus.InternalError,
                     UserInfo = userInfo
                 };
 
@@ -240,7 +240,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 return new ApiLogonUserResult
                 {
                     IsSuccessful = false,
-                    ErrorDetails = LogonUserErrorReason.UnknownError
+                    ErrorDetails = LogonUserErrorReason.Unknown
                 };
             }
 
@@ -248,7 +248,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
             try
             {
                 // Only the short Username is sent, scoped to the resolved forest and domain.
-                ApiLogonUserResult apiLogonUserResult = await IdentityService.Client.ForestDomainLogonUser(IdentityProvider.ActiveDirectory, domainContext.ForestName, domainContext.DomainName, userInfo.Username, ticket).ConfigureAwait(false);
+                ApiLogonUserResult apiLogonUserResult = await IdentityService.Client.ForestDomainLogonUser(IdentityProvider.AD, domainContext.ForestName, domainContext.DomainName, userInfo.Username, ticket).ConfigureAwait(false);
 
                 return apiLogonUserResult;
             }
@@ -259,7 +259,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 return new ApiLogonUserResult
                 {
                     IsSuccessful = false,
-                    ErrorDetails = LogonUserErrorReason.UnknownError
+                    ErrorDetails = LogonUserErrorReason.Unknown
                 };
             }
         }
@@ -288,7 +288,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 return new ApiLogonUserResult
                 {
                     IsSuccessful = false,
-                    ErrorDetails = LogonUserErrorReason.InvalidUpn
+                    ErrorDetails = LogonUserErrorReason.InvalidUsername
                 };
             }
 
@@ -299,7 +299,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 return new ApiLogonUserResult
                 {
                     IsSuccessful = false,
-                    ErrorDetails = LogonUserErrorReason.UnknownError
+                    ErrorDetails = LogonUserErrorReason.Unknown
                 };
             }
 
@@ -308,7 +308,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
             {
                 // Unlike the down-level path, the full UserIdentity is sent and only the forest is
                 // specified, not a domain.
-                ApiLogonUserResult apiLogonUserResult = await IdentityService.Client.ForestLogonUser(IdentityProvider.ActiveDirectory, domainContext.ForestName, userInfo.UserIdentity, ticket).ConfigureAwait(false);
+                ApiLogonUserResult apiLogonUserResult = await IdentityService.Client.ForestLogonUser(IdentityProvider.AD, domainContext.ForestName, userInfo.UserIdentity, ticket).ConfigureAwait(false);
 
                 return apiLogonUserResult;
             }
@@ -319,7 +319,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                 return new ApiLogonUserResult
                 {
                     IsSuccessful = false,
-                    ErrorDetails = LogonUserErrorReason.UnknownError
+                    ErrorDetails = LogonUserErrorReason.Unknown
                 };
             }
         }
@@ -335,31 +335,31 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
             {
                 // A locked-out account reports UnknownError, not a distinct status. Callers cannot
                 // tell lockout apart from other failures.
-                case LogonUserErrorReason.AccountLockedOut:
-                    return AuthenticationStatus.UnknownError;
+                case LogonUserErrorReason.AccountLocked:
+                    return AuthenticationStatus.InternalError;
                 case LogonUserErrorReason.AccountDisabled:
-                case LogonUserErrorReason.InvalidLogonHours:
-                    return AuthenticationStatus.UserDisabled;
+                case LogonUserErrorReason.AccountRestricted:
+                    return AuthenticationStatus.FailedAccountDisabled;
                 // An expired password maps to InsufficientAccessRights, and PasswordExpired on the
                 // returned user stays unset. Keep this pairing in mind before changing the
                 // mapping.
                 case LogonUserErrorReason.PasswordExpired:
-                    return AuthenticationStatus.InsufficientAccessRights;
-                case LogonUserErrorReason.PasswordMust_Change:
-                    return AuthenticationStatus.ChangePasswordRequired;
-                case LogonUserErrorReason.InvalidUpn:
-                    return AuthenticationStatus.InvalidCredentials;
-                case LogonUserErrorReason.InvalidWorkstation:
-                    return AuthenticationStatus.RestrictedAccess;
-                case LogonUserErrorReason.ExpiredAccount:
-                    return AuthenticationStatus.AccountExpired;
-                case LogonUserErrorReason.UnknownError:
-                    return AuthenticationStatus.UnknownError;
+                    return AuthenticationStatus.Failed;
+                case LogonUserErrorReason.PasswordChangeRequired:
+                    return AuthenticationStatus.FailedChangeExpiredSecret;
+                case LogonUserErrorReason.InvalidUsername:
+                    return AuthenticationStatus.Failed;
+                case LogonUserErrorReason.LogonFailure:
+                    return AuthenticationStatus.FailedWrongWorkstation;
+                case LogonUserErrorReason.AccountExpired:
+                    return AuthenticationStatus.FailedAccountExpired;
+                case LogonUserErrorReason.Unknown:
+                    return AuthenticationStatus.InternalError;
 
                 // Any reason not listed, including values added to the enum later, falls back to
                 // UnknownError.
                 default:
-                    return AuthenticationStatus.UnknownError;
+                    return AuthenticationStatus.InternalError;
             }
         }
 
@@ -386,7 +386,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                                 ? await this.IdentityService.TicketingClient.AddTicketAsync(new AddTicketModel()
                                 {
                                     Id = ticketId,
-                                    Type = TicketType.Sharable,
+                                    Type = TicketType.LongLived,
                                     DataItems = new[]{
                                     new TicketDataItemModel()
                                     {
@@ -398,7 +398,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator
                             : await this.IdentityService.TicketingClient.AddTicketAsync(CloudCustomer.ObrotroCloudCustomerId, new AddTicketModel()
                             {
                                 Id = ticketId,
-                                Type = TicketType.Sharable,
+                                Type = TicketType.LongLived,
                                 DataItems = new[]{
                                     new TicketDataItemModel()
                                     {

@@ -4,7 +4,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
 {
     using System;
 
-    public abstract partial class ServiceClient
+    public partial class ServiceClient
     {
         /// <summary>
         /// The service URI that request paths are resolved against.

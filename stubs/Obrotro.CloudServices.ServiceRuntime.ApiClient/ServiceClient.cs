@@ -35,7 +35,7 @@ namespace Obrotro.CloudServices.ServiceRuntime.ApiClient
     /// <summary>
     /// The base of the services' HTTP clients.
     /// </summary>
-    public abstract partial class ServiceClient : IDisposable
+    public partial class ServiceClient : IDisposable
     {
         private readonly Uri serviceUri;
         private readonly CwsRequestSettings settings;

@@ -84,7 +84,7 @@ namespace Obrotro.DeliveryServices.Features.CloudStore.Service.Controllers
                 tracer.WriteInformation("Customer {0} has requested a CAS token.", usersCloudCustomerConfiguration.ObrotroCloudCustomerId);
 
                 var requestParams = new CcCasTicketParams();
-                var casResponse = await casClient.GetEnablementConfigurationDataAsync("", requestParams);
+                var casResponse = await casClient.GetEnablementConfigurationDataAsync(usersCloudCustomerConfiguration.CasServiceBaseUrl, requestParams);
 
                 RequestCasTicketResponse response;
                 // Any status other than 200 is treated as a back-end failure; EnablementError may

@@ -76,7 +76,7 @@ namespace Obrotro.DeliveryServices.Features.CloudStore.Service.Helpers
             {
                 // The actual element description is traced to help diagnose a section registered
                 // with the wrong type in the config file.
-                string desc = retVal.ElementDescription();
+                string desc = ElementTraceUtil.ElementDescription(retVal);
                 Tracer.WriteError("CloudStoreConfigSection.GetConfiguration wrong type of section found with path '{0}': {1}", sectionName, desc);
                 throw new ConfigurationErrorsException(string.Format(Resources.MissingCloudStoreConfig, sectionName));
             }

@@ -3,6 +3,7 @@ using Obrotro.DeliveryServices.Authentication.GallaVik.Configuration.Interfaces;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Exceptions;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.GatewayIdentification;
+using Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway;
 using System;
 using System.Collections.Generic;
 using System.Linq;

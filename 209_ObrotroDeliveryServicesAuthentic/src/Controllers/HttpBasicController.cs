@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Authentication.HttpBasic.Controllers
             var authenticationSettings = ServiceLocation.GetInstance<AuthenticationSettings>();
             // Logging happens before the token is built, so a success entry is written even if
             // token creation then throws.
-            if (authenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.Informational)
+            if (authenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.Success)
             {
                 // Safe to dereference here only because the authentication filter has already
                 // rejected requests without a Windows identity.

@@ -130,7 +130,7 @@ namespace Obrotro.DeliveryServices.Authentication.IntegratedWindows.Controllers
 
             // The status is always Succeeded here, because the action runs only after the Windows
             // authentication filter.
-            AuthenticationResult result = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Succeeded, UserInfo = UserInfo.Parse(RequestUserIdentity.Name) };
+            AuthenticationResult result = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Success, UserInfo = UserInfo.Parse(RequestUserIdentity.Name) };
             result.UserInfo.UserSecurityIdentifier = RequestUserIdentity.User.Value;
             // Null Groups becomes an empty list, so claim building never receives a null group
             // list.

@@ -13,11 +13,12 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
     /// This is the single service connection, from which per-customer identity views are created
     /// with ForCustomer.
     /// </summary>
-    public class MultiTenantIdentityClient : ServiceClient
+    public partial class MultiTenantIdentityClient : ServiceClient
     {
         public MultiTenantIdentityClient(string serviceUri, ServiceKeyParameters parameters, System.Net.Http.HttpMessageHandler handler = null, bool disposeHandler = true)
             : base(serviceUri, parameters, handler, disposeHandler)
         {
+            this.serviceKeyParameters = parameters;
         }
 
         /// <summary>
@@ -40,7 +41,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
         /// This is a per-customer wrapper that builds customer-scoped URIs and turns any
         /// non-success response into an IdentityException.
         /// </summary>
-        private class IdentityClientImpl : IIdentityClient
+        private partial class IdentityClientImpl : IIdentityClient
         {
             private readonly MultiTenantIdentityClient client;
             private readonly string customerId;

@@ -159,7 +159,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
 
                 foreach (ApiGetForestResult forest in getForestsResult.Items)
                 {
-                    StoreAuthenticatorTracer.Tracer.WriteVerbose("Forest: {0}", forest.ForestName);
+                    StoreAuthenticatorTracer.Tracer.WriteVerbose("Forest: {0}", forest.Name);
 
                     var forestResult = forest;
 
@@ -168,7 +168,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
                     try
                     {
                         var getDomainsResult =
-                            await _identityClient.GetForestDomains(forestResult.ForestName).ConfigureAwait(false);
+                            await _identityClient.GetForestDomains(forestResult.Name, null, null, IdentityProvider.AD).ConfigureAwait(false);
                         foreach (var domain in getDomainsResult)
                         {
                             StoreAuthenticatorTracer.Tracer.WriteVerbose("\tDomain: {0} [{1}]",
@@ -178,7 +178,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
                                 {
                                     DomainName = domain.Name,
                                     DownLevelDomainName = domain.NetBiosName,
-                                    ForestName = forest.ForestName, 
+                                    ForestName = forest.Name, 
                                     SecurityId = domain.SecurityId,
                                     UpnSuffixes =
                                         new List<string> { domain.NetBiosName, domain.Name }
@@ -188,7 +188,7 @@ namespace Obrotro.DeliveryServices.Authentication.CloudStoreAuthenticator.Identi
                     }
                     catch (Exception ex)
                     {
-                        StoreAuthenticatorTracer.Tracer.WriteError("[DomainContexts] Failed to build domain context for forest: {0}. The error was: {1}", forestResult.ForestName, ex);
+                        StoreAuthenticatorTracer.Tracer.WriteError("[DomainContexts] Failed to build domain context for forest: {0}. The error was: {1}", forestResult.Name, ex);
                     }
                 }
             }
