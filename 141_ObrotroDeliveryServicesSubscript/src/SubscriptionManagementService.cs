@@ -123,12 +123,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement
         public IList<SubscriptionInfoWithUserName> GetSubscriptionsByKeys(string storeServiceRef, IList<string> subscriptionsKeys)
         {
             Authorize();
-            // ReplicationSyncHostMode.None is passed because this service only serves reads on
+            // ReplicationSyncHostMode.Omit is passed because this service only serves reads on
             // behalf of an administrator and is not itself a sync host.
             return
                 GetSubscriptionsManager(storeServiceRef).GetSubscriptionsByKeys(
                     subscriptionsKeys,
-                    SubscriptionsStore.Replication.ReplicationSyncHostMode.None);
+                    SubscriptionsStore.Replication.ReplicationSyncHostMode.Omit);
         }
 
         /// <summary>

@@ -22,6 +22,12 @@ namespace Obrotro.CloudServices.Ticketing.Api
         /// Specifies that only one get operation may be performed on the ticket,
         /// after which the ticket is scheduled for deletion.
         /// </summary>
-        SingleUse
+        SingleUse,
+
+        /// <summary>
+        /// Specifies that a ticket holds secret data (such as the cloud credential wallet's
+        /// encrypted passwords) that may be read until its expiration or explicit deletion.
+        /// </summary>
+        Secret
     }
 }

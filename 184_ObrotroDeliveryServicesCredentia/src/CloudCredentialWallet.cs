@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.CredentialWallet.Contract;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.CloudServices.Ticketing.Api;
-using Obrotro.CloudServices.Ticketing.Api.Client;
 using Obrotro.StoreFrontConfiguration.Interfaces;
 
 namespace Obrotro.DeliveryServices.CredentialWallet.Cloud

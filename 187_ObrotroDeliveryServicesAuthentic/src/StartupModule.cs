@@ -25,6 +25,7 @@ using Obrotro.DeliveryServices.Security.Claims.Specializations.Fas;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Castle.MicroKernel.Registration;
+using Component = Castle.MicroKernel.Registration.Component;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
 
 namespace Obrotro.DeliveryServices.Authentication.Services.DefaultStartupModule

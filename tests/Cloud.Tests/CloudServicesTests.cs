@@ -54,7 +54,7 @@ namespace Cloud.Tests.CloudServices
             try
             {
                 ConfigurationUtil.ReadConfigurationFromFile(file);
-                WindsorServiceLocatorInitializer.Initialize();
+                FreshWindsorLocator.Initialize();
                 var container = WindsorServiceLocatorInitializer.Locator.Container;
                 var toggles = new[] { "StoreFrontCloudDeployment", "StoreFrontCloudFeatureCanary" }.Select(name => new FeatureState(name, true))
                     .Concat(new[] { new FeatureState("StoreFrontCloudSync_SkipConfigUpdates") });

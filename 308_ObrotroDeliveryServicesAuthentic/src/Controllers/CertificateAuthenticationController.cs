@@ -114,7 +114,7 @@ namespace Obrotro.DeliveryServices.Authentication.Certificate.Controllers
             }
 
             // Audit failed logon
-            else
+            else if (!result.IsSuccess())
             {
                 LogHelper.LogAuthenticationFailed(Request.ClientCertificate.Subject, result);
             }
