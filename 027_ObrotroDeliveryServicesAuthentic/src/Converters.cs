@@ -117,15 +117,15 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
 
             if (result == com.obrotro.wing.types.ChangePasswordResult.NEW_INVALID)
             {
-                return ChangePasswordStatus.NewPasswordInvalid;
+                return ChangePasswordStatus.NewInvalidPasswordComplexity;
             }
 
             if (result == com.obrotro.wing.types.ChangePasswordResult.USER_OR_OLD_INVALID)
             {
-                return ChangePasswordStatus.OldPasswordWrong;
+                return ChangePasswordStatus.OldInvalid;
             }
 
-            return ChangePasswordStatus.GeneralChangeFailure;
+            return ChangePasswordStatus.FailedChangePassword;
         }
 
         /// <summary>

@@ -14,6 +14,8 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
     using Castle.MicroKernel.Registration;
     using Castle.Windsor;
 
+    using Component = Castle.MicroKernel.Registration.Component;
+
     using com.obrotro.wing.core;
 
     /// <summary>

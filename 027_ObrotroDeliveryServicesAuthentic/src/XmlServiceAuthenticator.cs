@@ -147,7 +147,7 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
         {
             return new UnlockAccountResult()
                        {
-                           UnlockAccountStatus = UnlockAccountStatus.GeneralFailure
+                           UnlockAccountStatus = UnlockAccountStatus.FailedUnknownError
                        };
         }
 
@@ -167,7 +167,7 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
 
             // This default is returned whenever no farm gives a usable answer, and it carries no
             // UserInfo.
-            var returnVal = new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.GeneralChangeFailure };
+            var returnVal = new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword };
 
             var accessToken = userInfo.ToAccessToken(this.AuthenticationConfiguration);
             // Only a ChangeablePasswordBasedAccessToken can change a password. Any other token, or
@@ -221,8 +221,8 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
                 return returnVal;
             }
 
-            // For example, NEW_INVALID becomes NewPasswordInvalid and USER_OR_OLD_INVALID becomes
-            // OldPasswordWrong.
+            // For example, NEW_INVALID becomes NewInvalidPasswordComplexity and USER_OR_OLD_INVALID becomes
+            // OldInvalid.
             var changePasswordStatus = returnStatus.ToChangePasswordStatus();
 
             // On success the new password is returned and the expired flag is cleared. On failure
@@ -254,7 +254,7 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator
         {
             return new ChangePasswordResult()
             {
-                ChangePasswordStatus = ChangePasswordStatus.GeneralChangeFailure,
+                ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword,
                 UserInfo = userInfo
             };
         }

@@ -11,6 +11,7 @@ using com.obrotro.wi.types;
 using com.obrotro.wing.core;
 using com.obrotro.wing.util.leasing;
 using PublicAPI.coreapi;
+using LoadBalanceMode = Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode;
 namespace Obrotro.DeliveryServices.ResourcesCommon.Models
 {
     /// <summary>
@@ -204,7 +205,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         {
             List<ServiceWithStatus<string>> farmsWithLeasingStatus = farmNames.Select(farmName => new ServiceWithStatus<string>(farmName, this.GetLeasingStatus(farmName))).ToList();
 
-            if (loadBalanceMode == LoadBalanceMode.LoadBalance)
+            if (loadBalanceMode == LoadBalanceMode.LoadBalanced)
             {
                 return LeasingStatusUtilities.GetServicesInLoadBalanceOrder(farmsWithLeasingStatus);
             }

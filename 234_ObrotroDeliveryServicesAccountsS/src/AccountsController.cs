@@ -168,9 +168,9 @@ namespace Obrotro.DeliveryServices.AccountsService
         {
             switch (trustValue)
             {
-                case TrustValue.Untrusted:
+                case TrustValue.No:
                     return TrustValueDto.Untrusted;
-                case TrustValue.Trusted:
+                case TrustValue.Yes:
                     return TrustValueDto.Trusted;
                 default:
                     return TrustValueDto.Prompt;
@@ -194,9 +194,9 @@ namespace Obrotro.DeliveryServices.AccountsService
         {
             switch (updaterType)
             {
-                case UpdaterType.Published:
+                case UpdaterType.None:
                     return UpdaterTypeDto.Published;
-                case UpdaterType.Rollback:
+                case UpdaterType.MerchandisingServer:
                     return UpdaterTypeDto.Rollback;
                 default:
                     return UpdaterTypeDto.Ico;

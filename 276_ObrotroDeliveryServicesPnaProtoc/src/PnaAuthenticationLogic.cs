@@ -127,19 +127,19 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Authentication
                 // success, are reported as bad credentials.
                 switch (authenticationResult.AuthenticationStatus)
                 {
-                    case AuthenticationStatus.AccountExpired:
+                    case AuthenticationStatus.FailedAccountExpired:
                         throw new PnaAuthenticationException(CharlotteErrorCredentialsExpired);
 
-                    case AuthenticationStatus.AuthenticationAttemptsExceeded:
+                    case AuthenticationStatus.FailedAccountLockedOut:
                         throw new PnaAuthenticationException(CharlotteErrorAccountLockedOut);
 
-                    case AuthenticationStatus.AccountDisabled:
+                    case AuthenticationStatus.FailedAccountDisabled:
                         throw new PnaAuthenticationException(CharlotteErrorAccountDisabled);
 
-                    case AuthenticationStatus.AccountRestriction:
+                    case AuthenticationStatus.FailedOutsideLoginHours:
                         throw new PnaAuthenticationException(CharlotteErrorInvalidLogonHours);
 
-                    case AuthenticationStatus.CredentialsMustChange:
+                    case AuthenticationStatus.FailedChangeExpiredSecret:
                         throw new PnaAuthenticationException(CharlotteErrorCredentialsMustChange);
 
                     default:
@@ -179,12 +179,12 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Authentication
                 // through to OperationFailed.
                 switch (passwordResult.ChangePasswordStatus)
                 {
-                    case ChangePasswordStatus.OldPasswordInvalid:
+                    case ChangePasswordStatus.OldInvalid:
                         throw new PnaAuthenticationException(ChangePasswordErrorOldPasswordInvalid);
 
-                    case ChangePasswordStatus.NewPasswordNotComplaint:
-                    case ChangePasswordStatus.PasswordExpirationLengthPolicyViolation:
-                    case ChangePasswordStatus.NewPasswordInPasswordHistory:
+                    case ChangePasswordStatus.NewInvalidPasswordComplexity:
+                    case ChangePasswordStatus.NewInvalidTooRecent:
+                    case ChangePasswordStatus.NewInvalidPasswordHistory:
                         throw new PnaAuthenticationException(ChangePasswordErrorNewPasswordInvalid);
                 }
                 throw new PnaAuthenticationException(ChangePasswordErrorOperationFailed);
@@ -228,13 +228,13 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Authentication
         {
             // A result that requires a password reset is treated as a successful match,
             // otherwise the expired password could never be changed.
-            return (result.IsSuccess() || AuthenticationStatus.PasswordResetRequired == result.AuthenticationStatus);
+            return (result.IsSuccess() || AuthenticationStatus.FailedChangeExpiredSecret == result.AuthenticationStatus);
         }
 
         private static bool IsPasswordExpired(AuthenticationResult result)
         {
             // The authenticationResult has to come back with a PasswordResetRequired or a PasswordExpired as its result code
-            return ((AuthenticationStatus.PasswordResetRequired == result.AuthenticationStatus) || (AuthenticationStatus.PasswordExpired == result.AuthenticationStatus));
+            return ((AuthenticationStatus.FailedChangeExpiredSecret == result.AuthenticationStatus) || (AuthenticationStatus.FailedSecretExpired == result.AuthenticationStatus));
         }
 
         #endregion

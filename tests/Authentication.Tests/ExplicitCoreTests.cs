@@ -148,7 +148,7 @@ namespace Authentication.Tests.ExplicitCore
                 + "<obrotro.deliveryservices><explicitBL authenticator='" + AuthenticatorName + "' allowUserPasswordChange='Always'>"
                 + "<domainSelection default='CORP'><add domain='CORP' /></domainSelection></explicitBL></obrotro.deliveryservices></configuration>");
             ConfigurationUtil.OverrideConfiguration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = path }, ConfigurationUserLevel.None);
-            WindsorServiceLocatorInitializer.Initialize();
+            FreshWindsorLocator.Initialize();
             var authenticator = new Authenticator();
             WindsorServiceLocatorInitializer.Locator.Container.Register(Component.For<IExplicitAuthenticator>().Named(AuthenticatorName).Instance(authenticator));
 

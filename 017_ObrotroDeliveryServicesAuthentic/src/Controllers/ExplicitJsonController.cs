@@ -4,7 +4,6 @@ using Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Responses;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Tracing;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Utils;
-using Obrotro.DeliveryServices.Authentication.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Model;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Messages;
 using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
@@ -26,6 +25,8 @@ using Obrotro.DeliveryServices.Framework.FeatureToggle;
 using Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Logger;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.PerformanceCounters;
 using System.Web.Hosting;
+using Constants = Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Utils.Constants;
+using TraceHelper = Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Tracing.TraceHelper;
 
 namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Controllers
 {
@@ -63,7 +64,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Controll
             ApplicationHost = HostingEnvironment.ApplicationHost;
             this.ExplicitFactory = ServiceLocation.GetInstanceOrDefault<ExplicitFactory>();
             this.Explicit = this.ExplicitFactory.CreateInstance();
-            this.ExplicitSettings = ServiceLocation.GetInstanceOrDefault<ExplicitSettings>();
+            this.ExplicitSettings = this.ExplicitFactory.Settings;
             this.FeatureToggleState = ServiceLocation.GetInstanceOrDefault<IFeatureToggleState>();
             this.DirectoryClaimFactory = ServiceLocation.GetInstanceOrDefault<IDirectoryClaimFactory>();
         }
@@ -145,7 +146,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Controll
                 // flag is passed through unchanged.
                 var claim = this.DirectoryClaimFactory.CreateDirectoryClaimForAllUserGroups(
                     authenticationResult.UserInfo.UserSecurityIdentifier,
-                    authenticationResult.UserInfo.DomainFromLogon,
+                    authenticationResult.UserInfo.Domain,
                     ExplicitJsonController.IssuerName,
                     ExplicitJsonController.IssuerName,
                     ExplicitJsonController.AttributesToQuery,
@@ -188,7 +189,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Controll
                 changeResult = Explicit.ChangePasswordForUser(userInfo, cpr.Password, cpr.NewPassword);
                 changeResult.TraceVerbose();
             }
-            else if(authenticationResult.AuthenticationStatus == AuthenticationStatus.PasswordChangeRequired && authenticationResult.UserInfo.PasswordExpired )
+            else if(authenticationResult.AuthenticationStatus == AuthenticationStatus.FailedChangeExpiredSecret && authenticationResult.UserInfo.PasswordExpired )
             { 
                 changeResult = Explicit.ChangeExpiredPassword(cpr.Password, cpr.NewPassword);
                 changeResult.TraceVerbose();

@@ -34,9 +34,9 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Response
 
         static bool GetMustChangePassword(CSAuth.AuthenticationResult authResult)
         {
-            // Only PasswordMustBeChanged sets the flag. AccountExpired maps to the PasswordExpired
+            // Only FailedChangeExpiredSecret sets the flag. AccountExpired maps to the PasswordExpired
             // code but still sends false.
-            return authResult.AuthenticationStatus == CSAuth.AuthenticationStatus.PasswordMustBeChanged;
+            return authResult.AuthenticationStatus == CSAuth.AuthenticationStatus.FailedChangeExpiredSecret;
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Response
 
             int? result = null;
             var passwordExpiryWarning = authResult.PasswordInfo.PasswordExpiryWarning;
-            if (authResult.AuthenticationStatus == CSAuth.AuthenticationStatus.Success_PasswordExpiryWarning 
+            if (authResult.AuthenticationStatus == CSAuth.AuthenticationStatus.SuccessInExpiryPeriod 
                 && passwordExpiryWarning != null 
                 && passwordExpiryWarning.DaysUntilExpiry >= 0)
             {

@@ -139,7 +139,6 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Tracing
             sb.AppendLine(string.Format("UserInfo.IsUserPrincipalName is {0} ", userInfo.IsUserPrincipalName));
             sb.AppendLine(string.Format("UserInfo.IsDomainUserName is {0} ", userInfo.IsDomainUserName));
             sb.AppendLine(string.Format("UserInfo.Domain is {0} ", userInfo.Domain));
-            sb.AppendLine(string.Format("UserInfo.DomainFromLogon is {0} ", userInfo.DomainFromLogon));
             // Like the request tracers, this records only whether a password is set.
             sb.AppendLine(string.Format("UserInfo.Password is {0} ", userInfo.Password != null ? "set" : "null"));
             sb.AppendLine(string.Format("UserInfo.PasswordExpired is {0} ", userInfo.PasswordExpired));

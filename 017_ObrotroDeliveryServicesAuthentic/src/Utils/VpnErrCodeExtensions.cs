@@ -55,49 +55,40 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Utils
                 // Success values should never reach here; if they do, they are mapped to
                 // SystemError and traced as an error.
                 case Security.Authentication.AuthenticationStatus.Success:
-                case Security.Authentication.AuthenticationStatus.Success_PasswordExpiryWarning:
+                case Security.Authentication.AuthenticationStatus.SuccessInExpiryPeriod:
                     Tracer.WriteError("VpnErrCodeExtensions.ToVpnErrCode Failed due to being called with a success code! '{0}' ", authResult.AuthenticationStatus);
                     return VpnErrCode.SystemError;
 
-                case Security.Authentication.AuthenticationStatus.InvalidCredentials:
+                case Security.Authentication.AuthenticationStatus.Failed:
                     // This should be either "Invalid username or password" OR "Login not permitted" depending on the nature
                     // of the logon failure.
                     if (authResult.WindowsErrorCode == ERROR_LOGON_FAILURE) return VpnErrCode.InvalidCredentials;
                     else return VpnErrCode.LoginNotPermitted;
 
-                case Security.Authentication.AuthenticationStatus.InvalidDomain:
-                case Security.Authentication.AuthenticationStatus.UnknownGeneralError:
-                case Security.Authentication.AuthenticationStatus.PasswordHasExpired:
+                case Security.Authentication.AuthenticationStatus.FailedInvalidDomain:
+                case Security.Authentication.AuthenticationStatus.InternalError:
+                case Security.Authentication.AuthenticationStatus.FailedSecretExpired:
                     return VpnErrCode.LoginNotPermitted;
 
-                case Security.Authentication.AuthenticationStatus.AccountExpired:
-                // AccountExpired shares the PasswordExpired code, but only PasswordMustBeChanged
+                case Security.Authentication.AuthenticationStatus.FailedAccountExpired:
+                // FailedAccountExpired shares the PasswordExpired code, but only FailedChangeExpiredSecret
                 // sets mustChangePassword in the failure reply.
-                case Security.Authentication.AuthenticationStatus.PasswordMustBeChanged:
+                case Security.Authentication.AuthenticationStatus.FailedChangeExpiredSecret:
                     return VpnErrCode.PasswordExpired;
 
-                case Security.Authentication.AuthenticationStatus.AccountDisabled:
+                case Security.Authentication.AuthenticationStatus.FailedAccountDisabled:
                     return VpnErrCode.AccountDisabled;
 
-                case Security.Authentication.AuthenticationStatus.UserAccountDoesNotExist:
-                    // A missing account is reported with the same code as a disabled one.
-                    return VpnErrCode.AccountDisabled;
-
-                case Security.Authentication.AuthenticationStatus.AccountLockedOut:
+                case Security.Authentication.AuthenticationStatus.FailedAccountLockedOut:
                     return VpnErrCode.AccountLocked;
 
-                case Security.Authentication.AuthenticationStatus.RestrictedLoginHoursEnforced:
+                case Security.Authentication.AuthenticationStatus.FailedOutsideLoginHours:
                     return VpnErrCode.RestrictedLoginHours;
 
-                case Security.Authentication.AuthenticationStatus.BadUsernameFormat:
-                case Security.Authentication.AuthenticationStatus.InvalidDomainForUPN:
-                case Security.Authentication.AuthenticationStatus.InvalidUsernameInDomain:
+                case Security.Authentication.AuthenticationStatus.FailedInvalidCredentialFormat:
                     return VpnErrCode.BadUserFormat;
 
-                case Security.Authentication.AuthenticationStatus.UserNotFound:
-                    return VpnErrCode.UserNotFound;
-
-                case Security.Authentication.AuthenticationStatus.InvalidPasswordFormat:
+                case Security.Authentication.AuthenticationStatus.FailedPasswordComplexity:
                     return VpnErrCode.BadpasswordFormat;
             }
 
@@ -112,15 +103,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.ExplicitJson.Utils
         {
             switch (changeStatus)
             {
-                case ChangePasswordStatus.InvalidCredentials: return VpnErrCode.InvalidCredentials;
-                case ChangePasswordStatus.PasswordDoesNotMeetComplexityRequirements:
-                case ChangePasswordStatus.PasswordInHistory: return VpnErrCode.ErrorChangingPassword;
+                case ChangePasswordStatus.OldInvalid: return VpnErrCode.InvalidCredentials;
+                case ChangePasswordStatus.NewInvalidPasswordComplexity:
+                case ChangePasswordStatus.NewInvalidPasswordHistory: return VpnErrCode.ErrorChangingPassword;
 
-                case ChangePasswordStatus.NewPasswordRejected:
-                case ChangePasswordStatus.PasswordCannotBeUsedGenericReason:
-                case ChangePasswordStatus.NoWritePermissionsToModifyPasswords:
-                case ChangePasswordStatus.PasswordTooShort:
-                case ChangePasswordStatus.GeneralErrorChangingPassword:  return VpnErrCode.CouldNotUpdatePassword;
+                case ChangePasswordStatus.FailedNewPasswordComplexity:
+                case ChangePasswordStatus.FailedChangePassword:  return VpnErrCode.CouldNotUpdatePassword;
                 case ChangePasswordStatus.Success:
                     Tracer.WriteError("ToVpnErrCodeInternal received the Success enum value!! - It should not have been called.");
                      return VpnErrCode.SystemError;

@@ -19,7 +19,7 @@ namespace Obrotro.DeliveryServices.Authentication.XmlServiceAuthenticator.WING
             // domain restriction and Kerberos delegation are off.
             return new WingAuthenticationConfiguration
             {
-                CredentialFormat = WingCredentialFormat.Specific,
+                CredentialFormat = WingCredentialFormat.All,
                 KerberosDelegation = false,
                 LoginDomains = new List<string>(),
                 RestrictDomains = false,

@@ -59,6 +59,11 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         public bool PasswordExpired { get; set; }
 
         /// <summary>
+        /// Set by an authenticator whose user information needs no SAM account name translation.
+        /// </summary>
+        public bool SAMTranslationNeedless { get; set; }
+
+        /// <summary>
         /// True for user@suffix: one '@' with text on both sides and no '\'.
         /// </summary>
         public static bool IsUPN(string userIdentity)

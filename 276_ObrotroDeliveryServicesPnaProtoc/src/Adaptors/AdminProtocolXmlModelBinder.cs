@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using System.Web.Mvc;
 
 namespace Obrotro.DeliveryServices.PnaProtocol.Authentication.Adaptors

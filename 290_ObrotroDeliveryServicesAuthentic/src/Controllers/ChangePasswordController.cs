@@ -2,7 +2,6 @@ using System;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Attributes;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.Services.Framework.ProtocolChoices.Interfaces;
-using Obrotro.DeliveryServices.Diagnostics.Logging;
 using Obrotro.DeliveryServices.Mvc.Controllers;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
 using Obrotro.DeliveryServices.ServiceLocator;

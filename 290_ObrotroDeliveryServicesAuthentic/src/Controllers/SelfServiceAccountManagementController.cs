@@ -7,7 +7,6 @@ using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.Services.Framework.ProtocolChoices.Interfaces;
 using Obrotro.DeliveryServices.ServiceLocator;
-using Obrotro.DeliveryServices.Diagnostics.Logging;
 using Obrotro.DeliveryServices.Mvc.Controllers;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
 using Obrotro.DeliveryServices.Mvc.Utilities;

@@ -50,7 +50,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
                 // A principal without any password claim cannot prove the old password, so it gets
                 // a message form instead of the change form.
                 return new FailureMessageForm(TemplateEngine, Cultures,
-                    new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.Error, LocalisationKey = ExplicitFormsMessages.ElectiveChangePasswordRequiresPasswordKey } }, Endpoint, CancelEndpoint);
+                    new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.error, LocalisationKey = ExplicitFormsMessages.ElectiveChangePasswordRequiresPasswordKey } }, Endpoint, CancelEndpoint);
             }
 
 

@@ -62,7 +62,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
         public override FormResult Cancel(HttpContextBase httpContext)
         {
             this.CurrentForm = new CancelledForm(TemplateEngine, Cultures);
-            return FormResult.NoAction;
+            return FormResult.Pending;
         }
 
         public override RenderedForm GetNextForm()

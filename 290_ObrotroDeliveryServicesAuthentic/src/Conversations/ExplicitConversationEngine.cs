@@ -74,7 +74,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
         {
             get
             {
-                return TraceHelper.Tracer;
+                return FormsProtocol.Diagnostics.TraceHelper.Tracer;
             }
         }
         #endregion Private static fields
@@ -123,7 +123,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
                 }
 
                 IExplicit explicitBL = conversationState.GetExplicit();
-                if (result.PasswordInfo != null && result.PasswordInfo.CanChangePassword && explicitBL.Settings.AllowUserPasswordChange == AllowPasswordChangeValue.Allow)
+                if (result.PasswordInfo != null && result.PasswordInfo.CanChangePassword && explicitBL.Settings.AllowUserPasswordChange == AllowPasswordChangeValue.Always)
                 {
                     string changePasswordControllerName = conversationState.GetChangePasswordControllerName();
                     FormsProtocolTracer.WriteVerbose("ChangePasswordControllerName: {0}", changePasswordControllerName);

@@ -128,7 +128,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
                     ExplicitFormsMessages.HttpsRequiredForAccountSelfServiceKey,
                     postbackUrl,
                     cancelUrl);
-                return FormResult.Continue;
+                return FormResult.Pending;
             }
 
             return base.Start(postbackUrl, cancelUrl, httpContext);

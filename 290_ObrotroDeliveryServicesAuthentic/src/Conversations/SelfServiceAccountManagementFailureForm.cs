@@ -28,11 +28,11 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
         }
 
         /// <summary>
-        /// When called, this method will always return FormResult.FormResubmissionRequired. A form won't have been submitted.
+        /// When called, this method will always return FormResult.Pending. A form won't have been submitted.
         /// </summary>
         /// <param name="httpContext">Not used.</param>
         /// <param name="formData">Not used.</param>
-        /// <returns>FormResult.FormResubmissionRequired</returns>
+        /// <returns>FormResult.Pending</returns>
         public override FormResult ProcessFormResponse(HttpContextBase httpContext, NameValueCollection formData)
         {
             // Marked Complete whatever formData holds, so any post, even an empty one, ends this
@@ -40,7 +40,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
             State = FormState.Complete;
             // Not FormCompleted, because this result tells the conversation to start again rather
             // than finish or fail.
-            return FormResult.FormResubmissionRequired;
+            return FormResult.Pending;
         }
     }
 }

@@ -66,14 +66,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                 if (nextForm.Complete)
                 {
                     CurrentForm = this;
-                    State = FormState.Done;
+                    State = FormState.Complete;
                 }
 
                 return nextForm;
             }
             // The selection screen renders only once, from New. A second call throws.
-            if (State != FormState.New) throw new FormInvalidStateException();
-            State = FormState.Default;
+            if (State != FormState.Allocated) throw new FormInvalidStateException();
+            State = FormState.Rendered;
             return new RenderedForm()
             {
                 Form = TemplateEngine.RenderTemplate(
@@ -100,17 +100,17 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                 // Missing fields replace the current form with a failure message instead of
                 // throwing. The next GetNextForm call renders that message.
                 CurrentForm = CreateFailureForm(ExplicitFormsMessages.MissingRequiredFieldsKey);
-                return FormResult.UpdateForm;
+                return FormResult.Pending;
             }
             if (formData.IsFieldPresent(CancelButtonId))
             {
-                return FormResult.Cancel;
+                return FormResult.Cancelled;
             }
             // The posted value is stored as given. An unknown value makes both IsUnlockAccount and
             // IsResetPassword return false.
             SelectedTask = formData[SsprSelectedTaskId];
-            State = FormState.Done;
-            return FormResult.Accepted;
+            State = FormState.Complete;
+            return FormResult.Success;
         }
 
         protected IForm CreateFailureForm(string localisationKey)
@@ -122,7 +122,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             {
                 new FormsMessage
                 {
-                    MessageType = Label.Failure,
+                    MessageType = Label.error,
                     LocalisationKey = localisationKey
                 }
             }, Endpoint, CancelEndpoint);

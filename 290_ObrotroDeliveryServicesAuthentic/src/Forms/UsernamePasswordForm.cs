@@ -127,7 +127,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             TraceHelper.Tracer.WriteVerbose("[UsernamePasswordForm] Display Self-service account management: {0}", DisplaySelfServiceAccountManagement);
 
             CurrentForm = this;
-            State = FormState.Unknown;
+            State = FormState.Allocated;
 
             // This defaults to InternalError so the result never reads as success before an
             // authentication succeeds.
@@ -225,39 +225,39 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                     // A finished self-service step may chain into another one chosen by the
                     // manager. When there is none, the flow returns to the login form and not to
                     // the caller.
-                    case FormResult.Complete:
+                    case FormResult.Success:
                         {
                             var nextForm = SelfServiceAccountManager.GetNextForm(CurrentForm, Endpoint, CancelEndpoint);
                             if (nextForm != null)
                             {
                                 CurrentForm = nextForm;
-                                State = FormState.Unknown;
+                                State = FormState.Allocated;
 
-                                return FormResult.Incomplete;
+                                return FormResult.Pending;
                             }
                         
                             CurrentForm = this;
                             UsernameState = UsernameFormState.Authentication;
-                            State = FormState.Unknown;
+                            State = FormState.Allocated;
                         
-                            return FormResult.Incomplete;
+                            return FormResult.Pending;
                         }
 
                     // Errors and cancels inside self-service also fall back to login with
                     // Incomplete, so they never end sign-in.
-                    case FormResult.Error:
-                    case FormResult.Cancel:
+                    case FormResult.Failure:
+                    case FormResult.Cancelled:
                         CurrentForm = this;
                         UsernameState = UsernameFormState.Authentication;
-                        State = FormState.Unknown;
-                        return FormResult.Incomplete;
+                        State = FormState.Allocated;
+                        return FormResult.Pending;
 
-                    case FormResult.Incomplete:
+                    case FormResult.Pending:
                         return result;
 
                     // Any result not handled above is reported as Error.
                     default:
-                        return FormResult.Error;
+                        return FormResult.Failure;
                 }
             }
 
@@ -281,12 +281,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
 
             // The login form renders only from Unknown and moves to Started.
             // ProcessAuthenticationFormResponse accepts a post only in Started.
-            if (State != FormState.Unknown)
+            if (State != FormState.Allocated)
             {
                 throw new FormInvalidStateException();
             }
 
-            State = FormState.Started;
+            State = FormState.Rendered;
 
             var fields = new
             {
@@ -334,17 +334,17 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                 // in any other state.
                 if (CurrentForm is MessageBox)
                 {
-                    if (result == FormResult.Complete)
+                    if (result == FormResult.Success)
                     {
                         CurrentForm = this;
-                        State = FormState.Unknown;
-                        return FormResult.Incomplete;
+                        State = FormState.Allocated;
+                        return FormResult.Pending;
                     }
                 }
 
                 // For any other sub-form, a final result ends the whole form. The sub-form's
                 // result is copied first if it holds one, as the change form's outcome does.
-                if (result != FormResult.Incomplete)
+                if (result != FormResult.Pending)
                 {
                     if (CurrentForm is IAuthenticationResultHolder)
                     {
@@ -357,7 +357,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
 
                 return result;
             }
-            if (State != FormState.Started)
+            if (State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -370,7 +370,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             {
                 CurrentForm = CreateFailureForm(ExplicitFormsMessages.MissingRequiredFieldsKey);
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             Username = formData[UsernameId];
@@ -397,13 +397,13 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                 // When changing expired passwords is not allowed, PasswordExpired also ends the
                 // form as Complete. The caller then sees that status through AuthenticationResult
                 // rather than a change form.
-                if (result.IsSuccess() || (!AllowChangeExpiredPassword && (result.AuthenticationStatus == AuthenticationStatus.PasswordExpired)))
+                if (result.IsSuccess() || (!AllowChangeExpiredPassword && (result.AuthenticationStatus == AuthenticationStatus.FailedChangeExpiredSecret)))
                 {
                     // Authentication success.
 
                     AuthenticationResult = result;
 
-                    return FormResult.Complete;
+                    return FormResult.Success;
                 }
 
                 return HandleAuthenticationFailed(result.AuthenticationStatus, Username, SelectedDomain);
@@ -420,7 +420,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             if (SelfServiceAccountManager == null)
             {
                 CurrentForm = CreateFailureForm(ExplicitFormsMessages.MissingSelfServiceAccountManagementFormFactoryKey);
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             // The HTTPS check comes before any user info is built or any self-service form is
@@ -429,7 +429,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             {
                 CurrentForm = new MessageBox(TemplateEngine, Cultures, ExplicitFormsMessages.HttpsRequiredForAccountSelfServiceKey, MessageBox.Icon.Error, Endpoint, CancelEndpoint, null);
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             try
@@ -449,12 +449,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                     CurrentForm = nextForm;
                 }
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
             catch (Exception)
             {
                 CurrentForm = CreateFailureForm(ExplicitFormsMessages.SelfServiceAccountManagementFormNotCreatedKey);
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
         }
 
@@ -470,7 +470,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                     {
                         new FormsMessage
                         {
-                            MessageType = Label.LabelType.Error,
+                            MessageType = Label.LabelType.error,
                             LocalisationKey = localisationKey
                         }
                     }, Endpoint, CancelEndpoint);
@@ -495,7 +495,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
         {
             // If we are configured to allow changing expired passwords and the password has expired, show the change password form.
 
-            if (AllowChangeExpiredPassword && result == AuthenticationStatus.PasswordExpired)
+            if (AllowChangeExpiredPassword && result == AuthenticationStatus.FailedChangeExpiredSecret)
             {
                 CurrentForm = new ChangeExpiredPasswordForm(
                     TemplateEngine,
@@ -505,7 +505,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                     CancelEndpoint
                     );
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             // For example, AccountLocked gives ResourceBundle + "AccountLocked". An undefined
@@ -514,14 +514,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
 
             // State is reset before the switch. For inline-message cases the login form re-renders
             // with the messages, and for cases that set CurrentForm, rendering goes to that form.
-            State = FormState.Unknown;
+            State = FormState.Allocated;
 
             switch (result)
             {
-                case AuthenticationStatus.PasswordInvalid:
+                case AuthenticationStatus.Failed:
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = localisationKey,
                         FieldIds = new[] { UsernameId }
                     });
@@ -530,40 +530,40 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
                 case AuthenticationStatus.InternalError:
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = localisationKey
                     });
                     break;
 
-                case AuthenticationStatus.AccountDisabled:
+                case AuthenticationStatus.FailedAccountDisabled:
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = localisationKey,
                         FieldIds = Explicit.Settings.HideDomainField ? new[] { UsernameId } : new[] { UsernameId, DomainId }
                     });
                     break;
 
-                case AuthenticationStatus.AccountExpired:
-                case AuthenticationStatus.AccountRestricted:
+                case AuthenticationStatus.FailedAccountExpired:
+                case AuthenticationStatus.FailedOutsideLoginHours:
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = localisationKey,
                         FieldIds = new[] { Explicit.Settings.HideDomainField ? UsernameId : DomainId }
                     });
                     break;
 
-                case AuthenticationStatus.PasswordMustChange:
+                case AuthenticationStatus.FailedSecretExpired:
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = localisationKey,
                         FieldIds = new[] { PasswordId }
                     });
                     break;
 
-                case AuthenticationStatus.AccountLocked:
+                case AuthenticationStatus.FailedAccountLockedOut:
 
                     // The unlock form is offered only with a manager and a policy that allows
                     // unlocking. Otherwise, or if creating it throws, the same locked-account
@@ -605,7 +605,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms
             }
 
 
-            return FormResult.Incomplete;
+            return FormResult.Pending;
         }
 
         protected static UserInfo TryGetUserInfo(string username, string domain)

@@ -61,7 +61,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Startup
         /// </summary>
         private static WindsorContainer GetWindsorContainer()
         {
-            ICustomWindsorServiceLocator locator = WindsorServiceLocatorInitializer.Locator;
+            var locator = WindsorServiceLocatorInitializer.Locator;
             return locator.Container;
         }
     }

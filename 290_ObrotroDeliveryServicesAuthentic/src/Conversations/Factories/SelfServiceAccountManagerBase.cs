@@ -9,7 +9,7 @@ using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
 using Obrotro.DeliveryServices.Security.Authentication;
 
@@ -284,7 +284,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Conversat
             return new FailureMessageForm(
                 this.FormsTemplateEngine,
                 this.Cultures,
-                new[] { new FormsMessage { MessageType = LabelType.Error, LocalisationKey = localisationKey } },
+                new[] { new FormsMessage { MessageType = LabelType.error, LocalisationKey = localisationKey } },
                 postbackUrl,
                 cancelUrl);
         }

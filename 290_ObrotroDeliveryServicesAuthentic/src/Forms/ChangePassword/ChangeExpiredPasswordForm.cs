@@ -47,12 +47,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
             }
 
             // Renders only once from Unknown. A second call without a reset throws.
-            if (State != FormState.Unknown)
+            if (State != FormState.Allocated)
             {
                 throw new FormInvalidStateException();
             }
 
-            State = FormState.Started;
+            State = FormState.Rendered;
 
             var fields = new
                          {

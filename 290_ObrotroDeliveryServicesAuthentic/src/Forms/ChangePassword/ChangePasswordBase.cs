@@ -21,7 +21,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
     /// failure message or the confirmation step. When the nested form finishes, control returns
     /// here.
     /// </summary>
-    public class ChangePasswordBase : FormBase, IAuthenticationResultHolder
+    public abstract class ChangePasswordBase : FormBase, IAuthenticationResultHolder
     {
         public const string OldPasswordID = "oldPassword";
         public const string NewPasswordID = "newPassword";
@@ -57,10 +57,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
 
             Explicit = explicitBL;
             CurrentForm = this;
-            State = FormState.Initial;
+            State = FormState.Allocated;
             // Starts as Failure, so the outcome stays a failure unless a nested form that holds a
             // result replaces it.
-            AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Failure };
+            AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Failed };
         }
 
         public override FormResult ProcessFormResponse(HttpContextBase httpContext, NameValueCollection formData)
@@ -70,7 +70,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
                 FormResult result = CurrentForm.ProcessFormResponse(httpContext, formData);
                 // NoAction means the nested form is still in progress. Any other result ends it:
                 // its result is copied, and this form is marked Complete.
-                if (result != FormResult.NoAction)
+                if (result != FormResult.Pending)
                 {
                     // FailureMessageForm and similar forms hold no result, so the Failure value
                     // from the constructor is kept for them.
@@ -85,7 +85,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
                 return result;
             }
 
-            if (State != FormState.Partial) throw new FormInvalidStateException();
+            if (State != FormState.Rendered) throw new FormInvalidStateException();
 
             // Clears messages from the previous attempt so errors from an earlier submission are
             // not shown again.
@@ -96,10 +96,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
                 // Didn't get all the required form fields which means the template may have been manipulated to not provide them.
                 // Can't really do anything sensible here, should not normally happen.
                 CurrentForm = new FailureMessageForm(TemplateEngine, Cultures, 
-                    new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.Error, LocalisationKey = ExplicitFormsMessages.MissingRequiredFieldsKey } }, Endpoint, CancelEndpoint);
+                    new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.error, LocalisationKey = ExplicitFormsMessages.MissingRequiredFieldsKey } }, Endpoint, CancelEndpoint);
                 // NoAction, so the next GetNextForm call goes to the failure form through the
                 // delegation above.
-                return FormResult.NoAction;
+                return FormResult.Pending;
             }
 
             string oldPassword = formData[OldPasswordID];
@@ -124,13 +124,13 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
                 // NoAction, so the next GetNextForm renders the confirmation form. Its submission
                 // then decides the final result.
                 CurrentForm = new ConfirmChangePasswordForm(TemplateEngine, Cultures, changePasswordResult, Explicit, Endpoint, CancelEndpoint);
-                return FormResult.NoAction;
+                return FormResult.Pending;
             }
             catch (Core.ExplicitAuthenticationException e)
             {
                 // Logged at verbose level only. State is left at Partial and no message is added.
                 Core.TraceHelper.Tracer.WriteVerbose("[ChangePasswordBase] Error from change password call: {0}", e);
-                return FormResult.NoAction;
+                return FormResult.Pending;
             }
         }
 
@@ -138,14 +138,14 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
         {
             Messages.Add(new FormsMessage
             {
-                MessageType = Label.LabelType.Error,
+                MessageType = Label.LabelType.error,
                 LocalisationKey = ExplicitFormsMessages.ChangePasswordMismatchErrorTextKey,
                 FieldIds = new[] { NewPasswordID, ConfirmPasswordID }
             });
             // Back to Initial so GetNextForm renders the form again with the mismatch error on
             // both new-password fields.
-            State = FormState.Initial;
-            return FormResult.NoAction;
+            State = FormState.Allocated;
+            return FormResult.Pending;
         }
 
         private FormResult HandleChangePasswordFailed(ChangePasswordStatus changePasswordStatus)
@@ -156,35 +156,35 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
             string failureMessageKeyName = Core.ExplicitCoreMessages.ResourceBundle + changePasswordStatusName;
             // Set before the switch so that every status, including the ones that swap in a
             // failure form, leaves this form ready to render again.
-            State = FormState.Initial;
+            State = FormState.Allocated;
             switch (changePasswordStatus)
             {
                 case ChangePasswordStatus.OldInvalid:
-                    Messages.Add(new FormsMessage { MessageType = Label.LabelType.Error, LocalisationKey = failureMessageKeyName, FieldIds = new[] { OldPasswordID } });
+                    Messages.Add(new FormsMessage { MessageType = Label.LabelType.error, LocalisationKey = failureMessageKeyName, FieldIds = new[] { OldPasswordID } });
                     break;
-                case ChangePasswordStatus.NewInvalidTooShort:
-                case ChangePasswordStatus.NewInvalidBlacklisted:
-                case ChangePasswordStatus.NewInvalidUsernameContained:
-                    Messages.Add(new FormsMessage { MessageType = Label.LabelType.Error, LocalisationKey = failureMessageKeyName, FieldIds = new[] { NewPasswordID, ConfirmPasswordID } });
+                case ChangePasswordStatus.NewInvalidPasswordComplexity:
+                case ChangePasswordStatus.NewInvalidPasswordHistory:
+                case ChangePasswordStatus.FailedNewPasswordComplexity:
+                    Messages.Add(new FormsMessage { MessageType = Label.LabelType.error, LocalisationKey = failureMessageKeyName, FieldIds = new[] { NewPasswordID, ConfirmPasswordID } });
                     break;
                 // These statuses cannot be fixed by retyping, so the user gets a failure form
                 // instead of a field error.
-                case ChangePasswordStatus.BlankPassword:
+                case ChangePasswordStatus.FailedPasswordComplexity:
                     CurrentForm = new FailureMessageForm(TemplateEngine, Cultures,
-                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.Error, LocalisationKey = ExplicitFormsMessages.NotPossibleToChangeBlankPasswordTextKey } }, Endpoint, CancelEndpoint);
+                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.error, LocalisationKey = ExplicitFormsMessages.NotPossibleToChangeBlankPasswordTextKey } }, Endpoint, CancelEndpoint);
                     break;
                 case ChangePasswordStatus.NewInvalidTooRecent:
                     CurrentForm = new FailureMessageForm(TemplateEngine, Cultures,
-                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.Error, LocalisationKey = Core.ExplicitCoreMessages.ResourceBundle + "NewInvalidTooRecent", } }, Endpoint, CancelEndpoint);
+                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.error, LocalisationKey = Core.ExplicitCoreMessages.ResourceBundle + "NewInvalidTooRecent", } }, Endpoint, CancelEndpoint);
                     break;
                 default:
                     CurrentForm = new FailureMessageForm(TemplateEngine, Cultures,
-                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.Error, LocalisationKey = Core.ExplicitCoreMessages.ResourceBundle + "UnknownChangePasswordFailure" } }, Endpoint, CancelEndpoint);
+                        new FormsMessage[] { new FormsMessage() { MessageType = Label.LabelType.error, LocalisationKey = Core.ExplicitCoreMessages.ResourceBundle + "UnknownChangePasswordFailure" } }, Endpoint, CancelEndpoint);
                     break;
 
             }
 
-            return FormResult.NoAction;
+            return FormResult.Pending;
         }
 
 

@@ -41,7 +41,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
             // Only a result whose status is None is accepted. ChangePasswordBase builds this form
             // only after IsSuccess() returned true, so a successful change must carry None or this
             // throws.
-            if (changePasswordResult.ChangePasswordStatus != ChangePasswordStatus.None) throw new ArgumentOutOfRangeException("changePasswordResult");
+            if (changePasswordResult.ChangePasswordStatus != ChangePasswordStatus.Success) throw new ArgumentOutOfRangeException("changePasswordResult");
 
             Explicit = explicitBL;
             this.ChangePasswordResult = changePasswordResult;
@@ -50,9 +50,9 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
         public override RenderedForm GetNextForm()
         {
             // Renders only once, from Initial. Moving to Partial makes a second call throw.
-            if (State != FormState.Initial) throw new FormInvalidStateException();
+            if (State != FormState.Allocated) throw new FormInvalidStateException();
 
-            State = FormState.Partial;
+            State = FormState.Rendered;
 
             return new RenderedForm
             {
@@ -72,12 +72,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
             {
                 AuthenticationResult = result;
                 State = FormState.Complete;
-                return FormResult.FormCompleted;
+                return FormResult.Success;
             }
 
             // State is not moved to Complete, so the form stays open and is asked to be submitted
             // again.
-            return FormResult.FormResubmissionRequired;
+            return FormResult.Pending;
         }
 
         public AuthenticationResult AuthenticationResult { get; private set; }

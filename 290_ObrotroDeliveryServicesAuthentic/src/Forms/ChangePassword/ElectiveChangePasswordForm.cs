@@ -50,9 +50,9 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Forms.Cha
 
             // The form renders from Initial only. Errors set State back to Initial so it can
             // render again with Messages.
-            if (State != FormState.Initial) throw new FormInvalidStateException();
+            if (State != FormState.Allocated) throw new FormInvalidStateException();
 
-            State = FormState.Partial;
+            State = FormState.Rendered;
 
             return new RenderedForm
             {

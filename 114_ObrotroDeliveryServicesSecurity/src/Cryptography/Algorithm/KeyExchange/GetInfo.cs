@@ -87,7 +87,8 @@ namespace Obrotro.DeliveryServices.Security.Cryptography.Algorithm.KeyExchange
 
         public static bool IsSupported()
         {
-            return Environment.OSVersion.Version >= BCryptKeyDerivation.WindowsServer2012;
+            // The native provider (bcrypt.dll) is Windows' own; elsewhere the managed classes are taken.
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= BCryptKeyDerivation.WindowsServer2012;
         }
 
         public static byte[] GetBytesFromString(string value)

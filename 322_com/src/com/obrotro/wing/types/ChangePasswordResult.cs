@@ -22,6 +22,9 @@ namespace com.obrotro.wing.types
         [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
         public static readonly ChangePasswordResult UNKNOWN_FAILURE = new ChangePasswordResult("UnknownFailure");
 
+        [SuppressMessage("Microsoft.Security", "CA2104", Justification = "Immutable instance")]
+        public static readonly ChangePasswordResult NOT_SUPPORTED = new ChangePasswordResult("NotSupported");
+
         private readonly string name;
 
         private ChangePasswordResult(string name)
