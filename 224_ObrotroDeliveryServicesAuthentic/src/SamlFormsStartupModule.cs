@@ -8,7 +8,6 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms
     using Obrotro.DeliveryServices.Authentication.Saml20.IdGenerator;
     using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations.Interfaces;
     using Obrotro.DeliveryServices.Mvc;
-    using Obrotro.DeliveryServices.Security.Certificates.Configuration.Interfaces;
     using Obrotro.DeliveryServices.Security.Certificates.Interfaces;
     using Obrotro.DeliveryServices.Security.Cryptography.Algorithm;
     using Obrotro.DeliveryServices.Security.Cryptography.Configuration.Factories;
@@ -17,6 +16,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms
     using Obrotro.DeliveryServices.WindsorServiceLocator;
 
     using Castle.MicroKernel.Registration;
+    using Component = Castle.MicroKernel.Registration.Component;
     using Castle.Windsor;
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Conversation
     using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
     using Obrotro.DeliveryServices.Authentication.Forms.Template;
     using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
-    using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+    using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
     using Obrotro.DeliveryServices.Authentication.Kerberos;
     using Obrotro.DeliveryServices.Security.Authentication;
 
@@ -94,7 +94,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Conversation
                                    TemplateEngine,
                                    Cultures);
 
-            return FormResult.Incomplete;
+            return FormResult.Pending;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Conversation
                         {
                             new FormsMessage
                                 {
-                                    MessageType = LabelType.Error,
+                                    MessageType = LabelType.error,
                                     LocalisationKey = @"SamlForms:SamlErrorIdPNotConfigured"
                                 }
                         },

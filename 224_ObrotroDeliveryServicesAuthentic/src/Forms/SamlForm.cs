@@ -11,7 +11,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
     using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
     using Obrotro.DeliveryServices.Authentication.Forms.Template;
     using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
-    using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+    using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
     using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
     using Obrotro.DeliveryServices.Authentication.Kerberos;
     using Obrotro.DeliveryServices.Authentication.Saml20.Forms.Diagnostics;
@@ -107,18 +107,18 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
             // CurrentForm pointing at this form means no child form is active. The reference
             // checks in GetNextForm and ProcessFormResponse rely on this.
             this.CurrentForm = this;
-            this.State = FormState.Created;
+            this.State = FormState.Allocated;
 
-            // Settings are optional. If they are missing, logging falls back to Debug and evidence
+            // Settings are optional. If they are missing, logging falls back to Verbose and evidence
             // collection is off.
             var authenticationSettings = ServiceLocation.GetInstanceOrDefault<AuthenticationSettings>();
-            this.AuthenticationLogLevel = authenticationSettings?.LoggingLevel ?? AuthenticationSettings.LogLevel.Debug;
+            this.AuthenticationLogLevel = authenticationSettings?.LoggingLevel ?? AuthenticationSettings.LogLevel.Verbose;
             this.CollectFasEvidence = authenticationSettings?.CollectFasEvidence ?? false;
-            // The result starts as AuthenticationOnly, so a holder that is read before processing
+            // The result starts as Failed, so a holder that is read before processing
             // does not see a null result.
             this.AuthenticationResult = new AuthenticationResult
                                             {
-                                                AuthenticationStatus = AuthenticationStatus.AuthenticationOnly
+                                                AuthenticationStatus = AuthenticationStatus.Failed
                                             };
         }
 
@@ -145,12 +145,12 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
 
             // The web view page can be rendered only once per Created state. A second call without
             // a failure reset throws.
-            if (this.State != FormState.Created)
+            if (this.State != FormState.Allocated)
             {
                 throw new FormInvalidStateException();
             }
 
-            this.State = FormState.Submitted;
+            this.State = FormState.Rendered;
             // The template gets the response field name so the page posts the assertion back under
             // the same key that VerifyFormFields checks.
             return new RenderedForm
@@ -174,7 +174,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
             {
                 var formResult = this.CurrentForm.ProcessFormResponse(httpContext, formData);
 
-                if (formResult != FormResult.Incomplete)
+                if (formResult != FormResult.Pending)
                 {
                     if (this.CurrentForm is IAuthenticationResultHolder)
                     {
@@ -190,7 +190,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
 
             // A response is accepted only after the page has been rendered, which means the state
             // is Submitted.
-            if (this.State != FormState.Submitted)
+            if (this.State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -209,14 +209,14 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
                                            {
                                                new FormsMessage
                                                    {
-                                                       MessageType = LabelType.Error,
+                                                       MessageType = LabelType.error,
                                                        LocalisationKey = @"SamlForms:MissingRequiredFields"
                                                    }
                                            },
                                        Endpoint,
                                        CancelEndpoint);
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             try
@@ -226,7 +226,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
                 // Kerberos authentication is never tried with an empty name.
                 if (string.IsNullOrWhiteSpace(samlResult?.Name))
                 {
-                    return this.HandleAuthenticationFailed(AuthenticationStatus.FailAuthenticationOnly, samlResult);
+                    return this.HandleAuthenticationFailed(AuthenticationStatus.Failed, samlResult);
                 }
 
                 this.AuthenticationResult = Authenticate(samlResult.Name);
@@ -246,7 +246,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
                         SaveAsEvidence(httpContext, samlResult);
                     }
 
-                    return FormResult.Complete;
+                    return FormResult.Success;
                 }
 
                 return this.HandleAuthenticationFailed(this.AuthenticationResult.AuthenticationStatus, samlResult);
@@ -299,7 +299,7 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
         {
             // The state goes back to Created, so after the failure message completes the web view
             // page can be rendered again for another try.
-            this.State = FormState.Created;
+            this.State = FormState.Allocated;
             this.CurrentForm = new FailureMessageForm(
                                    TemplateEngine,
                                    Cultures,
@@ -307,14 +307,14 @@ namespace Obrotro.DeliveryServices.Authentication.Saml20.Forms.Forms
                                        {
                                            new FormsMessage
                                                {
-                                                   MessageType = LabelType.Error,
+                                                   MessageType = LabelType.error,
                                                    LocalisationKey = @"SamlForms:MappedAccountFailure"
                                                }
                                        },
                                    Endpoint,
                                    CancelEndpoint);
 
-            return FormResult.Incomplete;
+            return FormResult.Pending;
         }
 
         /// <summary>
