@@ -40,7 +40,12 @@ namespace Web.Tests.FormsProtocol
 
         static FormsProtocolTests()
         {
-            WindsorServiceLocatorInitializer.Initialize();
+            RouteTable.Routes.Add(new Route("Forms319/{controller}/{action}", new MvcRouteHandler()));
+        }
+
+        public FormsProtocolTests()
+        {
+            FreshWindsorLocator.Initialize();
             var container = WindsorServiceLocatorInitializer.Locator.Container;
             var templates = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates");
             container.Register(
@@ -48,7 +53,6 @@ namespace Web.Tests.FormsProtocol
                 Component.For<FormsTemplateEngine>().Named("engine319").Instance(FormsTemplateEngine.CreateTemplateEngine(null, templates)),
                 Component.For<IFormsConversationFactory>().Named(ConversationName).Instance(new MessageConversationFactory()),
                 Component.For<IKeyExchangeHandlerFactory>().Named(PlainTextKeyExchangeHandlerFactory.ExchangeMethod).Instance(new PlainTextKeyExchangeHandlerFactory()));
-            RouteTable.Routes.Add(new Route("Forms319/{controller}/{action}", new MvcRouteHandler()));
         }
 
         [Fact]
