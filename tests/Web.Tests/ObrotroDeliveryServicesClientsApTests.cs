@@ -15,32 +15,7 @@ namespace Web.Tests.ClientsAppController
         // An app controller service on a free localhost port: answers one request and hands it back with its body.
         private static Tuple<HttpListenerRequest, string> Serve(Action<string> client, int status, string body, string authenticate = null)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            HttpHelpers.Initialize(1, TimeSpan.FromSeconds(10));
-            ProxyingWebRequest.Initialize(false, null, 0, null, 0);
-            Tuple<HttpListenerRequest, string> received = null;
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://localhost:" + port + "/");
-                listener.Start();
-                var server = Task.Run(() =>
-                {
-                    var ctx = listener.GetContext();
-                    using (var reader = new StreamReader(ctx.Request.InputStream)) received = Tuple.Create(ctx.Request, reader.ReadToEnd());
-                    ctx.Response.StatusCode = status;
-                    ctx.Response.ContentType = "text/plain";
-                    if (authenticate != null) ctx.Response.AddHeader("WWW-Authenticate", authenticate);
-                    var bytes = System.Text.Encoding.UTF8.GetBytes(body);
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                });
-                Task.Run(() => client("http://localhost:" + port + "/AppController/prelaunch")).Wait();
-                server.Wait();
-            }
-            return received;
+            return OneRequestServer.Serve(client, "/AppController/prelaunch", status, "text/plain", body, authenticate);
         }
 
         [Fact]

@@ -15,32 +15,7 @@ namespace Web.Tests.ClientsTokenValidation
         // A token validation service on a free localhost port: answers one request and hands it back.
         private static HttpListenerRequest Serve(Action<string> client, int status, string body, string authenticate = null)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            HttpHelpers.Initialize(1, TimeSpan.FromSeconds(10));
-            ProxyingWebRequest.Initialize(false, null, 0, null, 0);
-            HttpListenerRequest received = null;
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://localhost:" + port + "/");
-                listener.Start();
-                var server = Task.Run(() =>
-                {
-                    var ctx = listener.GetContext();
-                    received = ctx.Request;
-                    ctx.Response.StatusCode = status;
-                    if (authenticate != null) ctx.Response.AddHeader("WWW-Authenticate", authenticate);
-                    var bytes = System.Text.Encoding.UTF8.GetBytes(body);
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                });
-                var call = Task.Run(() => client("http://localhost:" + port + "/Citrix/Authentication/Tokens/validate"));
-                server.Wait();
-                try { call.Wait(); } catch (AggregateException e) { throw e.InnerException; }
-            }
-            return received;
+            return OneRequestServer.Serve(client, "/Citrix/Authentication/Tokens/validate", status, null, body, authenticate).Item1;
         }
 
         [Fact]
