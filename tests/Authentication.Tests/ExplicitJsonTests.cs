@@ -35,7 +35,7 @@ namespace Authentication.Tests.ExplicitJson
     public sealed class ExplicitJsonTests : IDisposable
     {
         private const string AuthenticatorName = "explicitJsonTestAuthenticator";
-        private readonly Locator locator = new Locator();
+        private readonly DictionaryLocator locator = new DictionaryLocator();
         private readonly Authenticator authenticator = new Authenticator();
         private readonly Directory directory = new Directory();
         private readonly ExplicitSettings settings = new ExplicitSettings
@@ -57,12 +57,6 @@ namespace Authentication.Tests.ExplicitJson
 
         public void Dispose() => ServiceLocator.SetLocatorProvider(null);
 
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         private sealed class Authenticator : IExplicitAuthenticator
         {

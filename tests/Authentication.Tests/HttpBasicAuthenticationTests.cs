@@ -34,18 +34,12 @@ namespace Authentication.Tests.HttpBasic
     [Collection("DeliveryServicesConfiguration")]
     public sealed class HttpBasicAuthenticationTests : IDisposable
     {
-        private readonly Locator locator = new Locator();
+        private readonly DictionaryLocator locator = new DictionaryLocator();
 
         public HttpBasicAuthenticationTests() => ServiceLocator.SetLocatorProvider(() => locator);
 
         public void Dispose() => ServiceLocator.SetLocatorProvider(null);
 
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         private sealed class Manager : IProtocolChoicesManager
         {

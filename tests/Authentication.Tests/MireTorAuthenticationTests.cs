@@ -26,18 +26,12 @@ namespace Authentication.Tests.MireTor
     [Collection("DeliveryServicesConfiguration")]
     public sealed class MireTorAuthenticationTests : IDisposable
     {
-        private readonly Locator locator = new Locator();
+        private readonly DictionaryLocator locator = new DictionaryLocator();
 
         public MireTorAuthenticationTests() => ServiceLocator.SetLocatorProvider(() => locator);
 
         public void Dispose() => ServiceLocator.SetLocatorProvider(null);
 
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         private sealed class Manager : IProtocolChoicesManager
         {

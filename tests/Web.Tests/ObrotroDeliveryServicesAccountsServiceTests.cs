@@ -55,16 +55,9 @@ namespace Web.Tests.AccountsService
             File.Delete(path);
         }
 
-        private sealed class Locator : ServiceLocatorImplBase
+        private static DictionaryLocator UseLocator(params object[] services)
         {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
-
-        private static Locator UseLocator(params object[] services)
-        {
-            var locator = new Locator();
+            var locator = new DictionaryLocator();
             foreach (var service in services)
             {
                 locator.Services[service is ICloudCustomer ? typeof(ICloudCustomer) : service is ITokenManager ? typeof(ITokenManager)

@@ -29,7 +29,7 @@ namespace Web.Tests.SecurityObneZo
 {
     public class ObrotroDeliveryServicesSecurityObneZoTests : IDisposable
     {
-        private readonly Locator locator = new Locator();
+        private readonly DictionaryLocator locator = new DictionaryLocator();
 
         public ObrotroDeliveryServicesSecurityObneZoTests()
         {
@@ -39,12 +39,6 @@ namespace Web.Tests.SecurityObneZo
 
         public void Dispose() => ServiceLocator.SetLocatorProvider(null);
 
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         private sealed class Request : HttpRequestBase
         {

@@ -63,12 +63,6 @@ namespace Web.Tests.StoreServiceRecordWeb
             public override HttpRequestBase Request => Req;
         }
 
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         private static ActionResult Get(string[] accept)
         {
@@ -104,7 +98,7 @@ namespace Web.Tests.StoreServiceRecordWeb
         [Fact]
         public void Parser_RewritesAddressesForACloudCustomer()
         {
-            var locator = new Locator();
+            var locator = new DictionaryLocator();
             locator.Services[typeof(ICloudCustomer)] = new CloudCustomerSettings { StoreFrontDomain = "acme.cloud.test", AuthServiceBaseUrl = "https://auth.cloud.test/" };
             ServiceLocator.SetLocatorProvider(() => locator);
 
@@ -121,7 +115,7 @@ namespace Web.Tests.StoreServiceRecordWeb
         [Fact]
         public void MissingSection_GivesNotFound()
         {
-            var locator = new Locator();
+            var locator = new DictionaryLocator();
             locator.Services[typeof(DiscoveryConfiguration)] = new DiscoveryConfigurationParser { DiscoverySectionPath = "obrotro.deliveryservices/none" }.Create();
             ServiceLocator.SetLocatorProvider(() => locator);
 

@@ -20,12 +20,6 @@ namespace Web.Tests.WebRoute
 {
     public class ObrotroDeliveryServicesWebRouteTests
     {
-        private sealed class Locator : ServiceLocatorImplBase
-        {
-            public readonly Dictionary<Type, object> Services = new Dictionary<Type, object>();
-            protected override object DoGetInstance(Type serviceType, string key) => Services[serviceType];
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => Services.Values.Where(serviceType.IsInstanceOfType);
-        }
 
         // An ICloudCustomer answering only StoreFrontDomain.
         private sealed class Customer : RealProxy
@@ -85,7 +79,7 @@ namespace Web.Tests.WebRoute
         [Fact]
         public void GetHostBaseUrl_PrefersCloudCustomerDomain()
         {
-            var locator = new Locator();
+            var locator = new DictionaryLocator();
             locator.Services[typeof(RoutingSettings)] = new RoutingSettings { HostBaseUrl = "https://ds.test", ServiceName = "Store" };
             ServiceLocator.SetLocatorProvider(() => locator);
             try
