@@ -5,6 +5,7 @@ using System.Web;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.Web.DeliveryServicesProxy;
+using ConfigLoader = Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
 
 namespace Obrotro.Web.HttpHandlers
 {

@@ -9,6 +9,7 @@ using Obrotro.Web.DeliveryServicesProxy.Logging;
 using System.Diagnostics;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.DeliveryServicesClients.Utilities;
+using Obrotro.DeliveryServices.Web.Helpers;
 
 namespace Obrotro.Web.DeliveryServicesProxy.ConfigLoader
 {
