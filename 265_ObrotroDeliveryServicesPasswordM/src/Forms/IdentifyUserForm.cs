@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
     /// <summary>
     /// Generalized form that performs account identification and sets the user property to which ever eligible user was matched.
     /// </summary>
-    public class IdentifyUserForm : FormBase
+    public abstract class IdentifyUserForm : FormBase
     {
         /// <summary>
         /// Stays null until a subclass matches an eligible user, so callers should treat null as

@@ -156,12 +156,12 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
 
             // Its own page renders only from New. It is set back to New after a mismatch or a
             // rejected password so the page can show again with its messages.
-            if (this.State != FormState.New)
+            if (this.State != FormState.Allocated)
             {
                 throw new FormInvalidStateException();
             }
 
-            this.State = FormState.Waiting;
+            this.State = FormState.Rendered;
 
             // Messages carries the errors from the previous post into the re-rendered page.
             return new RenderedForm
@@ -192,7 +192,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             if (!ReferenceEquals(this.CurrentForm, this))
             {
                 var result = this.CurrentForm.ProcessFormResponse(httpContext, formData);
-                if (result != FormResult.Authenticated)
+                if (result != FormResult.Success)
                 {
                     this.CurrentForm = this;
                     this.State = FormState.Complete;
@@ -203,7 +203,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
 
             // A response is accepted only after the page was rendered, which moved State to
             // Waiting.
-            if (this.State != FormState.Waiting)
+            if (this.State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -219,12 +219,12 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 {
                     new FormsMessage
                     {
-                        MessageType = Label.LabelType.Error,
+                        MessageType = Label.LabelType.error,
                         LocalisationKey = ExplicitFormsMessages.MissingRequiredFieldsKey
                     }
                 }, Endpoint, CancelEndpoint);
 
-                return FormResult.Authenticated;
+                return FormResult.Success;
             }
 
             // Checked after VerifyFormFields because a cancel post passes that check without the
@@ -252,20 +252,20 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 var localHeadingText = localiser != null ? localiser.GetString("ExplicitFormsCommon:ResetPasswordHeadingText") : "Reset Password";
 
                 this.CurrentForm = new MessageBox(this.TemplateEngine, this.Cultures, "PasswordManager:AllQuestionsAnsweredResetPasswordSucceeded", MessageBox.Icon.Confirmation , Endpoint, CancelEndpoint, localHeadingText);
-                return FormResult.Authenticated;
+                return FormResult.Success;
             }
             catch (InvalidNewPasswordException)
             {
                 this.Messages.Add(new FormsMessage
                 {
-                    MessageType = Label.LabelType.Error,
+                    MessageType = Label.LabelType.error,
                     LocalisationKey = "PasswordManager:InvalidPassword",
                     FieldIds = new[] { NewPasswordId, ConfirmPasswordId }
                 });
 
                 // Back to New so the next render shows the page again with the error on both
                 // password fields.
-                this.State = FormState.New;
+                this.State = FormState.Allocated;
             }
             catch (ServiceCommunicationException communicationException)
             {
@@ -282,7 +282,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
 
             // Reached after a handled exception. Authenticated here means another form follows,
             // not that the reset succeeded.
-            return FormResult.Authenticated;
+            return FormResult.Success;
         }
 
 
@@ -295,13 +295,13 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             // Both fields are marked because either entry may be the wrong one.
             this.Messages.Add(new FormsMessage
             {
-                MessageType = Label.LabelType.Error,
+                MessageType = Label.LabelType.error,
                 LocalisationKey = ExplicitFormsMessages.ChangePasswordMismatchErrorTextKey,
                 FieldIds = new[] { NewPasswordId, ConfirmPasswordId }
             });
 
-            this.State = FormState.New;
-            return FormResult.Authenticated;
+            this.State = FormState.Allocated;
+            return FormResult.Success;
         }
 
 

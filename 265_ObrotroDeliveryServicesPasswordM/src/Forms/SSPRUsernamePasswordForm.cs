@@ -7,7 +7,7 @@ using System.Web;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
@@ -78,7 +78,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             string username) : base(templateEngine, cultures, postbackUrl, cancelUrl, UsernamePasswordFormName, CredentialTypes)
         {
             this.CurrentForm = this;
-            this.State = FormState.Start;
+            this.State = FormState.Allocated;
             this.UserInfo = null;
             // The username supplied by the caller is prefilled in the rendered form.
             this.Username = username;
@@ -107,7 +107,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // shouldn't ever happen.
-            if (this.State != FormState.Start)
+            if (this.State != FormState.Allocated)
             {
                 // Rendering is only allowed from Start. Every domain control is switched off in
                 // the rendered model.
@@ -115,7 +115,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // this form has never been shown. 
-            this.State = FormState.ReceivedInput;
+            this.State = FormState.Rendered;
 
             // cultures are supported in the template.
             return new RenderedForm 
@@ -165,13 +165,13 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     // A message box that finishes with Success returns the user to this form at
                     // Start, so they can re-enter the password instead of ending the conversation.
                     this.CurrentForm = this;
-                    this.State = FormState.Start;
-                    return FormResult.NotComplete;
+                    this.State = FormState.Allocated;
+                    return FormResult.Pending;
                 }
 
                 // Other finished results are passed through unchanged, unlike UsernameForm, which
                 // reports them all as Failure.
-                if (result != FormResult.NotComplete)
+                if (result != FormResult.Pending)
                 {
                     // take back control when the inner form is done.
                     this.CurrentForm = this;
@@ -182,7 +182,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // shouldn't ever happen.
-            if (this.State != FormState.ReceivedInput)
+            if (this.State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -195,20 +195,20 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 // username submitted without password
                 if (formData.IsFieldPresent(PasswordId) && String.IsNullOrWhiteSpace(formData[PasswordId]))
                 {
-                    this.Messages.Add(new FormsMessage { MessageType = LabelType.Error, LocalisationKey = "PasswordManager:InvalidPassword" });
+                    this.Messages.Add(new FormsMessage { MessageType = LabelType.error, LocalisationKey = "PasswordManager:InvalidPassword" });
                 }
 
                 // Back to Start so the form re-renders. A message appears only for a present but
                 // blank password; other missing fields re-render silently.
-                this.State = FormState.Start;
-                return FormResult.NotComplete;
+                this.State = FormState.Allocated;
+                return FormResult.Pending;
             }
 
             // VerifyFormFields accepts cancel posts without other fields, so this check must come
             // after it.
             if (formData.IsFieldPresent(CancelButtonId))
             {
-                return FormResult.RedirectToCancelUrl;
+                return FormResult.Cancelled;
             }
 
             try
@@ -239,12 +239,12 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
             catch (InvalidCredentialException) 
             {
-               this.Messages.Add(new FormsMessage { MessageType = LabelType.Error, LocalisationKey = "PasswordManager:InvalidPassword" });
+               this.Messages.Add(new FormsMessage { MessageType = LabelType.error, LocalisationKey = "PasswordManager:InvalidPassword" });
 
                 // Without the reset to Start, the next GetNextForm would throw
                 // FormInvalidStateException.
-                this.State = FormState.Start; // so that the form is rendered correctly                  
-                return FormResult.NotComplete;
+                this.State = FormState.Allocated; // so that the form is rendered correctly                  
+                return FormResult.Pending;
             }
             catch (Exception ex)
             {
@@ -266,7 +266,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 this.Cultures,
                 new FormsMessage[] 
                 { 
-                    new FormsMessage { MessageType = LabelType.Error, LocalisationKey = localisationKey } 
+                    new FormsMessage { MessageType = LabelType.error, LocalisationKey = localisationKey } 
                 },
                 this.Endpoint,
                 this.CancelEndpoint);

@@ -9,13 +9,14 @@ using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon;
 
 using Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.Diagnostics;
 using Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.PasswordManager;
+using static Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.Forms.AccountValidationResult;
 using Obrotro.DeliveryServices.PasswordManager.SoapClient;
 using Obrotro.DeliveryServices.PasswordManager.SoapClient.Generated;
 using Obrotro.DeliveryServices.Localisation.Interfaces;
@@ -125,7 +126,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             Heading = GetLocalizedHeading(templateEngine, cultures, PasswordManager);
 
             CurrentForm = this;
-            State = FormState.Started;
+            State = FormState.Allocated;
 
             TraceHelper.Tracer.WriteInformation("Password manager based self-service account management form created.");
         }
@@ -173,14 +174,14 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 if (nextForm.Complete)
                 {
                     CurrentForm = this;
-                    State = FormState.Done;
+                    State = FormState.Complete;
                 }
                 return nextForm;
             }
 
             // Rendering is only valid after a post was processed or at construction. A second
             // GetNextForm without a post in between throws.
-            if (State != FormState.Started)
+            if (State != FormState.Allocated)
             {
                 throw new FormInvalidStateException();
             }
@@ -297,7 +298,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 var nestedFormResult = CurrentForm.ProcessFormResponse(httpContext, formData);
                 // A Complete result leaves the nested form current, so it keeps rendering and
                 // taking posts.
-                if (nestedFormResult == FormResult.Complete)
+                if (nestedFormResult == FormResult.Pending)
                 {
                     return nestedFormResult;
                 }
@@ -310,7 +311,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 {
                     // A result other than Credentialed leaves the user unidentified. This form
                     // takes control back, but State stays as it was.
-                    if (nestedFormResult == FormResult.Credentialed)
+                    if (nestedFormResult == FormResult.Success)
                     {
                         // Username password form used to identify
                         if (PasswordManager.Task == SelfServiceAccountManagementTask.EnrollSecurityQuestions)
@@ -338,8 +339,8 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                         // Identification is converted to Complete with State Started, so the next
                         // GetNextForm renders the first question, or shows identification again if
                         // it failed.
-                        nestedFormResult = FormResult.Complete;
-                        State = FormState.Started;
+                        nestedFormResult = FormResult.Pending;
+                        State = FormState.Allocated;
                     }
 
                     CurrentForm = this;
@@ -349,7 +350,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     // Any other nested result during the management task, such as the end of a
                     // message box or reset form, ends the conversation.
                     CurrentForm = this;
-                    State = FormState.Done;
+                    State = FormState.Complete;
                 }
 
                 return nestedFormResult;
@@ -370,8 +371,8 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 && this.PasswordManager.Task == SelfServiceAccountManagementTask.EnrollSecurityQuestions)
             {
                 this.PasswordManager.RollbackEnrollmentAnswer();
-                State = FormState.Started;
-                return FormResult.Complete;
+                State = FormState.Allocated;
+                return FormResult.Pending;
             }
 
             // The fields are checked before cancel is tested. A post with cancel but no answer
@@ -380,7 +381,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             {
                 TraceHelper.Tracer.WriteError("Failed to form response did not contain the required fields.");
                 CurrentForm = CreateFailureForm(ExplicitFormsMessages.MissingRequiredFieldsKey);
-                return FormResult.Complete;
+                return FormResult.Pending;
             }
 
             // Check for cancel button activation
@@ -399,14 +400,14 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 {
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = LabelType.Error,
+                        MessageType = LabelType.error,
                         LocalisationKey = "PasswordManager:DifferentAnswers",
                         FieldIds = new string[] { AnswerId, ConfirmAnswerId },
                     });
 
                     {
-                        State = FormState.Started;
-                        return FormResult.Complete;
+                        State = FormState.Allocated;
+                        return FormResult.Pending;
                     }
                 }
             }
@@ -416,13 +417,13 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             {
                 Messages.Add(new FormsMessage
                 {
-                    MessageType = LabelType.Error,
+                    MessageType = LabelType.error,
                     LocalisationKey = "PasswordManager:InvalidEnrollmentAnswerText",
                     FieldIds = new string[] { AnswerId }
                 });
 
-                State = FormState.Started;
-                return FormResult.Complete;
+                State = FormState.Allocated;
+                return FormResult.Pending;
             }
 
             if (PasswordManager.Task == SelfServiceAccountManagementTask.EnrollSecurityQuestions)
@@ -455,13 +456,13 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 {
                     Messages.Add(new FormsMessage
                     {
-                        MessageType = LabelType.Error,
+                        MessageType = LabelType.error,
                         LocalisationKey = "PasswordManager:MinimumNumberOfCharactersRequired",
                         FieldIds = new string[] { AnswerId }
                     });
 
-                    State = FormState.Started;
-                    return FormResult.Complete;
+                    State = FormState.Allocated;
+                    return FormResult.Pending;
                 }
 
                 try
@@ -478,8 +479,8 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                         MessageBox.Icon.Error,
                         Endpoint,
                         CancelEndpoint);
-                    State = FormState.Started;
-                    return FormResult.Complete;
+                    State = FormState.Allocated;
+                    return FormResult.Pending;
                 }
 
                 // IsAuthenticated is set once enrollment is finished. Until then each answer moves
@@ -489,17 +490,17 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     CurrentForm = new MessageBox(TemplateEngine,
                         Cultures,
                         "PasswordManager:SecurityQuestionEnrollmentSucceeded",
-                        MessageBox.Icon.Success,
+                        MessageBox.Icon.Confirmation,
                         Endpoint,
                         CancelEndpoint);
-                    State = FormState.Started;
-                    return FormResult.Complete;
+                    State = FormState.Allocated;
+                    return FormResult.Pending;
                 }
                 else
                 {
                     // Expect more enrollment questions, carry on
-                    State = FormState.Started;
-                    return FormResult.Complete;
+                    State = FormState.Allocated;
+                    return FormResult.Pending;
                 }
             }
             else //SelfService.ResetPassword || SelfService.UnlockAccount
@@ -531,7 +532,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     {
                         Messages.Add(new FormsMessage
                         {
-                            MessageType = LabelType.Error,
+                            MessageType = LabelType.error,
                             LocalisationKey = "PasswordManager:IncorrectAnswerText",
                             FieldIds = new string[] { AnswerId }
                         });
@@ -580,8 +581,8 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             // Every path except cancel and the nested cases ends here with Started and Complete,
             // so the next GetNextForm either renders the current CurrentForm or re-renders this
             // question.
-            State = FormState.Started;
-            return FormResult.Complete;
+            State = FormState.Allocated;
+            return FormResult.Pending;
 
         }
 
@@ -600,7 +601,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 CurrentForm = new MessageBox(TemplateEngine,
                                              Cultures,
                                              "PasswordManager:AllQuestionsAnsweredUnlockAccountSucceeded",
-                                             MessageBox.Icon.Success,
+                                             MessageBox.Icon.Confirmation,
                                              Endpoint,
                                              CancelEndpoint,
                                              Heading);
@@ -663,7 +664,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     {
                         new FormsMessage
                             {
-                                MessageType = LabelType.Error,
+                                MessageType = LabelType.error,
                                 LocalisationKey = localisationKey
                             }
                     },

@@ -8,7 +8,7 @@ using Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
 using Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.PasswordManager;
@@ -100,7 +100,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             this.CurrentForm = this;
             // Expected cycle: Start, then GetNextForm moves to ReceivedInput, then
             // ProcessFormResponse either completes or goes back to Start.
-            this.State = FormState.Start;
+            this.State = FormState.Allocated;
             this.UserInfo = null;
             // The heading is resolved once per form, using the cultures given at construction.
             this.Heading = SelfServiceAccountManagementForm.GetLocalizedHeading(templateEngine, cultures, passwordManager);
@@ -148,7 +148,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // shouldn't ever happen.
-            if (this.State != FormState.Start)
+            if (this.State != FormState.Allocated)
             {
                 // Rendering is only allowed from Start. Calling GetNextForm twice without a reset
                 // in between throws.
@@ -156,7 +156,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // this form has never been shown. 
-            this.State = FormState.ReceivedInput;
+            this.State = FormState.Rendered;
 
             // This form never reports completion from GetNextForm; completion is decided only in
             // ProcessFormResponse.
@@ -211,7 +211,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                 // Any finished child result, whatever its value, is reported as Failure. Only
                 // NotComplete is passed through.
                 var result = this.CurrentForm.ProcessFormResponse(httpContext, formData);
-                if (result != FormResult.NotComplete)
+                if (result != FormResult.Pending)
                 {
                     // take back control when the inner form is done.
                     this.CurrentForm = this;
@@ -225,7 +225,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             }
 
             // shouldn't ever happen.
-            if (this.State != FormState.ReceivedInput)
+            if (this.State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -245,17 +245,17 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     this.Cultures,
                     new FormsMessage[]
                     { 
-                        new FormsMessage { MessageType = LabelType.Error, LocalisationKey = ExplicitFormsMessages.MissingRequiredFieldsKey }
+                        new FormsMessage { MessageType = LabelType.error, LocalisationKey = ExplicitFormsMessages.MissingRequiredFieldsKey }
                     },
                     Endpoint,
                     CancelEndpoint);
 
-                return FormResult.NotComplete;
+                return FormResult.Pending;
             }
 
             if (formData.IsFieldPresent(CancelButtonId))
             {
-                return FormResult.RedirectToCancelUrl;
+                return FormResult.Cancelled;
             }
 
             // The raw value is used; a blank username is expected to come back from validation as
@@ -293,7 +293,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
         {
             // Going back to Start lets the next GetNextForm re-render this form with the messages
             // added below.
-            this.State = FormState.Start;
+            this.State = FormState.Allocated;
 
             string localizationKeyToAdd = null;
             string localizationKeyForErrorForm = null;
@@ -333,7 +333,7 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
             {
                 // FieldIds ties the error to the username box.
                 this.Messages.Add(
-                    new FormsMessage { MessageType = LabelType.Error, 
+                    new FormsMessage { MessageType = LabelType.error, 
                         LocalisationKey = localizationKeyToAdd, 
                         FieldIds = new[] { UsernameId } });
             }
@@ -347,11 +347,11 @@ namespace Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.
                     this.TemplateEngine,
                     this.Cultures,
                     localizationKeyForErrorForm,
-                    MessageBox.Icon.Failure,
+                    MessageBox.Icon.Error,
                     Endpoint, 
                     CancelEndpoint);
             }
-            return FormResult.NotComplete;
+            return FormResult.Pending;
         }
 
         protected virtual bool VerifyFormFields(NameValueCollection formData)

@@ -8,7 +8,6 @@ using System.Security.Authentication;
 using System.Text;
 using System.Xml.Serialization;
 using Obrotro.DeliveryServices.PasswordManager.Configuration.Model;
-using Obrotro.DeliveryServices.PasswordManager.SelfServiceAccountManagement.Views;
 using Obrotro.DeliveryServices.PasswordManager.SoapClient;
 using Obrotro.DeliveryServices.PasswordManager.SoapClient.Generated;
 
