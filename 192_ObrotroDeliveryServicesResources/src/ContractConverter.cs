@@ -137,7 +137,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         /// </summary>
         /// <param name="gateway">An instance of the light model GatewayConfiguration.</param>
         /// <returns>A simple instance of the GatewayData customization contract model.</returns>
-        public static GatewayData ConvertToContract(com.obrotro.wi.config.GatewayConfiguration gateway)
+        public static GatewayData ConvertToContract(this com.obrotro.wi.config.GatewayConfiguration gateway)
         {
             // The gateway and its HostsAndPorts must not be null. Only the first host and port
             // entry is used. When the list is empty, the address falls back to gateway.Address.
@@ -162,7 +162,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         /// </summary>
         /// <param name="gateway">An instance of the light model GatewayState.</param>
         /// <returns>A simple instance of GatewayData customization contract model.</returns>
-        public static GatewayData ConvertToContract(com.obrotro.wing.core.GatewayState gateway)
+        public static GatewayData ConvertToContract(this com.obrotro.wing.core.GatewayState gateway)
         {
             if (gateway == null)
             {
@@ -189,7 +189,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         /// </summary>
         /// <param name="address">An instance of the light model ServiceAddress</param>
         /// <returns>An instance of the Address contract model</returns>
-        public static Address ConvertToCustomizationContract(com.obrotro.wing.types.ServiceAddress address)
+        public static Address ConvertToCustomizationContract(this com.obrotro.wing.types.ServiceAddress address)
         {
             // An unspecified port becomes a host-only Address rather than a number. This lets
             // ConvertFromCustomizationContract restore the unspecified form.
@@ -261,11 +261,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         /// <returns>A simple instance of the customization contract model.</returns>
         public static EquivalentFarmSet ConvertToContract(this Obrotro.DeliveryServices.ResourcesCommon.Configuration.Powershell.EquivalentFarmSet efs)
         {
-            // Only Hardware maps to true; every other load balance mode becomes false.
+            // Only LoadBalanced maps to true; Failover becomes false.
             return new EquivalentFarmSet(
                 efs.PrimaryFarms,
                 efs.BackupFarms,
-                efs.LoadBalanceMode == Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Hardware,
+                efs.LoadBalanceMode == Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.LoadBalanced,
                 efs.AggregationGroup,
                 efs.FarmsAreIdentical);
         }
@@ -278,14 +278,13 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         public static Obrotro.DeliveryServices.ResourcesCommon.Configuration.Powershell.EquivalentFarmSet ConvertFromContract(this EquivalentFarmSet efs)
         {
             // The farm lists are copied, so later changes to the contract's lists do not reach the
-            // returned object. False becomes Disabled, so any mode other than Hardware or Disabled
-            // comes back as Disabled after a round trip.
+            // returned object. False becomes Failover.
             return new Obrotro.DeliveryServices.ResourcesCommon.Configuration.Powershell.EquivalentFarmSet
             {
                 AggregationGroup = efs.AggregationGroup,
                 PrimaryFarms = CopyList(efs.PrimaryFarms),
                 BackupFarms = CopyList(efs.BackupFarms),
-                LoadBalanceMode = efs.LoadBalance ? Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Hardware : Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Disabled,
+                LoadBalanceMode = efs.LoadBalance ? Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.LoadBalanced : Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Failover,
                 FarmsAreIdentical = efs.FarmsAreIdentical,
             };
         }
@@ -428,26 +427,26 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
                 return null;
             }
 
-            // COLOR_16 and COLOR_HIGH map to different members, bpp_16 and bpp_16bit. Keep them
+            // COLOR_16 and COLOR_HIGH map to different members, Color_16 and HighColor. Keep them
             // apart when editing this mapping.
             if (colorDepth == com.obrotro.wing.types.ColorDepth.COLOR_16)
             {
-                return ColorDepth.bpp_16;
+                return ColorDepth.Color_16;
             }
 
             if (colorDepth == com.obrotro.wing.types.ColorDepth.COLOR_256)
             {
-                return ColorDepth.bpp_256;
+                return ColorDepth.Color_256;
             }
 
             if (colorDepth == com.obrotro.wing.types.ColorDepth.COLOR_HIGH)
             {
-                return ColorDepth.bpp_16bit;
+                return ColorDepth.HighColor;
             }
 
             if (colorDepth == com.obrotro.wing.types.ColorDepth.COLOR_TRUE)
             {
-                return ColorDepth.bpp_24bit;
+                return ColorDepth.TrueColor;
             }
 
             throw new ConversionException("Could not convert value '{0}' to ContractColorDepth", colorDepth);

@@ -18,6 +18,8 @@ using Obrotro.DeliveryServices.Web.Helpers;
 using EquivalentFarmSet = Obrotro.DeliveryServices.ResourcesCommon.Configuration.Powershell.EquivalentFarmSet;
 using FarmSetsContext = Obrotro.DeliveryServices.ResourcesCommon.Models.FarmSetsContext;
 using LoadBalanceMode = Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode;
+using Address = Obrotro.DeliveryServices.ResourcesCommon.Customization.Contract.Address;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
 {
@@ -414,7 +416,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
         }
 
         /// <summary>
-        /// Single-farm set: no backups, no aggregation group, Single load balancing, and
+        /// Single-farm set: no backups, no aggregation group, Failover load balancing, and
         /// FarmsAreIdentical set to true.
         /// </summary>
         private static EquivalentFarmSet CreateSingleFarmEquivalentFarmSet(Farm farm)
@@ -424,7 +426,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
                 PrimaryFarms = new List<string> { farm.Name },
                 BackupFarms = new List<string>(),
                 AggregationGroup = null,
-                LoadBalanceMode = LoadBalanceMode.Single,
+                LoadBalanceMode = LoadBalanceMode.Failover,
                 FarmsAreIdentical = true
             };
         }

@@ -54,10 +54,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization
                         ServiceLocation.GetInstance<FarmSetsContext>(FullFarmSetsContext))));
 
             // The manager is resolved by type through the service locator, so the routing
-            // customizer comes from the manager registered above.
+            // customizer comes from the manager registered above. Windsor refuses a null from a
+            // factory, so without an HDX routing add-in the null customizer stands in.
             container.Register(
                 Component.For<IICARoutingCustomizer>().Named(IcaRoutingCustomizer)
-                .UsingFactoryMethod(() => ServiceLocation.GetInstance<CustomizationsManager>().GetICARoutingCustomizer()));
+                .UsingFactoryMethod(() => ServiceLocation.GetInstance<CustomizationsManager>().GetICARoutingCustomizer() ?? new NullICARoutingCustomizer()));
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization.CustomizationPo
 
     using Obrotro.DeliveryServices.Diagnostics;
     using Obrotro.DeliveryServices.ResourcesCommon.Customization.Contract;
+    using Tracer = Obrotro.DeliveryServices.Diagnostics.Tracer;
 
     /// <summary>
     /// A base class which specific typed customization points build upon.

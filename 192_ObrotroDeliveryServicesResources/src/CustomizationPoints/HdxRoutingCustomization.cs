@@ -12,6 +12,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Customization.CustomizationPo
 
     using Obrotro.DeliveryServices.CoreUtilities;
     using Obrotro.DeliveryServices.ResourcesCommon.Customization.Contract;
+    using Address = Obrotro.DeliveryServices.ResourcesCommon.Customization.Contract.Address;
 
     /// <summary>
     /// HdxRouting customization entry point.
