@@ -4,7 +4,7 @@ using System.Web;
 namespace Obrotro.Web.Proxy.Utilities
 {
     /// <summary>
-    /// Writes the web front end's cookies: name and value URL-encoded, HttpOnly, scoped to the
+    /// Writes the web front end's cookies: name and value URL-encoded, HttpOnly unless asked otherwise, scoped to the
     /// application's path and secure on a secure connection.
     /// </summary>
     public static class CookieHelper
@@ -15,6 +15,16 @@ namespace Obrotro.Web.Proxy.Utilities
         public static void CreatePersistentCookie(HttpContextBase httpContext, string name, string value)
         {
             httpContext.Response.Cookies.Set(Create(httpContext, name, value, DateTime.Now.AddYears(1)));
+        }
+
+        /// <summary>
+        /// Sets a cookie that lasts as long as the browser session.
+        /// </summary>
+        public static void CreateSessionCookie(HttpContextBase httpContext, string name, string value, bool httpOnly = true)
+        {
+            HttpCookie cookie = Create(httpContext, name, value, DateTime.MinValue);
+            cookie.HttpOnly = httpOnly;
+            httpContext.Response.Cookies.Set(cookie);
         }
 
         /// <summary>
