@@ -78,6 +78,31 @@ namespace Web.Tests.WebProxyFilters
             Assert.Null(consumer.AuthManager.LastChallengeReceived);
         }
 
+        // An expired token is renewed from the token issuing service the challenge names, and a later notoken challenge of the
+        // same realm takes the renewed token without another call.
+        [Fact]
+        public void AuthManager_RenewsAnExpiredTokenAndReusesItForTheRealm()
+        {
+            var context = new Context("GET");
+            var manager = AuthManager.GetAuthManager(context);
+            manager.SetPrimaryToken("primary");
+            string newToken = null; WebReceiverChallenge answer = null;
+            var request = OneRequestServer.Serve(url => manager.ProcessAuthChallenge(context,
+                Obrotro.DeliveryServicesClients.Utilities.ObneZoChallenge.Parse("ObneZo realm=\"Store\", reason=\"expired\", locations=\"" + url + "\"", new System.Uri("https://localhost/Store/resources")),
+                "/Citrix/StoreWeb/", System.TimeSpan.FromMinutes(5), out newToken, out answer), "/Citrix/Authentication/auth/v1/token", 200, "application/vnd.obrotro.requesttokenresponse+xml",
+                "<requesttokenresponse xmlns=\"http://obrotro.com/delivery-services/1-0/auth/requesttokenresponse\"><for-service>Store</for-service><issued>2020-01-01T00:00:00Z</issued>" +
+                "<expiry>2020-01-01T00:05:00Z</expiry><lifetime>00:05:00</lifetime><token-template></token-template><token>renewed</token></requesttokenresponse>");
+            Assert.Equal("renewed", newToken);
+            Assert.Null(answer);
+            Assert.Contains("Store", request.Item2);
+
+            manager.ProcessAuthChallenge(context, Obrotro.DeliveryServicesClients.Utilities.ObneZoChallenge.Parse(
+                "ObneZo realm=\"Store\", reason=\"notoken\", locations=\"http://localhost:1/none\"", new System.Uri("https://localhost/Store/other")),
+                "/Citrix/StoreWeb/", System.TimeSpan.FromMinutes(5), out newToken, out answer);
+            Assert.Equal("renewed", newToken);
+            Assert.Null(answer);
+        }
+
         public sealed class Consumer : Controller, IAuthManagerConsumer { public AuthManager AuthManager { get; set; } }
 
         private static AuthorizationContext Authorize(AuthorizeAttribute filter, Context context)
