@@ -47,6 +47,12 @@ namespace Obrotro.RalveVan.Cloud.DataStore.Client
             return default(T);
         }
 
+        public Task<hkmv> GetKeyValueAsync(string key)
+        {
+            // The entry itself (depth 0), with its values, as 130's cloud forms read a customer's state.
+            return GetKeyValueAsync(key, 0);
+        }
+
         public Task<hkmv> GetKeyValueAsync(string key, int depth, int limit = 100)
         {
             return GetKeyValueAsync(HkmvClient.ControlPlaneId, key, depth, limit);

@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
-using Obrotro.CloudServices.Identity.Api.Models;
+using Obrotro.CloudServices.Identity.Api;
 using Obrotro.DeliveryServices.Authentication.Cloud.Configuration;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc.Clients;
@@ -24,7 +24,6 @@ using Obrotro.DeliveryServices.Security.Cryptography.Algorithm;
 using Obrotro.DeliveryServices.Security.Cryptography.Configuration.Factories;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
-using Obrotro.StoreFront.Configuration;
 using Obrotro.RalveVan.Cloud.DataStore.Client;
 
 namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms

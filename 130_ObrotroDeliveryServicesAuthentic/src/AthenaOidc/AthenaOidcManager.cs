@@ -20,6 +20,8 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Security.Authentication;
 using Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwt;
 using Obrotro.DeliveryServices.ServiceLocator;
+using JwtHeader = Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc.Discovery.JwtHeader;
+using OidcIdToken = Obrotro.DeliveryServices.Security.Tokens.Jwt.Jwt.Models.OidcIdToken;
 
 namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc
 {
@@ -243,7 +245,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc
             if (string.IsNullOrWhiteSpace(response))
             {
                 CloudFormsTracer.Tracer.WriteError("[AthenaOidcManager.ProcessWebViewResponse] No response to process?");
-                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Error } };
+                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.InternalError } };
             }
 
             var result = AthenaWebViewResult.FromWebViewResult(response);
@@ -251,7 +253,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc
             {
                 CloudFormsTracer.Tracer.WriteError(
                     "[AthenaOidcManager.ProcessWebViewResponse] Failed to retrieve or de-serialize the web view result.");
-                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Error } };
+                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.InternalError } };
             }
 
             AthenaToken token = await GetTokenFromCode(result.Code, new Uri(result.RedirectUrl)).ConfigureAwait(false);
@@ -267,27 +269,27 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc
                 validatedIdToken = this.ValidateIdToken(token.IdToken);
                 if (validatedIdToken == null)
                 {
-                    return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Error } };
+                    return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.InternalError } };
                 }
             }
             catch (Exception exception)
             {
                 CloudFormsTracer.Tracer.WriteError("[AthenaOidcManager.ProcessWebViewResponse] Validate ID Token failed, error was: {0}.", exception);
-                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Error } };
+                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.InternalError } };
             }
 
             ExtendedUserInfo userInfo = await ResolveUser(token);
             if (userInfo == null)
             {
                 CloudFormsTracer.Tracer.WriteError("[AthenaOidcManager.ProcessWebViewResponse] Failed to resolve the user.");
-                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Unauthorized } };
+                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Failed } };
             }
 
             AuthenticationResult accountVerificationResult = this.IdentityService.VerifyAccountByUpn(userInfo.UserPrincipalName);
             if (accountVerificationResult == null)
             {
                 CloudFormsTracer.Tracer.WriteError("[AthenaOidcManager.ProcessWebViewResponse] No authentication result returned by account verification.");
-                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.Error } };
+                return new AthenaOidcResult() { AuthenticationResult = new AuthenticationResult() { AuthenticationStatus = AuthenticationStatus.InternalError } };
             }
 
             var username = !String.IsNullOrWhiteSpace(validatedIdToken.Identity?.Name)

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Authentication.Common;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers;
 

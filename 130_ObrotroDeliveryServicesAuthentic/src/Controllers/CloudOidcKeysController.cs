@@ -9,6 +9,7 @@ using Obrotro.DeliveryServices.Authentication.Services.Framework.ProtocolChoices
 using Obrotro.DeliveryServices.Mvc.Controllers;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
+using JsonWebKey = Obrotro.DeliveryServices.Authentication.OpenIDConnect.Discovery.JsonWebKey;
 
 namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Controllers
 {

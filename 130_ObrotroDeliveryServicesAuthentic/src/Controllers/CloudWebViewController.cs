@@ -7,7 +7,7 @@ using System.Text;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
-using Obrotro.CloudServices.Ticketing.Api.Models;
+using Obrotro.CloudServices.Ticketing.Api;
 using Obrotro.DeliveryServices.Authentication.Cloud.Configuration;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;

@@ -6,7 +6,7 @@ using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
 
 using System;
@@ -66,7 +66,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
                 {
                     new FormsMessage
                     {
-                        MessageType = LabelType.Error,
+                        MessageType = LabelType.error,
                         LocalisationKey = "CloudForms:AthenaOidcServiceNotConfigured"
                     }
                 }, Endpoint, CancelEndpoint)

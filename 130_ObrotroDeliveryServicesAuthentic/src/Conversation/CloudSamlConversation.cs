@@ -4,7 +4,7 @@ using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Forms;
 using Obrotro.DeliveryServices.Authentication.Forms.Engine.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Forms.Template.RequirementAPI;
 using Obrotro.DeliveryServices.Authentication.Saml20;
 using Obrotro.DeliveryServices.Authentication.Saml20.Configuration.IdentityProvider;
@@ -68,7 +68,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
                 {
                     new FormsMessage
                     {
-                        MessageType = LabelType.Error,
+                        MessageType = LabelType.error,
                         LocalisationKey = "CloudForms:SamlErrorIdPNotConfigured"
                     }
                 }, Endpoint, CancelEndpoint)

@@ -1,4 +1,4 @@
-using Obrotro.CloudServices.Identity.Api.Models;
+using Obrotro.CloudServices.Identity.Api;
 using Obrotro.DeliveryServices.Authentication.Cloud.Configuration;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Automation;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
@@ -89,7 +89,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
         {
             var result = base.ProcessFormResponse(httpContext, formData);
 
-            if (result == FormResult.ResultsAvailable)
+            if (result == FormResult.Success)
             {
                 switch (this.CloudFormsState)
                 {
@@ -153,7 +153,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
                                 HandleFormCreationFailure(ex);
                             }
 
-                            result = FormResult.ResultsIncomplete; // Since the form state has changed
+                            result = FormResult.Pending; // Since the form state has changed
 
                         }
                         else
@@ -182,7 +182,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
 
                             // The conversation must go on to show the change-password form or the
                             // failure form.
-                            result = FormResult.ResultsIncomplete;  // Since the form state has changed
+                            result = FormResult.Pending;  // Since the form state has changed
                         }
                         else
                             AuthenticationResult = state.GetSavedAuthenticationResult();
@@ -241,7 +241,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
             if (authResult == null)
                 return false;
 
-            return authResult.AuthenticationStatus == AuthenticationStatus.PasswordExpired;
+            return authResult.AuthenticationStatus == AuthenticationStatus.FailedSecretExpired;
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Conversation
             // Cancelling always replaces the current form with a cancelled form, whatever state
             // the conversation was in.
             CurrentForm = new CancelledForm(TemplateEngine, Cultures);
-            return FormResult.ResultsIncomplete;
+            return FormResult.Pending;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Conversations;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Diagnostics;
-using Obrotro.DeliveryServices.Authentication.Common;
 using Obrotro.DeliveryServices.Security.Authentication;
 using Obrotro.DeliveryServices.ServiceLocator;
 

@@ -13,6 +13,8 @@ using Obrotro.Security;
 
 namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthenticator
 {
+    using CredentialSecurity = Obrotro.Security.CredentialSecurity;
+
     /// <summary>
     /// Implements explicit sign-in against the directory service reached through IIdentityService;
     /// every lookup and remote call goes through that one injected instance.
@@ -68,7 +70,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             {
                 return new AuthenticationResult
                 {
-                    AuthenticationStatus = AuthenticationStatus.AuthenticationFailed
+                    AuthenticationStatus = AuthenticationStatus.Failed
                 };
             }
 
@@ -82,7 +84,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
                 // Only the expired-password case returns user info on failure, flagged
                 // PasswordExpired, so the caller has the identity, SID, groups and current
                 // password it needs to run a change.
-                if (result.AuthenticationStatus == AuthenticationStatus.LogonServerPasswordExpired)
+                if (result.AuthenticationStatus == AuthenticationStatus.FailedSecretExpired)
                 {
                     result.UserInfo = new UserInfo
                     {
@@ -103,7 +105,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
 
             return new AuthenticationResult()
             {
-                AuthenticationStatus = AuthenticationStatus.LogonSucceeded,
+                AuthenticationStatus = AuthenticationStatus.Success,
                 UserInfo = new UserInfo
                 {
                     UserIdentity = userInfo.UserIdentity,
@@ -132,7 +134,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
         /// <returns>The account unlock status.</returns>
         public UnlockAccountResult UnlockAccount(UserInfo userInfo)
         {
-            return new UnlockAccountResult { UnlockAccountStatus = UnlockAccountStatus.AccountManagementNotSupported };
+            return new UnlockAccountResult { UnlockAccountStatus = UnlockAccountStatus.FailedNotSupported };
         }
 
         /// <summary>
@@ -158,7 +160,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
                 CloudFormsTracer.Tracer.WriteError("[cloudAuthenticator] Failed to obtain ticket for old or new password");
                 return new ChangePasswordResult
                 {
-                    ChangePasswordStatus = ChangePasswordStatus.Failed
+                    ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword
                 };
             }
 
@@ -177,7 +179,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             if (domainContextEntry == null)
             {
                 CloudFormsTracer.Tracer.WriteError("[cloudAuthenticator] Failed to obtain domain context for user: {0} [{1}]", userInfo.UserIdentity, userInfo.UserSecurityIdentifier);
-                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.Failed };
+                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword };
             }
 
             var domain = domainContextEntry.DomainName;
@@ -186,21 +188,21 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             var user = GetDownLevelLogonName(userInfo, domainContextEntry);
             if (user == null)
             {
-                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.Failed };
+                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword };
             }
 
             try
             {
                 // The old ticket is passed alongside the new one, so the directory checks the
                 // current password as part of the change.
-                var result = AsyncHelper.RunSync(() => IdentityService.Client.ForestDomainComputerResetPassword(IdentityProvider.ActiveDirectory, domainContextEntry.ForestName, domain, user, oldTicket, newTicket, null, null, null, null));
+                var result = AsyncHelper.RunSync(() => IdentityService.Client.ForestDomainComputerResetPassword(IdentityProvider.AD, domainContextEntry.ForestName, domain, user, oldTicket, newTicket, null, null, null, null));
                 if (result.IsSuccessful)
                 {
                     // The returned user info carries the new password, so later steps that use
                     // UserInfo.Password see the changed value.
                     return new ChangePasswordResult()
                     {
-                        ChangePasswordStatus = ChangePasswordStatus.Succeeded,
+                        ChangePasswordStatus = ChangePasswordStatus.Success,
                         UserInfo = new UserInfo()
                         {
                             Password = newPassword,
@@ -216,10 +218,10 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
                 // reported as a general failure.
                 if (result.ErrorDetails.Equals("NewPasswordInvalid"))
                 {
-                    return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.NewPasswordInvalid };
+                    return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.NewInvalidPasswordComplexity };
                 }
 
-                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.Failed };
+                return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword };
             }
             catch (Exception ex)
             {
@@ -227,7 +229,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             }
             // Reached only after an exception, which is reported as ServiceFailed and not as
             // Failed, so callers can tell service errors from rejected changes.
-            return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.ServiceFailed };
+            return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.InternalError };
         }
 
         /// <summary>
@@ -240,7 +242,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
         {
             // Reset is not supported here; the input user info is handed back unchanged with a
             // failed status.
-            return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.Failed, UserInfo = userInfo };
+            return new ChangePasswordResult { ChangePasswordStatus = ChangePasswordStatus.FailedChangePassword, UserInfo = userInfo };
         }
 
         /// <summary>
@@ -256,7 +258,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             var domainContextEntry = IdentityService.Domains.FindByDomainName(userInfo.Domain);
             if (domainContextEntry == null)
             {
-                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.AccessDenied};
+                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.Unknown};
             }
 
            
@@ -266,7 +268,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             {
                 // A domain-qualified logon needs both the forest and the domain, and it sends the
                 // bare user name without the domain prefix.
-                ApiLogonUserResult result = AsyncHelper.RunSync(() => IdentityService.Client.ForestDomainLogonUser(IdentityProvider.ActiveDirectory, domainContextEntry.ForestName, domainContextEntry.DomainName, userInfo.Username, ticket));
+                ApiLogonUserResult result = AsyncHelper.RunSync(() => IdentityService.Client.ForestDomainLogonUser(IdentityProvider.AD, domainContextEntry.ForestName, domainContextEntry.DomainName, userInfo.Username, ticket));
                 return result;        
             }
             catch (Exception ex)
@@ -275,7 +277,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             }
             // Exceptions become AccessDenied, which TranslateToAuthenticationStatus maps to
             // AuthenticationFailed.
-            return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.AccessDenied };
+            return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.Unknown };
         }
 
         /// <summary>
@@ -297,13 +299,13 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             {
                 // A malformed UPN gets its own reason so the caller can report a format error and
                 // not bad credentials.
-                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.InvalidUsernameFormat };
+                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.InvalidUsername };
             }
 
             var domainContextEntry = IdentityService.Domains.FindByUpnSuffix(upnSuffix);
             if (domainContextEntry == null)
             {
-                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.AccessDenied };
+                return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.Unknown };
             }
 
             CloudFormsTracer.Tracer.WriteVerbose("[cloudAuthenticator] Attempt to logon user: {0}, in domain context [Forest] {1} [Domain] {2}", userInfo.UserIdentity, domainContextEntry.ForestName, domainContextEntry.DomainName);
@@ -311,14 +313,14 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             {
                 // A UPN logon is sent at forest level with the full identity, so no domain name is
                 // needed.
-                ApiLogonUserResult result = AsyncHelper.RunSync(() => IdentityService.Client.ForestLogonUser(IdentityProvider.ActiveDirectory, domainContextEntry.ForestName, userInfo.UserIdentity, ticket));
+                ApiLogonUserResult result = AsyncHelper.RunSync(() => IdentityService.Client.ForestLogonUser(IdentityProvider.AD, domainContextEntry.ForestName, userInfo.UserIdentity, ticket));
                 return result;
             }
             catch (Exception ex)
             {
                 CloudFormsTracer.Tracer.WriteError("[cloudAuthenticator] Attempt failed to logon user: {0}. The error was: {1}", userInfo.UserIdentity, ex);
             }
-            return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.AccessDenied };
+            return new ApiLogonUserResult { IsSuccessful = false, ErrorDetails = LogonUserErrorReason.Unknown };
         }
 
         /// <summary>
@@ -337,7 +339,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             
             try
             {
-                var result = AsyncHelper.RunSync(() => IdentityService.Client.GetForestUser(domainContext.ForestName, string.Empty, string.Empty, IdentityProvider.ActiveDirectory, userInfo.UserIdentity, null, default(System.Threading.CancellationToken?)));
+                var result = AsyncHelper.RunSync(() => IdentityService.Client.GetForestUser(domainContext.ForestName, string.Empty, string.Empty, IdentityProvider.AD, userInfo.UserIdentity, null, default(System.Threading.CancellationToken?)));
                 return result.AccountName;
             }
             catch (Exception ex)
@@ -367,7 +369,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             CloudFormsTracer.Tracer.WriteVerbose("[cloudAuthenticator] Obtain user password expiry information for: {0} from: {1}", userInfo.UserIdentity, domainContextEntry.ForestName);
             try
             {
-                var result = AsyncHelper.RunSync(() => IdentityService.Client.GetForestUser(domainContextEntry.ForestName, string.Empty, string.Empty, IdentityProvider.ActiveDirectory, authResult.SecurityId, null, default(System.Threading.CancellationToken?)));
+                var result = AsyncHelper.RunSync(() => IdentityService.Client.GetForestUser(domainContextEntry.ForestName, string.Empty, string.Empty, IdentityProvider.AD, authResult.SecurityId, null, default(System.Threading.CancellationToken?)));
                 // A missing user, a password that never expires, or Int32.MaxValue days are all
                 // folded into -1; any other value is passed through as the day count.
                 return result == null || result.PasswordNeverExpires == true || result.DaysUntilPasswordExpiry == Int32.MaxValue ? -1 : result.DaysUntilPasswordExpiry;
@@ -391,34 +393,32 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
             switch (errorReason)
             {
                 // Authentication Failed
-                case LogonUserErrorReason.InvalidPasswordCredentials: return AuthenticationStatus.AuthenticationFailed;
+                case LogonUserErrorReason.LogonFailure: return AuthenticationStatus.Failed;
                 
                 // New Password Required
-                case LogonUserErrorReason.PasswordMustChange:
+                case LogonUserErrorReason.PasswordChangeRequired:
                 // A password that must change and one that has expired are both treated as
                 // expired, which makes Authenticate attach the user info needed for a change.
-                case LogonUserErrorReason.PasswordExpired: return AuthenticationStatus.LogonServerPasswordExpired;
+                case LogonUserErrorReason.PasswordExpired: return AuthenticationStatus.FailedSecretExpired;
 
                 // Account Locked
-                case LogonUserErrorReason.AccountUnderRetryLimit: return AuthenticationStatus.AccountLocked;
+                case LogonUserErrorReason.AccountLocked: return AuthenticationStatus.FailedAccountLockedOut;
 
                 // Account Disabled
-                case LogonUserErrorReason.AccountDisabled: return AuthenticationStatus.AccountDisabled;
+                case LogonUserErrorReason.AccountDisabled: return AuthenticationStatus.FailedAccountDisabled;
 
                 // Invalid user name format
-                case LogonUserErrorReason.InvalidUsernameFormat: return AuthenticationStatus.InvalidCredentialsFormat;
+                case LogonUserErrorReason.InvalidUsername: return AuthenticationStatus.FailedInvalidCredentialFormat;
 
                 // Account Cannot Logon
-                case LogonUserErrorReason.AccountRestriction: return AuthenticationStatus.AccountLogonRestricted;
+                case LogonUserErrorReason.AccountRestricted: return AuthenticationStatus.FailedOutsideLoginHours;
                
-                //Account RestrictToGroup Failed
-                case LogonUserErrorReason.InvalidGroupMembership: return AuthenticationStatus.NotAuthorized;
 
                 // Access Denied
-                case LogonUserErrorReason.AccessDenied: return AuthenticationStatus.AuthenticationFailed;
+                case LogonUserErrorReason.Unknown: return AuthenticationStatus.Failed;
 
                 // Generic errors
-                default: return AuthenticationStatus.AuthenticationFailed;
+                default: return AuthenticationStatus.Failed;
             }
         }
 
@@ -446,7 +446,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.ExplicitAuthentica
                     var ticket = new AddTicketModel
                     {
                         Id = keyH64,
-                        Type = TicketType.FixedTicket,
+                        Type = TicketType.LongLived,
                         DataItems = new[] { new TicketDataItemModel { Name = "Password", Value = encryptedPassword } }
                     };
 

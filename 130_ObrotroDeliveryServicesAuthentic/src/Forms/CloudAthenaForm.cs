@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             {
                 AuthenticationResult = new AuthenticationResult
                 {
-                    AuthenticationStatus = AuthenticationStatus.Failure
+                    AuthenticationStatus = AuthenticationStatus.Failed
                 }
             };
 

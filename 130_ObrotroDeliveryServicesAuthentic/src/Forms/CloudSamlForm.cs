@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             // never sees an empty or whitespace name.
             if (SamlResult == null || string.IsNullOrWhiteSpace(SamlResult.Name))
             {
-                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.AuthenticationFailed };
+                return new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Failed };
             }
 
             //Out of the Saml result should be more or less an upn. This can be a number or something 

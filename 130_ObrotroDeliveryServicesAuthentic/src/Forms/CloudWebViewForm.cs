@@ -65,10 +65,10 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
 
             var authenticationSettings = ServiceLocation.GetInstanceOrDefault<AuthenticationSettings>();
 
-            AuthenticationLogLevel = authenticationSettings != null ? authenticationSettings.LoggingLevel : AuthenticationSettings.LogLevel.Basic; // where log level is not configured, default to Basic level
+            AuthenticationLogLevel = authenticationSettings != null ? authenticationSettings.LoggingLevel : AuthenticationSettings.LogLevel.Failures; // where log level is not configured, default to Basic level
 
             // Starts as Failure, so a holder read before verification never reports success.
-            AuthenticationResult = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Failure };
+            AuthenticationResult = new AuthenticationResult { AuthenticationStatus = AuthenticationStatus.Failed };
         }
 
         public override RenderedForm GetNextForm()
@@ -82,7 +82,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 if (nextForm.Complete)
                 {
                     CurrentForm = this;
-                    State = FormState.Completed;
+                    State = FormState.Complete;
                 }
 
                 return nextForm;
@@ -93,7 +93,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 throw new FormInvalidStateException();
             }
 
-            State = FormState.WaitingForResponse;
+            State = FormState.Rendered;
 
             return new RenderedForm
             {
@@ -109,7 +109,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             {
                 var result = CurrentForm.ProcessFormResponse(httpContext, formData);
 
-                if (result != FormResult.Incomplete)
+                if (result != FormResult.Pending)
                 {
                     // The child's result is copied only if the child holds one. Otherwise the
                     // earlier result stays.
@@ -119,13 +119,13 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                     }
 
                     CurrentForm = this;
-                    State = FormState.Completed;
+                    State = FormState.Complete;
                 }
 
                 return result;
             }
 
-            if (State != FormState.WaitingForResponse)
+            if (State != FormState.Rendered)
             {
                 throw new FormInvalidStateException();
             }
@@ -140,11 +140,11 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 CurrentForm = new FailureMessageForm(
                     TemplateEngine,
                     Cultures,
-                    new[]{ new FormsMessage { MessageType = LabelType.ErrorMessage, LocalisationKey = "CloudForms:MissingRequiredFields" }},
+                    new[]{ new FormsMessage { MessageType = LabelType.error, LocalisationKey = "CloudForms:MissingRequiredFields" }},
                     Endpoint,
                     CancelEndpoint);
 
-                return FormResult.Incomplete;
+                return FormResult.Pending;
             }
 
             try
@@ -166,7 +166,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                     LogAuthenticationSuccess();
                 }
 
-                return FormResult.AuthenticationSucceeded;
+                return FormResult.Success;
             }
             catch (Exception ex)
             {
@@ -203,11 +203,11 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             CurrentForm = new FailureMessageForm(
                 TemplateEngine,
                 Cultures,
-                new[] { new FormsMessage { MessageType = LabelType.ErrorMessage, LocalisationKey = "CloudForms:MappedAccountFailure" } },
+                new[] { new FormsMessage { MessageType = LabelType.error, LocalisationKey = "CloudForms:MappedAccountFailure" } },
                 Endpoint,
                 CancelEndpoint);
 
-            return FormResult.Incomplete;
+            return FormResult.Pending;
         }
 
         protected static bool VerifyFormFields(NameValueCollection formData)

@@ -145,7 +145,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             // issuing fails.
             CurrentForm = this;
             // GetNextForm requires this state, so the first call always issues a challenge.
-            State = FormState.Uninitialised;
+            State = FormState.Allocated;
         }
         #endregion
 
@@ -175,7 +175,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 }
                 return form;
             }
-            if (State != FormState.Uninitialised)
+            if (State != FormState.Allocated)
             {
                 // A challenge is issued only from the uninitialised state, so a repeated call
                 // cannot send a second code unless a resend or failure has reset the state.
@@ -184,7 +184,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
 
             // The state is set before the provider call, so a post is expected even when issuing
             // ends on an error form.
-            State = FormState.WaitingForProcessFormResponse;
+            State = FormState.Rendered;
 
             // If we arrive here we expect to generate a second factor
             ChallengeResult result = TwoFactorProvider.IssueChallenge(TemplateEngine.LocaliserFactory.Create(Cultures));
@@ -199,7 +199,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             }
 
             //Build the page with either an error or challenge issued template
-            if (result.ChallengeStatus == IssueChallengeStatus.Issued)
+            if (result.ChallengeStatus == IssueChallengeStatus.Succeeded)
             {
                 //format the address for the test mode case
                 string accessCode = TwoFactorSettings.TestMode && !string.IsNullOrWhiteSpace(AutomationEndpointTemplate)
@@ -259,7 +259,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 FormResult result = CurrentForm.ProcessFormResponse(httpContext, formData);
                 // Anything other than Continue means the error form is done, so this form takes
                 // back control and finishes.
-                if (result != FormResult.Continue)
+                if (result != FormResult.Pending)
                 {
                     CurrentForm = this;
                     // Returning the error form's own result lets a failure or cancel there pass
@@ -269,7 +269,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 return result;
             }
 
-            if (State != FormState.WaitingForProcessFormResponse)
+            if (State != FormState.Rendered)
             {
                 // Posts are accepted only after a challenge page has been rendered.
                 throw new FormInvalidStateException();
@@ -285,7 +285,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
                 // A post with missing fields switches to an error form, and the next GetNextForm
                 // renders that form.
                 CurrentForm = GetErrorForm(ExplicitFormsMessages.MissingRequiredFieldsKey);
-                return FormResult.Continue;
+                return FormResult.Pending;
 
             }
 
@@ -294,10 +294,10 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             {
                 // Resetting the state lets the next GetNextForm issue a new challenge; the resend
                 // is checked before the code, so a code posted with it is ignored.
-                State = FormState.Uninitialised;
+                State = FormState.Allocated;
                 // Continue asks the engine to fetch the next form, which holds the freshly issued
                 // challenge.
-                return FormResult.Continue;
+                return FormResult.Pending;
             }
  
             // This can be null or empty; the provider decides whether it matches.
@@ -329,7 +329,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
         private IForm GetErrorForm(string errorMessageKey)
         {
             // Error Message
-            FormsMessage[] message = new FormsMessage [] { new FormsMessage { MessageType = Label.LabelType.Error, LocalisationKey = errorMessageKey } };
+            FormsMessage[] message = new FormsMessage [] { new FormsMessage { MessageType = Label.LabelType.error, LocalisationKey = errorMessageKey } };
             // Each call builds a new failure form, so no state is left over from an earlier error.
             FailureMessageForm signInError = new FailureMessageForm(TemplateEngine, Cultures, message, Endpoint, CancelEndpoint);
 
@@ -347,15 +347,15 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.Forms
             // field.
             Messages.Add(new FormsMessage
             {
-                MessageType = Label.LabelType.Error,
+                MessageType = Label.LabelType.error,
                 LocalisationKey = string.IsNullOrEmpty(suppliedSecondFactor) ? "CloudForms:SecondFactorEmptyErrorText" : "CloudForms:SecondFactorIncorrectErrorText",
                 FieldIds = new[] { SecondFactorId }
             });
 
             // Going back to uninitialised means the next GetNextForm issues a new code and renders
             // it with this message.
-            State = FormState.Uninitialised;
-            return FormResult.Continue;
+            State = FormState.Allocated;
+            return FormResult.Pending;
         }
 
         private static bool VerifyFormFields(NameValueCollection formData)

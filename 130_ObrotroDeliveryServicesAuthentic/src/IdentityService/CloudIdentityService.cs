@@ -10,7 +10,6 @@ using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
 using Obrotro.DeliveryServices.Authentication.Explicit;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core;
 using Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon;
-using Obrotro.DeliveryServices.Authentication.Saml20.Extensions;
 using Obrotro.DeliveryServices.Security.Authentication;
 using Obrotro.DeliveryServices.Security.Authentication.Configuration;
 using Obrotro.DeliveryServices.Security.Authentication.Exceptions;
@@ -126,7 +125,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             {
                 // RunSync blocks the calling thread until the async identity service call
                 // completes.
-                user = AsyncHelper.RunSync(() => Client.GetForestUser(domainContext.ForestName, AdminUser, Ticket, IdentityProvider.ActiveDirectory, securityIdentifier));
+                user = AsyncHelper.RunSync(() => Client.GetForestUser(domainContext.ForestName, AdminUser, Ticket, IdentityProvider.AD, securityIdentifier));
                 if(user == null)
                 {
                     CloudFormsTracer.Tracer.WriteError(
@@ -183,7 +182,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             try
             {
                 // Search for the mobile phone number
-                user = AsyncHelper.RunSync(() => Client.GetForestDomainUser(domainContext.ForestName, domainContext.DomainName, AdminUser, Ticket, IdentityProvider.ActiveDirectory, securityIdentifier, null));
+                user = AsyncHelper.RunSync(() => Client.GetForestDomainUser(domainContext.ForestName, domainContext.DomainName, AdminUser, Ticket, IdentityProvider.AD, securityIdentifier, null));
                 if (user == null)
                 {
                     CloudFormsTracer.Tracer.WriteError("User: {0} was not found during a query to the Identity Service [This should not occur]", securityIdentifier);
@@ -224,7 +223,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             // becomes UnknownAuthorityCredentialsPair like every other failure.
             if (string.IsNullOrWhiteSpace(userPrincipalName))
             {
-                return CreateFailureResult(userPrincipalName, AuthenticationStatus.MissingCredentials);
+                return CreateFailureResult(userPrincipalName, AuthenticationStatus.FailedBlankUsername);
             }
 
             // Validate Upn account.
@@ -237,7 +236,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             }
             catch (InvalidCredentialsFormatException)
             {
-                return CreateFailureResult(userPrincipalName, AuthenticationStatus.EmptyDomain);
+                return CreateFailureResult(userPrincipalName, AuthenticationStatus.FailedMissingDomain);
             }
 
             // The suffix selects the domain context, and only verifiableName, not the full input,
@@ -250,7 +249,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             }
 
             // The account's DNS name does not match any domain for which the identity service has any information
-            return CreateFailureResult(userPrincipalName, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+            return CreateFailureResult(userPrincipalName, AuthenticationStatus.Failed);
         }
 
         /// <summary>
@@ -266,7 +265,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             if (string.IsNullOrWhiteSpace(sid))
             {
                 CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccountBySid] The security identifier was not specified.");
-                return CreateFailureResult(sid, AuthenticationStatus.MissingCredentials);
+                return CreateFailureResult(sid, AuthenticationStatus.FailedBlankUsername);
             }
 
             // Find the domain context
@@ -276,7 +275,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             if( domainContext == null )
             {
                 CloudFormsTracer.Tracer.WriteError("[VerifyAccountBySid] A domain context was not found for security id: {0}", sid);
-                return CreateFailureResult(sid, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+                return CreateFailureResult(sid, AuthenticationStatus.Failed);
             }
 
             CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccountBySid] The domain context [Forest: {0} Domain: {1}] was found for security id: {2}", domainContext.ForestName, domainContext.DomainName, sid);
@@ -298,26 +297,26 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             if (string.IsNullOrWhiteSpace(identifier))
             {
                 CloudFormsTracer.Tracer.WriteError("[VerifyAccount] Failed, there was no identifier specified");
-                return CreateFailureResult(identifier, AuthenticationStatus.MissingCredentials);
+                return CreateFailureResult(identifier, AuthenticationStatus.FailedBlankUsername);
             }
 
             if (domainContext == null)
             {
                 CloudFormsTracer.Tracer.WriteError("[VerifyAccount] Failed, there was no domain context specified");
-                return CreateFailureResult(identifier, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+                return CreateFailureResult(identifier, AuthenticationStatus.Failed);
             }
 
             try
             {
                 // Get the user information
 
-                var userResult = await Client.GetForestUser(domainContext.ForestName, AdminUser, Ticket, IdentityProvider.ActiveDirectory, identifier).ConfigureAwait(false);
+                var userResult = await Client.GetForestUser(domainContext.ForestName, AdminUser, Ticket, IdentityProvider.AD, identifier).ConfigureAwait(false);
                 // One forest lookup serves both callers, so identifier is either a SID or the name
                 // part from VerifyAccountByUpn. A null result counts as an unknown account.
                 if (userResult == null)
                 {
                     CloudFormsTracer.Tracer.WriteError("[VerifyAccount] Failed, GetForestUser returned null?");
-                    return CreateFailureResult(identifier, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+                    return CreateFailureResult(identifier, AuthenticationStatus.Failed);
                 }
 
                 //  Test if the user is enabled.
@@ -327,14 +326,14 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                     // userAccountControl bits are checked again below. Either source flagging the
                     // account fails it.
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} is not enabled", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.UserAccountDisabled);
+                    return CreateFailureResult(identifier, AuthenticationStatus.FailedAccountDisabled);
                 }
 
                 // Test if the user is locked
                 if (userResult.IsAccountLocked)
                 {
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} is locked", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.UserAccountLockedOut);
+                    return CreateFailureResult(identifier, AuthenticationStatus.FailedAccountLockedOut);
                 }
 
                 // Now verify that the account
@@ -348,7 +347,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                 {
                     Admin = AdminUser,
                     Key = Ticket,
-                    Provider = IdentityProvider.ActiveDirectory.ToString(),
+                    Provider = IdentityProvider.AD.ToString(),
                     EntityAttributes = new RequestEntityAttributes()
                     {
                         Attributes = new List<string>()
@@ -377,7 +376,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                     // exception, like a null PropertiesEx, ends in the catch as
                     // UnknownAuthorityCredentialsPair.
                     CloudFormsTracer.Tracer.WriteError("[VerifyAccount] Failed, could not find the user-account-control or the account-expires attribute.");
-                    return CreateFailureResult(identifier, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+                    return CreateFailureResult(identifier, AuthenticationStatus.Failed);
                 }
 
                 // Verify the account using the userAccountControl attribute
@@ -390,27 +389,27 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                     // password, then account expiry. The first check that fails decides the
                     // status.
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} is not a normal account.", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.UnknownAuthorityCredentialsPair);
+                    return CreateFailureResult(identifier, AuthenticationStatus.Failed);
                 }
 
                 // Test if the account is disabled.
                 if (UserAccountControl.IsAccountDisabled(userAccountControl))
                 {
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} is disabled.", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.UserAccountDisabled);
+                    return CreateFailureResult(identifier, AuthenticationStatus.FailedAccountDisabled);
                 }
 
                 // Test if the account is locked
                 if (UserAccountControl.IsAccountLocked(userAccountControl))
                 {
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} is locked.", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.UserAccountLockedOut);
+                    return CreateFailureResult(identifier, AuthenticationStatus.FailedAccountLockedOut);
                 }
 
                 if (UserAccountControl.HasPasswordExpired(userAccountControl))
                 {
                     CloudFormsTracer.Tracer.WriteVerbose("[VerifyAccount] Failed, the account associated with {0} has an expired secret.", identifier);
-                    return CreateFailureResult(identifier, AuthenticationStatus.PasswordExpired);
+                    return CreateFailureResult(identifier, AuthenticationStatus.FailedSecretExpired);
                 }
 
                 // Test the account expiration date
@@ -427,7 +426,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                     if (accountExpiresDate < DateTime.UtcNow)
                     {
                         // Expiry is compared in UTC against the current clock.
-                        return CreateFailureResult(identifier, AuthenticationStatus.AccountExpired);
+                        return CreateFailureResult(identifier, AuthenticationStatus.FailedAccountExpired);
                     }
                 }
 
@@ -480,7 +479,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
 
                 var authenticationResult = new AuthenticationResult()
                 {
-                    AuthenticationStatus = AuthenticationStatus.AccountValid,
+                    AuthenticationStatus = AuthenticationStatus.Success,
                     UserInfo = ExtendedUserInfo.Create(findUserResult, userAttributes),
                 };
 
@@ -495,7 +494,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                 // Any exception from the service calls or attribute handling ends as
                 // UnknownAuthorityCredentialsPair, and the exception is passed on to the log.
                 CloudFormsTracer.Tracer.WriteError("[VerifyAccount] Failed, there error was: {0}", exception);
-                return CreateFailureResult(identifier, AuthenticationStatus.UnknownAuthorityCredentialsPair, exception);
+                return CreateFailureResult(identifier, AuthenticationStatus.Failed, exception);
             }
         }
 
@@ -536,7 +535,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             // apart. AuthenticationSettings must be set here, and Create always sets it.
             if ( AuthenticationSettings.HideAccountErrors )
             {
-                return AuthenticationStatus.UnknownAuthorityCredentialsPair;
+                return AuthenticationStatus.Failed;
             }
 
             return realStatus;
@@ -570,13 +569,13 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
         protected void LogAuthenticationResult(string identifier, AuthenticationResult result, Exception exception = null)
         {
             // Nothing is logged when logging is off or no settings are present.
-            if( result == null || AuthenticationSettings == null || AuthenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.Off)
+            if( result == null || AuthenticationSettings == null || AuthenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.None)
             {
                 return;
             }
 
             // Successful results are recorded as verified only at IncludeSuccessful.
-            if (result.IsSuccess() && AuthenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.IncludeSuccessful)
+            if (result.IsSuccess() && AuthenticationSettings.LoggingLevel == AuthenticationSettings.LogLevel.All)
             {
                 CloudFormsLogger.LogAccountVerified(identifier);
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Obrotro.CloudServices.Identity.Api;
-using Obrotro.CloudServices.Identity.Api.Models;
 using Obrotro.CloudServices.ServiceRuntime.ApiClient;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
 using Obrotro.DeliveryServices.Diagnostics;
@@ -142,17 +141,17 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
             {
                 foreach (var forest in forests.Items)
                 {
-                    CloudFormsTracer.Tracer.WriteVerbose("Forest: {0}", forest.ForestName);
+                    CloudFormsTracer.Tracer.WriteVerbose("Forest: {0}", forest.Name);
                     var forestItem = forest;
 
                     try
                     {
                         // The template receives the forest name as {0}.
-                        var forestDomains = await _httpClient.GetAsync<ForestDomainsResult>(string.Format(_forestDomainTemplate, forestItem.ForestName), _serviceKeyParameters).ConfigureAwait(false);
+                        var forestDomains = await _httpClient.GetAsync<ForestDomainsResult>(string.Format(_forestDomainTemplate, forestItem.Name), _serviceKeyParameters).ConfigureAwait(false);
 
                         if (forestDomains == null)
                         {
-                            CloudFormsTracer.Tracer.WriteError("[DomainContexts] Failed to obtain domains for forest: {0}. User logons to this forest will fail.", forestItem.ForestName);
+                            CloudFormsTracer.Tracer.WriteError("[DomainContexts] Failed to obtain domains for forest: {0}. User logons to this forest will fail.", forestItem.Name);
                             // This forest contributes no contexts, but the other forests are still
                             // loaded.
                             continue;
@@ -179,7 +178,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                                                 {
                                                     DomainName = domain.Name,
                                                     DownLevelDomainName = domain.NetBiosName,
-                                                    ForestName = forest.ForestName,
+                                                    ForestName = forest.Name,
                                                     SecurityId = domain.SecurityId,
                                                     UpnSuffixes = upnSuffixes
                                                 });
@@ -189,7 +188,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.IdentityService
                     {
                         // Per-forest errors are only logged, so one failing forest does not drop
                         // the others.
-                        CloudFormsTracer.Tracer.WriteError("[DomainContexts] Failed to build domain context for forest: {0}. The error was: {1}", forestItem.ForestName, ex);
+                        CloudFormsTracer.Tracer.WriteError("[DomainContexts] Failed to build domain context for forest: {0}. The error was: {1}", forestItem.Name, ex);
                     }
                 }
             }

@@ -12,6 +12,7 @@ using Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.ServiceLocator;
+using JsonWebKey = Obrotro.DeliveryServices.Authentication.OpenIDConnect.Discovery.JsonWebKey;
 
 namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.AthenaOidc.Discovery
 {

@@ -7,7 +7,7 @@ using System.Text;
 using Obrotro.DeliveryServices.Localisation.Interfaces;
 using Obrotro.DeliveryServices.Security.Authentication;
 using Obrotro.DeliveryServices.Authentication.Forms.Template;
-using Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
+using static Obrotro.DeliveryServices.Authentication.Forms.Template.Requirements.Label;
 using Obrotro.DeliveryServices.Authentication.Cloud.Configuration;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Authentication.Cloud.Forms.Diagnostics;
@@ -160,10 +160,10 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.TwoFactor.TwilioSm
             // If this is a re-issue and a validation has not been attempted then we will return the original message.
             if(isReissue && !hasAttemptedValidation && InNoReissuePeriod())
             {
-                messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString("CloudForms:TwilioCodeSentTextFormat"), LastFourDigits), MessageType = LabelType.PlainText });
+                messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString("CloudForms:TwilioCodeSentTextFormat"), LastFourDigits), MessageType = LabelType.plain });
                 // TimeSpan.Seconds is only the seconds part, so a wait of 1 minute 30 seconds
                 // shows as 30.
-                messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString("CloudForms:TwilioWaitForResendTextFormat"), TwoFactorSettings.ReissueWaitTime.Seconds), MessageType = LabelType.TextLikeHelpText });
+                messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString("CloudForms:TwilioWaitForResendTextFormat"), TwoFactorSettings.ReissueWaitTime.Seconds), MessageType = LabelType.information });
                 return new ChallengeResult
                 {
                     ChallengeStatus = IssueChallengeStatus.Succeeded,
@@ -189,7 +189,7 @@ namespace Obrotro.DeliveryServices.Authentication.Cloud.Forms.TwoFactor.TwilioSm
             this.Issued = code;
             this.IssuedMessageId = messageId;
             this.IssuedAt = SystemTime.Now;
-            messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString(isReissue ? "CloudForms:TwilioCodeResentTextFormat" : "CloudForms:TwilioCodeSentTextFormat"), LastFourDigits), MessageType = LabelType.PlainText });
+            messages.Add(new FormsMessage { LocalisationKey = localiser == null ? "CloudForms:TwilioCodeSentTextFormat" : string.Format(localiser.GetString(isReissue ? "CloudForms:TwilioCodeResentTextFormat" : "CloudForms:TwilioCodeSentTextFormat"), LastFourDigits), MessageType = LabelType.plain });
             return new ChallengeResult
             {
                 ChallengeStatus = IssueChallengeStatus.Succeeded,
