@@ -112,7 +112,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             {
                 // An invalid token carries a validation result, and the reason-based overload
                 // picks the key from it.
-                return GetAuthErrorMessageKey(((com.obrotro.wing.AccessTokenInvalidException)exception).getReason());
+                return GetAuthErrorMessageKey(((com.obrotro.wing.AccessTokenInvalidException)exception).ValidationResult);
             }
             // Other token failures get the general credentials message.
             tracer.WriteWarning("Auth failure with unknown exception type: {0}", exception);

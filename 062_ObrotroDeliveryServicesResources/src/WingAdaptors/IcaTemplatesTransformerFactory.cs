@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
     {
         #region ITransformerFactory Members
 
-        public ITransformer CreateTransformer(StaticEnvironmentAdaptor staticEnv, IProvider source, Configuration configuration, Dictionary<string, object> transformerParams)
+        public ITransformer CreateTransformer(StaticEnvironmentAdaptor staticEnv, IProvider source, com.obrotro.wing.config.Configuration configuration, Dictionary<string, object> transformerParams)
         {
             return new OverrideIcaFileTransformer(source);
         }

@@ -17,7 +17,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// Only the source provider is used. The environment, configuration and parameters are
         /// accepted to match the interface and then ignored.
         /// </summary>
-        public ITransformer CreateTransformer(StaticEnvironmentAdaptor staticEnv, IProvider source, Configuration configuration, Dictionary<string, object> parameters)
+        public ITransformer CreateTransformer(StaticEnvironmentAdaptor staticEnv, IProvider source, com.obrotro.wing.config.Configuration configuration, Dictionary<string, object> parameters)
         {
             return new ImageThumbprintTransformer(source);
         }

@@ -34,6 +34,7 @@ using PublicAPI;
 using Tracer = Obrotro.DeliveryServices.Diagnostics.Tracer;
 using AudioQuality = com.obrotro.wing.types.AudioQuality;
 using ColorDepth = com.obrotro.wing.types.ColorDepth;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 {
@@ -286,7 +287,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
                     // The ticket cache is taken from the context after Launch, so it holds any
                     // tickets that Launch issued.
-                    var ticketOperationCache = request.Context.GetTicketCacheForOperation();
+                    var ticketOperationCache = TicketCacheUtilities.GetTicketCacheForOperation(request.Context);
                     var icaFile = GenerateIcaFile(launchParams, launchInfo, launchSettings, metricsHolder, casTicketService);
 
                     return SuccessfulLaunchIcaResult(icaFile, ticketOperationCache);
@@ -459,7 +460,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             }
 
             var icaFile = ConvertToIcaFile(launchInfo, null, launchParams.IcaOverride);
-            if (launchInfo.UsePassthroughAuth)
+            if (launchInfo.UsePassthroughAuth == true)
             {
                 icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_AUTOLOGON_ALLOWED, ICAConstants.VALUE_ON);
             }
@@ -627,7 +628,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_INITIAL_PROGRAM, "#" + launchInfo.InternalName);
             
             SetUdpOverHdxValues(launchInfo, icaFile);
-            if (launchInfo.IncludeClientName)
+            if (launchInfo.IncludeClientName == true)
             {
                 icaFile.setValue(ICAConstants.SECTION_WFCLIENT, ICAConstants.VALNAME_CLIENT_NAME, launchInfo.ClientName);
             }
@@ -695,7 +696,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
                 if (launchInfo.SSLConnectionMode != null)
                 {
-                    CipherSuite cipher = launchInfo.SSLConnectionMode.Cipher;
+                    CipherSuite cipher = launchInfo.SSLConnectionMode.CipherSuite;
                     // With no cipher given, all ciphers are allowed. With no protocol given, the
                     // protocol is left to detection.
                     var ciphers = cipher == null ? ICAConstants.VALUE_SECURE_CHANNEL_CIPHER_ALL : cipher.ToICAString();
@@ -797,7 +798,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             }
 
 
-            if (launchInfo.IsDesktopRestartAllowed)
+            if (launchInfo.IsDesktopRestartAllowed == true)
             {
                 icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_DESKTOP_RESTART_ALLOWED, ICAConstants.VALUE_RESTART_ENABLED);
             }
@@ -911,17 +912,17 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             var ticketToken = accessToken as MPSAuthTicket;
             if (ticketToken == null)
             {
-                if (launchInfo.UsePassthroughAuth)
+                if (launchInfo.UsePassthroughAuth == true)
                 {
                     icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_USE_LOCAL_USER_AND_PASSWORD, ICAConstants.VALUE_ON);
                 }
 
-                if (launchInfo.UseSSPIAuth)
+                if (launchInfo.UseSSPIAuth == true)
                 {
                     icaFile.setValue(ICAConstants.SECTION_WFCLIENT, ICAConstants.VALNAME_SSPI_ENABLED, ICAConstants.VALUE_ON);
                 }
 
-                if (launchInfo.UseSmartCardAuth)
+                if (launchInfo.UseSmartCardAuth == true)
                 {
                     // Smart card logon writes the disable Ctrl+Alt+Del setting with the value off.
                     icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_DISABLE_CTRL_ALT_DEL, ICAConstants.VALUE_OFF);
@@ -932,7 +933,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             {
                 // Overlaying writes the ticket's own domain and password. Otherwise the domain
                 // comes from the account identity and no password is written.
-                if (launchInfo.OverlayCredentialsWithTicket)
+                if (launchInfo.OverlayCredentialsWithTicket == true)
                 {
                     icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_DOMAIN, ticketToken.TicketDomain);
                     icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_CLEAR_PASSWORD, ticketToken.TicketPassword);
@@ -1245,13 +1246,13 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
             switch (colorDepth.Value)
             {
-                case Models.Launch.ColorDepth.Depth16Color:
+                case Models.Launch.ColorDepth.Bpp4:
                     return ColorDepth.COLOR_16;
-                case Models.Launch.ColorDepth.Depth256Color:
+                case Models.Launch.ColorDepth.Bpp8:
                     return ColorDepth.COLOR_256;
-                case Models.Launch.ColorDepth.DepthHighColor:
+                case Models.Launch.ColorDepth.Bpp16:
                     return ColorDepth.COLOR_HIGH;
-                case Models.Launch.ColorDepth.DepthTrueColor:
+                case Models.Launch.ColorDepth.Bpp24:
                     return ColorDepth.COLOR_TRUE;
                 default:
                     Tracer.WriteWarning("Unexpected ColorDepth value: {0}", colorDepth);
@@ -1319,7 +1320,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
             switch (displaySize.DisplaySizeType)
             {
-                case DisplaySizeType.Pixels:
+                case DisplaySizeType.Absolute:
                     if (!IsValidScreenSize(displaySize.Dimensions))
                     {
                         return null;

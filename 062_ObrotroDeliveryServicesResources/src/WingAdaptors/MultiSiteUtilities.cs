@@ -25,9 +25,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         {
             // Fetches full results, unlike the existence check, so callers get the session
             // resources themselves.
-            var query = BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.results, aggregationGroup);
+            var query = BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.All, aggregationGroup);
 
-            query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.Equal, farmName));
+            query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE, farmName));
             var queryResult = ExecuteFindResourcesWing(request, query);
             Tracer.WriteInformation("SessionExistsForAggregatedFarm: Found {0} existing sessions on farm '{1}'", queryResult.Resources.Count, farmName);
             return queryResult.Resources;
@@ -37,9 +37,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         {
             // A quickExistence query lets the engine stop early, so the count in the log may be
             // lower than the real number of sessions.
-            var query = BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.quickExistence, aggregationGroup);
+            var query = BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.First, aggregationGroup);
 
-            query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.Equal, farmName));
+            query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE, farmName));
             var queryResult = await ExecuteFindResourcesWingAsync(request, query);
             Tracer.WriteInformation("SessionExistsForAggregatedFarm: Found {0} existing sessions on farm '{1}'", queryResult.Resources.Count, farmName);
             return !queryResult.Resources.IsNullOrEmpty();
@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
         public static List<string> FindAggregatedFarmsWithActiveSessions(IRequestWrapper request, string aggregationGroup)
         {
-            var queryResult = ExecuteFindResourcesWing(request, BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.results, aggregationGroup));
+            var queryResult = ExecuteFindResourcesWing(request, BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.All, aggregationGroup));
             // One name per source with a matching session; Distinct keeps the first order in which
             // each name appears.
             var uniqueFarmNames = queryResult.Resources.Select(res => res.GetNameOfSource()).Distinct().ToList();
@@ -56,7 +56,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
         public static async Task<List<string>> FindAggregatedFarmsWithActiveSessionsAsync(IRequestWrapper request, string aggregationGroup)
         {
-            var queryResult = await ExecuteFindResourcesWingAsync(request, BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.results, aggregationGroup));
+            var queryResult = await ExecuteFindResourcesWingAsync(request, BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.All, aggregationGroup));
             var uniqueFarmNames = queryResult.Resources.Select(res => res.GetNameOfSource()).Distinct().ToList();
             return uniqueFarmNames;
         }
@@ -66,11 +66,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// </summary>
         private static Query BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType selectType, string aggregationGroup)
         {
-            var resourceTypeRule = new QueryRule("Obrotro.ResourceType", QueryOperator.Equal, "Obrotro.MPS.Session");
-            var sessionStateRule = new QueryRule("Obrotro.MPS.SessionState", QueryOperator.Equal, MPSSessionState.ACTIVE, MPSSessionState.DISCONNECTED);
-            var aggregationGroupRule = new QueryRule("Obrotro.AggregationGroup", QueryOperator.Equal, aggregationGroup);
+            var resourceTypeRule = new QueryRule("Obrotro.ResourceType", QueryOperator.HAS_VALUE, "Obrotro.MPS.Session");
+            var sessionStateRule = new QueryRule("Obrotro.MPS.SessionState", QueryOperator.HAS_VALUE, new[] { MPSSessionState.ACTIVE, MPSSessionState.DISCONNECTED });
+            var aggregationGroupRule = new QueryRule("Obrotro.AggregationGroup", QueryOperator.HAS_VALUE, aggregationGroup);
 
-            var query = new Query(selectType, Query.QuerySourceSelectorType.enabled, resourceTypeRule, sessionStateRule, aggregationGroupRule);
+            var query = new Query(selectType, Query.QuerySourceSelectorType.All, resourceTypeRule, sessionStateRule, aggregationGroupRule);
             return query;
         }
 

@@ -6,7 +6,6 @@ using Obrotro.DeliveryServices.WING.Adaptors;
 using com.obrotro.wing;
 using com.obrotro.wing.core;
 using com.obrotro.wing.core.mpssource;
-using com.obrotro.wing.StaticEnvironment;
 using InternalAPI.MPSSourceApi;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.obrotro.wing.core;
-using com.obrotro.wing.mpsxml;
 using com.obrotro.wing.types;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors

@@ -63,8 +63,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         private static Query CreateFindResourcesQuery()
         {     
             // When retrieving the resources, make sure they all have a display path to filter out hidden resources.
-            var displayPathRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
-            var query = new Query(Query.QuerySelectType.Resource, Query.QuerySourceSelectorType.RandomSource, displayPathRule);
+            var displayPathRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.Best, displayPathRule);
             return query;
         }
 
@@ -132,7 +132,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                 if (farmNames.Any())
                 {
                     var query = BuildFirstAggregatedResourceIdQueryAllFarms(id, aggregatedResourceId.AggregationGroupName);
-                    query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.Equals, farmNames.ToArray()));
+                    query.Rules.Add(new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE, farmNames.ToArray()));
 
                     using (FindResourceByIdCounter.GetOperationTimer())
                     {
@@ -325,10 +325,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <returns>List of aggregated resources matching the supplied itme from the named resource.</returns>
         private static async Task<List<ResourceWrapper>> GetIndividualResourcesAsync(IRequestWrapper request, string id, IList<string> farmNames)
         {
-            var queryRule = new QueryRule("Obrotro.AggregationId", QueryOperator.Equals, id);
-            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
-            var sourceRule = new QueryRule("Obrotro.NameOfSource", QueryOperator.Equals, farmNames.ToArray());
-            var queryAll = new Query(Query.QuerySelectType.Resource, Query.QuerySourceSelectorType.AllSources, queryRule, emptyRule, sourceRule);
+            var queryRule = new QueryRule("Obrotro.AggregationId", QueryOperator.HAS_VALUE, id);
+            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
+            var sourceRule = new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE, farmNames.ToArray());
+            var queryAll = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.All, queryRule, emptyRule, sourceRule);
 
             QueryResult qr;
             using (FindResourceByIdCounter.GetOperationTimer())
@@ -487,9 +487,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
         private static IEnumerable<ResourceWrapper> GetUnaggregatedResources(IRequestWrapper request, string id)
         {
-            var idRule = new QueryRule("Obrotro.Id", QueryOperator.Equals, id);
-            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
-            var query = new Query(Query.QuerySelectType.AttributesOfResources, Query.QuerySourceSelectorType.RandomSource, idRule, emptyRule);
+            var idRule = new QueryRule("Obrotro.Id", QueryOperator.HAS_VALUE, id);
+            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.Best, idRule, emptyRule);
             using (FindResourceByIdCounter.GetOperationTimer())
             {
                 return EnumerateWingResources(request, query).Resources.Select(r => new ResourceWrapper(r)).ToList();
@@ -506,10 +506,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         ///<returns>The resource matching the supplied id and farm name.</returns>
         public static ResourceWrapper FindAggregatedResourceForIdAndFarm(IRequestWrapper request, string aggregatedId, AggregatedResourceId aggregatedResourceId, string farmName)
         {
-            var aggregatedIdRule = new QueryRule("Obrotro.AggregationId", QueryOperator.Equals, aggregatedId);
-            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
-            var farmRules = new QueryRule("Obrotro.NameOfSource", QueryOperator.Equals, new[] { farmName });
-            var query = new Query(Query.QuerySelectType.Resource, Query.QuerySourceSelectorType.AllSources, aggregatedIdRule, emptyRule, farmRules);
+            var aggregatedIdRule = new QueryRule("Obrotro.AggregationId", QueryOperator.HAS_VALUE, aggregatedId);
+            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
+            var farmRules = new QueryRule("Obrotro.NameOfSource", QueryOperator.HAS_VALUE, new[] { farmName });
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.All, aggregatedIdRule, emptyRule, farmRules);
 
             using (FindResourceByIdCounter.GetOperationTimer())
             {
@@ -523,25 +523,18 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// </summary>
         /// <param name="queryStatus">The Wing query results status.</param>
         /// <returns>EnumerationType</returns>
-        public static EnumerationType ToEnumerationType(QueryStatus queryStatus)
+        public static EnumerationType ToEnumerationType(this QueryStatus queryStatus)
         {
-            if (QueryStatus.SUCCESS.Equals(queryStatus))
+            // A full result, or one where the status does not apply, counts as complete.
+            if (QueryStatus.FULL.Equals(queryStatus) || QueryStatus.NOT_APPLICABLE.Equals(queryStatus))
             {
-                return EnumerationType.Success;
+                return EnumerationType.Full;
             }
-            if (QueryStatus.UNAVAILABLE.Equals(queryStatus))
+            if (QueryStatus.PARTIAL_PERSISTENT.Equals(queryStatus) || QueryStatus.PARTIAL_TEMPORARY.Equals(queryStatus))
             {
-                return EnumerationType.Success;
+                return EnumerationType.Partial;
             }
-            if (QueryStatus.FAIL.Equals(queryStatus))
-            {
-                return EnumerationType.Fail;
-            }
-            if (QueryStatus.PARTIALFAIL.Equals(queryStatus))
-            {
-                return EnumerationType.Fail;
-            }
-            return EnumerationType.Unknown;
+            return EnumerationType.Failed;
         }
 
         /// <summary>
@@ -593,9 +586,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <returns>The constructed Wing query</returns>
         private static Query BuildResourceIdQuery(String id)
         {
-            var idRule = new QueryRule("Obrotro.Id", QueryOperator.Equals, id);
-            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
-            var query = new Query(Query.QuerySelectType.AttributesOfResources, Query.QuerySourceSelectorType.RandomSource, idRule, emptyRule);
+            var idRule = new QueryRule("Obrotro.Id", QueryOperator.HAS_VALUE, id);
+            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.Best, idRule, emptyRule);
             return query;
         }
 
@@ -608,7 +601,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <returns>The constructed Wing query</returns>
         private static Query BuildFirstAggregatedResourceIdQueryAllFarms(String aggregationId, String aggregationGroup)
         {
-            var query = new Query(Query.QuerySelectType.AttributesOfResources, Query.QuerySourceSelectorType.AllSources, BaseQueryBuilder(aggregationId, aggregationGroup));
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.All, BaseQueryBuilder(aggregationId, aggregationGroup));
             return query;
         }
 
@@ -621,7 +614,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <returns>The constructed Wing query</returns>
         private static Query BuildFirstAggregatedResourceIdQueryBestFarms(String aggregationId, String aggregationGroup)
         {
-            var query = new Query(Query.QuerySelectType.Resource, Query.QuerySourceSelectorType.RandomSource, BaseQueryBuilder(aggregationId, aggregationGroup));
+            var query = new Query(Query.QuerySelectType.All, Query.QuerySourceSelectorType.Best, BaseQueryBuilder(aggregationId, aggregationGroup));
             return query;
         }
 
@@ -633,9 +626,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <returns>The base query</returns>
         private static QueryRule[] BaseQueryBuilder(String aggregationId, String aggregationGroup)
         {
-            var aggregatedIdRule = new QueryRule("Obrotro.AggregationId", QueryOperator.Equals, aggregationId);
-            var groupRule = new QueryRule("Obrotro.AggregationGroup", QueryOperator.Equals, aggregationGroup);
-            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.NotEquals, string.Empty);
+            var aggregatedIdRule = new QueryRule("Obrotro.AggregationId", QueryOperator.HAS_VALUE, aggregationId);
+            var groupRule = new QueryRule("Obrotro.AggregationGroup", QueryOperator.HAS_VALUE, aggregationGroup);
+            var emptyRule = new QueryRule("Obrotro.DisplayPath", QueryOperator.HAS_VALUE_OTHER_THAN, string.Empty);
             return new[]
             {
                 aggregatedIdRule,

@@ -12,8 +12,6 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
     using Obrotro.DeliveryServices.ResourcesCommon.Models;
     using Obrotro.DeliveryServices.ResourcesCommon.Parsers;
     using Obrotro.DeliveryServices.ServiceLocator;
-    using com.obrotro.wing;
-    using com.obrotro.wing.core;
     using com.obrotro.wing.types;
     using Obrotro.DeliveryServices.WING.Adaptors;
     using Obrotro.StoreFrontConfiguration.Interfaces;
@@ -24,6 +22,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
     using PublicAPI.coreapi;
 
     using COREAPI::com.obrotro.wing.core;
+
+    using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
     /// <summary>
     /// A class presenting one or more wing <see cref="Resource"/>s as a single aggregated <see cref="Resource"/>.
@@ -824,7 +824,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                               Description = ft.Description,
                               MimeTypes = ft.SupportedMimeTypes,
                               FileExtensions = ft.SupportedExtensions,
-                              IsDefault = ft.IsFarmDefault,
+                              IsDefault = ft.IsDefault,
                               Parameters = ft.Parameters
                           });
         }
@@ -844,22 +844,22 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             // Any license value not in these four cases maps to null, the same as a missing value.
             if (StreamingLicenseType.ONLINE.Equals(value))
             {
-                return RadeLicenseType.LicenseOnline;
+                return Models.RadeLicenseType.Online;
             }
 
             if (StreamingLicenseType.OFFLINE.Equals(value))
             {
-                return RadeLicenseType.LicenseOffline;
+                return Models.RadeLicenseType.Offline;
             }
 
             if (StreamingLicenseType.ONLINE_STREAMING.Equals(value))
             {
-                return RadeLicenseType.LicenseOnlineStreaming;
+                return Models.RadeLicenseType.OnlineStreaming;
             }
 
             if (StreamingLicenseType.OFFLINE_STREAMING.Equals(value))
             {
-                return RadeLicenseType.LicenseOfflineStreaming;
+                return Models.RadeLicenseType.OfflineStreaming;
             }
 
             return null;

@@ -273,8 +273,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             bool allOperationsFailed = sessionResults.All(res => res);
             bool allOperationsSucceeded = sessionResults.All(res => !res);
 
-            var resultStatus = allOperationsFailed ? SessionResultStatus.Failed :
-                               allOperationsSucceeded ? SessionResultStatus.Successful :
+            var resultStatus = allOperationsFailed ? SessionResultStatus.Failure :
+                               allOperationsSucceeded ? SessionResultStatus.Success :
                                SessionResultStatus.Partial;
 
             return new SessionResult

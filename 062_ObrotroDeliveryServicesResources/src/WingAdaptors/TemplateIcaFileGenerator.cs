@@ -14,10 +14,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
     using Obrotro.DeliveryServices.WING.Adaptors;
     using Obrotro.DeliveryServices.Web.Helpers;
 
-    using com.obrotro.wing;
-    using com.obrotro.wing.core;
 
     using COREAPI::com.obrotro.wing;
+    using COREAPI::com.obrotro.wing.core;
     using System.Web;
 
     /// <summary>

@@ -90,7 +90,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
         /// <returns>Ico image content based on the OS</returns>
         public Obrotro.DeliveryServices.ResourcesCommon.Models.Images.IImageContent GetIco(ResourcesCommon.Models.Images.OperatingSystemIconFormat targetIconFormat)
         {
-            bool containsXpIncompatibleEntries = targetIconFormat.Equals(Obrotro.DeliveryServices.ResourcesCommon.Models.Images.OperatingSystemIconFormat.WinXp) &&
+            bool containsXpIncompatibleEntries = targetIconFormat.Equals(Obrotro.DeliveryServices.ResourcesCommon.Models.Images.OperatingSystemIconFormat.XP) &&
                this.IconEntries.Any((IcoImageEntry entry) => entry.EntryImageType.Equals(IcoImageEntry.ImageType.Png));
 
             if (containsXpIncompatibleEntries)

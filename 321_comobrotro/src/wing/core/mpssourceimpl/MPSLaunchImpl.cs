@@ -190,6 +190,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
             launchOverride.Id = _resource.GetId();
             launchOverride.InternalName = _resource.GetIdAtSource();
             launchOverride.FriendlyName = _resource.GetDisplayName();
+            launchOverride.CommandLine = _resource.GetCommandLineArgument();
             launchOverride.PublisherName = _resource.GetPublisherName();
             launchOverride.NameOfSource = _resource.GetNameOfSource();
             launchOverride.SSLEnabled = _resource.GetSslEnabled();

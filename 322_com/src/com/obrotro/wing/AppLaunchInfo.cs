@@ -102,5 +102,16 @@ namespace com.obrotro.wing
     public bool? UseSmartCardAuth { get { return (bool?)this.getParameter("UseSmartCardAuth"); } set { this.setParameter("UseSmartCardAuth", value); } }
     public bool? UsePassthroughAuth { get { return (bool?)this.getParameter("UsePassthroughAuth"); } set { this.setParameter("UsePassthroughAuth", value); } }
     public bool? UseSSPIAuth { get { return (bool?)this.getParameter("UseSSPIAuth"); } set { this.setParameter("UseSSPIAuth", value); } }
+
+    /// <summary>
+    /// The settings two launches must share to run in one session: the source, the user, the
+    /// colour depth, the encryption level and the audio.
+    /// </summary>
+    public string generateSessionSharingKey()
+    {
+      var account = this.AccessToken == null || this.AccessToken.AccountIdentity == null ? null : this.AccessToken.AccountIdentity.getAccount();
+      return string.Join("|", this.NameOfSource, account, this.ColorDepth, this.EncryptionLevel,
+        this.AudioQuality == null ? ICAConstants.VALUE_SESSION_KEY_AUDIO_OFF : this.AudioQuality.convertToSessionKey());
+    }
   }
 }

@@ -33,5 +33,22 @@ namespace com.obrotro.wing
         public string FeedGuid { get; set; }
         public string Product { get; set; }
         public string RestrictPoPs { get; set; }
+
+        /// <summary>The name of the ICA template the launch asks for; null for the default.</summary>
+        public string IcaTemplate { get; set; }
+
+        /// <summary>ICA values that win over the ones the launch derives.</summary>
+        public ICAFile IcaOverride { get; set; }
+
+        /// <summary>
+        /// Takes an ICA template as the launch's overrides: its values go into the ICA file, and its
+        /// settings for the application (and its Application section) into the launch override
+        /// ahead of the resource's own.
+        /// </summary>
+        public void ApplyIcaOverride(ICAFile icaFile, string appId)
+        {
+            IcaOverride = icaFile;
+            LaunchOverride.UpdateWith(icaFile.convertToLaunchOverride(appId));
+        }
     }
 }

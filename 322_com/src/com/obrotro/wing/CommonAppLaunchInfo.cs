@@ -34,6 +34,7 @@ namespace com.obrotro.wing
     public bool? HasClientHostedApps { get { return (bool?)this.getParameter("HasClientHostedApps"); } set { this.setParameter("HasClientHostedApps", value); } }
     public bool? UseConnectionBar { get { return (bool?)this.getParameter("UseConnectionBar"); } set { this.setParameter("UseConnectionBar", value); } }
     public bool? UseRTWIMode { get { return (bool?)this.getParameter("UseRTWIMode"); } set { this.setParameter("UseRTWIMode", value); } }
+    public string CommandLine { get { return (string)this.getParameter("CommandLine"); } set { this.setParameter("CommandLine", value); } }
 
     public override string ToString()
     {

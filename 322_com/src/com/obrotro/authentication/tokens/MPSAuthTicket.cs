@@ -31,6 +31,15 @@ namespace com.obrotro.authentication.tokens {
 			get { return accountIdentity; }
 		}
 
+		/// <summary>The type the ticket was requested as (written to the ICA file as the logon ticket type).</summary>
+		public string TicketType { get; set; }
+
+		/// <summary>The domain written in place of the user's when autologon credentials are overlaid with the ticket.</summary>
+		public string TicketDomain { get; set; }
+
+		/// <summary>The password written in place of the user's when autologon credentials are overlaid with the ticket.</summary>
+		public string TicketPassword { get; set; }
+
 		public void destroy() {
 			ticketValue = null;
 		}

@@ -7,7 +7,9 @@ namespace com.obrotro.wing.core {
 		/// Exact match; HAS_VALUE_STARTING matches on a prefix, and there is no contains match.
 		/// </summary>
 		HAS_VALUE,
-		HAS_VALUE_STARTING
+		HAS_VALUE_STARTING,
+		/// <summary>An attribute value that differs from the rule's value.</summary>
+		HAS_VALUE_OTHER_THAN
 		// No contains support
 	}
 }

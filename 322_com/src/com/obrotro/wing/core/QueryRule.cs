@@ -47,6 +47,10 @@ namespace com.obrotro.wing.core
             {
                 return lhs.Equals(rhs);
             }
+            if (queryOperator == QueryOperator.HAS_VALUE_OTHER_THAN)
+            {
+                return !lhs.Equals(rhs);
+            }
 
             // Any operator other than the two handled here never matches. The prefix check uses
             // StartsWith's culture-sensitive comparison.

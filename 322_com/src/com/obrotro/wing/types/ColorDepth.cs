@@ -47,6 +47,12 @@ namespace com.obrotro.wing.types
         /// <summary>
         /// Reads an ICA file's DesiredColor value (1, 2, 4 or 8); any other value gives null.
         /// </summary>
+        /// <summary>The ICA file's DesiredColor value: the inverse of fromICAString.</summary>
+        public string ToICAString()
+        {
+            return this == COLOR_16 ? "1" : this == COLOR_256 ? "2" : this == COLOR_HIGH ? "4" : "8";
+        }
+
         public static ColorDepth fromICAString(string str)
         {
             switch (str == null ? null : str.Trim())

@@ -51,6 +51,12 @@ namespace com.obrotro.wing.types
         /// <summary>
         /// Case is ignored; an unmatched value (or null) gives null.
         /// </summary>
+        /// <summary>The ICA file's value: the level's name, as fromICAString reads it.</summary>
+        public string toICAString()
+        {
+            return name;
+        }
+
         public static EncryptionLevel fromICAString(string str)
         {
             foreach (var value in new[] { BASIC, RC5_LOGIN, RC5_40, RC5_56, RC5_128 })

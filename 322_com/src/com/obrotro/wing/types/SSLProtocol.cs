@@ -20,6 +20,12 @@ namespace com.obrotro.wing.types
             this.name = name;
         }
 
+        /// <summary>The ICA file's value: the option's name.</summary>
+        public string ToICAString()
+        {
+            return name;
+        }
+
         public override string ToString()
         {
             return name;

@@ -37,7 +37,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
                 handleResponseError(response);
             }
             if (!string.IsNullOrEmpty(response.Ticket)) {
-                Ticket = new MPSAuthTicket(response.Ticket, AccessToken.AccountIdentity ?? new AccountIdentity("Client", "Anonymous", null));
+                Ticket = new MPSAuthTicket(response.Ticket, AccessToken.AccountIdentity ?? new AccountIdentity("Client", "Anonymous", null)) { TicketType = TicketType };
             }
         }
     }
