@@ -15,7 +15,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.StoreServicesSource
     /// </summary>
     public class StoreServicesSourcesFactory : ISourcesFactory
     {
-        public Collection<ISource> BuildSources(StaticEnvironmentAdaptor env, Configuration configuration, System.Collections.Generic.Dictionary<string, object> sourceParams)
+        public Collection<ISource> BuildSources(StaticEnvironmentAdaptor env, com.obrotro.wing.config.Configuration configuration, System.Collections.Generic.Dictionary<string, object> sourceParams)
         {
             return FeatureToggleState.IsFeatureToggleEnabled("Obrotro.StoreFront.WebAndSaaSApps") ?
                 new Collection<ISource>(configuration.MPSFarmConfigs.Where(farmConfig => farmConfig.FarmType.Equals(FarmType.Store))

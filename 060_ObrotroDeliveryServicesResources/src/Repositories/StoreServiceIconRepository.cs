@@ -8,6 +8,7 @@ using Obrotro.DeliveryServices.ResourcesCommon.StoreServicesSource.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.StoreServicesSource.Security;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.Web.Helpers;
 using Obrotro.DeliveryServices.WING.Adaptors;
 using Obrotro.DeliveryServicesClients.Utilities;
@@ -125,7 +126,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.StoreServicesSource.Repositor
                             // is cached and set on the resource.
                             var iconSizes = (resource.GetMultiImageIconsInfo() ?? new IconType[0])
                                 .Where(x => AllowedIconSizes.Contains(x.Size))
-                                .Select(x => new { Size = x.Size, Bpp = x.Bpp })
+                                .Select(x => new { Size = x.Size, Bpp = x.ColorDepth })
                                 .Distinct();
 
                             // In addition to forwarding the gateway-related header to the Store service, the Store service is also
@@ -242,7 +243,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.StoreServicesSource.Repositor
                             images = new List<WingImageContent>();
                             var iconSizes = (resource.GetMultiImageIconsInfo() ?? new IconType[0])
                                 .Where(x => AllowedIconSizes.Contains(x.Size))
-                                .Select(x => new { Size = x.Size, Bpp = x.Bpp })
+                                .Select(x => new { Size = x.Size, Bpp = x.ColorDepth })
                                 .Distinct();
 
                             // Unlike the request from SF server, the request from WPM to ss server could not pass the forward to non-DS headers.
