@@ -12,7 +12,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
 
         /// <summary>
         /// UpdatedSubscription stays null with this constructor, so callers read it only when the
-        /// result is Success.
+        /// result is Updated.
         /// </summary>
         public NFuseUpdateResult(SubscriptionUpdateResult subscriptionUpdateResult)
         {

@@ -289,11 +289,11 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
                         existingSubscription,
                         subscriptionStatus);
 
-                    if (nfuseUpdateResult.SubscriptionUpdateResult == SubscriptionUpdateResult.Success)
+                    if (nfuseUpdateResult.SubscriptionUpdateResult == SubscriptionUpdateResult.Updated)
                     {
                         var subscriptionIndex = subscriptionInfo.IndexOf(existingSubscription);
                         // Replaced in place so the caller's list reflects the new status; NoChange
-                        // and Error leave the entry as is.
+                        // and UpdateFailed leave the entry as is.
                         subscriptionInfo[subscriptionIndex] = nfuseUpdateResult.UpdatedSubscription;
                     }
                 }
@@ -364,7 +364,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
                                             existingSubscription,
                                             subscriptionState);
 
-                                        if (nfuseUpdateResult.SubscriptionUpdateResult == SubscriptionUpdateResult.Success)
+                                        if (nfuseUpdateResult.SubscriptionUpdateResult == SubscriptionUpdateResult.Updated)
                                         {
                                             var subscriptionIndex = subscriptions.IndexOf(existingSubscription);
                                             subscriptions[subscriptionIndex] = nfuseUpdateResult.UpdatedSubscription;

@@ -1,5 +1,6 @@
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using System;
 using System.Collections.Generic;
 using Obrotro.DeliveryServices.DazzleResources.Workflow;
@@ -29,7 +30,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
         }
 
         /// <summary>
-        /// Returns NoChange when status is equal, Success with the rebuilt subscription, or Error;
+        /// Returns NoChange when status is equal, Updated with the rebuilt subscription, or UpdateFailed;
         /// a store conflict becomes a WorkflowConflictException.
         /// </summary>
         public static NFuseUpdateResult Update(
@@ -102,13 +103,13 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
                 {
                     TraceHelper.Tracer.WriteError("Update: subscription update resulted in conflict, {0}", ex);
                     // The conflict is rethrown as a workflow conflict; all other failures become
-                    // an Error result.
+                    // an UpdateFailed result.
                     throw new WorkflowConflictException { Reason = ConflictReasons.GeneralDataStoreConflict };
                 }
                 catch (Exception ex)
                 {
                     TraceHelper.Tracer.WriteError("Update: subscription update failed, {0}", ex);
-                    return new NFuseUpdateResult(SubscriptionUpdateResult.Error);
+                    return new NFuseUpdateResult(SubscriptionUpdateResult.UpdateFailed);
                 }
             }
         }
@@ -132,7 +133,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
                         Enum.GetName(typeof(SubscriptionStatus), updateData.Status));
                 }
 
-                return SubscriptionUpdateResult.Error;
+                return SubscriptionUpdateResult.UpdateFailed;
             }
 
             subscriptionsManager.SaveChanges();
@@ -146,7 +147,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
                     Enum.GetName(typeof(SubscriptionStatus), updateData.Status));
             }
 
-            return SubscriptionUpdateResult.Success;
+            return SubscriptionUpdateResult.Updated;
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse.Configuration
 
             // The count traced here can differ from the definition count traced above if the
             // collection drops or merges entries.
-            IWorkflowAdaptorCollection result = new WorkflowAdaptorCollection(adaptors);
+            WorkflowAdaptorCollection result = new WorkflowAdaptorCollection(adaptors);
             Trace.WriteLine(String.Format("NFuseWorkflowConfigurationParser: resulting collection has {0} adaptors", result.Count));
 
             return result;
