@@ -1,9 +1,12 @@
-// Plain stand-in for the WING provider chain builder (not in this code): it builds one MPS source chain
-// per server farm of the configuration, a simple aggregator over several chains and no global
-// transformers; the provider chain description it is given is kept but not read.
+// Plain stand-in for the WING provider chain builder (not in this code): it builds the source chains of the
+// source factories the provider chain description names (one MPS source chain per server farm without one),
+// its aggregator factory's aggregator (a simple aggregator without one) and no global transformers.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using com.obrotro.wing;
+using com.obrotro.wing.config;
 using com.obrotro.wing.core;
 using com.obrotro.wing.core.simpleaggregator;
 using Obrotro.DeliveryServices.WING.Adaptors;
@@ -28,6 +31,11 @@ namespace Obrotro.DeliveryServices.WING
             this.configuration = configuration;
         }
 
+        public DsProviderChainBuilder(string providerChainConfig, StaticEnvironmentAdaptor environment, GlobalConfiguration globalConfig, List<MPSFarmConfig> farmConfigs, ConnectionRoutingPolicy dmzRoutingPolicy, ClientProxyPolicy clientProxyPolicy)
+            : this(providerChainConfig, environment, new com.obrotro.wing.config.Configuration { GlobalConfig = globalConfig, MPSFarmConfigs = farmConfigs, DMZRoutingPolicy = dmzRoutingPolicy, ClientProxyPolicy = clientProxyPolicy })
+        {
+        }
+
         /// <summary>
         /// Gets the provider chain description given to the builder.
         /// </summary>
@@ -42,11 +50,17 @@ namespace Obrotro.DeliveryServices.WING
         }
 
         /// <summary>
-        /// Builds one source chain per server farm.
+        /// Builds the sources of each source factory the description names (type names), or one source chain per server farm.
         /// </summary>
         public IProvider[] BuildSourceChains(Dictionary<string, object> parameters)
         {
-            return SourcesFactory.BuildSources(environment, configuration, parameters).Cast<IProvider>().ToArray();
+            var factories = FactoryTypes("Source").Select(type => (ISourcesFactory)Activator.CreateInstance(type)).ToList();
+            if (factories.Count == 0)
+            {
+                factories.Add(SourcesFactory);
+            }
+
+            return factories.SelectMany(factory => factory.BuildSources(environment, configuration, parameters)).Cast<IProvider>().ToArray();
         }
 
         /// <summary>
@@ -54,7 +68,9 @@ namespace Obrotro.DeliveryServices.WING
         /// </summary>
         public IProvider BuildAggregatorChain(IProvider[] sourceChains, Dictionary<string, object> parameters)
         {
-            return new SimpleAggregator(sourceChains.ToList());
+            var factoryType = FactoryTypes("Aggregator").FirstOrDefault();
+            return factoryType == null ? new SimpleAggregator(sourceChains.ToList())
+                : ((IAggregatorFactory)Activator.CreateInstance(factoryType)).CreateAggregator(environment, sourceChains, configuration, parameters);
         }
 
         /// <summary>
@@ -63,6 +79,21 @@ namespace Obrotro.DeliveryServices.WING
         public IProvider BuildGlobalTransformerChain(IProvider aggregatorChain, Dictionary<string, object> parameters)
         {
             return aggregatorChain;
+        }
+
+        /// <summary>
+        /// The types named by the factory attributes of the description's elements of this name.
+        /// </summary>
+        private IEnumerable<Type> FactoryTypes(string elementName)
+        {
+            if (string.IsNullOrWhiteSpace(ProviderChainConfig))
+            {
+                return Enumerable.Empty<Type>();
+            }
+
+            return XElement.Parse(ProviderChainConfig).DescendantsAndSelf().Where(element => element.Name.LocalName == elementName)
+                .Select(element => (string)element.Attribute("factory")).Where(name => !string.IsNullOrEmpty(name))
+                .Select(name => Type.GetType(name, true)).ToList();
         }
     }
 }

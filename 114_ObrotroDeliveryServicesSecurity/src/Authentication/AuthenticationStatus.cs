@@ -24,6 +24,18 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         FailedSmartcardRequired,
         FailedWrongWorkstation,
         ServiceProviderFailure,
-        InternalError
+        InternalError,
+        EndUser_Disabled,
+        EndUser_AccountBlocked,
+        EndUser_Expired,
+        EndUser_LogonCannotBeRestrictedToDomain,
+        EndUser_LogonDeniedLackOfRequiredTime,
+        EndUser_NoConnectionAvailable,
+        EndUser_NoLogonServersAvailable,
+        EndUser_ProfileLoadTimeout,
+        EndUser_Rejected,
+        EndUser_BadPassword,
+        EndUser_BadUserOrPassword,
+        EndUser_PasswordExpired
     }
 }

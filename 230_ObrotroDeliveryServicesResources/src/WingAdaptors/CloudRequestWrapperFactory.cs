@@ -220,7 +220,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             return wiConfig;
         }
 
-        private static WingAuthenticationConfiguration BuildWingAuthConfiguration(Configuration wiConfig, IDictionary<string, string> settings)
+        private static WingAuthenticationConfiguration BuildWingAuthConfiguration(WIConfiguration wiConfig, IDictionary<string, string> settings)
         {
             var authConfig = new WingAuthenticationConfiguration()
             {
@@ -237,14 +237,14 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
                 {
                     authConfig.RestrictDomains = explicitAuthMethod.getDomainsRestricted();
 
-                    // ALL maps to NONE, meaning no format is enforced. Any other format leaves the
+                    // ALL maps to All, meaning no format is enforced. Any other format leaves the
                     // property at its default.
                     if (CredentialFormat.ALL.Equals(explicitAuthMethod.getCredentialFormat()))
-                        authConfig.CredentialFormat = WingCredentialFormat.NONE;
+                        authConfig.CredentialFormat = WingCredentialFormat.All;
                     else if (CredentialFormat.UPN.Equals(explicitAuthMethod.getCredentialFormat()))
                         authConfig.CredentialFormat = WingCredentialFormat.UPN;
                     else if (CredentialFormat.DOMAIN_USERNAME.Equals(explicitAuthMethod.getCredentialFormat()))
-                        authConfig.CredentialFormat = WingCredentialFormat.DOMAIN_USERNAME;
+                        authConfig.CredentialFormat = WingCredentialFormat.DomainUsername;
 
                     // A missing key gives an empty list, never null.
                     authConfig.LoginDomains = SafeParseStringList("loginDomains", settings) ?? new List<string>();
@@ -275,7 +275,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             string value;
             if (settings.TryGetValue(key, out value) && !string.IsNullOrEmpty(value))
             {
-                return FullIconDataType.fromString(value) ?? defaultValue;
+                return System.Enum.TryParse(value, true, out FullIconDataType iconData) ? iconData : defaultValue;
             }
             else
             {

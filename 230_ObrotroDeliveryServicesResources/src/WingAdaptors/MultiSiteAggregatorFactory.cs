@@ -86,10 +86,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 
         private static AggregationGrouping BuildSourceBasedAggregationGrouping(IProvider sourceChain)
         {
-            var farmsCollection = new FarmsCollection(new List<IProvider>() { sourceChain }, LoadBalanceMode.Ordered);
+            var farmsCollection = new FarmsCollection(new List<IProvider>() { sourceChain }, LoadBalanceMode.Failover);
             // Groupings built from single sources have no backups. The list is empty rather than
             // null.
-            var backupList = new FarmsCollection(new List<IProvider>(), LoadBalanceMode.Ordered);
+            var backupList = new FarmsCollection(new List<IProvider>(), LoadBalanceMode.Failover);
 
             return new AggregationGrouping()
             {
@@ -104,7 +104,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             // Every set in a group shares the same aggregation group and backup list, since both
             // are in the key, so the first set stands for them all.
             var aggregationGroup = efsElements[0].AggregationGroup;
-            var backupFarms = BuildFarmCollection(efsElements[0].BackupFarms, Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Ordered, sourceLookup);
+            var backupFarms = BuildFarmCollection(efsElements[0].BackupFarms, Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode.Failover, sourceLookup);
             var primaryFarmCollections = new List<FarmsCollection>();
 
             foreach (var efsElement in efsElements)
@@ -133,7 +133,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 
         private static FarmsCollection BuildFarmCollection(List<string> farmNames, Obrotro.DeliveryServices.ResourcesCommon.Configuration.LoadBalanceMode loadBalanceMode, Dictionary<string, IProvider> sourceLookup)
         {
-            return new FarmsCollection(BuildFarmsList(farmNames, sourceLookup), loadBalanceMode);
+            return new FarmsCollection(BuildFarmsList(farmNames, sourceLookup), (LoadBalanceMode)loadBalanceMode);
         }
     }
 }

@@ -14,6 +14,7 @@ using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.Security.Claims;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.WING.Adaptors;
 using Obrotro.DeliveryServices.WING.Helpers;
 

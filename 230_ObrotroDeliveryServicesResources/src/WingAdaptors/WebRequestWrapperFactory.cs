@@ -11,6 +11,8 @@ using Obrotro.DeliveryServices.ResourcesCommon.Configuration.Powershell;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
+using Obrotro.DeliveryServices.WING;
 using Obrotro.DeliveryServices.WING.Adaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using com.obrotro.wing;
@@ -24,7 +26,6 @@ using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.core.xmlclient;
 using com.obrotro.wing.facadesupport;
-using com.obrotro.wing.policy.wira.auth;
 using com.obrotro.wing.rade;
 using com.obrotro.wing.radeimpl;
 using com.obrotro.wing.types;
@@ -33,10 +34,8 @@ using PublicAPI;
 using PublicAPI.coreapi;
 using RadeServiceImpl = com.obrotro.wing.radeimpl.RadeServiceImpl;
 using com.obrotro.wi.config;
-using com.obrotro.wi.server.security;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Helpers;
 using Obrotro.DeliveryServices.WING.Rade;
-using Obrotro.DeliveryServices.ResourcesCommon.Containers;
 using com.obrotro.wi.config.auth;
 using com.obrotro.wi.types;
 using Obrotro.DeliveryServices.ResourcesCommon.Customization;
@@ -429,7 +428,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
                     if (CredentialFormat.ALL.Equals(explicitAuth.getCredentialFormat()))
                         wingAuthConfig.CredentialFormat = WingCredentialFormat.All;
                     else if (CredentialFormat.UPN.Equals(explicitAuth.getCredentialFormat()))
-                        wingAuthConfig.CredentialFormat = WingCredentialFormat.Upn;
+                        wingAuthConfig.CredentialFormat = WingCredentialFormat.UPN;
                     else if (CredentialFormat.DOMAIN_USERNAME.Equals(explicitAuth.getCredentialFormat()))
                         wingAuthConfig.CredentialFormat = WingCredentialFormat.DomainUsername;
 
@@ -518,7 +517,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             }
 
             // if the user provides an invalid value, then we respond by using the default value
-            return FullIconDataType.fromString(value) ?? defaultValue;
+            return Enum.TryParse(value, true, out FullIconDataType iconData) ? iconData : defaultValue;
         }
 
         private static string GetStringDataValue(IDictionary<string, string> settings, string key, string defaultValue = null)

@@ -133,7 +133,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
                 /* Obtain any zone farm, randomize if due to LoadBalanceMode within this loop, we still wish to consider load balance mode even if the farms don't exist. */
                 if (ZoneMap.TryGetValue(zone, out var farmList))
                 {
-                    if (farmSet.LoadBalanceMode == LoadBalanceMode.Enable)
+                    if (farmSet.LoadBalanceMode == LoadBalanceMode.LoadBalanced)
                     {
                         Tracer.WriteVerbose("[ZoneMapper::RandomizeFarms] EFS {0} is loadbalanced, randomizing farms for zone {1}", farmSet.Name, zone);
                         // Farms inside one zone are shuffled, but zones keep their priority: with
@@ -149,7 +149,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
                     unorderedFarms = unorderedFarms.Except(usePrimaryFarms).ToList();
                 }
             }
-            if (farmSet.LoadBalanceMode == LoadBalanceMode.Enable)
+            if (farmSet.LoadBalanceMode == LoadBalanceMode.LoadBalanced)
             {
                 // Farms that belong to no zone go last, shuffled as well when load balancing is
                 // on.
@@ -162,7 +162,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             }
             // Turned off because the zone order is now final; if it stayed on, later load
             // balancing could shuffle the farms again and lose the zone order.
-            farmSet.LoadBalanceMode = LoadBalanceMode.Disable;
+            farmSet.LoadBalanceMode = LoadBalanceMode.Failover;
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway
 {
     /// <summary>
     /// Reads the access information a gateway session carries: a claim whose value is the session id, with the
-    /// farm name and the smart access conditions (one a line) as properties.
+    /// farm name, the farm id and the smart access conditions (one a line) as properties.
     /// </summary>
     [Localizable(false)]
     public static class HasAccessInfoClaim
@@ -15,6 +15,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway
         public const string ClaimTypeName = "uri:obrotro.deliveryservices.claim.hasAccessInfo";
         public static readonly string FarmNameProperty = "farmName";
         public static readonly string ConditionsProperty = "conditions";
+        public static readonly string FarmIdProperty = "farmId";
 
         public static bool HasAccessInfo(this Claim claim)
         {
@@ -25,6 +26,22 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway
         {
             return claim.HasAccessInfo() && claim.Properties != null && claim.Properties.ContainsKey(FarmNameProperty)
                 ? claim.Properties[FarmNameProperty] : null;
+        }
+
+        public static string SessionId(this Claim claim)
+        {
+            return claim.HasAccessInfo() ? claim.Value : null;
+        }
+
+        public static string FarmId(this Claim claim)
+        {
+            string farmId = null;
+            if (claim.HasAccessInfo() && claim.Properties != null)
+            {
+                claim.Properties.TryGetValue(FarmIdProperty, out farmId);
+            }
+
+            return farmId;
         }
 
         public static string[] Conditions(this Claim claim)

@@ -69,7 +69,7 @@ namespace PublicAPI.coreapi
         /// <typeparam name="T">The type to look for.</typeparam>
         /// <param name="provider">The provider tree to inspect.</param>
         /// <returns>Collection of found providers.</returns>
-        public static List<T> FindProvidersByType<T>(IProvider provider) 
+        public static List<T> FindProvidersByType<T>(this IProvider provider) 
         {
             var found = new List<T>();
 

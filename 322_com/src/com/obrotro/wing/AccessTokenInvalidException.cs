@@ -24,5 +24,11 @@ namespace com.obrotro.wing
     public AccessTokenValidator Validator { get; private set; }
 
     public AccessTokenValidationResult ValidationResult { get; private set; }
+
+    /// <summary>The validation result: why the token was found invalid.</summary>
+    public AccessTokenValidationResult getReason()
+    {
+      return this.ValidationResult;
+    }
   }
 }

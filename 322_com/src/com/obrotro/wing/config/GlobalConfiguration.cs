@@ -46,6 +46,18 @@ namespace com.obrotro.wing.config
 
         /// <summary>Which full-size icon data is asked of the farms.</summary>
         public FullIconDataType RequestFullIconDataByPreference { get; set; }
+
+        /// <summary>Farms are enumerated concurrently when the settings allow it.</summary>
+        public bool AsyncEnumerationSupport { get; set; }
+
+        /// <summary>The explicit authenticator that checks credentials before concurrent enumeration.</summary>
+        public string AsyncEnumerationAuthenticator { get; set; }
+
+        /// <summary>The most farms enumerated at once; 0 for no limit.</summary>
+        public int AsyncMaximumEnumerations { get; set; }
+
+        /// <summary>The farms requiring authentication needed before enumeration runs concurrently; 0 for no minimum.</summary>
+        public int AsyncMinimumFarmCount { get; set; }
         public bool AdvancedHealthCheck { get; set; }
         public MultiFarmAuthMode MultiFarmAuthenticationMode { get; set; }
         public bool SuppressDuplicateResources { get; set; }

@@ -54,6 +54,9 @@ namespace com.obrotro.wing.config {
 
 		public bool FTAEnabled { get; set; }
 
+		/// <summary>The farm's servers are checked periodically in the background.</summary>
+		public bool RunPeriodicHealthCheck { get; set; }
+
 		public void addConnection(MPSConnectionConfig connection) {
 			connections.Add(connection);
 		}
