@@ -413,13 +413,13 @@ namespace Obrotro.Web.StoreProxy.Controllers
                     // The cache entry is removed as soon as it is found, before its age is
                     // checked. Each cached ICA file is served at most once, and an expired entry
                     // is dropped and then fetched again.
-                    ResourcesController.StoreProxyState.IcaFileCache.TryGetValue(id, out appIcaCacheEntry);
+                    this.StoreProxyState.IcaFileCache.TryGetValue(id, out appIcaCacheEntry);
                     if (appIcaCacheEntry != null)
                     {
                         // Req: SR_STORE_PROXY_REQ_09: The StoreFront SHALL cache the contents of an ICA file received from the non-Obrotro infrastructure
                         // implementing the Resource Controller API.
                         // remove the entry from store proxy cache and return the ica-file.
-                        ResourcesController.StoreProxyState.IcaFileCache.Remove(id);
+                        this.StoreProxyState.IcaFileCache.Remove(id);
 
                         // check the cache entry age before serving it
                         int icaFileCacheExpiryInSeconds = ServerSettings.ResourcesService.IcaFileCacheExpiry;
@@ -477,7 +477,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
                                     // The logon tickets from the launch are collected on the
                                     // shared store proxy state in addition to being returned in
                                     // the ICA file.
-                                    ResourcesController.StoreProxyState.IcaLogonTickets.AddRange(launchResult.ResultDetail.LogonTickets);
+                                    this.StoreProxyState.IcaLogonTickets.AddRange(launchResult.ResultDetail.LogonTickets);
 
                                     // ICA is ASCII per spec as it has no non-system parts, but strings are always Unicode in .NET
                                     // we could use real Response.Write which allows encoding control, but this won't  be serialised as JSON
@@ -779,7 +779,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
                     // Assignment details are returned only when no error id was reported. Note
                     // that Status can still be failure with no ErrorId, for example when the
                     // result is null.
-                    CachedResourceInfo assignedResource = ResourcesController.StoreProxyState.ResourcesCache[id];
+                    CachedResourceInfo assignedResource = this.StoreProxyState.ResourcesCache[id];
                     json.HostName = assignedResource.DesktopHostname;
                     json.AssignmentType = assignedResource.DesktopAssignmentType;
                     json.AssignmentUrl = assignedResource.AssignDesktopUrl;
@@ -955,7 +955,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
             {
                 case SubscriptionUpdateTypeDto.Subscribe:
                     {
-                        CachedResourceInfo resource = ResourcesController.StoreProxyState.ResourcesCache[id];
+                        CachedResourceInfo resource = this.StoreProxyState.ResourcesCache[id];
                         // A subscribe triggers a refresh only when the cached resource has neither
                         // a launch URL nor a power-off URL.
                         return string.IsNullOrEmpty(resource.IcaLaunchUrl) && string.IsNullOrEmpty(resource.MachinePowerOffUrl);
@@ -1068,7 +1068,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
         private ActionResult GetApplicationOrNotFoundResponse(string id, out CachedResourceInfo app)
         {
             app = null;
-            if (ResourcesController.StoreProxyState.ResourcesCache == null)
+            if (this.StoreProxyState.ResourcesCache == null)
             {
                 // When the cache is empty, it is filled by a full enumeration with no JSON output.
                 // An auth challenge raised during that enumeration is returned to the caller in
@@ -1082,12 +1082,12 @@ namespace Obrotro.Web.StoreProxy.Controllers
 
             // A null or empty id is rejected before the dictionary lookup, because ContainsKey
             // throws on a null key.
-            if (string.IsNullOrEmpty(id) || !ResourcesController.StoreProxyState.ResourcesCache.ContainsKey(id))
+            if (string.IsNullOrEmpty(id) || !this.StoreProxyState.ResourcesCache.ContainsKey(id))
             {
                 ResourcesController.ResTraceSource.TraceEvent(TraceEventType.Error, 0, this.SessionId + " - GetStoreProxyAndApplication with id " + id + " failed due to id not being in resources cache.");
                 return new HttpStatusActionResult(HttpStatusCode.NotFound);
             }
-            app = ResourcesController.StoreProxyState.ResourcesCache[id];
+            app = this.StoreProxyState.ResourcesCache[id];
             return null;
         }
 
@@ -1146,10 +1146,10 @@ namespace Obrotro.Web.StoreProxy.Controllers
                     }
                 }
 
-                ResourcesController.StoreProxyState.IsSubscriptionEnabled = resourcesInfo.SubscriptionsStatus == SubscriptionsStatusDto.Enabled;
+                this.StoreProxyState.IsSubscriptionEnabled = resourcesInfo.SubscriptionsStatus == SubscriptionsStatusDto.Enabled;
                 // The whole cache is replaced, not merged. Any IcaLaunchRetryUrl or
                 // TicketedContentUrl stored on an older entry is lost when the list is refreshed.
-                ResourcesController.StoreProxyState.ResourcesCache = resources;
+                this.StoreProxyState.ResourcesCache = resources;
 
                 if (jsonResourceData != null)
                 {
@@ -1256,7 +1256,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
             ResourceInfoEnumerator resourceInfoEnumerator = new ResourceInfoEnumerator(this.GetResourcesClient());
             // The indexer throws if the id is no longer in the cache. Callers have already looked
             // the id up before reaching this point.
-            CachedResourceInfo cachedResource = ResourcesController.StoreProxyState.ResourcesCache[id];
+            CachedResourceInfo cachedResource = this.StoreProxyState.ResourcesCache[id];
             string detailsUrl = cachedResource.ResourceUrl;
             ResourceInfo resourceDetails;
             ObneZoChallenge authChallenge;
@@ -1280,7 +1280,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
             while (authChallenge != null);
 
             // Only the resource that already in cache should be updated.
-            ResourcesController.StoreProxyState.ResourcesCache[id] = resourceDetails.ToCachedResourceInfo();
+            this.StoreProxyState.ResourcesCache[id] = resourceDetails.ToCachedResourceInfo();
         }
 
         private bool IsVisibleApplication(JsonResourceDto resource)
@@ -1615,7 +1615,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
         {
             // The icon cache is read from application state. If the entry is missing, this returns
             // null, and the later GetIcon call throws into the catch, which results in a 404.
-            IIconCache iconCache = (IIconCache)HttpContextBaseUtilities.Current.Application["CTXS_ICON_CACHE"];
+            IIconCache iconCache = (IIconCache)Obrotro.DeliveryServices.Web.Helpers.HttpContextBaseUtilities.Current.Application["CTXS_ICON_CACHE"];
             return iconCache;
         }
 

@@ -233,7 +233,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
 
                 LaunchParametersDto parameters = new LaunchParametersDto
                     {
-                        Display = DisplayTypeDto.FrameWork,
+                        Display = DisplayTypeDto.Browser,
                         ClientName = DeviceId,
                         DeviceId = DeviceId,
                         ShowDesktopViewer = ServerSettings.ResourcesService.ShowDesktopViewer,
@@ -345,7 +345,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
 
                 LaunchParametersDto parameters = new LaunchParametersDto
                     {
-                        Display = DisplayTypeDto.FrameWork,
+                        Display = DisplayTypeDto.Browser,
                         ClientName = DeviceId,
                         DeviceId = DeviceId,
                         ShowDesktopViewer = ServerSettings.ResourcesService.ShowDesktopViewer,
@@ -436,7 +436,7 @@ namespace Obrotro.Web.StoreProxy.Controllers
                 {
                     // With no disconnect URL configured, the call reports failure instead of
                     // contacting the service.
-                    return new JsonContractResult(new Obrotro.Web.JsonDataContract.JsonSessionResultDto { status = SessionResultStatusDto.failure.ToString().ToLower() });
+                    return new JsonContractResult(new Obrotro.Web.JsonDataContract.JsonSessionResultDto { status = SessionResultStatusDto.Failure.ToString().ToLower() });
                 }
 
                 var sessionParameters = new SessionParametersDto
