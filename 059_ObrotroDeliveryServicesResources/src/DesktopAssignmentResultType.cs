@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
     {
         Success = 0,
         Unavailable,
-        Failed
+        Failed,
+        Unsupported
     }
 }

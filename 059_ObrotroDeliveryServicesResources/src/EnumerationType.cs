@@ -21,5 +21,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         /// All source providers were reached and enumerated without failure.
         /// </summary>
         Full,
+
+        /// <summary>Names of another version, read by the resources web layer (061).</summary>
+        Unsupported,
     }
 }

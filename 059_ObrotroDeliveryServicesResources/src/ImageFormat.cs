@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         /// </summary>
         Png,
         Gif,
-        Ico
+        Ico,
+        Bmp24Rdp
     }
 }

@@ -5,7 +5,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
     /// </summary>
     public class MachinePowerOffResult
     {
-        public enum ResultType { Success, Unavailable, Failed }
+        public enum ResultType { Success, Unavailable, Failed, Unsupported }
 
         public static MachinePowerOffResult CreateSuccessful()
         {

@@ -40,6 +40,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web
     using com.obrotro.wing.types;
     using Castle.MicroKernel.Registration;
     using Castle.Windsor;
+    using Component = Castle.MicroKernel.Registration.Component;
+    using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
+    using TraceHelper = Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers.TraceHelper;
 
     [Localizable(false)]
     public class ResourcesStartupModule : IStartupModule

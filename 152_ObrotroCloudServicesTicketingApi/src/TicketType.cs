@@ -28,6 +28,11 @@ namespace Obrotro.CloudServices.Ticketing.Api
         /// Specifies that a ticket holds secret data (such as the cloud credential wallet's
         /// encrypted passwords) that may be read until its expiration or explicit deletion.
         /// </summary>
-        Secret
+        Secret,
+
+        /// <summary>
+        /// Specifies a secure ticket authority (STA) ticket for a gateway launch.
+        /// </summary>
+        Sta
     }
 }

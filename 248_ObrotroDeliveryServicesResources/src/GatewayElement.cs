@@ -24,6 +24,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Configuration
         private const string StasBypassDurationAttribute = "stasBypassDuration";
         private const string HostnamesElementName = "hostnames";
         private const string StaUrlsElementName = "staUrls";
+        private const string NetScalerTrustCertificatesElementName = "netScalerTrustCertificates";
 
         [ConfigurationProperty(NameAttribute, IsKey = true, IsRequired = true, DefaultValue = "_")]
         [PathNameProperty]
@@ -90,6 +91,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Configuration
         {
             get { return this[StaUrlsElementName] as StaUrlElementCollection; }
             set { this[StaUrlsElementName] = value; }
+        }
+
+        [ConfigurationProperty(NetScalerTrustCertificatesElementName, IsRequired = false)]
+        public Obrotro.DeliveryServices.Security.Certificates.Configuration.CertificateCollection NetScalerTrustCertificates
+        {
+            get { return (Obrotro.DeliveryServices.Security.Certificates.Configuration.CertificateCollection)this[NetScalerTrustCertificatesElementName]; }
         }
 
         public void Set(IConfigObject configurationObject)

@@ -16,6 +16,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
         Partial,
 
         [XmlEnum(Name = "full")]
-        Full
+        Full,
+
+        [XmlEnum(Name = "unsupported")]
+        Unsupported
     }
 }

@@ -17,5 +17,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
 
         [XmlEnum(Name = "ico")]
         Ico = 3,
+
+        [XmlEnum(Name = "bmp")]
+        Bmp = 4,
     }
 }

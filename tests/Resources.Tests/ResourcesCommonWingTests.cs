@@ -29,6 +29,7 @@ namespace Resources.Tests.ResourcesCommonWing
     /// Part 062 (Obrotro.DeliveryServices.ResourcesCommon.Wing): ICA launches of WING resources, ICA
     /// templates, icon conversion and the grouping of aggregated resources.
     /// </summary>
+    [Collection("HttpContextBaseUtilities")] // tests that set the static CachedContext don't run side by side
     public class ResourcesCommonWingTests
     {
         /// <summary>The farm's answer to a launch: where to connect, with a logon ticket.</summary>

@@ -8,5 +8,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.SessionResult
         Failure,
         Partial,
         Success,
+        InProgress,
+        Empty,
     }
 }

@@ -60,7 +60,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
                 Tracer.WriteError("[NGCS] ResponseException calling GetGateway service at {0} for customer:{1}, zone:{2}\r\n{3}", requestUri, customerId, zoneId, ex);
 
                 ResourcesLogger.LogGetGatewayServiceError(
-                    serviceAddress: requestUri.ToString(),
+                    url: requestUri.ToString(),
                     customerId: customerId,
                     zoneId: zoneId,
                     exception: ex);
@@ -116,11 +116,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
                 Tracer.WriteError("[NGCS] ResponseException calling GetGateway service at {0} for customer:{1}, zone:{2}, product:{3}, restrictPOPs:{4}\r\n{5}", requestUri, customerId, zoneId, product, restrictPoPs, ex);
 
                 ResourcesLogger.LogGetGatewayServiceError(
-                    serviceAddress: requestUri.ToString(),
+                    url: requestUri.ToString(),
                     customerId: customerId,
                     zoneId: zoneId,
                     product: product,
-                    restrictPoPs: restrictPoPs,
+                    restrictPops: restrictPoPs,
                     exception: ex);
 
                 throw;

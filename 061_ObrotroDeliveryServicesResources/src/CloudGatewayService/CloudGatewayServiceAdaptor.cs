@@ -11,12 +11,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
     using Obrotro.DeliveryServices.GatewayIdentification;
     using Obrotro.DeliveryServices.ResourcesCommon.Configuration;
     using Obrotro.DeliveryServices.ResourcesCommon.Models;
-    using Obrotro.DeliveryServices.ResourcesCommon.WING;
     using Obrotro.DeliveryServices.ServiceLocator;
     using Obrotro.StoreFrontConfiguration;
     using Obrotro.StoreFrontConfiguration.Interfaces;
 
-    using com.obrotro.deliveryservices.resources.zones;
+    using com.obrotro.wing.config;
     using com.obrotro.wing.core;
 
     /// <summary>

@@ -7,8 +7,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
     using Obrotro.CloudServices.Ticketing.Api;
     using Obrotro.DeliveryServices.Diagnostics;
     using Obrotro.DeliveryServices.GatewayIdentification;
-    using Obrotro.DeliveryServices.ResourcesCommon.WING;
-    using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+    using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
     using com.obrotro.wing.config;
     using com.obrotro.wing.core;

@@ -4,7 +4,6 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
     using System.Net.Http;
     using System.Threading.Tasks;
     using Obrotro.CloudServices.Ticketing.Api;
-    using Obrotro.DeliveryServices.ResourcesCommon.WING;
     using com.obrotro.wing.config;
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.CloudGatewayService
 
             // One ticketing client is built here and shared by every ticket client this factory
             // returns.
-            this.client = new TicketingClient(staServiceUrl, serviceKeyParameters: parameters);
+            this.client = new TicketingClient(staServiceUrl, parameters: parameters);
         }
 
         public IStaClient Create(string zone, string user)

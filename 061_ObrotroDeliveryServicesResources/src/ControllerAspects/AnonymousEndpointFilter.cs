@@ -1,3 +1,4 @@
+using Obrotro.DeliveryServices.ResourcesCommon.Web.Utilities;
 using Obrotro.DeliveryServices.Mvc.Controllers;
 using Obrotro.DeliveryServices.Web.Route.Configuration.Endpoints;
 

@@ -1,6 +1,7 @@
 using System.Web.Mvc;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
+using com.obrotro.wing.core;
 using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.Security.ObneZo;

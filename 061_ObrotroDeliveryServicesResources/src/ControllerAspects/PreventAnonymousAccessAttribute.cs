@@ -1,3 +1,4 @@
+using Obrotro.DeliveryServices.ResourcesCommon.Web.Utilities;
 using System;
 using System.Net;
 using System.Web.Mvc;

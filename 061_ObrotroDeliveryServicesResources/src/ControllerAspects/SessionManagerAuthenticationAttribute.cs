@@ -4,7 +4,6 @@ using System.Web.Mvc;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.Security.ObneZo.SessionManager;
-using Obrotro.DeliveryServices.Security.ObneZo.SessionManager.Client;
 using Obrotro.DeliveryServices.Security.Claims.Specializations;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 

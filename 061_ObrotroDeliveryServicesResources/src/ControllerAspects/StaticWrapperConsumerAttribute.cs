@@ -6,6 +6,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.ControllerAspects
     using Obrotro.DeliveryServices.WING.Adaptors;
     using Obrotro.DeliveryServices.ServiceLocator;
     using System.Web.Mvc;
+    using TraceHelper = Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers.TraceHelper;
 
     /// <summary>
     /// Gives every decorated controller a located IStaticWrapper before the action runs. Using it

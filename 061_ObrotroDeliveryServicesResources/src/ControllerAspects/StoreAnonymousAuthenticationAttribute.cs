@@ -1,9 +1,9 @@
+using Obrotro.DeliveryServices.ResourcesCommon.Web.Utilities;
 using System;
 using System.Net;
 using System.Web.Mvc;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
-using Obrotro.DeliveryServices.ResourcesCommon.Contract.Filter;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.Security.ObneZo.Anonymous;

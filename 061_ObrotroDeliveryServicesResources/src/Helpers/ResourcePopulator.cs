@@ -9,8 +9,6 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Mvc.Route;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
-using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.Images;
-using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SubElements;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using ImageMetaData = Obrotro.DeliveryServices.ResourcesCommon.Models.Images.ImageMetaData;
 

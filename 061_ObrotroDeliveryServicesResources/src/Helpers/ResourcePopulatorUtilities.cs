@@ -5,7 +5,6 @@ using System.Web.Mvc;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
-using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SubElements;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
 {

@@ -48,8 +48,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
         {
             switch (sessionResultStatus)
             {
-                case SessionResultStatus.Completed:
-                    return SessionResultStatusDto.Completed;
+                case SessionResultStatus.Success:
+                    return SessionResultStatusDto.Success;
+                case SessionResultStatus.Partial:
+                    return SessionResultStatusDto.Partial;
+                case SessionResultStatus.Failure:
+                    return SessionResultStatusDto.Failure;
                 case SessionResultStatus.InProgress:
                     return SessionResultStatusDto.InProgress;
                 case SessionResultStatus.Empty:
@@ -67,10 +71,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
         {
             switch (enumerationType)
             {
-                case EnumerationType.Complete:
-                    return EnumerationResultTypeDto.Complete;
+                case EnumerationType.Full:
+                    return EnumerationResultTypeDto.Full;
                 case EnumerationType.Partial:
                     return EnumerationResultTypeDto.Partial;
+                case EnumerationType.Failed:
+                    return EnumerationResultTypeDto.Failed;
                 case EnumerationType.Unsupported:
                     return EnumerationResultTypeDto.Unsupported;
                 default:

@@ -2,7 +2,6 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Manager
 {
     using Obrotro.DeliveryServices.ResourcesCommon.Configuration;
     using Obrotro.DeliveryServices.ResourcesCommon.Models;
-    using Obrotro.DeliveryServices.ResourcesCommon.WingWeb.Manager;
     using com.obrotro.wing.types;
 
     /// <summary>

@@ -26,5 +26,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.
         /// </summary>
         [XmlEnum(Name = "success")]
         Success = 2,
+
+        [XmlEnum(Name = "inProgress")]
+        InProgress = 4,
+
+        [XmlEnum(Name = "empty")]
+        Empty = 5,
     }
 }

@@ -53,6 +53,12 @@ namespace com.obrotro.wing.types
             return type != null && type != ICA_30 && type != RDP && type != RADE;
         }
 
+        /// <summary>The same test for a client type given by its name.</summary>
+        public static bool IsApplicationClientType(string name)
+        {
+            return IsApplicationClientType(fromString(name));
+        }
+
         public override string ToString()
         {
             return name;
