@@ -208,7 +208,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionDocDb
             var userEntry = await GetUserEntryAsync(userData).ConfigureAwait(false); ;
             if (userEntry == null)
             {
-                return OperationResult.Fail;
+                return OperationResult.Missing;
             }
 
             // Removes every copy of the resource. Success is returned even when nothing matched,
@@ -249,7 +249,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionDocDb
             var userEntry = await GetUserEntryAsync(userData).ConfigureAwait(false); ;
             if (userEntry == null)
             {
-                return OperationResult.Fail;
+                return OperationResult.Missing;
             }
             
             var subs = userEntry.Subscriptions ?? new List<SubEntry>();
@@ -270,7 +270,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionDocDb
             if(subscriptionToUpdate == null || userEntry.Subscriptions == null)
             {
                 TraceHelper.Tracer.WriteError("Subscriptions in DocumentDB: Couldn't find a matching subscription for the resource ID given: {0}", resourceId);
-                return OperationResult.Fail;
+                return OperationResult.Missing;
             }
 
             if (updateData.Properties != null)

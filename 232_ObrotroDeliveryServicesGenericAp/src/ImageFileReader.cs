@@ -4,6 +4,7 @@ using System.IO;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Web.Helpers;
 using com.obrotro.wing;
+using Icon = System.Drawing.Icon;
 
 namespace Obrotro.DeliveryServices.GenericApplications
 {

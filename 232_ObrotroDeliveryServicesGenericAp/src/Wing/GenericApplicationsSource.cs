@@ -59,7 +59,7 @@ namespace Obrotro.DeliveryServices.GenericApplications.Wing
             var resources = !scopesToIgnore.Contains(env.ScopeInfo)
                        ? templateResources.Select(CloneResource).ToArray()
                        : new Resource[] {};
-            return new QueryResult(query.filter(resources.ToList()), QueryStatus.Successful);
+            return new QueryResult(query.filter(resources.ToList()), QueryStatus.FULL);
         }
 
         public override QueryResult findResources(Query query, Context env)
@@ -67,7 +67,7 @@ namespace Obrotro.DeliveryServices.GenericApplications.Wing
             var resources = !scopesToIgnore.Contains(env.ScopeInfo)
                        ? templateResources.Select(CloneResource).ToArray()
                        : new Resource[] {};
-            return new QueryResult(query.filter(resources.ToList()), QueryStatus.Successful);
+            return new QueryResult(query.filter(resources.ToList()), QueryStatus.FULL);
         }
 
         public override string ComponentDescription { get { return "GenericApplications Integration Source"; } }

@@ -4,6 +4,7 @@ using Obrotro.DeliveryServices.GenericApplications.Configuration;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using com.obrotro.wing.core;
 using ResourceAttributeExtensions = Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.ResourceAttributeExtensions;
+using BaseTransformer = Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.BaseTransformer;
 
 namespace Obrotro.DeliveryServices.GenericApplications.Wing
 {
