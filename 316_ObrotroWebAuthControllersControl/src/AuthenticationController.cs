@@ -28,8 +28,8 @@ namespace Obrotro.Web.AuthControllers.Controllers
         /// </summary>
         private static readonly AuthenticationMethod[] GenericForms =
             {
-                AuthenticationMethod.CustomForms,
-                AuthenticationMethod.Saml
+                AuthenticationMethod.GenericForms,
+                AuthenticationMethod.FormsSaml
             };
 
         /// <summary>
@@ -87,22 +87,22 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 {
                     // Only the first "Forms-" choice becomes the entry. Its protocol name is
                     // passed as LogonFormType, and later "Forms-" choices are dropped.
-                    if (viewModels.All(m => m.Name != AuthenticationMethod.CustomForms.ToString()))
+                    if (viewModels.All(m => m.Name != AuthenticationMethod.GenericForms.ToString()))
                     {
                         viewModels.Add(
                             new AuthMethodsViewModel
                             {
-                                Name = AuthenticationMethod.CustomForms.ToString(),
+                                Name = AuthenticationMethod.GenericForms.ToString(),
                                 Url = relativeUrlResolver.ToRelativePath(Url.Action("Login", "ExplicitAuth", new { LogonFormType = requestTokenChoice.Protocol })),
                             });
                     }
                 }
-                else if (requestTokenChoice.Protocol == "GallaVik" && authMethodstoInclude.Contains(AuthenticationMethod.AGBasic))
+                else if (requestTokenChoice.Protocol == "GallaVik" && authMethodstoInclude.Contains(AuthenticationMethod.GallaVik))
                 {
                     viewModels.Add(
                         new AuthMethodsViewModel
                         {
-                            Name = AuthenticationMethod.AGBasic.ToString(),
+                            Name = AuthenticationMethod.GallaVik.ToString(),
                             Url = relativeUrlResolver.ToRelativePath(Url.Action("Login", "GatewayAuth")),
                         });
                 }
@@ -110,22 +110,22 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 {
                     // One federation choice can yield two entries, pass-through and smart card,
                     // each gated by its own configured method.
-                    if (authMethodstoInclude.Contains(AuthenticationMethod.DomainPassthrough))
+                    if (authMethodstoInclude.Contains(AuthenticationMethod.IntegratedWindows))
                     {
                         viewModels.Add(
                             new AuthMethodsViewModel
                             {
-                                Name = AuthenticationMethod.DomainPassthrough.ToString(),
+                                Name = AuthenticationMethod.IntegratedWindows.ToString(),
                                 Url = relativeUrlResolver.ToRelativePath(Url.Action("Login", "DomainPassthroughAuth")),
                             });
                     }
 
-                    if (authMethodstoInclude.Contains(AuthenticationMethod.SmartCard))
+                    if (authMethodstoInclude.Contains(AuthenticationMethod.Certificate))
                     {
                         viewModels.Add(
                             new AuthMethodsViewModel
                             {
-                                Name = AuthenticationMethod.SmartCard.ToString(),
+                                Name = AuthenticationMethod.Certificate.ToString(),
                                 Url = relativeUrlResolver.ToRelativePath(Url.Action("Login", "SmartcardAuth")),
                             });
                     }

@@ -7,7 +7,6 @@ namespace Obrotro.Web.AuthControllers.Controllers
     using System.Web.Mvc;
 
     using Obrotro.DeliveryServices.Security.Claims;
-    using Obrotro.DeliveryServices.Security.Claims.Class;
     using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
     using Obrotro.Web.DeliveryServicesProxy;
     using Obrotro.Web.DeliveryServicesProxy.Config.Server;
@@ -36,7 +35,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 // URL is called directly while the method is not offered.
                 if (windowsIdentity == null
                     || windowsIdentity.User == null
-                    || !authMethodstoInclude.Contains(AuthenticationMethod.DomainPassthrough))
+                    || !authMethodstoInclude.Contains(AuthenticationMethod.IntegratedWindows))
                 {
                     return this.SetupAuthFailureView();
                 }
@@ -68,7 +67,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
         {
             get
             {
-                return AuthenticationMethod.DomainPassthrough;
+                return AuthenticationMethod.IntegratedWindows;
             }
         }
 

@@ -90,7 +90,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 
                 try
                 {
-                    ActionResult authorizationResult = this.GetExplicitAuthResult(ActionType.Authenticate, this.GetFormParams());
+                    ActionResult authorizationResult = this.GetExplicitAuthResult(ActionType.LoginAttempt, this.GetFormParams());
                     ViewResult authorizationViewResult = authorizationResult as ViewResult;
                     if (authorizationViewResult != null && authorizationViewResult.ViewName == "AuthSuccess")
                     {
@@ -231,7 +231,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 // Bounce, so the authenticator gets the provider's real response.
                 parameters[cachedKey] = new List<string> { cachedValue };
 
-                var result = GetExplicitAuthResult(ActionType.Authenticate, parameters);
+                var result = GetExplicitAuthResult(ActionType.LoginAttempt, parameters);
                 return result;
             }
             catch (Exception e)
@@ -392,7 +392,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
                 // Self-service is reported as unavailable unless explicit auth is enabled and the
                 // ExplicitForms protocol has a location. That case is not an error.
-                bool isExplicitFormsEnable = ServerSettings.Authentication.AuthMethods.ToAuthMethodList().Contains(AuthenticationMethod.Explicit);
+                bool isExplicitFormsEnable = ServerSettings.Authentication.AuthMethods.ToAuthMethodList().Contains(AuthenticationMethod.ExplicitForms);
                 var tokenChoice = isExplicitFormsEnable ? this.AuthManager.ProtocolEnumerator.FindProtocol("ExplicitForms") : null;
                 if (tokenChoice == null || string.IsNullOrEmpty(tokenChoice.Location))
                 {
@@ -482,7 +482,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
             try
             {
                 AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, this.SessionId + " - Cancel form: called");
-                return this.GetExplicitAuthResult(ActionType.SendFormCancel, this.GetFormParams());
+                return this.GetExplicitAuthResult(ActionType.CancelForm, this.GetFormParams());
             }
             catch
             {
@@ -507,7 +507,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
                 ProtocolEnumerator protocolEnumerator = this.AuthManager.ProtocolEnumerator;
                 var server_authentication = ServerSettings.Authentication;
-                var isCustomFormsEnable = ServerSettings.Authentication.AuthMethods.ToAuthMethodList().Contains(AuthenticationMethod.Explicit);
+                var isCustomFormsEnable = ServerSettings.Authentication.AuthMethods.ToAuthMethodList().Contains(AuthenticationMethod.ExplicitForms);
                 RequestTokenChoice explicitProtocol = null;
 
                 if (isCustomFormsEnable)
@@ -580,7 +580,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
                 switch (result.State)
                 {
-                    case ExplicitState.UserAuthenticated:
+                    case ExplicitState.TokenReceived:
                         {
                             AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, this.SessionId + " - GetExplicitAuthResult: got primary token, calling Auth Service to get resource token");
 
@@ -604,14 +604,13 @@ namespace Obrotro.Web.AuthControllers.Controllers
                             this.AuthManager.SetPrimaryToken(result.TokenResponse);
                             this.AuthManager.SetLogoffInformation(result.TokenResponse, IdpLogoffController.GetRelativeIdpLoggoffEndpointUrl());
 
-                            return this.SetupAuthSuccessView(DeliveryServicesProxy.Config.Server.AuthenticationMethod.Explicit, this.AuthManager.CredentialUpdateInfo, this.AuthManager.LogoffInformation);
+                            return this.SetupAuthSuccessView(DeliveryServicesProxy.Config.Server.AuthenticationMethod.ExplicitForms, this.AuthManager.CredentialUpdateInfo, this.AuthManager.LogoffInformation);
                         }
-                    case ExplicitState.RequestForm:
-                    case ExplicitState.RequestChangeCredentialsForm:
-                    case ExplicitState.Retry:
-                    case ExplicitState.RequestFormWithFailure:
+                    case ExplicitState.Authenticate:
+                    case ExplicitState.GenericForm:
+                    case ExplicitState.FailureMessage:
                         return CreateExplicitFormResponse(result);
-                    case ExplicitState.FormResponse:
+                    case ExplicitState.ActionCancelled:
                         return new ContentResult() { Content = result.FormsResponse.InnerXml, ContentType = result.FormsResponseType };
                     default:
                         // Unhandled states are raised with their numeric value attached, so they
@@ -688,10 +687,10 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
             switch (loginRet.State)
             {
-                case ExplicitState.RequestForm:
+                case ExplicitState.Authenticate:
                     postbackAction = this.Url.Action("LoginAttempt", "ExplicitAuth");
                     break;
-                case ExplicitState.Retry:
+                case ExplicitState.FailureMessage:
                     // Retry returns to Login. Generic "Forms-" protocols keep their name in the
                     // route so the same protocol is chosen again; this check is case-sensitive,
                     // unlike IsGenericFormsLogon.

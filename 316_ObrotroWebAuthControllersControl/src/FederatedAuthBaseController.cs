@@ -146,12 +146,12 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
             switch (result.State)
             {
-                case AuthResultState.Success:
+                case AuthResultState.TokenResponseReceived:
                     // Set cookie
                     AuthCookie.Set(this.HttpContext);
                     this.AuthManager.SetPrimaryToken(result.RequestTokenResponse);
                     break;
-                case AuthResultState.Challenge:
+                case AuthResultState.ChallengeReceived:
                     throw new InvalidPrimaryTokenException(result.Challenge.Reason);
             }
         }

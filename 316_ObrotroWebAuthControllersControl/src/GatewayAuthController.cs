@@ -54,7 +54,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
                 switch (authenticationResult.Result)
                 {
-                    case AuthResultState.AuthenticationSucceeded:
+                    case AuthResultState.TokenResponseReceived:
                         // The cookie is set before the primary token is stored, so later requests
                         // can find the token.
                         AuthCookie.Set(this.HttpContext);
@@ -66,9 +66,9 @@ namespace Obrotro.Web.AuthControllers.Controllers
                             Response.AddHeader("X-Obrotro-GatewayLoginWithoutPassword", "true");
                         }
 
-                        return this.SetupAuthSuccessView(AuthenticationMethod.AGBasic, AuthManager.CredentialUpdateInfo);
+                        return this.SetupAuthSuccessView(AuthenticationMethod.GallaVik, AuthManager.CredentialUpdateInfo);
 
-                    case AuthResultState.ChallengeResponseReceived:
+                    case AuthResultState.ChallengeReceived:
                         // A challenge is passed straight back to the client for another round.
                         return authenticationResult.ChallengeActionResult;
 

@@ -10,6 +10,7 @@ using Obrotro.Web.AuthenticationManager;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.Security.Tokens;
 using Obrotro.Web.AuthControllers.Helpers;
+using Obrotro.DeliveryServicesClients.Utilities;
 
 namespace Obrotro.Web.AuthControllers.Controllers
 {

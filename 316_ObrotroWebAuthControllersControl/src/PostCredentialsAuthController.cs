@@ -64,7 +64,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
                 // other result means the protocol is not usable.
                 HttpBasicAuthResult authResult = httpBasicAuthenticator.Authenticate(null);
 
-                if (authResult.State != AuthResultState.ChallengeResponseReceived)
+                if (authResult.State != AuthResultState.ChallengeReceived)
                 {
                     return this.SetupAuthFailureView();
                 }
@@ -79,7 +79,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
                 authResult = httpBasicAuthenticator.Authenticate(headers);
 
-                if (authResult.State != AuthResultState.AuthenticationSucceeded)
+                if (authResult.State != AuthResultState.TokenResponseReceived)
                 {
                     return this.SetupAuthFailureView("loginfailed");
                 }

@@ -33,7 +33,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
         /// </summary>
         protected override AuthenticationMethod AuthMethod
         {
-            get { return AuthenticationMethod.ObrotroWeb; }
+            get { return AuthenticationMethod.Certificate; }
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
             try
             {
                 var authMethods = ConfigLoader.Configuration.GetServerSettings().Authentication.AuthMethods.ToAuthMethodList();
-                if (this.Request.ClientCertificate == null || !this.Request.ClientCertificate.IsPresent || !authMethods.Contains(AuthenticationMethod.ObrotroWeb))
+                if (this.Request.ClientCertificate == null || !this.Request.ClientCertificate.IsPresent || !authMethods.Contains(AuthenticationMethod.Certificate))
                 {
                     return this.SetupAuthFailureView();
                 }

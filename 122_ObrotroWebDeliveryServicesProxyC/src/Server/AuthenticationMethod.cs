@@ -11,6 +11,8 @@ namespace Obrotro.Web.DeliveryServicesProxy.Config.Server
         Certificate,
         GallaVik,
         FormsSaml,
-        GenericForms
+        GenericForms,
+        PostCredentials,
+        ObneZo
     }
 }
