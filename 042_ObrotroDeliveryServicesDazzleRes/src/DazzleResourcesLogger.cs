@@ -35,6 +35,8 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web
 
         private const short DataStoreFailureCode = 6;
 
+        private const short FailedToUpdateResourceImageCacheCode = 7;
+
         /// <summary>
         /// The failed to generate user string.
         /// </summary>
@@ -120,6 +122,11 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web
             // details.
             var text = string.Format(Resources.DataStoreFailure);
             Logger.LogMessage(DataStoreFailureCode, Category, MessageType.Warning, null, text);
+        }
+
+        public static void LogFailedToUpdateResourceImageCache()
+        {
+            Logger.LogMessage(FailedToUpdateResourceImageCacheCode, Category, MessageType.Warning, null, Resources.FailedToUpdateResourceImageCache);
         }
     }
 }

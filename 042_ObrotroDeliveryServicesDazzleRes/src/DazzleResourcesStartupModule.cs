@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web
 
     using Castle.Core;
     using Castle.Windsor;
+    using Component = Castle.MicroKernel.Registration.Component;
 
     using Obrotro.DeliveryServices.DazzleResources.DocumentDbConfiguration;
     using Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces;

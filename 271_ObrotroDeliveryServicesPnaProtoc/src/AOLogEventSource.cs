@@ -50,6 +50,13 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             this.WriteEvent((int)EventId.ErrorMessage, message);
         }
 
+        private enum EventId
+        {
+            EntryTrace = 1,
+            ExitTrace = 2,
+            ErrorMessage = 3
+        }
+
         /// <summary>
         /// Define the severity levels that are used for logging.
         /// </summary>

@@ -2,13 +2,11 @@ using com.obrotro.wing;
 using com.obrotro.wing.core;
 using com.obrotro.wing.types;
 using Obrotro.DeliveryServices.ServiceLocator;
-using Com.Obrotro.Wing.MPS;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.PnaProtocol.Resources.Authentication;
 using Obrotro.DeliveryServices.PnaProtocol.Resources.Configuration;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Launch;
-using Obrotro.DeliveryServices.ResourcesCommon.Mpm.Filtering;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.Mvc.Route;
@@ -25,6 +23,7 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {
@@ -245,7 +244,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         {
             // Only built-in client types and the custom types "all" and "content" survive. A null
             // from fromString is dropped.
-            return type != null && (!type.Custom ||
+            return type != null && (!ClientType.IsApplicationClientType(type) ||
                                     type.ToString().Equals(ClientTypeAllString, StringComparison.Ordinal) ||
                                     type.ToString().Equals(ClientTypeContentString, StringComparison.Ordinal));
         }
@@ -595,7 +594,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         public static WingSIDAccessToken GetAccessToken(String username, String domain,
             String userSid, IList<String> groupSids)
         {
-            // Implicit tokens are refused unless the logon method is Integrated or Coordinated.
+            // Implicit tokens are refused unless the logon method is sson or a smartcard one.
             if (!ImplicitAuthenticationConsistentWithLogonMethod())
             {
                 throw new PnaResourcesException("CharlotteErrorBadCredentials");
@@ -812,7 +811,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 
         /// <summary>
         /// Return true if the logon method is consistent with implicit logon.
-        /// If Pna is configured for anonymous, explicit or XDWS auth, return false.
+        /// If Pna is configured for anonymous or prompt, return false.
         /// </summary>
         /// <returns></returns>
         private static bool ImplicitAuthenticationConsistentWithLogonMethod()
@@ -828,8 +827,9 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 
             switch (logonMethod.Value)
             {
-                case LogonMethodValue.Integrated:
-                case LogonMethodValue.Coordinated:
+                case LogonMethodValue.sson:
+                case LogonMethodValue.smartcard_sson:
+                case LogonMethodValue.smartcard_prompt:
                     return true;
             }
 
@@ -854,14 +854,13 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
                 return false;
             }
 
-            // Anonymous mode accepts only anonymous credentials. Explicit and Xdws accept only
+            // Anonymous mode accepts only anonymous credentials. Prompt accepts only
             // named credentials.
             switch (logonMethod)
             {
-                case LogonMethodValue.Anonymous:
+                case LogonMethodValue.anonymous:
                     return credentials.IsAnonymous;
-                case LogonMethodValue.Explicit:
-                case LogonMethodValue.Xdws:
+                case LogonMethodValue.prompt:
                     return !credentials.IsAnonymous;
             }
 

@@ -26,6 +26,7 @@ using MachineControlProtocol;
 using PNAgentProtocol;
 using System.Threading.Tasks;
 using com.obrotro.wing.core.xmlclient.transactions.machinecontrol;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {
@@ -140,7 +141,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             ResourcesEnumerationResult enumerationResults = await ResourceUtilities.FindResourcesAsync(requestWrapper);
             // ToList materializes the launchable set once, so the filter below does not repeat the
             // subscription checks.
-            IEnumerable<ResourceWrapper> launchableResources = subscriptionUtils.GetLaunchableResources(enumerationResults, userData, requestWrapper).ToList();
+            List<ResourceWrapper> launchableResources = subscriptionUtils.GetLaunchableResources(enumerationResults, userData, requestWrapper).ToList();
             // Filter resources based on the Protocol settings
             IEnumerable<ResourceWrapper> filteredResources = PnaResourceUtilities.FilterResources(reqData, requestWrapper, launchableResources);
 
@@ -191,8 +192,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         private PnaLaunchDirectives GetLaunchDirectivesInternal(TPNAgentResourceRequest reqData)
         {
             var allowedLogonMethod = GetAllowedLogonMethod();
-            var logonMethod = reqData.LogonMethod ?? LogonMethodValue.Explicit.ToString();
-            // A missing LogonMethod counts as Explicit; an unparsable value, or any value other
+            var logonMethod = reqData.LogonMethod ?? LogonMethodValue.prompt.ToString();
+            // A missing LogonMethod counts as prompt; an unparsable value, or any value other
             // than the configured one, is rejected even if it names a real method.
             if (!EnumParser<LogonMethodValue>.TryParse(logonMethod, out var reqLogonMethod) || reqLogonMethod != allowedLogonMethod)
             {
@@ -261,9 +262,9 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             // The callback runs the subscription check on each candidate; it returns true or
             // throws, so a missing subscription stops the launch instead of skipping that
             // candidate.
-            var launchBestResultDetail = LaunchUtilities.IcaLaunchBestResult(requestWrapper, resource, launchSettings, isLaunchableFunc: r => IsLaunchable(requestWrapper, r, token));
+            var launchBestResultDetail = LaunchUtilities.IcaLaunchBestResult(requestWrapper, resource, launchSettings, retryKey: null, isLaunchable: r => IsLaunchable(requestWrapper, r, token));
 
-            if (launchBestResultDetail.LaunchBestResultStatus != LaunchUtilities.LaunchBestResultStatus.Success)
+            if (launchBestResultDetail.LaunchBestResultStatus != LaunchUtilities.LaunchBestResultStatus.LaunchResult)
             {
                 tracer.WriteWarning("PnaResourcesLogic: Multi-site launch failure status: {0}", launchBestResultDetail);
 
@@ -287,7 +288,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         private static PnaLaunchDirectives GetSessionLaunchDirectives(TPNAgentResourceRequest reqData, IRequestWrapper requestWrapper)
         {
             // Retry to find desktop session
-            var sessionParam = new SessionParameters.SessionParameters
+            var sessionParam = new ResourcesCommon.Models.SessionParameters.SessionParameters
             {
                 IncludeActiveSessions = true,
             };
@@ -413,7 +414,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             }
 
             // Perform the power-off operations
-            MachinePowerOffResult result = await MachineControlUtilities.PowerOffAllAsync(requestWrapper, resources);
+            MachinePowerOffResult result = await MachineControlUtilities.PowerOffAllAsync(requestWrapper, resources,
+                new MachinePowerOffSettings { ClientName = reqData.ClientName, ClientAddress = GetAddressString(reqData.ClientAddress) });
             switch (result.PowerOffResultType)
             {
                 case MachinePowerOffResult.ResultType.Success:
@@ -422,7 +424,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
                 case MachinePowerOffResult.ResultType.Unavailable:
                     throw new PnaResourcesException("ResourceUnavailable");
 
-                case MachinePowerOffResult.ResultType.Failure:
+                case MachinePowerOffResult.ResultType.Failed:
                     tracer.WriteError("PnaResourcesLogic: desktop control failed: {0}", result.ErrorId);
                     // Looks up XmlErrorId, while ErrorId is the value logged above.
                     var mappedError = powerOffErrorLookup.GetOrDefault(result.XmlErrorId) ?? "CharlotteErrorOther";
@@ -490,7 +492,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             // Only a session type equal to "active", ignoring case, adds active sessions; a null
             // SessionType list throws before any farm call.
             bool includeActive = reqData.SessionType.Any(sessionType => sessionType.EqualsIgnoreCase("active"));
-            var sessionParam = new SessionParameters.SessionParameters
+            var sessionParam = new ResourcesCommon.Models.SessionParameters.SessionParameters
             {
                 IncludeActiveSessions = includeActive,
             };
@@ -533,7 +535,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
                 DataType = new TDataType() { value = "session" },
                 ClientType = new[] { "ica30" },
                 ServerType = session.GetServerType(),
-                HostId = new THostId() { type = session.GetHostIdType(), HostId = session.GetHostId() },
+                HostId = new NFuseProtocol.THostId() { type = session.GetHostIdType(), HostId = session.GetHostId() },
                 SessionId = session.GetSessionId(),
             };
         }
@@ -541,9 +543,9 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         private static LogonMethodValue GetAllowedLogonMethod()
         {
             var resourcesConfig = ServiceLocation.GetInstanceOrDefault<PnaResourcesSection>();
-            // Explicit is the default when no configuration section is registered or it sets no
+            // prompt is the default when no configuration section is registered or it sets no
             // logon method.
-            return resourcesConfig?.LogonMethod ?? LogonMethodValue.Explicit;
+            return resourcesConfig?.LogonMethod ?? LogonMethodValue.prompt;
         }
 
         internal const string scopeCookieName = "Scope";

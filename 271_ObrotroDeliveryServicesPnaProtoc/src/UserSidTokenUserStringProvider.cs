@@ -1,7 +1,6 @@
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {
     using Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces;
-    using Obrotro.DeliveryServices.DazzleResources.Workflow.Subscription.Interfaces;
     using Obrotro.DeliveryServices.Security.ObneZo.Anonymous;
     using Obrotro.DeliveryServices.WING.Adaptors;
 

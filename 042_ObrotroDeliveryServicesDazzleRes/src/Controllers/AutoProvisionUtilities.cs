@@ -224,7 +224,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                                      };
 
                 var result = subscriptionsManager.UpdateSubscription(userData, resourceId, updateData);
-                if (result != OperationResult.SuccessOk)
+                if (result != OperationResult.Success)
                 {
                     LogAppAutoProvisionFailure(userData.UserId, resourceId, null);
                 }

@@ -16,6 +16,7 @@ using Obrotro.DeliveryServices.Web.Route;
 using System;
 using System.Net.Http;
 using System.Web.Mvc;
+using TraceHelper = Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers.TraceHelper;
 using System.Web.Routing;
 using DsTracer = Obrotro.DeliveryServices.Diagnostics.Tracer;
 
@@ -56,7 +57,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             var result = ConvertToResultDto(datastoreResult);
             // On failure the result goes back with no postback URL or ticket, and the gateway is
             // never contacted.
-            if (result.Status != DataStoreResultStatus.Successful)
+            if (result.Status != DataStoreResultStatus.Success)
             {
                 // -1 in the log means no data was passed, as opposed to empty data of length 0.
                 AOLogEventSource.Tracer.CreateDataStoreFailure(contextId, data != null ? data.Length : -1, (int)result.Status);
@@ -199,8 +200,8 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 // The URLs are resolved from the first request's context and then reused for every
                 // later request, so all callers get the host and path seen by that first request.
                 var mvcAbsoluteRouteResolver = new MvcAbsoluteRouteResolver(requestContext);
-                postBackUrlForClientDetection = mvcAbsoluteRouteResolver.ResolveRoute(RouteValueUtilities.CreateActionRouteValues("ClientAssistant", "ReportDetectionStatus"));
-                postBackUrlForICA = mvcAbsoluteRouteResolver.ResolveRoute(RouteValueUtilities.CreateActionRouteValues("ClientAssistant", "GetIcaFile"));
+                postBackUrlForClientDetection = mvcAbsoluteRouteResolver.ResolveRoute(RouteValueUtilities.CreateActionRouteValues("ClientAssistant", "ReportDetectionStatus"), null);
+                postBackUrlForICA = mvcAbsoluteRouteResolver.ResolveRoute(RouteValueUtilities.CreateActionRouteValues("ClientAssistant", "GetIcaFile"), null);
 
                 // Set last, after both URLs are assigned, so a thread that sees it true on the
                 // unlocked check never reads a URL that is still null.
@@ -310,7 +311,8 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         {
             try
             {
-                var serviceAddress = com.obrotro.wing.types.ServiceAddress.ParseFromString(addressString);
+                var hostAndPort = com.obrotro.wing.core.HostAndPort.ParseFromString(addressString);
+                var serviceAddress = hostAndPort == null ? null : new com.obrotro.wing.types.ServiceAddress(hostAndPort.Host, hostAndPort.Port ?? com.obrotro.wing.types.ServiceAddress.PORT_UNSPECIFIED);
                 if (serviceAddress == null)
                 {
                     Tracer.WriteInformation("DataStore: Failed to create STA ticket, unrecognised address format: '{0}'", addressString);
@@ -360,10 +362,10 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             {
                 DazzleResourcesLogger.LogDataStoreFailure();
 
-                return new DataStoreResultDto { Status = DataStoreResultStatus.ErrorServerError };
+                return new DataStoreResultDto { Status = DataStoreResultStatus.Failed };
             }
 
-            return new DataStoreResultDto { Key = result.Key, Data = result.Data, Status = result.Status };
+            return new DataStoreResultDto { Key = result.Key, Data = result.Data, Status = (DataStoreResultStatus)result.Status };
         }
 
         private void WarnIfUnusedParametersPassed(string requestType, string name, string value)

@@ -400,10 +400,10 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 var message = "No farms available for launch: {0}";
                 Tracer.WriteInformation(message, e);
                 CloudTraceHelper.Tracer.WriteInformation(message, e);
-                return CreateLaunchNotFoundErrorResult(LaunchUtilities.LaunchBestResultStatus.ResourceUnavailable);
+                return CreateLaunchNotFoundErrorResult(LaunchUtilities.LaunchBestResultStatus.NotFound);
             }
 
-            if (result.LaunchBestResultStatus != LaunchUtilities.LaunchBestResultStatus.Success)
+            if (result.LaunchBestResultStatus != LaunchUtilities.LaunchBestResultStatus.LaunchResult)
             {
                 AOLogEventSource.Tracer.LaunchIcaBestResultFailure(ctx, id, (int)result.LaunchBestResultStatus);
                 return CreateLaunchNotFoundErrorResult(result.LaunchBestResultStatus);
@@ -529,11 +529,11 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             // Success included, give 404 with no key.
             switch (status)
             {
-                case LaunchUtilities.LaunchBestResultStatus.ResourceDisabled:
+                case LaunchUtilities.LaunchBestResultStatus.NotEnabled:
                     return NotFound("ResourceDisabled");
-                case LaunchUtilities.LaunchBestResultStatus.ResourceUnavailable:
+                case LaunchUtilities.LaunchBestResultStatus.NotFound:
                     return NotFound("ResourceNotFound");
-                case LaunchUtilities.LaunchBestResultStatus.SubscriptionInvalid:
+                case LaunchUtilities.LaunchBestResultStatus.NotLaunchable:
                     return NotFound("SubscriptionStatusInvalid");
                 default:
                     return NotFound();
@@ -916,22 +916,24 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
 
         /// <summary>
         /// Converts an internal EnumerationType into an external EnumerationResultType
-        /// or returns OneHundredPercent if enumerationType doesn't map.
+        /// or returns Full if enumerationType doesn't map.
         /// </summary>
         /// <param name="enumerationType">The enumeration type to convert.</param>
         /// <returns>An external API enumeration result type.</returns>
         private static EnumerationResultTypeDto ConvertEnumerationType(EnumerationType enumerationType)
         {
-            // EnumerationType values not listed here are reported as OneHundredPercent.
+            // EnumerationType values not listed here are reported as Full.
             switch (enumerationType)
             {
-                case EnumerationType.SeventyFivePercent:
-                    return EnumerationResultTypeDto.SeventyFivePercent;
-                case EnumerationType.FiftyPercent:
-                    return EnumerationResultTypeDto.FiftyPercent;
-                case EnumerationType.OneHundredPercent:
+                case EnumerationType.Failed:
+                    return EnumerationResultTypeDto.Failed;
+                case EnumerationType.Partial:
+                    return EnumerationResultTypeDto.Partial;
+                case EnumerationType.Unsupported:
+                    return EnumerationResultTypeDto.Unsupported;
+                case EnumerationType.Full:
                 default:
-                    return EnumerationResultTypeDto.OneHundredPercent;
+                    return EnumerationResultTypeDto.Full;
             }
         }
 
@@ -1026,7 +1028,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         }
 
         /// <summary>
-        /// A farm outage gives an empty, complete (OneHundredPercent) result instead of an error,
+        /// A farm outage gives an empty, complete (Full) result instead of an error,
         /// so List returns an empty list with 200.
         /// </summary>
         private async Task<ResourcesEnumerationResult> GetResourcesEnumerationResultAsync()
@@ -1042,7 +1044,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 return new ResourcesEnumerationResult
                 {
                     Resources = new Collection<ResourceWrapper>(),
-                    EnumerationType = Obrotro.DeliveryServices.ResourcesCommon.Models.EnumerationType.OneHundredPercent
+                    EnumerationType = Obrotro.DeliveryServices.ResourcesCommon.Models.EnumerationType.Full
                 };
             }
         }
@@ -1227,7 +1229,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             if (imageFormats.Length == 0)
             {
                 errorResult = HttpStatus(HttpStatusCode.NotAcceptable);
-                return ImageFormat.Jpeg;
+                return ImageFormat.Png;
             }
 
             // NOTE: DO NOT log the the value of the accept header as it is user/browser-controlled input

@@ -297,14 +297,14 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
 
             switch (licenseType)
             {
-                case RadeLicenseType.Manual:
-                    return RadeLicenseTypeDto.Manual;
-                case RadeLicenseType.Concurrent:
-                    return RadeLicenseTypeDto.Concurrent;
-                case RadeLicenseType.LocalFile:
-                    return RadeLicenseTypeDto.LocalFile;
-                case RadeLicenseType.GitService:
-                    return RadeLicenseTypeDto.GitService;
+                case RadeLicenseType.Online:
+                    return RadeLicenseTypeDto.Online;
+                case RadeLicenseType.Offline:
+                    return RadeLicenseTypeDto.Offline;
+                case RadeLicenseType.OnlineStreaming:
+                    return RadeLicenseTypeDto.OnlineStreaming;
+                case RadeLicenseType.OfflineStreaming:
+                    return RadeLicenseTypeDto.OfflineStreaming;
             }
 
             return null;
@@ -322,12 +322,12 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
 
             switch (offlineMode)
             {
-                case RadeOfflineMode.Disabled:
-                    return RadeOfflineModeDto.Disabled;
-                case RadeOfflineMode.FourteenDays:
-                    return RadeOfflineModeDto.FourteenDays;
-                case RadeOfflineMode.ThirtyDays:
-                    return RadeOfflineModeDto.ThirtyDays;
+                case RadeOfflineMode.None:
+                    return RadeOfflineModeDto.None;
+                case RadeOfflineMode.Immediate:
+                    return RadeOfflineModeDto.Immediate;
+                case RadeOfflineMode.Launch:
+                    return RadeOfflineModeDto.Launch;
                 default:
                     return null;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web.Mvc;
+using TraceHelper = Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers.TraceHelper;
 using System.Web.Routing;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Mvc;
@@ -345,11 +346,11 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             }
             catch (FarmUnavailableException)
             {
-                // An unreachable farm gives a Reconnect enumeration with no session list rather
+                // An unreachable farm gives a Failed enumeration with no session list rather
                 // than an error, so listing still succeeds.
                 return new SessionState
                 {
-                    EnumerationType = EnumerationType.Reconnect
+                    EnumerationType = EnumerationType.Failed
                 };
             }
         }
@@ -421,9 +422,9 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             catch (FarmUnavailableException)
             {
                 AOLogEventSource.Tracer.TraceErrorMsg(contextID, "DazzleSessionsServiceController.DisconnectSessionsAsync failed with 'FarmUnavailableException'.");
-                // An unreachable farm is reported in the result body with Error status instead of
+                // An unreachable farm is reported in the result body with Failure status instead of
                 // as an HTTP failure.
-                return new SessionResult { Status = SessionResultStatus.Error };
+                return new SessionResult { Status = SessionResultStatus.Failure };
             }
         }
         #endregion
@@ -452,9 +453,9 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             catch (FarmUnavailableException)
             {
                 AOLogEventSource.Tracer.TraceErrorMsg(contextID, "DazzleSessionsServiceController.LogOffSessionsAsync failed with 'FarmUnavailableException'.");
-                // As with disconnect, an unreachable farm becomes an Error status in the result
+                // As with disconnect, an unreachable farm becomes a Failure status in the result
                 // body.
-                return new SessionResult { Status = SessionResultStatus.Error };
+                return new SessionResult { Status = SessionResultStatus.Failure };
             }
         }
         #endregion

@@ -256,7 +256,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                     };
                     switch (subscriptionsManager.UpdateSubscription(Username, resourceId, updateData))
                     {
-                        case OperationResult.MissingSubscription:
+                        case OperationResult.Missing:
                             return CreateConflictResponse(ConflictReasons.MissingSubscription);
                         case OperationResult.Success:
                             break;
@@ -347,7 +347,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                     case OperationResult.Success:
                         subscriptionsManager.SaveChanges();
                         break;
-                    case OperationResult.MissingSubscription:
+                    case OperationResult.Missing:
                         return CreateConflictResponse(ConflictReasons.MissingSubscription);
                     default:
                         return CreateConflictResponse(ConflictReasons.ConflictingSubscriptionState);
@@ -388,7 +388,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 };
                 switch (subscriptionsManager.UpdateSubscription(this.Username, resourceId, updateData))
                 {
-                    case OperationResult.MissingSubscription:
+                    case OperationResult.Missing:
                         return CreateConflictResponse(ConflictReasons.MissingSubscription);
                     case OperationResult.Success:
                         subscriptionsManager.SaveChanges();

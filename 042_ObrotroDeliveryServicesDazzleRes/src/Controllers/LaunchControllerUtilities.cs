@@ -236,14 +236,14 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             {
                 switch (value.Value)
                 {
-                    case TransparentKeyTypeDto.None:
-                        key = KeyPassthrough.None;
+                    case TransparentKeyTypeDto.Local:
+                        key = KeyPassthrough.Local;
                         break;
-                    case TransparentKeyTypeDto.FullScreen:
-                        key = KeyPassthrough.FullScreen;
+                    case TransparentKeyTypeDto.FullscreenOnly:
+                        key = KeyPassthrough.FullScreenOnly;
                         break;
-                    case TransparentKeyTypeDto.ConstrainedToApp:
-                        key = KeyPassthrough.ConstrainedToApp;
+                    case TransparentKeyTypeDto.Remote:
+                        key = KeyPassthrough.Remote;
                         break;
                     default:
                         Tracer.WriteWarning("Unknown TransparentKeyTypeDto value: {0}", value.Value);
@@ -265,16 +265,16 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 switch (value.Value)
                 {
                     case ColorDepthTypeDto.TwoColor:
-                        color = ColorDepth.TwoColor;
+                        color = ColorDepth.Bpp4;
                         break;
                     case ColorDepthTypeDto.SixteenColor:
-                        color = ColorDepth.SixteenColor;
+                        color = ColorDepth.Bpp4;
                         break;
                     case ColorDepthTypeDto.Color256:
-                        color = ColorDepth.Color256;
+                        color = ColorDepth.Bpp8;
                         break;
                     case ColorDepthTypeDto.HighColor:
-                        color = ColorDepth.HighColor;
+                        color = ColorDepth.Bpp16;
                         break;
                     default:
                         Tracer.WriteWarning("Unknown ColorDepthTypeDto value: {0}", value.Value);
@@ -296,7 +296,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 switch (value.Value)
                 {
                     case AudioTypeDto.Disabled:
-                        audioQuality = AudioQuality.Disabled;
+                        audioQuality = AudioQuality.Off;
                         break;
                     case AudioTypeDto.Low:
                         audioQuality = AudioQuality.Low;

@@ -197,7 +197,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             return values != null ? string.Join(ArraySeparator.ToString(), values.Select(serializer)) : "";
         }
 
-        private static T[] ToArray<T>(string stringValue, Func<string, T> deserializer)
+        private static T[] ToArray<T>(string stringValue, Func<string, T> deserializer) where T : class
         {
             // Without this, splitting "" would give one empty element and a one-item array.
             if (stringValue == "")

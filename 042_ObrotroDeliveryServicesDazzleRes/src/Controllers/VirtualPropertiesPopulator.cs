@@ -9,6 +9,7 @@ using Obrotro.DeliveryServices.DazzleResources.Workflow;
 using Obrotro.DeliveryServices.Mvc.Route;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
+using PublicAPI.coreapi;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
 {

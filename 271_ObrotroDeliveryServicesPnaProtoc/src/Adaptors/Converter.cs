@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.PnaProtocol.Resources.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Customization;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Launch;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
@@ -375,7 +374,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors
         {
             var colorDepth = resource.GetColorDepth();
             // 0 is the default in the object, not any different if we set it here or not
-            return colorDepth == null ? 0 : colorDepth.toICAValue();
+            return colorDepth == null ? 0 : int.Parse(colorDepth.ToICAString(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static void SetDisplaySize(Resource resource, NFuseProtocol.TSettings settings)
@@ -423,7 +422,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors
                 size = multiImageIcon.Size,
                 bpp = multiImageIcon.ColorDepth,
                 format = "raw",
-                IconData = new string(ObrotroCodec.base64Encode(multiImageIcon.RawBytes))
+                IconData = new string(ObrotroCodec.b64Encode(multiImageIcon.RawBytes))
             };
             return iconData;
         }
@@ -439,7 +438,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors
             var iconType = new NFuseProtocol.TIconType
                                {
                                    size = type.Size.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                                   bpp = type.Bpp.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                   bpp = type.ColorDepth.ToString(System.Globalization.CultureInfo.InvariantCulture),
                                    format = type.Format
                                };
             return iconType;
@@ -572,22 +571,22 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors
                 // Matching is exact, and any other value gives null.
                 if ("1".Equals(colorDepth.Value))
                 {
-                    return ColorDepth.Fourbit;
+                    return ColorDepth.Bpp4;
                 }
 
                 if ("2".Equals(colorDepth.Value))
                 {
-                    return ColorDepth.Eightbit;
+                    return ColorDepth.Bpp8;
                 }
 
                 if ("4".Equals(colorDepth.Value))
                 {
-                    return ColorDepth.Sixteenbit;
+                    return ColorDepth.Bpp16;
                 }
 
                 if ("8".Equals(colorDepth.Value))
                 {
-                    return ColorDepth.TwentyFourbit;
+                    return ColorDepth.Bpp24;
                 }
             }
 

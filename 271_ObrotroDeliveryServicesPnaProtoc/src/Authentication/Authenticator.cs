@@ -28,7 +28,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Authentication
             {
                 return new PnaAuthenticationResult
                 {
-                    AuthenticationStatus = ExplicitConfiguration.HideAccountErrors ? AuthenticationStatus.Failure : explicitAuthResult.AuthenticationStatus,
+                    AuthenticationStatus = ExplicitConfiguration.HideAccountErrors ? AuthenticationStatus.Failed : explicitAuthResult.AuthenticationStatus,
                     UserInfo = null
                 };
             }

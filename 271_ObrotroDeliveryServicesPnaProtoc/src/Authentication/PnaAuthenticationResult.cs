@@ -17,7 +17,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Authentication
         {
             // A password-expiry warning still counts as a successful logon.
             return (status == AuthenticationStatus.Success ||
-                    status == AuthenticationStatus.PasswordExpiryWarning);
+                    status == AuthenticationStatus.SuccessInExpiryPeriod);
         }
 
         /// <summary>
@@ -31,8 +31,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Authentication
         public static bool IsExpired(AuthenticationStatus status)
         {
             // Both expired states are reported as expired, whether or not a change is forced.
-            return (status == AuthenticationStatus.PasswordExpired
-                || status == AuthenticationStatus.ExpiredPasswordChangeRequired);
+            return (status == AuthenticationStatus.FailedSecretExpired
+                || status == AuthenticationStatus.FailedChangeExpiredSecret);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
             // logon is explicit, and a URL is configured. In every other case the key is left
             // unset.
             if (pnaSection.GetChangePasswordAllowedValue() == ChangePasswordAllowedValue.ExpiredOnly
-                && pnaSection.LogonMethod == LogonMethodValue.Explicit
+                && pnaSection.LogonMethod == LogonMethodValue.prompt
                 && !string.IsNullOrEmpty(pnaSection.ChangePasswordUrl))
             {
                 ViewData[PnaConfigViewConstants.ChangePasswordUrlId] = pnaSection.ChangePasswordUrl;

@@ -34,9 +34,9 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
                 if (gatewayService.TryGetGatewayStateFromRequest(
                     filterContext.HttpContext,
                     null, // no IObneZoConsumer yet
-                    verifyVersionExists: true,
+                    ignoreTokenStrictModeCheck: true, // no token to check the gateway against
                     gatewayState: out gatewayState,
-                    isLogoff: false))
+                    allowAccessViaUnknownGateway: false))
                 {
                     // The state is stored on the controller and also made current for
                     // customizations.

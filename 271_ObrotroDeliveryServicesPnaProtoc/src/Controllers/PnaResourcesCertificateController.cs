@@ -1,6 +1,7 @@
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
 {
     using System;
+    using System.Linq;
     using System.Threading.Tasks;
     using System.Web.Mvc;
     using Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors;
@@ -24,15 +25,15 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// <param name="userHostAddress">The address of the client. Note a value from the route will take precedence over this one. </param>
         /// <returns>The enumerate/render response.</returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Certificate)]
+        [CompatibleLogonMethods(LogonMethodValue.smartcard_sson, LogonMethodValue.smartcard_prompt)]
         [CertificateAuthenticationRequired]
         public async Task<ActionResult> Enumerate(
             [ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestAppData xmlMessage,
             [ModelBinder(typeof(Mvc.ModelBinders.ClientAddressModelBinder))] string userHostAddress)
         {
             // The logic is created lazily inside the base class's try block, after the filters
-            // have run and set UserInfo. CompatibleLogonMethods admits only the Certificate logon
-            // method, so this controller answers 404 unless that method is configured.
+            // have run and set UserInfo. CompatibleLogonMethods admits only the smartcard logon
+            // methods, so this controller answers 404 unless one of them is configured.
             var result =
                 await this.EnumerateAsync(xmlMessage, userHostAddress, () => this.GetLogic(userHostAddress));
             return result;
@@ -47,7 +48,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// A .ica launch file to cause the Obrotro WorkspaceApp to launch the user's session.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Certificate)]
+        [CompatibleLogonMethods(LogonMethodValue.smartcard_sson, LogonMethodValue.smartcard_prompt)]
         [CertificateAuthenticationRequired]
         [PnaGatewayFilter]
         public ActionResult Launch(
@@ -70,7 +71,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// The power management response message.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Certificate)]
+        [CompatibleLogonMethods(LogonMethodValue.smartcard_sson, LogonMethodValue.smartcard_prompt)]
         [CertificateAuthenticationRequired]
         public async Task<ActionResult> DesktopControl(
             [ModelBinder(typeof(MachineProtocolXmlModelBinder))] TRequestPowerOffMachine xmlMessage,
@@ -92,7 +93,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// The reconnect agent response message telling the Obrotro Workspace App how to reconnect to the session.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Certificate)]
+        [CompatibleLogonMethods(LogonMethodValue.smartcard_sson, LogonMethodValue.smartcard_prompt)]
         [CertificateAuthenticationRequired]
         public async Task<ActionResult> Reconnect(
             [ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestReconnectSessionData xmlMessage,
@@ -111,7 +112,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         private PnaResourcesLogic GetLogic(string detectedClientAddress)
         {
             // The token is built from the certificate result's username, domain, SID and groups.
-            var accessToken = PnaResourceUtilities.GetAccessToken(this.UserInfo.Username, this.UserInfo.Domain, this.UserInfo.UserSecurityIdentifier, this.UserInfo.Groups);
+            var accessToken = PnaResourceUtilities.GetAccessToken(this.UserInfo.Username, this.UserInfo.Domain, this.UserInfo.UserSecurityIdentifier, this.UserInfo.Groups?.ToList());
             // A fresh logic instance per request, bound to this request's controller context and
             // client address.
             return new PnaResourcesLogic(this.ControllerContext, detectedClientAddress, accessToken, true);

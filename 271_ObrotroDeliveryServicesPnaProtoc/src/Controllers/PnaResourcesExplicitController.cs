@@ -15,7 +15,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
     public class PnaResourcesExplicitController : BasePnaResourcesController, IPnaController
     {
         [HttpPost]
-        [CompatibleLogonMethods(LogonMethodValue.None, LogonMethodValue.Explicit, LogonMethodValue.ExplicitForms)]
+        [CompatibleLogonMethods(LogonMethodValue.anonymous, LogonMethodValue.prompt)]
         public async Task<ActionResult> Enumerate([ModelBinder(typeof(NFuseProtocolXmlModelBinder))]NFuseProtocol.TRequestAppData xmlMessage, [ModelBinder(typeof(ClientAddressModelBinder))]string userHostAddress)
         {
             // The logic is created lazily through a delegate, so the base class decides when to
@@ -25,7 +25,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         }
 
         [HttpPost]
-        [CompatibleLogonMethods(LogonMethodValue.None, LogonMethodValue.Explicit, LogonMethodValue.ExplicitForms)]
+        [CompatibleLogonMethods(LogonMethodValue.anonymous, LogonMethodValue.prompt)]
         [PnaGatewayFilter]
         public ActionResult Launch([ModelBinder(typeof(PnaProtocolXmlModelBinder))]PNAgentProtocol.TPNAgentResourceRequest xmlMessage, [ModelBinder(typeof(ClientAddressModelBinder))]string userHostAddress)
         {
@@ -33,14 +33,14 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         }
 
         [HttpPost]
-        [CompatibleLogonMethods(LogonMethodValue.None, LogonMethodValue.Explicit, LogonMethodValue.ExplicitForms)]
+        [CompatibleLogonMethods(LogonMethodValue.anonymous, LogonMethodValue.prompt)]
         public async Task<ActionResult> DesktopControl([ModelBinder(typeof(MachineProtocolXmlModelBinder))]MachineControlProtocol.TRequestPowerOffMachine xmlMessage, [ModelBinder(typeof(ClientAddressModelBinder))]string userHostAddress)
         {
             return await DesktopControlAsync(xmlMessage, userHostAddress, () => GetLogic(userHostAddress, xmlMessage.Credentials.ToCredentials()));
         }
 
         [HttpPost]
-        [CompatibleLogonMethods(LogonMethodValue.None, LogonMethodValue.Explicit, LogonMethodValue.ExplicitForms)]
+        [CompatibleLogonMethods(LogonMethodValue.anonymous, LogonMethodValue.prompt)]
         public async Task<ActionResult> Reconnect([ModelBinder(typeof(NFuseProtocolXmlModelBinder))]NFuseProtocol.TRequestReconnectSessionData xmlMessage, [ModelBinder(typeof(ClientAddressModelBinder))]string userHostAddress)
         {
             return await ReconnectAsync(xmlMessage, userHostAddress, () => GetLogic(userHostAddress, xmlMessage.Credentials.ToCredentials()));

@@ -34,7 +34,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// <param name="userHostAddress">The address of the client. Note a value from the route will take precedence over this one. </param>
         /// <returns>The enumerate/render response.</returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.IntegratedWindowsAuthentication)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         public async Task<ActionResult> Enumerate(
             [ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestAppData xmlMessage,
@@ -57,7 +57,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// A .ica launch file to cause the Obrotro WorkspaceApp to launch the user's session.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.IntegratedWindowsAuthentication)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         [PnaGatewayFilter]
         public ActionResult Launch(
@@ -79,7 +79,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// The power management response message.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.IntegratedWindowsAuthentication)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         public async Task<ActionResult> DesktopControl(
             [ModelBinder(typeof(MachineProtocolXmlModelBinder))] TRequestPowerOffMachine xmlMessage,
@@ -99,7 +99,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// The reconnect agent response message telling the Obrotro Workspace App how to reconnect to the session.
         /// </returns>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.IntegratedWindowsAuthentication)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         public async Task<ActionResult> Reconnect(
             [ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestReconnectSessionData xmlMessage,
