@@ -27,6 +27,16 @@ namespace Obrotro.Web.DeliveryServicesProxy.Config
         }
 
         /// <summary>
+        /// Mono writes a configuration element only after a save has prepared it: serializing the section once
+        /// prepares every element, so that ClientSettings.Xml can write the client settings.
+        /// </summary>
+        protected override void PostDeserialize()
+        {
+            base.PostDeserialize();
+            SerializeSection(null, "webReceiver", ConfigurationSaveMode.Full);
+        }
+
+        /// <summary>
         /// Checks rules that span several elements, which per-attribute validators cannot express.
         /// Throws ConfigurationErrorsException on the first broken rule, so only one problem is
         /// reported per call.

@@ -41,7 +41,7 @@ namespace Obrotro.DeliveryServices.Security.ObneZo.SessionManager
         #endregion
 
         #region Private fields
-        private readonly Saml2SecurityTokenHandler TokenHandler;
+        private readonly SecurityTokenHandler TokenHandler;
         #endregion
 
         #region Used instead of constructors

@@ -59,10 +59,10 @@ namespace Obrotro.Web.DeliveryServicesProxy.Controllers
                 return new HttpStatusActionResult(HttpStatusCode.InternalServerError);
             }
 
-            // A null result, any status other than DataEntrySaved, or a result without a key all
+            // A null result, any status other than Success, or a result without a key all
             // count as failure. The client gets a 200 JSON reply with status "Failure" rather than
             // an HTTP error, so it can tell a refused ticket from a broken service.
-            if (createDataEntryResult == null || createDataEntryResult.Status != Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.DataEntrySaved || createDataEntryResult.KeySpecified == false)
+            if (createDataEntryResult == null || createDataEntryResult.Status != Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.Success || createDataEntryResult.KeySpecified == false)
             {
                 jsonClientDetectionTicket.status = STATUS_FAILURE;
                 return new JsonContractResult(jsonClientDetectionTicket);
@@ -105,12 +105,12 @@ namespace Obrotro.Web.DeliveryServicesProxy.Controllers
                 return new HttpStatusActionResult(HttpStatusCode.InternalServerError);
             }
 
-            // The stored entry decides the reply. Retrieved means the client has posted its
-            // detection data. NotRetrieved means the ticket exists but nothing has arrived yet, so
+            // The stored entry decides the reply. Success means the client has posted its
+            // detection data. NoData means the ticket exists but nothing has arrived yet, so
             // the client should poll again. Any other status is a failure.
             switch (retrieveDataEntryResult.Status)
             {
-                case Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.DataEntryRetrieved:
+                case Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.Success:
                     // The stored data is parsed as a query string. For example
                     // "HdxVersion=14.1&HdxIsPassThrough=false" gives hdxVersion "14.1" and
                     // hdxIsPassThrough "false". Keys that are absent come back as null in the
@@ -121,7 +121,7 @@ namespace Obrotro.Web.DeliveryServicesProxy.Controllers
                     jsonClientDetectionStatus.hdxIsPassThrough = data[HDX_IS_PASSTHROUGH];
                     jsonClientDetectionStatus.hdxIsPassThroughVariable = data[HDX_IS_PASSTHROUGH_VARIABLE];
                     break;
-                case Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.DataEntryNotRetrieved:
+                case Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.DataStore.DataStoreResultStatus.NoData:
                     jsonClientDetectionStatus.status = STATUS_WAITING;
                     break;
                 default:

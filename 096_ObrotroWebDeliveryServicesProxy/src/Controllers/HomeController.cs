@@ -8,7 +8,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Xml;
 using Obrotro.DeliveryServices.ServiceLocator;
-using ReceiverWebConfigLoader.Interfaces;
+using Obrotro.DeliveryServices.Web.Helpers;
 using Obrotro.StoreFrontConfiguration.Interfaces;
 using Obrotro.Web.DeliveryServicesProxy.Config.Server;
 using Obrotro.Web.DeliveryServicesProxy.Logging;

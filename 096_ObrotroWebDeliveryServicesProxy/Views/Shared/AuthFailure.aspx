@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" ContentType="application/xml" %><authenticationStatus><result><%: ViewData["Result"] %></result><message><%: ViewData["Message"] %></message></authenticationStatus>

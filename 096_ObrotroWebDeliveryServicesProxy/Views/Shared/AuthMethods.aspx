@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<System.Collections.Generic.List<Obrotro.Web.AuthControllers.Controllers.AuthMethodsViewModel>>" ContentType="application/xml" %><authMethods><% foreach (var method in Model) { %><method name="<%: method.Name %>" url="<%: method.Url %>" /><% } %></authMethods>

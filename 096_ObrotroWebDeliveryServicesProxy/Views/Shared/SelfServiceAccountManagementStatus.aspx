@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" ContentType="application/xml" %><selfServiceAccountManagementStatus><allowed><%: ViewData["AllowSelfServiceAccountManagement"] %></allowed><url><%: ViewData["SelfServiceAccountManagementURL"] %></url></selfServiceAccountManagementStatus>
