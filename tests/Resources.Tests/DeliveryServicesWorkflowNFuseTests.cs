@@ -95,12 +95,11 @@ namespace Resources.Tests.DeliveryServicesWorkflowNFuse
                 "<add name=\"Farm1\" priority=\"2\" /><add name=\"Farm2\" />" +
                 "</nfuseWorkflowAdaptors></workflow></obrotro.deliveryservices></configuration>");
             ConfigurationUtil.OverrideConfiguration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = file }, ConfigurationUserLevel.None);
+            // A new container for each test: other tests register their own subscriptions managers.
+            typeof(WindsorServiceLocatorInitializer).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, new Obrotro.DeliveryServices.WindsorServiceLocator.WindsorServiceLocator());
             WindsorServiceLocatorInitializer.Initialize();
-            var container = WindsorServiceLocatorInitializer.Locator.Container;
-            if (!container.Kernel.HasComponent(typeof(ISubscriptionsManagerFactory)))
-            {
-                container.Register(Component.For<ISubscriptionsManagerFactory>().Instance(SubscriptionStore));
-            }
+            WindsorServiceLocatorInitializer.Locator.Container.Register(Component.For<ISubscriptionsManagerFactory>().Instance(SubscriptionStore));
             SubscriptionStore.Calls.Clear();
             SubscriptionStore.Result = OperationResult.Success;
             adaptor = (NFuseWorkflowAdaptor)new NFuseWorkflowConfigurationParser().CreateAdaptors().First();
@@ -133,10 +132,7 @@ namespace Resources.Tests.DeliveryServicesWorkflowNFuse
         [Fact]
         public void StartupModuleRegistersTheConfiguredAdaptorsForTheStoreAndABadSectionFails()
         {
-            if (!WindsorServiceLocatorInitializer.Locator.Container.Kernel.HasComponent("NFuseWorkflowAdaptorFactory"))
-            {
-                new NFuseWorkflowStartupModule().RegisterComponents();
-            }
+            new NFuseWorkflowStartupModule().RegisterComponents();
 
             var adaptors = ServiceLocation.GetAllInstances<IWorkflowAdaptorCollection>().SelectMany(collection => collection).ToList();
 

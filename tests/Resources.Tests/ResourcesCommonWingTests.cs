@@ -30,8 +30,24 @@ namespace Resources.Tests.ResourcesCommonWing
     /// templates, icon conversion and the grouping of aggregated resources.
     /// </summary>
     [Collection("HttpContextBaseUtilities")] // tests that set the static CachedContext don't run side by side
-    public class ResourcesCommonWingTests
+    public class ResourcesCommonWingTests : IDisposable
     {
+        private readonly CommonServiceLocator.IServiceLocator otherTestsLocator =
+            CommonServiceLocator.ServiceLocator.IsLocationProviderSet ? CommonServiceLocator.ServiceLocator.Current : null;
+
+        // The launches look up optional components (launch defaults, customizations, the ICA file signer) through the
+        // service locator; other tests leave theirs set, so these run with none and give it back afterwards.
+        public ResourcesCommonWingTests()
+        {
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(null);
+        }
+
+        public void Dispose()
+        {
+            var locator = this.otherTestsLocator;
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(locator == null ? null : (CommonServiceLocator.ServiceLocatorProvider)(() => locator));
+        }
+
         /// <summary>The farm's answer to a launch: where to connect, with a logon ticket.</summary>
         private sealed class FarmLaunch : MPSLaunch
         {

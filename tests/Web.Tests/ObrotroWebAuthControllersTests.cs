@@ -25,10 +25,12 @@ namespace Web.Tests.AuthControllers
         private readonly string folder = Path.Combine(Path.GetTempPath(), "authcontrollers-" + Guid.NewGuid().ToString("N"));
         private readonly Context context = new Context();
 
+        // The front end's Default route, in a collection of the tests' own (other tests add routes to the global table).
+        private static readonly RouteCollection Routes = new RouteCollection();
+
         static ObrotroWebAuthControllersTests()
         {
-            if (RouteTable.Routes["Default"] == null)
-                RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
+            Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
         }
 
         public ObrotroWebAuthControllersTests()
@@ -92,7 +94,9 @@ namespace Web.Tests.AuthControllers
             var controller = new T();
             var routeData = new RouteData();
             routeData.Values["controller"] = name;
-            typeof(Controller).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { new RequestContext(this.context, routeData) });
+            var requestContext = new RequestContext(this.context, routeData);
+            typeof(Controller).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { requestContext });
+            controller.Url = new UrlHelper(requestContext, Routes);
             controller.AuthManager = AuthManager.GetAuthManager(this.context);
             return controller;
         }
