@@ -88,10 +88,10 @@ namespace Web.Tests.WebApplication
                 request.ContentType = "application/vnd.obrotro.requesttoken+xml";
                 request.AllowAutoRedirect = false;
                 request.Timeout = 120000;
-                using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
                 HttpWebResponse response;
                 try
                 {
+                    using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
                     response = (HttpWebResponse)request.GetResponse();
                 }
                 catch (WebException ex) when (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode != HttpStatusCode.BadGateway)
