@@ -43,9 +43,11 @@ namespace Web.Tests.StoreProxy
                 ResourcesSerialization.AddComponent(new BaseResourcesXmlComponent());
             if (ResourcesSerialization.GetAttributeHandler("http://obrotro.com/delivery-services/2-0/subscriptions", SubscriptionAttributeExtensions.StatusAttribute) == null)
                 ResourcesSerialization.AddComponent(new BaseSubscriptionXmlComponent());
-            if (RouteTable.Routes["Default"] == null)
-                RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
+            Routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional });
         }
+
+        // The Default route in a collection of the tests' own (other tests add routes to the global table).
+        private static readonly RouteCollection Routes = new RouteCollection();
 
         public ObrotroWebStoreProxyTests()
         {
@@ -171,7 +173,9 @@ namespace Web.Tests.StoreProxy
             var controller = new T();
             var routeData = new RouteData();
             routeData.Values["controller"] = name;
-            typeof(Controller).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { new RequestContext(this.context, routeData) });
+            var requestContext = new RequestContext(this.context, routeData);
+            typeof(Controller).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { requestContext });
+            controller.Url = new UrlHelper(requestContext, Routes);
             controller.AuthManager = AuthManager.GetAuthManager(this.context);
             controller.AuthManager.SetPrimaryToken("tok1");
             controller.StoreProxyState = StoreProxyState.GetResourcesProxyState(this.context);
