@@ -28,32 +28,12 @@ namespace Tools.Tests.ClusterService
     /// The server group join service (029): both startup modules run by the service host (146) under
     /// mono-service, called through the cluster client proxies (125).
     /// </summary>
-    public class ClusterJoinServiceHostTests : IDisposable
+    public class ClusterJoinServiceHostTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "cluster-" + Guid.NewGuid().ToString("N"));
-
-        public ClusterJoinServiceHostTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
+        public ClusterJoinServiceHostTests() : base("cluster-") { }
 
         static string Type<T>() => typeof(T).FullName + ", " + typeof(T).Assembly.GetName().Name;
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         [Fact]
         public void HostOpensBothEndpoints_LocalGivesThePasscode_RemoteChecksPasscodeAndVersion()

@@ -22,21 +22,9 @@ namespace Tools.Tests.ConfigurationReplication
     /// The configuration replication service (288) opened by its startup module in the service host (146) under
     /// mono-service, with the module and replicationService section that 032's feature instance writes.
     /// </summary>
-    public class ConfigurationReplicationServiceTests : IDisposable
+    public class ConfigurationReplicationServiceTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "crs-" + Guid.NewGuid().ToString("N"));
-
-        public ConfigurationReplicationServiceTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
+        public ConfigurationReplicationServiceTests() : base("crs-") { }
 
         static string Type<T>() => typeof(T).FullName + ", " + typeof(T).Assembly.GetName().Name;
 

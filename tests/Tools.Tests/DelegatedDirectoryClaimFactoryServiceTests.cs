@@ -22,31 +22,11 @@ namespace Tools.Tests.DelegatedDirectoryClaims
     /// The delegated directory claim factory (243): its startup module run by the domain services host (146 with
     /// 157's template), and its operations, which search a directory server that isn't here.
     /// </summary>
-    public class DelegatedDirectoryClaimFactoryServiceTests : IDisposable
+    public class DelegatedDirectoryClaimFactoryServiceTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
         const string Sid = "S-1-5-21-1-2-3-1104";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "dirclaims-" + Guid.NewGuid().ToString("N"));
-
-        public DelegatedDirectoryClaimFactoryServiceTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
+        
+        public DelegatedDirectoryClaimFactoryServiceTests() : base("dirclaims-") { }
 
         /// <summary>The service with the caller's authorization already granted, as the host's endpoint grants it.</summary>
         class AuthorizedFactory : DelegatedDirectoryClaimFactory

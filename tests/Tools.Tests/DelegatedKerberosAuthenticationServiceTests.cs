@@ -22,21 +22,9 @@ namespace Tools.Tests.DelegatedKerberos
     /// The delegated Kerberos authentication service (048): its startup module run by the domain services
     /// host (146 with 157's template), and its operations, which need Windows' LSA to log a user on.
     /// </summary>
-    public class DelegatedKerberosAuthenticationServiceTests : IDisposable
+    public class DelegatedKerberosAuthenticationServiceTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "kerberos-" + Guid.NewGuid().ToString("N"));
-
-        public DelegatedKerberosAuthenticationServiceTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
+        public DelegatedKerberosAuthenticationServiceTests() : base("kerberos-") { }
 
         /// <summary>The service with the caller's authorization already granted, as the host's endpoint grants it.</summary>
         class AuthorizedAuthenticator : DelegatedKerberosAuthenticator

@@ -22,32 +22,12 @@ namespace Tools.Tests.PeerResolution
     /// The peer resolution startup module run by the service host (146) under mono-service, with the
     /// module and "pnrs" entry that 044's feature instance writes, and a replication listener.
     /// </summary>
-    public class PeerResolutionStartupModuleTests : IDisposable
+    public class PeerResolutionStartupModuleTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "pnrs-" + Guid.NewGuid().ToString("N"));
-
-        public PeerResolutionStartupModuleTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
+        public PeerResolutionStartupModuleTests() : base("pnrs-") { }
 
         static string Type<T>() => typeof(T).FullName + ", " + typeof(T).Assembly.GetName().Name;
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         static T Retry<T>(Func<T> call)
         {

@@ -22,30 +22,9 @@ namespace Tools.Tests.WindowsServiceHost
     /// A copy of the service host (146) started as the README starts it, with the host's configuration that names every
     /// feature of the suite (a feature that fails to start stops the host); its endpoints move to free ports.
     /// </summary>
-    public class ServiceHostFeaturesTests : IDisposable
+    public class ServiceHostFeaturesTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "allfeatures-" + Guid.NewGuid().ToString("N"));
-
-        public ServiceHostFeaturesTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
+        public ServiceHostFeaturesTests() : base("allfeatures-") { }
 
         [Fact]
         public void HostWithEveryFeatureStarts_ItsClusterServiceGivesThePasscode()

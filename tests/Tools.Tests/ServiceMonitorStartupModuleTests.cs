@@ -18,21 +18,9 @@ namespace Tools.Tests.ServiceMonitor
     /// The service monitor's startup module run by the service host (146) under mono-service, with
     /// the host's configuration as 291's template writes it.
     /// </summary>
-    public class ServiceMonitorStartupModuleTests : IDisposable
+    public class ServiceMonitorStartupModuleTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "svcmon-" + Guid.NewGuid().ToString("N"));
-
-        public ServiceMonitorStartupModuleTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
+        public ServiceMonitorStartupModuleTests() : base("svcmon-") { }
 
         static string Type<T>() => typeof(T).FullName + ", " + typeof(T).Assembly.GetName().Name;
 

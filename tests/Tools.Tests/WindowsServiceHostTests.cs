@@ -24,30 +24,9 @@ namespace Tools.Tests.WindowsServiceHost
     /// own startup module and <see cref="RecordingStartupModule"/>, which registers the configured
     /// echo services.
     /// </summary>
-    public class WindowsServiceHostTests : IDisposable
+    public class WindowsServiceHostTests : ServiceHostCopy
     {
-        const string Exe = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "svchost-" + Guid.NewGuid().ToString("N"));
-
-        public WindowsServiceHostTests()
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            }
-        }
-
-        public void Dispose() => Directory.Delete(dir, true);
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
+        public WindowsServiceHostTests() : base("svchost-") { }
 
         static string Module<T>() => typeof(T).FullName + ", " + typeof(T).Assembly.GetName().Name;
 
